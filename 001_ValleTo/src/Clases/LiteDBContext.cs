@@ -1,0 +1,18 @@
+using LiteDB;
+using ValleTo.Services;
+
+namespace ValleTo.Clases
+{
+    /// <summary>
+    /// Each subclass gets the collection named after T from the single shared LiteDB connection.
+    /// </summary>
+    public abstract class LiteDBContext<T>
+    {
+        public LiteCollection<T> Collection { get; }
+
+        public LiteDBContext()
+        {
+            Collection = LiteDBManager.Instance.DBConnection.GetCollection<T>();
+        }
+    }
+}

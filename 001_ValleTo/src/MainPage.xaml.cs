@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace ValleTo
+{
+	public partial class MainPage : ContentPage
+	{
+		public MainPage()
+		{
+			InitializeComponent();
+		}
+	}
+}

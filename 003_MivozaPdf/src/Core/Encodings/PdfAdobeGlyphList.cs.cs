@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Mivoza.Pdf.Core.Encodings
+{
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public partial class PdfAdobeGlyphList
+	{
+	    /// <summary>
+	    /// Static, so all instances share one table; keys compare case-sensitively.
+	    /// </summary>
+	    private static Dictionary<string, char> currentUserData;
+
+        }
+}

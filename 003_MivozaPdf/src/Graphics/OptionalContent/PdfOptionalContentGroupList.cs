@@ -1,0 +1,130 @@
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Graphics.OptionalContent
+{
+    /// <summary>
+    /// Represent a collection of optional content groups.
+    /// </summary>
+    internal class PdfOptionalContentGroupList : Collection<PdfOptionalContentGroup>
+    {
+        #region Constructors and Destructor
+
+        internal PdfOptionalContentGroupList()
+        {
+            this.cosOCGArray = new PdfCosArray();
+        }
+
+        internal PdfOptionalContentGroupList(PdfCosDictionary cosOCPropertiesDictionary)
+        {
+            // If OCGs is missing or not an array, an empty one is created and stored back into the
+            // properties dictionary.
+            this.cosOCGArray = cosOCPropertiesDictionary[PdfNames.OCGs] as PdfCosArray;
+
+            if (this.cosOCGArray == null)
+            {
+                this.cosOCGArray = new PdfCosArray();
+                cosOCPropertiesDictionary[PdfNames.OCGs] = this.cosOCGArray;
+            }
+
+            for (int i = 0; i < this.cosOCGArray.Length; i++)
+            {
+                var cosOCGDictionary = this.cosOCGArray[i] as PdfCosDictionary;
+
+                // Entries that are not dictionaries are skipped, so list indexes can fall behind
+                // array indexes.
+                if (cosOCGDictionary != null)
+                {
+                    var ocg = new PdfOptionalContentGroup(cosOCGDictionary);
+                    // Calls the base insert so the override does not add the dictionaries again to
+                    // the array they were read from.
+                    base.InsertItem(Count, ocg);
+                }
+            }
+        }
+
+        #endregion // end of #region Constructors and Destructor
+
+        #region Properties and indexers
+
+        internal PdfCosArray CosOCGArray
+        {
+            get { return this.cosOCGArray; }
+            set { this.cosOCGArray = value; }
+        }
+
+        #endregion // end of #region Properties and indexers
+
+        #region Fields
+
+        PdfCosArray cosOCGArray;
+
+        #endregion
+
+        #region Overrides
+
+        protected override void InsertItem(int index, PdfOptionalContentGroup newItem)
+        {
+            // A group already in the list is not inserted a second time, but its dictionary can
+            // still be added to the array below.
+            if (base.IndexOf(newItem) == -1)
+            {
+                base.InsertItem(index, newItem);
+            }
+
+            if (this.cosOCGArray.IndexOf(newItem.DetachAspect) == -1)
+            {
+                // An index beyond the array length appends instead of inserting.
+                if (index > this.cosOCGArray.Length)
+                {
+                    this.cosOCGArray.Add(newItem.DetachAspect);
+                }
+                else
+                {
+                    this.cosOCGArray.Insert(index, newItem.DetachAspect);
+                }
+            }
+        }
+
+        protected override void SetItem(int index, PdfOptionalContentGroup newItem)
+        {
+            base.SetItem(index, newItem);
+            // Assumes list and array indexes match; SetItem and RemoveItem both rely on this.
+            this.cosOCGArray[index] = newItem.DetachAspect;
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            this.cosOCGArray.RemoveAt(index);
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            this.cosOCGArray.Clear();
+        }
+
+        #endregion
+
+        #region Internal Members
+
+        internal PdfOptionalContentGroup GetOptionalContentGroupForCosObject(PdfCosObject cosOCG)
+        {
+            PdfOptionalContentGroup ocg = null;
+            // Looks the object up in the array and returns the list item at the same index, so
+            // this needs the two to be aligned; null when not found.
+            var index = this.cosOCGArray.IndexOf(cosOCG);
+
+            if (index != -1)
+            {
+                ocg = this[index];
+            }
+
+            return ocg;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,65 @@
+namespace Mivoza.Pdf.Graphics
+{
+    public class PdfPlanetBarcode : PdfPostalBarcode
+    {
+        public PdfPlanetBarcode()
+            : base()
+        {
+        }
+
+        public PdfPlanetBarcode(string data)
+            : base(data)
+        {
+        }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+            startSymbol = stopSymbol = '*';
+            enableCheckSum = true;
+            allowedSymbols = "0123456789";
+            // Only totals of 12 or 14 digits are accepted.
+            requiredLength = new int[] { 12, 14 };
+
+            parentUri['0'] = new Pcl.ActivatorQueue('0', 0, new byte[5] { 2, 2, 1, 1, 1 });
+            parentUri['1'] = new Pcl.ActivatorQueue('1', 1, new byte[5] { 1, 1, 1, 2, 2 });
+            parentUri['2'] = new Pcl.ActivatorQueue('2', 2, new byte[5] { 1, 1, 2, 1, 2 });
+            parentUri['3'] = new Pcl.ActivatorQueue('3', 3, new byte[5] { 1, 1, 2, 2, 1 });
+            parentUri['4'] = new Pcl.ActivatorQueue('4', 4, new byte[5] { 1, 2, 1, 1, 2 });
+            parentUri['5'] = new Pcl.ActivatorQueue('5', 5, new byte[5] { 1, 2, 1, 2, 1 });
+            parentUri['6'] = new Pcl.ActivatorQueue('6', 6, new byte[5] { 1, 2, 2, 1, 1 });
+            parentUri['7'] = new Pcl.ActivatorQueue('7', 7, new byte[5] { 2, 1, 1, 1, 2 });
+            parentUri['8'] = new Pcl.ActivatorQueue('8', 8, new byte[5] { 2, 1, 1, 2, 1 });
+            parentUri['9'] = new Pcl.ActivatorQueue('9', 9, new byte[5] { 2, 1, 2, 1, 1 });
+            // '*' is the frame bar at both ends.
+            parentUri['*'] = new Pcl.ActivatorQueue('*', 0, new byte[1] { 2 });
+        }
+
+        protected internal override char[] GetCheckSumSymbols()
+        {
+            if (enableCheckSum)
+            {
+                var symbols = new char[1] { '\0' };
+
+                var checkSum = 0;
+                var i = data.Length - 1;
+                for (; i >= 0; i--)
+                {
+                    var digit = data[i] - '0';
+                    // Plain digit sum; the check digit brings the total up to a multiple of ten,
+                    // e.g. a sum of 23 gives '7'.
+                    checkSum += digit;
+                }
+
+                if (checkSum % 10 == 0)
+                    symbols[0] = '0';
+                else
+                    symbols[0] = (char)('0' + (10 - (checkSum % 10)));
+
+                return symbols;
+            }
+
+            return null;
+        }
+    }
+}
