@@ -1,4 +1,4 @@
-using Mivoza.Pdf.Core.Cos;namespace Mivoza.Pdf.Pcl{internal class ToolboxManager{private string fieldName;private string fieldValue;private string[] fieldValues;private
+using Mivoza.Pdf.Core;using Mivoza.Pdf.Core.Cos;namespace Mivoza.Pdf.Pcl{internal class ToolboxManager{private string fieldName;private string fieldValue;private string[] fieldValues;private
  PdfCosArray cosArray;private long fieldFlags=long.MaxValue;private long setFieldFlags=long.MaxValue;private long clearFieldFlags=long.MaxValue;private long annotationFlags
 =long.MaxValue;private long setAnnotationFlags=long.MaxValue;private long clearAnnotationFlags=long.MaxValue;internal ToolboxManager(){}internal string OpenStream{get{return fieldName;}
 // long.MaxValue in every flag field marks "key absent"; the parser uses the same value as the

@@ -1440,7 +1440,7 @@ namespace Mivoza.Pdf
         {
             saveSession = pdfFile.DisconnectGroup(stream, null, writerFlags);
             // When a formatter is given, the save runs without a security handler.
-            saveSession.CopyMenuItem = standardFormatter;
+            saveSession.Formatter = standardFormatter;
         }
 
         /// <summary>
@@ -1464,9 +1464,9 @@ namespace Mivoza.Pdf
 
             // The formatter acts on the document both before and after the final preparation
             // steps.
-            if (saveSession.CopyMenuItem != null)
+            if (saveSession.Formatter != null)
             {
-                saveSession.CopyMenuItem.ListAspect(this);
+                saveSession.Formatter.ListAspect(this);
             }
 
             UpdateXmpMetadata();
@@ -1475,15 +1475,15 @@ namespace Mivoza.Pdf
 
             FinalizeOutline();
 
-            if (saveSession.CopyMenuItem != null)
+            if (saveSession.Formatter != null)
             {
-                saveSession.CopyMenuItem.CopyMenuItem(this, true);
-                saveSession.CopyMenuItem.ListAspect(this);
+                saveSession.Formatter.CopyMenuItem(this, true);
+                saveSession.Formatter.ListAspect(this);
             }
 
             pdfFile.ExitAssembly(saveSession, id);
 
-            this.OnSaved(saveSession.QuoteIcon);
+            this.OnSaved(saveSession.InputStream);
         }
 
         /// <summary>

@@ -836,18 +836,18 @@ namespace Mivoza.Pdf {
 			
 			this.ClearDirectory();
 			
-			if(this.document.ShowActivator.CopyMenuItem!= null) {
-				this.document.ShowActivator.CopyMenuItem.CopyMenuItem(this.document, false);
+			if(this.document.ShowActivator.Formatter!= null) {
+				this.document.ShowActivator.Formatter.CopyMenuItem(this.document, false);
 			}
 
 			// Object numbers are assigned to every object of the page before any is written.
 			// References between them can then be written with their final numbers.
 			Dictionary<MemoryDesigner,bool> pageContents= this.document.GenerateMemory.FormatClient.ExitRegistry(this.contentStreamContainer);
-			long nextObjectnUmber= this.document.ShowActivator.NavigateQueue;
+			long nextObjectnUmber= this.document.ShowActivator.InputCount;
 			foreach( KeyValuePair<MemoryDesigner,bool> keyValue in pageContents){
 				nextObjectnUmber= keyValue.Key.AssignObjectNumber(this.document.ShowActivator, nextObjectnUmber);
 			}
-			this.document.ShowActivator.IncreaseDeployment(nextObjectnUmber-1);
+			this.document.ShowActivator.AddFileOffsets(nextObjectnUmber-1);
 
 			PdfCosName type= null;
 			PdfCosDictionaryContainer keyValueCosDictionary= null;
@@ -864,7 +864,7 @@ namespace Mivoza.Pdf {
 				}
 				keyValue.Key.Write(this.document.ShowActivator, keyValue.Key.Number);
 			}
-			this.document.ShowActivator.NavigateQueue= nextObjectnUmber;
+			this.document.ShowActivator.InputCount= nextObjectnUmber;
 				
 			// After writing, the page drops its collections and graphics. Its dictionary is
 			// cleared down to Parent, Resources and Type, so page content cannot be edited after
@@ -916,16 +916,16 @@ namespace Mivoza.Pdf {
 
 			// Numbering happens for all collected objects before writing, so that references
 			// between them resolve.
-			long nextObjectnUmber= this.document.ShowActivator.NavigateQueue;
+			long nextObjectnUmber= this.document.ShowActivator.InputCount;
 			for(int i= 0; i < pageContents.Count; i++) {
 				nextObjectnUmber= pageContents[i].AssignObjectNumber(this.document.ShowActivator, nextObjectnUmber);
 			}
-			this.document.ShowActivator.IncreaseDeployment(nextObjectnUmber-1);
+			this.document.ShowActivator.AddFileOffsets(nextObjectnUmber-1);
 
 			for(int i= 0; i < pageContents.Count; i++) {
 				pageContents[i].Write(this.document.ShowActivator, pageContents[i].Number);
 			}
-			this.document.ShowActivator.NavigateQueue= nextObjectnUmber;
+			this.document.ShowActivator.InputCount= nextObjectnUmber;
 
 			// Stream data is released after writing to free memory. These streams cannot be
 			// written again afterwards.
@@ -947,7 +947,7 @@ namespace Mivoza.Pdf {
 				throw new InvalidOperationException("Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
 			}
 			
-			long nextObjectnUmber= this.document.ShowActivator.NavigateQueue;
+			long nextObjectnUmber= this.document.ShowActivator.InputCount;
 
 			PdfCosArray contentsArray= this.contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 			for(int i= 0; i < contentsArray.Length; i++) {
@@ -959,7 +959,7 @@ namespace Mivoza.Pdf {
 				}
 			}
 
-			this.document.ShowActivator.IncreaseDeployment(nextObjectnUmber-1);
+			this.document.ShowActivator.AddFileOffsets(nextObjectnUmber-1);
 
 			for(int i= 0; i < contentsArray.Length; i++) {
 				PdfCosStream stream= contentsArray[i] as PdfCosStream;
@@ -969,7 +969,7 @@ namespace Mivoza.Pdf {
 				}
 			}
 
-			this.document.ShowActivator.NavigateQueue= nextObjectnUmber;
+			this.document.ShowActivator.InputCount= nextObjectnUmber;
 		}
 
 		public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point) {

@@ -117,9 +117,11 @@ namespace ValleTo.Droid.FirebaseServices
             // receives this intent.
             intent.AddFlags(ActivityFlags.ClearTop);
 
-            // Every notification uses request code 1. With OneShot the pending intent can be sent
-            // only once.
-            pendingIntent = PendingIntent.GetActivity(this, 1, intent, PendingIntentFlags.OneShot);
+            // The order's id is the notification's id and the request code, so each order's
+            // notification keeps its own extras (UpdateCurrent: the latest for the order). With
+            // OneShot the pending intent can be sent only once; Immutable is required from Android 12 on.
+            int.TryParse(idPedido, out int notificationId);
+            pendingIntent = PendingIntent.GetActivity(this, notificationId, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             Bitmap bitmap = BitmapFactory.DecodeResource(Resources, Resource.Drawable.navbar_logo);
 
@@ -134,9 +136,8 @@ namespace ValleTo.Droid.FirebaseServices
 
             var notificationManager = NotificationManagerCompat.From(this);
             var importance = notificationManager.Importance;
-            // The notification id is App.IdPedido, so a new notification with the same id replaces
-            // the one already shown.
-            notificationManager.Notify(App.IdPedido, notificationBuilder.Build());
+            // A new notification for the same order replaces the one already shown.
+            notificationManager.Notify(notificationId, notificationBuilder.Build());
         }
     }
 }

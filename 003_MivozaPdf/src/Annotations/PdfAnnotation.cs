@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
 
         protected double [] doubleBuffer;
         protected PdfAnnotationType annotationType;
-        private PdfCosDictionary cosDictionary;
+        internal PdfCosDictionary cosDictionary;
         private PdfAction pdfActionMouseEnter;
         private PdfAction pdfActionMouseLeave;
         private PdfAction pdfActionMouseDown;

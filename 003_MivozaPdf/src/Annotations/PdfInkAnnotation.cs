@@ -16,11 +16,11 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
         public PdfInkAnnotation()
         {
-            DictionaryInternal[PdfNames.Subtype] = PdfNames.Ink;
+            cosDictionary[PdfNames.Subtype] = PdfNames.Ink;
 		    // An empty InkList means Points returns null until strokes are added.
-		    DictionaryInternal[PdfNames.InkList] = new PdfCosArray();
+		    cosDictionary[PdfNames.InkList] = new PdfCosArray();
 
-			PdfCosDictionary dict = DictionaryInternal;
+			PdfCosDictionary dict = cosDictionary;
 			// A new annotation starts with a 1x1 Rect and red color until points are set.
 			dict[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
 			dict[PdfNames.C] = new PdfCosArray(1, 0, 0);
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
             get 
             {
                 PdfPoint[][] arrays = null;
-                PdfCosArray arrayFull = DictionaryInternal[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray arrayFull = cosDictionary[PdfNames.InkList] as PdfCosArray;
 
                 // An empty or absent InkList returns null, not an empty array.
                 if (arrayFull != null && arrayFull.Length > 0)
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
                 if (value == null)
                 {
                     // Clearing the points removes InkList but leaves Rect as it was.
-                    DictionaryInternal[PdfNames.InkList] = null;
+                    cosDictionary[PdfNames.InkList] = null;
                 }
                 else
                 {
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Annotations
                     var hasPoints = false;
 
                     var arrayFull = new PdfCosArray();
-                    DictionaryInternal[PdfNames.InkList] = arrayFull;
+                    cosDictionary[PdfNames.InkList] = arrayFull;
                     
                     for (var j = 0; j < value.Length; j++)
                     {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Annotations
                         // Strokes are padded by 25 units on every side so the line width and round
                         // caps stay inside the annotation bounds. For example, points spanning x
                         // 100..200 and y 50..80 give Rect [75 25 225 105].
-                        DictionaryInternal[PdfNames.Rect] = new PdfCosArray(minimumX - 25, minimumY - 25, maximumX + 25, maximumY + 25);
+                        cosDictionary[PdfNames.Rect] = new PdfCosArray(minimumX - 25, minimumY - 25, maximumX + 25, maximumY + 25);
                     }
                 }
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor c = null;
 
-                PdfCosArray arr = DictionaryInternal[PdfNames.C] as PdfCosArray;
+                PdfCosArray arr = cosDictionary[PdfNames.C] as PdfCosArray;
                 if (arr != null)
                 {
                     var config = arr.LoadConfig();
@@ -207,11 +207,11 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] components = value.ResolveReference;
-					DictionaryInternal[PdfNames.C] = new PdfCosArray(components);     
+					cosDictionary[PdfNames.C] = new PdfCosArray(components);     
 				}
 				else
 				{
-					DictionaryInternal[PdfNames.C] = null;
+					cosDictionary[PdfNames.C] = null;
 				}
 
 				NavigateOptions();
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Annotations
             {
 				double width = 1;
 
-				PdfCosDictionary borderStyleDict = DictionaryInternal[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyleDict = cosDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyleDict != null)
 				{
 					// A missing /W entry counts as width 1, as does a missing BS dictionary.
@@ -248,11 +248,11 @@ namespace Mivoza.Pdf.Annotations
                 // Setting the same width skips rebuilding the appearance.
                 if (value != InkWidth)
                 {
-                    PdfCosDictionary borderStyleDict = DictionaryInternal[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyleDict = cosDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyleDict == null)
                     {
                         borderStyleDict = new PdfCosDictionary();
-                        DictionaryInternal[PdfNames.BS] = borderStyleDict;
+                        cosDictionary[PdfNames.BS] = borderStyleDict;
                         borderStyleDict[PdfNames.S] = PdfNames.S;
                     }
 
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Annotations
             double ypoint;
             var hasPoints = false;
 
-            var arrayFull = DictionaryInternal[PdfNames.InkList] as PdfCosArray;
+            var arrayFull = cosDictionary[PdfNames.InkList] as PdfCosArray;
             // With no strokes, hasPoints stays false and Rect is left unchanged.
             if (arrayFull != null && arrayFull.Length > 0)
             {
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
             // current rectangle, so this can grow the bounds but never shrinks them.
             if (hasPoints && (!rect.IsPointInRectangle(minimumX, minimumY) || !rect.IsPointInRectangle(maximumX, maximumY)))
 			{
-				DictionaryInternal[PdfNames.Rect] = new PdfCosArray(minimumX - 25, minimumY - 25, maximumX + 25, maximumY + 25);
+				cosDictionary[PdfNames.Rect] = new PdfCosArray(minimumX - 25, minimumY - 25, maximumX + 25, maximumY + 25);
 			}
 		}
 
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Annotations
 				// Round joins and caps make freehand segments look continuous.
 				stream.InternalStream.AddToolbar("1 j 1 J\n");
 
-                PdfCosArray arrayFull = DictionaryInternal[PdfNames.InkList] as PdfCosArray;
+                PdfCosArray arrayFull = cosDictionary[PdfNames.InkList] as PdfCosArray;
                 if (arrayFull != null)
                 {
                     for (var j = 0; j < arrayFull.Length; j++)
@@ -473,7 +473,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// Any existing appearance dictionary is replaced, leaving only the normal (N)
 			// appearance.
-			DictionaryInternal[PdfNames.AP] = apDict;
+			cosDictionary[PdfNames.AP] = apDict;
             this.appearance = new PdfAnnotationAppearance(stream);
 		}
 	}

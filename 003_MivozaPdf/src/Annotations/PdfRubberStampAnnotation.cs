@@ -18,13 +18,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfRubberStampAnnotation()
         {
-            _dictionary[PdfNames.Subtype] = PdfNames.Stamp;
+            cosDictionary[PdfNames.Subtype] = PdfNames.Stamp;
             //initial stamp name
-            _dictionary[PdfNames.Name] = PdfNames.Draft;
+            cosDictionary[PdfNames.Name] = PdfNames.Draft;
             //initial rect.
-            _dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            cosDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             //initial enclosing color
-            _dictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            cosDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
 
             annotationType = PdfAnnotationType.RubberStamp;
         }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary dict = new PdfCosDictionary();
 
             dict[PdfNames.N] = stream;
-            _dictionary[PdfNames.AP] = dict;
+            cosDictionary[PdfNames.AP] = dict;
 
             appearance = new PdfAnnotationAppearance(stream);
         }
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The stored value is a PDF name, so the leading slash is stripped before
                 // decoding. If no name is stored, the default "/" gives an empty string.
-                string name = _dictionary.EditComponent("/Name", "/").Substring(1);
+                string name = cosDictionary.EditComponent("/Name", "/").Substring(1);
                 return AspectContext.GenerateBitmap(name);
             }
             set
@@ -207,12 +207,12 @@ namespace Mivoza.Pdf.Annotations
                     // encoded and stored, and the existing appearance is left as it is.
                     if (PdfRubberStampAnnotationName.IsStandardName(value))
                     {
-                        _dictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
+                        cosDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
                         NavigateOptions();
                     }
                     else
                     {
-                        _dictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + AspectContext.DetachAspect(value));
+                        cosDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + AspectContext.DetachAspect(value));
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor borderColor = null;
 
-                var cosArray = _dictionary[PdfNames.C] as PdfCosArray;
+                var cosArray = cosDictionary[PdfNames.C] as PdfCosArray;
                 if (cosArray != null)
                 {
                     var colorArray = cosArray.LoadConfig();
@@ -296,11 +296,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     var arr = value.ResolveReference;
-                    _dictionary[PdfNames.C] = new PdfCosArray(arr);
+                    cosDictionary[PdfNames.C] = new PdfCosArray(arr);
                 }
                 else
                 {
-                    _dictionary[PdfNames.C] = null;
+                    cosDictionary[PdfNames.C] = null;
                 }
 
                 // Unlike the other setters, this one always rebuilds the appearance, even when the

@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfScreenAnnotation()
         {
-            _dictionary[PdfNames.Subtype] = PdfNames.Screen;
+            cosDictionary[PdfNames.Subtype] = PdfNames.Screen;
             annotationType = PdfAnnotationType.Screen;
 
             // A new annotation always has a rendition action, so the movie properties below work
             // on it. Annotations that are loaded may have none.
             renditionAction = CreateRenditionAction();
-            _dictionary[PdfNames.A] = renditionAction.CosAction;
+            cosDictionary[PdfNames.A] = renditionAction.CosAction;
         }
 
         internal PdfScreenAnnotation(PdfCosDictionary dictionary) : base(dictionary)
@@ -142,17 +142,17 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return _dictionary.EditComponent("/T", "");
+                return cosDictionary.EditComponent("/T", "");
             }
             set
             {
                 if (value != null)
                 {
-                    _dictionary[PdfNames.T] = new PdfCosString(value);
+                    cosDictionary[PdfNames.T] = new PdfCosString(value);
                 }
                 else
                 {
-                    _dictionary[PdfNames.T] = null;
+                    cosDictionary[PdfNames.T] = null;
                 }
             }
         }
@@ -237,19 +237,19 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // MK is created only when needed, so annotations without a placeholder
                         // carry no MK entry.
-                        PdfCosDictionary mkDictionary = _dictionary[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mkDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
 
                         if (mkDictionary == null)
                         {
                             mkDictionary = new PdfCosDictionary();
-                            _dictionary[PdfNames.MK] = mkDictionary;
+                            cosDictionary[PdfNames.MK] = mkDictionary;
                         }
 
                         mkDictionary[PdfNames.I] = imageTemplate.ContentStreamContainer;
                     }
                     else
                     {
-                        PdfCosDictionary mkDictionary = _dictionary[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary mkDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
 
                         if (mkDictionary != null)
                         {
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Annotations
                             //empty mk dictionary may cause problem
                             if (mkDictionary.Count == 0)//mkDictionary is empty
                             {
-                                _dictionary[PdfNames.MK] = null;
+                                cosDictionary[PdfNames.MK] = null;
                             }
                         }
                     }

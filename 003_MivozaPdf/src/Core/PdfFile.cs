@@ -1089,7 +1089,7 @@ namespace Mivoza.Pdf.Core
 
             long objNumber = 1;
 
-            processor.NavigateQueue = objNumber;
+            processor.InputCount = objNumber;
 
             // renumber info dict
             if (m_info != null)
@@ -1116,7 +1116,7 @@ namespace Mivoza.Pdf.Core
             }
 
             // create main file locations array
-            processor.FormatClient = new long[objNumber - processor.NavigateQueue + 1];
+            processor.FileOffsets = new long[objNumber - processor.InputCount + 1];
 
             //********************************
             // write out all objects         *
@@ -1132,10 +1132,10 @@ namespace Mivoza.Pdf.Core
             {
                 // The encrypt dictionary must be written unencrypted, so the handler is swapped
                 // out while it is written and then restored.
-                encryptionHandler = processor.OpenStream;
-                processor.OpenStream = new PathInvoker();
+                encryptionHandler = processor.SecurityHandler;
+                processor.SecurityHandler = new PathInvoker();
                 m_encrypt.ChangeToolbox(processor, m_encrypt.DisposeDatabase);
-                processor.OpenStream = encryptionHandler;
+                processor.SecurityHandler = encryptionHandler;
             }
 
             if (useObjectStreams == true)
@@ -1162,8 +1162,8 @@ namespace Mivoza.Pdf.Core
                 // object, so the location array is extended to objNumber.
                 List<PdfCosStream> objStreams = CreateObjectStreams(processor, nonstream_objects, ref objNumber);
 
-                processor.IncreaseDeployment(objNumber);
-                processor.NavigateQueue = objNumber;
+                processor.AddFileOffsets(objNumber);
+                processor.InputCount = objNumber;
 
                 for (int i = 0; i < stream_objects.Count; i++)
                 {
@@ -1191,22 +1191,22 @@ namespace Mivoza.Pdf.Core
             //****************************
             // write out xref table      *
             //****************************
-            long xref_offset = processor.QuoteIcon.Position;
+            long xref_offset = processor.InputStream.Position;
 
             // The subsection always starts at 0 and covers every slot. Entry 0 is the fixed
             // free-list head, and every later slot is written as in use, including any that still
             // hold 0.
             string s = string.Format((IFormatProvider)CultureInfo.InvariantCulture,
-                                        "xref\r\n0 {0}\r\n", processor.FormatClient.Length);
-            ControlSerializer.AddToolbar(processor.QuoteIcon, s);
-            ControlSerializer.AddToolbar(processor.QuoteIcon, "0000000000 65535 f\r\n");
+                                        "xref\r\n0 {0}\r\n", processor.FileOffsets.Length);
+            ControlSerializer.AddToolbar(processor.InputStream, s);
+            ControlSerializer.AddToolbar(processor.InputStream, "0000000000 65535 f\r\n");
 
-            for (int i = 1; i < processor.FormatClient.Length; i++)
+            for (int i = 1; i < processor.FileOffsets.Length; i++)
             {
                 // Locations are padded to 10 digits with generation 00000 and a CRLF line end, so
                 // each entry is 20 bytes.
-                string str = string.Format((IFormatProvider)CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", processor.FormatClient[i]);
-                ControlSerializer.AddToolbar(processor.QuoteIcon, str);
+                string str = string.Format((IFormatProvider)CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", processor.FileOffsets[i]);
+                ControlSerializer.AddToolbar(processor.InputStream, str);
             }
 
             return xref_offset;
@@ -1233,10 +1233,10 @@ namespace Mivoza.Pdf.Core
             if (prevValue >= 0 && incremental == false)
             {
                 // not an xref object streams - old style xref and trailer
-                ControlSerializer.AddToolbar(processor.QuoteIcon, "trailer\r\n");
+                ControlSerializer.AddToolbar(processor.InputStream, "trailer\r\n");
 
                 PdfCosDictionary trailer = new PdfCosDictionary();
-                trailer[PdfNames.Size] = new PdfCosNumber(processor.FormatClient.Length);
+                trailer[PdfNames.Size] = new PdfCosNumber(processor.FileOffsets.Length);
                 trailer[PdfNames.Root] = m_catalog;
 
                 if (m_info != null)
@@ -1269,7 +1269,7 @@ namespace Mivoza.Pdf.Core
                 if (incremental == true)
                 {
                     // in case of incremental update the xref stream starts at the current position
-                    xrefOffset = processor.QuoteIcon.Position;
+                    xrefOffset = processor.InputStream.Position;
                     trailer = CreateIncrementalXrefStream(processor, xrefOffset);
 
                     if (m_encrypt != null)
@@ -1284,7 +1284,7 @@ namespace Mivoza.Pdf.Core
                 }
 
                 trailer[PdfNames.Root] = m_catalog;
-                trailer[PdfNames.Size] = new PdfCosNumber(processor.FormatClient.Length);
+                trailer[PdfNames.Size] = new PdfCosNumber(processor.FileOffsets.Length);
 
                 if (prevValue != 0)
                 {
@@ -1295,15 +1295,15 @@ namespace Mivoza.Pdf.Core
                 trailer[PdfNames.ID] = id;
 
                 //do not encrypt trailer dict
-                processor.OpenStream = new PathInvoker();
+                processor.SecurityHandler = new PathInvoker();
                 trailer.ChangeToolbox(processor, 0);
             }
 
             // startxref points at the classic "xref" keyword or at the xref stream object,
             // whichever was written.
-            ControlSerializer.AddToolbar(processor.QuoteIcon, "\r\nstartxref\r\n");
-            ControlSerializer.GenerateBitmap(processor.QuoteIcon, xrefOffset);
-            ControlSerializer.AddToolbar(processor.QuoteIcon, "\r\n%%EOF\r\n");
+            ControlSerializer.AddToolbar(processor.InputStream, "\r\nstartxref\r\n");
+            ControlSerializer.GenerateBitmap(processor.InputStream, xrefOffset);
+            ControlSerializer.AddToolbar(processor.InputStream, "\r\n%%EOF\r\n");
         }
 
         /// <summary>
@@ -1344,7 +1344,7 @@ namespace Mivoza.Pdf.Core
             // from the value stored here.
             runFlags = pages.ReplaceActivity(processor, runFlags);
 
-            processor.NavigateQueue = runFlags;
+            processor.InputCount = runFlags;
 
             return processor;
         }
@@ -1358,7 +1358,7 @@ namespace Mivoza.Pdf.Core
         /// <param name="docId">Document identifier written to the trailer.</param>
         internal void ExitAssembly(DockingPaneHelper processor, byte[] docId)
         {
-            long objNumber = processor.NavigateQueue;
+            long objNumber = processor.InputCount;
 
             if (m_info != null)
             {
@@ -1378,7 +1378,7 @@ namespace Mivoza.Pdf.Core
 
             // Called with objNumber - 1, the last number actually assigned, whereas WriteObjects
             // passes the next unused number.
-            processor.IncreaseDeployment(objNumber - 1);
+            processor.AddFileOffsets(objNumber - 1);
 
             if (m_info != null)
             {
@@ -1387,10 +1387,10 @@ namespace Mivoza.Pdf.Core
 
             if (m_encrypt != null)
             {
-                PdfSecurityHandler h = processor.OpenStream;
-                processor.OpenStream = new PathInvoker();
+                PdfSecurityHandler h = processor.SecurityHandler;
+                processor.SecurityHandler = new PathInvoker();
                 m_encrypt.ChangeToolbox(processor, m_encrypt.DisposeDatabase);
-                processor.OpenStream = h;
+                processor.SecurityHandler = h;
             }
 
             foreach (KeyValuePair<MemoryDesigner, bool> entry in output_objects)
@@ -1400,7 +1400,7 @@ namespace Mivoza.Pdf.Core
 
             long xrefOffset = 0;
 
-            if (processor.SplitMenu == true)
+            if (processor.ReverseBytes == true)
             {
                 // With a negative generation bump the xref table is skipped, and WriteTrailer is
                 // then given that negative value, which sends it to the xref stream branch.
@@ -1447,7 +1447,7 @@ namespace Mivoza.Pdf.Core
             }
 
             DockingPaneHelper processor = new DockingPaneHelper(random.Next(), stream, encryptionHandler, true);
-            processor.NavigateQueue = runFlags;
+            processor.InputCount = runFlags;
 
             if (m_info != null)
             {
@@ -1461,7 +1461,7 @@ namespace Mivoza.Pdf.Core
                 runFlags = entry.Key.AssignObjectNumber(processor, runFlags);
             }
 
-            processor.NavigateQueue = runFlags;
+            processor.InputCount = runFlags;
 
             // When the earlier generation is negative, the old xref uses free lists, so one extra
             // slot is reserved in the location array.
@@ -1474,7 +1474,7 @@ namespace Mivoza.Pdf.Core
 
             // The array is sized so that an object number can be used directly as an index. Slot 0
             // is never filled with an object offset.
-            processor.FormatClient = new long[runFlags];
+            processor.FileOffsets = new long[runFlags];
 
             if (m_info != null)
             {
@@ -1494,23 +1494,23 @@ namespace Mivoza.Pdf.Core
             //****************************
             // write out xref table      *
             //****************************
-            long xref_offset = processor.QuoteIcon.Position;
+            long xref_offset = processor.InputStream.Position;
 
             if (skipTable == false)
             {
-                ControlSerializer.AddToolbar(processor.QuoteIcon, "xref\n");
+                ControlSerializer.AddToolbar(processor.InputStream, "xref\n");
 
                 // Consecutive nonzero offsets are grouped into "start count" subsections. Objects
                 // whose location is 0 were not written in this update and so get no entry.
-                for (int i = 1; i < processor.FormatClient.Length; i++)
+                for (int i = 1; i < processor.FileOffsets.Length; i++)
                 {
-                    if (processor.FormatClient[i] != 0)
+                    if (processor.FileOffsets[i] != 0)
                     {
                         int size = 0;
 
-                        for (int j = i; j < processor.FormatClient.Length; j++)
+                        for (int j = i; j < processor.FileOffsets.Length; j++)
                         {
-                            if (processor.FormatClient[j] == 0)
+                            if (processor.FileOffsets[j] == 0)
                             {
                                 break;
                             }
@@ -1519,12 +1519,12 @@ namespace Mivoza.Pdf.Core
                         }
 
                         string s = string.Format((IFormatProvider)CultureInfo.InvariantCulture, "{0} {1}\n", i, size);
-                        ControlSerializer.AddToolbar(processor.QuoteIcon, s);
+                        ControlSerializer.AddToolbar(processor.InputStream, s);
 
                         for (int j = i; j < (i + size); j++)
                         {
-                            string str = string.Format((IFormatProvider)CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", processor.FormatClient[j]);
-                            ControlSerializer.AddToolbar(processor.QuoteIcon, str);
+                            string str = string.Format((IFormatProvider)CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", processor.FileOffsets[j]);
+                            ControlSerializer.AddToolbar(processor.InputStream, str);
                         }
 
                         i += size;
@@ -1532,10 +1532,10 @@ namespace Mivoza.Pdf.Core
                 }
 
                 // on empty file add dummy xref line
-                if ((processor.QuoteIcon.Position - xref_offset) <= 5)
+                if ((processor.InputStream.Position - xref_offset) <= 5)
                 {
                     // dummy line emulates free list header
-                    ControlSerializer.AddToolbar(processor.QuoteIcon, "0 0\n");
+                    ControlSerializer.AddToolbar(processor.InputStream, "0 0\n");
                 }
             }
 
@@ -1561,10 +1561,10 @@ namespace Mivoza.Pdf.Core
             // The last slot of the location array is filled with the xref stream's own offset
             // before widths are computed. This is the largest offset in the file, so the width
             // derived from it covers every other entry.
-            processor.FormatClient[processor.FormatClient.Length - 1] = referenceMem;
+            processor.FileOffsets[processor.FileOffsets.Length - 1] = referenceMem;
 
             // compute max object size in bytes
-            long tmp = processor.FormatClient[processor.FormatClient.Length - 1];
+            long tmp = processor.FileOffsets[processor.FileOffsets.Length - 1];
             int w = 0;
 
             // w is the number of bytes needed for the largest offset. For example 70000 (0x11170)
@@ -1590,12 +1590,12 @@ namespace Mivoza.Pdf.Core
             byte type = 0;
             byte generation = 0;
 
-            for (int i = 1; i < processor.FormatClient.Length; i++)
+            for (int i = 1; i < processor.FileOffsets.Length; i++)
             {
                 type = 1;   // not free, generation 0
                 generation = 0;
 
-                long dat = processor.FormatClient[i];
+                long dat = processor.FileOffsets[i];
 
                 // A negative entry was written by CreateObjectStreams. Negating it and splitting
                 // off the low byte gives the index inside the object stream, which goes in the
@@ -1620,7 +1620,7 @@ namespace Mivoza.Pdf.Core
             // stream object                 *
             //********************************              
             PdfCosStream trailer = new PdfCosStream();
-            processor.NavigateQueue = trailer.ReplaceActivity(processor, processor.NavigateQueue);
+            processor.InputCount = trailer.ReplaceActivity(processor, processor.InputCount);
             trailer.InternalStream = SymbolInvoker.CopyMenuItem(bs);
             trailer[PdfNames.Filter] = PdfNames.FlateDecode;
             trailer[PdfNames.Type] = PdfNames.XRef;
@@ -1628,7 +1628,7 @@ namespace Mivoza.Pdf.Core
 
             PdfCosArray index = new PdfCosArray();
             index.Add(new PdfCosNumber(0));
-            index.Add(new PdfCosNumber(processor.FormatClient.Length));
+            index.Add(new PdfCosNumber(processor.FileOffsets.Length));
 
             trailer[PdfNames.Index] = index;
 
@@ -1645,7 +1645,7 @@ namespace Mivoza.Pdf.Core
             //****************************
             // create prev index array   *
             //****************************
-            long tmp = processor.FormatClient[processor.FormatClient.Length - 2];
+            long tmp = processor.FileOffsets[processor.FileOffsets.Length - 2];
             int w = 0;
             while (tmp > 0)
             {
@@ -1659,15 +1659,15 @@ namespace Mivoza.Pdf.Core
 
             // Runs of nonzero locations become Index subsections of (start, count); a zero
             // location splits a run, and that object gets no entry at all.
-            for (int i = 1; i < processor.FormatClient.Length; i++)
+            for (int i = 1; i < processor.FileOffsets.Length; i++)
             {
-                if (processor.FormatClient[i] != 0)
+                if (processor.FileOffsets[i] != 0)
                 {
                     int size = 0;
 
-                    for (int j = i; j < processor.FormatClient.Length; j++)
+                    for (int j = i; j < processor.FileOffsets.Length; j++)
                     {
-                        if (processor.FormatClient[j] == 0)
+                        if (processor.FileOffsets[j] == 0)
                         {
                             break;
                         }
@@ -1681,7 +1681,7 @@ namespace Mivoza.Pdf.Core
                     for (int j = i; j < (i + size); j++)
                     {
                         bs.WriteByte(1);    // type
-                        long tmp2 = processor.FormatClient[j];
+                        long tmp2 = processor.FileOffsets[j];
                         EncodeBigEndian(tmp2, buffer);
                         bs.Write(buffer, 0, w);
                         bs.WriteByte(0);
@@ -1698,7 +1698,7 @@ namespace Mivoza.Pdf.Core
             // stream object                 *
             //********************************              
             PdfCosStream trailer = new PdfCosStream();
-            processor.NavigateQueue = trailer.ReplaceActivity(processor, processor.NavigateQueue);
+            processor.InputCount = trailer.ReplaceActivity(processor, processor.InputCount);
             trailer.InternalStream = SymbolInvoker.CopyMenuItem(bs);
             trailer[PdfNames.Filter] = PdfNames.FlateDecode;
             trailer[PdfNames.Type] = PdfNames.XRef;
@@ -1741,7 +1741,7 @@ namespace Mivoza.Pdf.Core
                 // it apart from a file offset. The stream's object number is shifted left 8 bits
                 // and the index inside the stream goes in the low byte, e.g. stream 12, index 3
                 // gives -((12 << 8) + 3) = -3075.
-                processor.FormatClient[nonstream_objects[i].Number] = -((objNumber << 8) + objn);
+                processor.FileOffsets[nonstream_objects[i].Number] = -((objNumber << 8) + objn);
 
                 objn++;
 

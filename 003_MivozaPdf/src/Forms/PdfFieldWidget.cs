@@ -26,12 +26,12 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal PdfFieldWidget()
         {
-            annotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
+            cosDictionary[PdfNames.Subtype] = PdfNames.Widget;
             PdfCosDictionary appearanceCharacteristicsDictionary = new PdfCosDictionary();
             appearanceCharacteristicsDictionary[PdfNames.S] = PdfNames.S;
             appearanceCharacteristicsDictionary[PdfNames.W] = new PdfCosNumber(1);
 
-            annotationDictionary[PdfNames.BS] = appearanceCharacteristicsDictionary;
+            cosDictionary[PdfNames.BS] = appearanceCharacteristicsDictionary;
             annotationType = PdfAnnotationType.Widget;
         }
 
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor result = null;
 
-                var appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                var appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
                     var fontNameArray = appearanceCharacteristicsDictionary.TryGetArray("/BC", null);
@@ -125,11 +125,11 @@ namespace Mivoza.Pdf.Forms
                         throw new ArgumentOutOfRangeException("BorderColor", @"BorderColor must be Gray, RGB or CMYK.");
                     }
 
-                    PdfCosDictionary appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (appearanceCharacteristicsDictionary == null)
                     {
                         appearanceCharacteristicsDictionary = new PdfCosDictionary();
-                        annotationDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
+                        cosDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
                     }
 
                     double[] components = value.PrimaryColors;
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (appearanceCharacteristicsDictionary != null)
                     {
                         // Clearing the colour removes the /BC entry. The /MK dictionary is dropped
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
 
                         if (appearanceCharacteristicsDictionary.Count == 0)
                         {
-                            annotationDictionary[PdfNames.MK] = null;
+                            cosDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Forms
                 // the width a new widget is created with.
                 double result = 1;
 
-                PdfCosDictionary borderStyleDictionary = annotationDictionary[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary borderStyleDictionary = cosDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyleDictionary != null)
                 {
                     result = borderStyleDictionary.FetchReal("/W", 1);
@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.Forms
                 // appearances.
                 if (value != BorderWidth)
                 {
-                    PdfCosDictionary borderStyleDictionary = annotationDictionary[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary borderStyleDictionary = cosDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (borderStyleDictionary == null)
                     {
                         borderStyleDictionary = new PdfCosDictionary();
-                        annotationDictionary[PdfNames.BS] = borderStyleDictionary;
+                        cosDictionary[PdfNames.BS] = borderStyleDictionary;
                         // A /BS dictionary created here also gets its /S entry, as in the
                         // parameterless constructor.
                         borderStyleDictionary[PdfNames.S] = PdfNames.S;
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor result = null;
 
-                var appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                var appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
                     var fontNameArray = appearanceCharacteristicsDictionary.TryGetArray("/BG", null);
@@ -252,11 +252,11 @@ namespace Mivoza.Pdf.Forms
                         throw new ArgumentOutOfRangeException("BackgroundColor", @"BackgroundColor must be Gray, RGB or CMYK.");
                     }
 
-                    PdfCosDictionary appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (appearanceCharacteristicsDictionary == null)
                     {
                         appearanceCharacteristicsDictionary = new PdfCosDictionary();
-                        annotationDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
+                        cosDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
                     }
 
                     double[] components = value.PrimaryColors;
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (appearanceCharacteristicsDictionary != null)
                     {
                         // Clearing the colour removes /BG, and /MK is dropped when it becomes
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Forms
 
                         if (appearanceCharacteristicsDictionary.Count == 0)
                         {
-                            annotationDictionary[PdfNames.MK] = null;
+                            cosDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 PdfColor result = null;
-                string defaultAppearance = FormFieldHelper.GetDefaultAppearance(annotationDictionary);
+                string defaultAppearance = FormFieldHelper.GetDefaultAppearance(cosDictionary);
                 if (defaultAppearance != "")
                 {
                     string[] appearanceArguments = defaultAppearance.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Forms
             {
                 int result = 0;
 
-                PdfCosDictionary appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
                     result = appearanceCharacteristicsDictionary.FetchInteger("/R", 0);
@@ -410,11 +410,11 @@ namespace Mivoza.Pdf.Forms
                     case 270:
                         if (value != Rotation)
                         {
-                            PdfCosDictionary appearanceCharacteristicsDictionary = annotationDictionary[PdfNames.MK] as PdfCosDictionary;
+                            PdfCosDictionary appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                             if (appearanceCharacteristicsDictionary == null)
                             {
                                 appearanceCharacteristicsDictionary = new PdfCosDictionary();
-                                annotationDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
+                                cosDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
                             }
 
                             appearanceCharacteristicsDictionary[PdfNames.R] = new PdfCosNumber(value);
@@ -508,7 +508,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The enum value is written as the whole /F entry, replacing any other annotation
                 // flags stored there.
-                annotationDictionary[PdfNames.F] = new PdfCosNumber((int)value);
+                cosDictionary[PdfNames.F] = new PdfCosNumber((int)value);
             }
         }
 
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Forms
             string defaultAppearance = "";
             double fontSize = 0;
 
-            string sDA = FormFieldHelper.GetDefaultAppearance(annotationDictionary);
+            string sDA = FormFieldHelper.GetDefaultAppearance(cosDictionary);
             if (sDA != "")
             {
                 string[] sDAparts = sDA.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.Forms
             // dictionary under that name. Otherwise the default font stays unset.
             if (defaultAppearance != "")
             {
-                PdfCosDictionary defaultResourceFontDictionary = FormFieldHelper.GetDefaultResourceFont(annotationDictionary, defaultAppearance);
+                PdfCosDictionary defaultResourceFontDictionary = FormFieldHelper.GetDefaultResourceFont(cosDictionary, defaultAppearance);
 
                 if (defaultResourceFontDictionary != null)
                 {
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Forms
             base.LoadConfig();
             // Focus and blur actions are loaded only when an /AA dictionary is present. Otherwise
             // both stay null.
-            PdfCosDictionary additionalActionsDictionary = annotationDictionary[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalActionsDictionary = cosDictionary[PdfNames.AA] as PdfCosDictionary;
             if (additionalActionsDictionary != null)
             {
                 InitAdditionalAction(additionalActionsDictionary, "/Fo", ref handleFormEvent);
@@ -724,15 +724,15 @@ namespace Mivoza.Pdf.Forms
         internal void buildDefaultAppearance(PdfFont font, PdfColor textColor)
         {
             string result = formatDefaultAppearance(font, textColor);
-            annotationDictionary[PdfNames.DA] = new PdfCosString(result);
+            cosDictionary[PdfNames.DA] = new PdfCosString(result);
 
             if (font != null)
             {
-                PdfCosDictionary defaultResources = annotationDictionary[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary defaultResources = cosDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (defaultResources == null)
                 {
                     defaultResources = new PdfCosDictionary();
-                    annotationDictionary[PdfNames.DR] = defaultResources;
+                    cosDictionary[PdfNames.DR] = defaultResources;
                 }
 
                 // A new Font subdictionary replaces any existing one, so the default resources

@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Forms
             DockingPaneHelper writer = new DockingPaneHelper(1, stream, new PathInvoker(), false);
             // The FDF body holds a single object, number 1, referenced as Root by the trailer
             // written below.
-            writer.FormatClient = new long[2];
+            writer.FileOffsets = new long[2];
 
             ControlSerializer.AddToolbar(stream, "%FDF-1.2\n");
 

@@ -53,129 +53,129 @@ namespace Mivoza.Pdf.Graphics
             // overwritten by the base setup.
             this.startSymbol = (char)253;
             // The order of this string is not used for lookup. Every character in it needs a
-            // matching parentUri entry, or encoding finds no pattern for it.
+            // matching barcodeSymbolsMap entry, or encoding finds no pattern for it.
             this.allowedSymbols = " !\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~" + (char)127 +
             (char)240 + (char)241 + (char)242 + (char)243 + (char)244;
             // Each six-width pattern alternates bar and space, starting with a bar, and always
             // sums to 11 modules. For example, the space is 2+1+2+2+2+2 = 11. A pattern that
             // breaks this sum shifts every following symbol.
-            this.parentUri[' '] = new PageList(' ', 0, new byte[] { 2, 1, 2, 2, 2, 2 });
-            this.parentUri['!'] = new PageList('!', 1, new byte[] { 2, 2, 2, 1, 2, 2 });
-            this.parentUri['"'] = new PageList('"', 2, new byte[] { 2, 2, 2, 2, 2, 1 });
-            this.parentUri['#'] = new PageList('#', 3, new byte[] { 1, 2, 1, 2, 2, 3 });
-            this.parentUri['$'] = new PageList('$', 4, new byte[] { 1, 2, 1, 3, 2, 2 });
-            this.parentUri['%'] = new PageList('%', 5, new byte[] { 1, 3, 1, 2, 2, 2 });
-            this.parentUri['&'] = new PageList('&', 6, new byte[] { 1, 2, 2, 2, 1, 3 });
-            this.parentUri['\''] = new PageList('\'', 7, new byte[] { 1, 2, 2, 3, 1, 2 });
-            this.parentUri['('] = new PageList('(', 8, new byte[] { 1, 3, 2, 2, 1, 2 });
-            this.parentUri[')'] = new PageList(')', 9, new byte[] { 2, 2, 1, 2, 1, 3 });
-            this.parentUri['*'] = new PageList('*', 10, new byte[] { 2, 2, 1, 3, 1, 2 });
-            this.parentUri['+'] = new PageList('+', 11, new byte[] { 2, 3, 1, 2, 1, 2 });
-            this.parentUri[','] = new PageList(',', 12, new byte[] { 1, 1, 2, 2, 3, 2 });
-            this.parentUri['-'] = new PageList('-', 13, new byte[] { 1, 2, 2, 1, 3, 2 });
-            this.parentUri['.'] = new PageList('.', 14, new byte[] { 1, 2, 2, 2, 3, 1 });
-            this.parentUri['/'] = new PageList('/', 15, new byte[] { 1, 1, 3, 2, 2, 2 });
-            this.parentUri['0'] = new PageList('0', 16, new byte[] { 1, 2, 3, 1, 2, 2 });
-            this.parentUri['1'] = new PageList('1', 17, new byte[] { 1, 2, 3, 2, 2, 1 });
-            this.parentUri['2'] = new PageList('2', 18, new byte[] { 2, 2, 3, 2, 1, 1 });
-            this.parentUri['3'] = new PageList('3', 19, new byte[] { 2, 2, 1, 1, 3, 2 });
-            this.parentUri['4'] = new PageList('4', 20, new byte[] { 2, 2, 1, 2, 3, 1 });
-            this.parentUri['5'] = new PageList('5', 21, new byte[] { 2, 1, 3, 2, 1, 2 });
-            this.parentUri['6'] = new PageList('6', 22, new byte[] { 2, 2, 3, 1, 1, 2 });
-            this.parentUri['7'] = new PageList('7', 23, new byte[] { 3, 1, 2, 1, 3, 1 });
-            this.parentUri['8'] = new PageList('8', 24, new byte[] { 3, 1, 1, 2, 2, 2 });
-            this.parentUri['9'] = new PageList('9', 25, new byte[] { 3, 2, 1, 1, 2, 2 });
-            this.parentUri[':'] = new PageList(':', 26, new byte[] { 3, 2, 1, 2, 2, 1 });
-            this.parentUri[';'] = new PageList(';', 27, new byte[] { 3, 1, 2, 2, 1, 2 });
-            this.parentUri['<'] = new PageList('<', 28, new byte[] { 3, 2, 2, 1, 1, 2 });
-            this.parentUri['='] = new PageList('=', 29, new byte[] { 3, 2, 2, 2, 1, 1 });
-            this.parentUri['>'] = new PageList('>', 30, new byte[] { 2, 1, 2, 1, 2, 3 });
-            this.parentUri['?'] = new PageList('?', 31, new byte[] { 2, 1, 2, 3, 2, 1 });
-            this.parentUri['@'] = new PageList('@', 32, new byte[] { 2, 3, 2, 1, 2, 1 });
-            this.parentUri['A'] = new PageList('A', 33, new byte[] { 1, 1, 1, 3, 2, 3 });
-            this.parentUri['B'] = new PageList('B', 34, new byte[] { 1, 3, 1, 1, 2, 3 });
-            this.parentUri['C'] = new PageList('C', 35, new byte[] { 1, 3, 1, 3, 2, 1 });
-            this.parentUri['D'] = new PageList('D', 36, new byte[] { 1, 1, 2, 3, 1, 3 });
-            this.parentUri['E'] = new PageList('E', 37, new byte[] { 1, 3, 2, 1, 1, 3 });
-            this.parentUri['F'] = new PageList('F', 38, new byte[] { 1, 3, 2, 3, 1, 1 });
-            this.parentUri['G'] = new PageList('G', 39, new byte[] { 2, 1, 1, 3, 1, 3 });
-            this.parentUri['H'] = new PageList('H', 40, new byte[] { 2, 3, 1, 1, 1, 3 });
-            this.parentUri['I'] = new PageList('I', 41, new byte[] { 2, 3, 1, 3, 1, 1 });
-            this.parentUri['J'] = new PageList('J', 42, new byte[] { 1, 1, 2, 1, 3, 3 });
-            this.parentUri['K'] = new PageList('K', 43, new byte[] { 1, 1, 2, 3, 3, 1 });
-            this.parentUri['L'] = new PageList('L', 44, new byte[] { 1, 3, 2, 1, 3, 1 });
-            this.parentUri['M'] = new PageList('M', 45, new byte[] { 1, 1, 3, 1, 2, 3 });
-            this.parentUri['N'] = new PageList('N', 46, new byte[] { 1, 1, 3, 3, 2, 1 });
-            this.parentUri['O'] = new PageList('O', 47, new byte[] { 1, 3, 3, 1, 2, 1 });
-            this.parentUri['P'] = new PageList('P', 48, new byte[] { 3, 1, 3, 1, 2, 1 });
-            this.parentUri['Q'] = new PageList('Q', 49, new byte[] { 2, 1, 1, 3, 3, 1 });
-            this.parentUri['R'] = new PageList('R', 50, new byte[] { 2, 3, 1, 1, 3, 1 });
-            this.parentUri['S'] = new PageList('S', 51, new byte[] { 2, 1, 3, 1, 1, 3 });
-            this.parentUri['T'] = new PageList('T', 52, new byte[] { 2, 1, 3, 3, 1, 1 });
-            this.parentUri['U'] = new PageList('U', 53, new byte[] { 2, 1, 3, 1, 3, 1 });
-            this.parentUri['V'] = new PageList('V', 54, new byte[] { 3, 1, 1, 1, 2, 3 });
-            this.parentUri['W'] = new PageList('W', 55, new byte[] { 3, 1, 1, 3, 2, 1 });
-            this.parentUri['X'] = new PageList('X', 56, new byte[] { 3, 3, 1, 1, 2, 1 });
-            this.parentUri['Y'] = new PageList('Y', 57, new byte[] { 3, 1, 2, 1, 1, 3 });
-            this.parentUri['Z'] = new PageList('Z', 58, new byte[] { 3, 1, 2, 3, 1, 1 });
-            this.parentUri['['] = new PageList('[', 59, new byte[] { 3, 3, 2, 1, 1, 1 });
-            this.parentUri['\\'] = new PageList('\\', 60, new byte[] { 3, 1, 4, 1, 1, 1 });
-            this.parentUri[']'] = new PageList(']', 61, new byte[] { 2, 2, 1, 4, 1, 1 });
-            this.parentUri['^'] = new PageList('^', 62, new byte[] { 4, 3, 1, 1, 1, 1 });
-            this.parentUri['_'] = new PageList('_', 63, new byte[] { 1, 1, 1, 2, 2, 4 });
-            this.parentUri['`'] = new PageList('`', 64, new byte[] { 1, 1, 1, 4, 2, 2 });
-            this.parentUri['a'] = new PageList('a', 65, new byte[] { 1, 2, 1, 1, 2, 4 });
-            this.parentUri['b'] = new PageList('b', 66, new byte[] { 1, 2, 1, 4, 2, 1 });
-            this.parentUri['c'] = new PageList('c', 67, new byte[] { 1, 4, 1, 1, 2, 2 });
-            this.parentUri['d'] = new PageList('d', 68, new byte[] { 1, 4, 1, 2, 2, 1 });
-            this.parentUri['e'] = new PageList('e', 69, new byte[] { 1, 1, 2, 2, 1, 4 });
-            this.parentUri['f'] = new PageList('f', 70, new byte[] { 1, 1, 2, 4, 1, 2 });
-            this.parentUri['g'] = new PageList('g', 71, new byte[] { 1, 2, 2, 1, 1, 4 });
-            this.parentUri['h'] = new PageList('h', 72, new byte[] { 1, 2, 2, 4, 1, 1 });
-            this.parentUri['i'] = new PageList('i', 73, new byte[] { 1, 4, 2, 1, 1, 2 });
-            this.parentUri['j'] = new PageList('j', 74, new byte[] { 1, 4, 2, 2, 1, 1 });
-            this.parentUri['k'] = new PageList('k', 75, new byte[] { 2, 4, 1, 2, 1, 1 });
-            this.parentUri['l'] = new PageList('l', 76, new byte[] { 2, 2, 1, 1, 1, 4 });
-            this.parentUri['m'] = new PageList('m', 77, new byte[] { 4, 1, 3, 1, 1, 1 });
-            this.parentUri['n'] = new PageList('n', 78, new byte[] { 2, 4, 1, 1, 1, 2 });
-            this.parentUri['o'] = new PageList('o', 79, new byte[] { 1, 3, 4, 1, 1, 1 });
-            this.parentUri['p'] = new PageList('p', 80, new byte[] { 1, 1, 1, 2, 4, 2 });
-            this.parentUri['q'] = new PageList('q', 81, new byte[] { 1, 2, 1, 1, 4, 2 });
-            this.parentUri['r'] = new PageList('r', 82, new byte[] { 1, 2, 1, 2, 4, 1 });
-            this.parentUri['s'] = new PageList('s', 83, new byte[] { 1, 1, 4, 2, 1, 2 });
-            this.parentUri['t'] = new PageList('t', 84, new byte[] { 1, 2, 4, 1, 1, 2 });
-            this.parentUri['u'] = new PageList('u', 85, new byte[] { 1, 2, 4, 2, 1, 1 });
-            this.parentUri['v'] = new PageList('v', 86, new byte[] { 4, 1, 1, 2, 1, 2 });
-            this.parentUri['w'] = new PageList('w', 87, new byte[] { 4, 2, 1, 1, 1, 2 });
-            this.parentUri['x'] = new PageList('x', 88, new byte[] { 4, 2, 1, 2, 1, 1 });
-            this.parentUri['y'] = new PageList('y', 89, new byte[] { 2, 1, 2, 1, 4, 1 });
-            this.parentUri['z'] = new PageList('z', 90, new byte[] { 2, 1, 4, 1, 2, 1 });
-            this.parentUri['{'] = new PageList('{', 91, new byte[] { 4, 1, 2, 1, 2, 1 });
-            this.parentUri['|'] = new PageList('|', 92, new byte[] { 1, 1, 1, 1, 4, 3 });
-            this.parentUri['}'] = new PageList('}', 93, new byte[] { 1, 1, 1, 3, 4, 1 });
-            this.parentUri['~'] = new PageList('~', 94, new byte[] { 1, 3, 1, 1, 4, 1 });
-            this.parentUri[(char)127] = new PageList((char)127, 95, new byte[] { 1, 1, 4, 1, 1, 3 });
+            this.barcodeSymbolsMap[' '] = new BarcodeSymbol(' ', 0, new byte[] { 2, 1, 2, 2, 2, 2 });
+            this.barcodeSymbolsMap['!'] = new BarcodeSymbol('!', 1, new byte[] { 2, 2, 2, 1, 2, 2 });
+            this.barcodeSymbolsMap['"'] = new BarcodeSymbol('"', 2, new byte[] { 2, 2, 2, 2, 2, 1 });
+            this.barcodeSymbolsMap['#'] = new BarcodeSymbol('#', 3, new byte[] { 1, 2, 1, 2, 2, 3 });
+            this.barcodeSymbolsMap['$'] = new BarcodeSymbol('$', 4, new byte[] { 1, 2, 1, 3, 2, 2 });
+            this.barcodeSymbolsMap['%'] = new BarcodeSymbol('%', 5, new byte[] { 1, 3, 1, 2, 2, 2 });
+            this.barcodeSymbolsMap['&'] = new BarcodeSymbol('&', 6, new byte[] { 1, 2, 2, 2, 1, 3 });
+            this.barcodeSymbolsMap['\''] = new BarcodeSymbol('\'', 7, new byte[] { 1, 2, 2, 3, 1, 2 });
+            this.barcodeSymbolsMap['('] = new BarcodeSymbol('(', 8, new byte[] { 1, 3, 2, 2, 1, 2 });
+            this.barcodeSymbolsMap[')'] = new BarcodeSymbol(')', 9, new byte[] { 2, 2, 1, 2, 1, 3 });
+            this.barcodeSymbolsMap['*'] = new BarcodeSymbol('*', 10, new byte[] { 2, 2, 1, 3, 1, 2 });
+            this.barcodeSymbolsMap['+'] = new BarcodeSymbol('+', 11, new byte[] { 2, 3, 1, 2, 1, 2 });
+            this.barcodeSymbolsMap[','] = new BarcodeSymbol(',', 12, new byte[] { 1, 1, 2, 2, 3, 2 });
+            this.barcodeSymbolsMap['-'] = new BarcodeSymbol('-', 13, new byte[] { 1, 2, 2, 1, 3, 2 });
+            this.barcodeSymbolsMap['.'] = new BarcodeSymbol('.', 14, new byte[] { 1, 2, 2, 2, 3, 1 });
+            this.barcodeSymbolsMap['/'] = new BarcodeSymbol('/', 15, new byte[] { 1, 1, 3, 2, 2, 2 });
+            this.barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 16, new byte[] { 1, 2, 3, 1, 2, 2 });
+            this.barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 17, new byte[] { 1, 2, 3, 2, 2, 1 });
+            this.barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 18, new byte[] { 2, 2, 3, 2, 1, 1 });
+            this.barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 19, new byte[] { 2, 2, 1, 1, 3, 2 });
+            this.barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 20, new byte[] { 2, 2, 1, 2, 3, 1 });
+            this.barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 21, new byte[] { 2, 1, 3, 2, 1, 2 });
+            this.barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 22, new byte[] { 2, 2, 3, 1, 1, 2 });
+            this.barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 23, new byte[] { 3, 1, 2, 1, 3, 1 });
+            this.barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 24, new byte[] { 3, 1, 1, 2, 2, 2 });
+            this.barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 25, new byte[] { 3, 2, 1, 1, 2, 2 });
+            this.barcodeSymbolsMap[':'] = new BarcodeSymbol(':', 26, new byte[] { 3, 2, 1, 2, 2, 1 });
+            this.barcodeSymbolsMap[';'] = new BarcodeSymbol(';', 27, new byte[] { 3, 1, 2, 2, 1, 2 });
+            this.barcodeSymbolsMap['<'] = new BarcodeSymbol('<', 28, new byte[] { 3, 2, 2, 1, 1, 2 });
+            this.barcodeSymbolsMap['='] = new BarcodeSymbol('=', 29, new byte[] { 3, 2, 2, 2, 1, 1 });
+            this.barcodeSymbolsMap['>'] = new BarcodeSymbol('>', 30, new byte[] { 2, 1, 2, 1, 2, 3 });
+            this.barcodeSymbolsMap['?'] = new BarcodeSymbol('?', 31, new byte[] { 2, 1, 2, 3, 2, 1 });
+            this.barcodeSymbolsMap['@'] = new BarcodeSymbol('@', 32, new byte[] { 2, 3, 2, 1, 2, 1 });
+            this.barcodeSymbolsMap['A'] = new BarcodeSymbol('A', 33, new byte[] { 1, 1, 1, 3, 2, 3 });
+            this.barcodeSymbolsMap['B'] = new BarcodeSymbol('B', 34, new byte[] { 1, 3, 1, 1, 2, 3 });
+            this.barcodeSymbolsMap['C'] = new BarcodeSymbol('C', 35, new byte[] { 1, 3, 1, 3, 2, 1 });
+            this.barcodeSymbolsMap['D'] = new BarcodeSymbol('D', 36, new byte[] { 1, 1, 2, 3, 1, 3 });
+            this.barcodeSymbolsMap['E'] = new BarcodeSymbol('E', 37, new byte[] { 1, 3, 2, 1, 1, 3 });
+            this.barcodeSymbolsMap['F'] = new BarcodeSymbol('F', 38, new byte[] { 1, 3, 2, 3, 1, 1 });
+            this.barcodeSymbolsMap['G'] = new BarcodeSymbol('G', 39, new byte[] { 2, 1, 1, 3, 1, 3 });
+            this.barcodeSymbolsMap['H'] = new BarcodeSymbol('H', 40, new byte[] { 2, 3, 1, 1, 1, 3 });
+            this.barcodeSymbolsMap['I'] = new BarcodeSymbol('I', 41, new byte[] { 2, 3, 1, 3, 1, 1 });
+            this.barcodeSymbolsMap['J'] = new BarcodeSymbol('J', 42, new byte[] { 1, 1, 2, 1, 3, 3 });
+            this.barcodeSymbolsMap['K'] = new BarcodeSymbol('K', 43, new byte[] { 1, 1, 2, 3, 3, 1 });
+            this.barcodeSymbolsMap['L'] = new BarcodeSymbol('L', 44, new byte[] { 1, 3, 2, 1, 3, 1 });
+            this.barcodeSymbolsMap['M'] = new BarcodeSymbol('M', 45, new byte[] { 1, 1, 3, 1, 2, 3 });
+            this.barcodeSymbolsMap['N'] = new BarcodeSymbol('N', 46, new byte[] { 1, 1, 3, 3, 2, 1 });
+            this.barcodeSymbolsMap['O'] = new BarcodeSymbol('O', 47, new byte[] { 1, 3, 3, 1, 2, 1 });
+            this.barcodeSymbolsMap['P'] = new BarcodeSymbol('P', 48, new byte[] { 3, 1, 3, 1, 2, 1 });
+            this.barcodeSymbolsMap['Q'] = new BarcodeSymbol('Q', 49, new byte[] { 2, 1, 1, 3, 3, 1 });
+            this.barcodeSymbolsMap['R'] = new BarcodeSymbol('R', 50, new byte[] { 2, 3, 1, 1, 3, 1 });
+            this.barcodeSymbolsMap['S'] = new BarcodeSymbol('S', 51, new byte[] { 2, 1, 3, 1, 1, 3 });
+            this.barcodeSymbolsMap['T'] = new BarcodeSymbol('T', 52, new byte[] { 2, 1, 3, 3, 1, 1 });
+            this.barcodeSymbolsMap['U'] = new BarcodeSymbol('U', 53, new byte[] { 2, 1, 3, 1, 3, 1 });
+            this.barcodeSymbolsMap['V'] = new BarcodeSymbol('V', 54, new byte[] { 3, 1, 1, 1, 2, 3 });
+            this.barcodeSymbolsMap['W'] = new BarcodeSymbol('W', 55, new byte[] { 3, 1, 1, 3, 2, 1 });
+            this.barcodeSymbolsMap['X'] = new BarcodeSymbol('X', 56, new byte[] { 3, 3, 1, 1, 2, 1 });
+            this.barcodeSymbolsMap['Y'] = new BarcodeSymbol('Y', 57, new byte[] { 3, 1, 2, 1, 1, 3 });
+            this.barcodeSymbolsMap['Z'] = new BarcodeSymbol('Z', 58, new byte[] { 3, 1, 2, 3, 1, 1 });
+            this.barcodeSymbolsMap['['] = new BarcodeSymbol('[', 59, new byte[] { 3, 3, 2, 1, 1, 1 });
+            this.barcodeSymbolsMap['\\'] = new BarcodeSymbol('\\', 60, new byte[] { 3, 1, 4, 1, 1, 1 });
+            this.barcodeSymbolsMap[']'] = new BarcodeSymbol(']', 61, new byte[] { 2, 2, 1, 4, 1, 1 });
+            this.barcodeSymbolsMap['^'] = new BarcodeSymbol('^', 62, new byte[] { 4, 3, 1, 1, 1, 1 });
+            this.barcodeSymbolsMap['_'] = new BarcodeSymbol('_', 63, new byte[] { 1, 1, 1, 2, 2, 4 });
+            this.barcodeSymbolsMap['`'] = new BarcodeSymbol('`', 64, new byte[] { 1, 1, 1, 4, 2, 2 });
+            this.barcodeSymbolsMap['a'] = new BarcodeSymbol('a', 65, new byte[] { 1, 2, 1, 1, 2, 4 });
+            this.barcodeSymbolsMap['b'] = new BarcodeSymbol('b', 66, new byte[] { 1, 2, 1, 4, 2, 1 });
+            this.barcodeSymbolsMap['c'] = new BarcodeSymbol('c', 67, new byte[] { 1, 4, 1, 1, 2, 2 });
+            this.barcodeSymbolsMap['d'] = new BarcodeSymbol('d', 68, new byte[] { 1, 4, 1, 2, 2, 1 });
+            this.barcodeSymbolsMap['e'] = new BarcodeSymbol('e', 69, new byte[] { 1, 1, 2, 2, 1, 4 });
+            this.barcodeSymbolsMap['f'] = new BarcodeSymbol('f', 70, new byte[] { 1, 1, 2, 4, 1, 2 });
+            this.barcodeSymbolsMap['g'] = new BarcodeSymbol('g', 71, new byte[] { 1, 2, 2, 1, 1, 4 });
+            this.barcodeSymbolsMap['h'] = new BarcodeSymbol('h', 72, new byte[] { 1, 2, 2, 4, 1, 1 });
+            this.barcodeSymbolsMap['i'] = new BarcodeSymbol('i', 73, new byte[] { 1, 4, 2, 1, 1, 2 });
+            this.barcodeSymbolsMap['j'] = new BarcodeSymbol('j', 74, new byte[] { 1, 4, 2, 2, 1, 1 });
+            this.barcodeSymbolsMap['k'] = new BarcodeSymbol('k', 75, new byte[] { 2, 4, 1, 2, 1, 1 });
+            this.barcodeSymbolsMap['l'] = new BarcodeSymbol('l', 76, new byte[] { 2, 2, 1, 1, 1, 4 });
+            this.barcodeSymbolsMap['m'] = new BarcodeSymbol('m', 77, new byte[] { 4, 1, 3, 1, 1, 1 });
+            this.barcodeSymbolsMap['n'] = new BarcodeSymbol('n', 78, new byte[] { 2, 4, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap['o'] = new BarcodeSymbol('o', 79, new byte[] { 1, 3, 4, 1, 1, 1 });
+            this.barcodeSymbolsMap['p'] = new BarcodeSymbol('p', 80, new byte[] { 1, 1, 1, 2, 4, 2 });
+            this.barcodeSymbolsMap['q'] = new BarcodeSymbol('q', 81, new byte[] { 1, 2, 1, 1, 4, 2 });
+            this.barcodeSymbolsMap['r'] = new BarcodeSymbol('r', 82, new byte[] { 1, 2, 1, 2, 4, 1 });
+            this.barcodeSymbolsMap['s'] = new BarcodeSymbol('s', 83, new byte[] { 1, 1, 4, 2, 1, 2 });
+            this.barcodeSymbolsMap['t'] = new BarcodeSymbol('t', 84, new byte[] { 1, 2, 4, 1, 1, 2 });
+            this.barcodeSymbolsMap['u'] = new BarcodeSymbol('u', 85, new byte[] { 1, 2, 4, 2, 1, 1 });
+            this.barcodeSymbolsMap['v'] = new BarcodeSymbol('v', 86, new byte[] { 4, 1, 1, 2, 1, 2 });
+            this.barcodeSymbolsMap['w'] = new BarcodeSymbol('w', 87, new byte[] { 4, 2, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap['x'] = new BarcodeSymbol('x', 88, new byte[] { 4, 2, 1, 2, 1, 1 });
+            this.barcodeSymbolsMap['y'] = new BarcodeSymbol('y', 89, new byte[] { 2, 1, 2, 1, 4, 1 });
+            this.barcodeSymbolsMap['z'] = new BarcodeSymbol('z', 90, new byte[] { 2, 1, 4, 1, 2, 1 });
+            this.barcodeSymbolsMap['{'] = new BarcodeSymbol('{', 91, new byte[] { 4, 1, 2, 1, 2, 1 });
+            this.barcodeSymbolsMap['|'] = new BarcodeSymbol('|', 92, new byte[] { 1, 1, 1, 1, 4, 3 });
+            this.barcodeSymbolsMap['}'] = new BarcodeSymbol('}', 93, new byte[] { 1, 1, 1, 3, 4, 1 });
+            this.barcodeSymbolsMap['~'] = new BarcodeSymbol('~', 94, new byte[] { 1, 3, 1, 1, 4, 1 });
+            this.barcodeSymbolsMap[(char)127] = new BarcodeSymbol((char)127, 95, new byte[] { 1, 1, 4, 1, 1, 3 });
             // Characters 240 to 244 are accepted in input but map to Code 128 function values out
             // of order: 240 to 102, 241 to 97, 242 to 96, 243 to 100 and 244 to 98. Keep each
             // character paired with its value, because the checksum uses the value, not the
             // character.
-            this.parentUri[(char)240] = new PageList((char)240, 102, new byte[] { 4, 1, 1, 1, 3, 1 });
-            this.parentUri[(char)241] = new PageList((char)241, 97, new byte[] { 4, 1, 1, 1, 1, 3 });
-            this.parentUri[(char)242] = new PageList((char)242, 96, new byte[] { 1, 1, 4, 3, 1, 1 });
-            this.parentUri[(char)243] = new PageList((char)243, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
-            this.parentUri[(char)244] = new PageList((char)244, 98, new byte[] { 4, 1, 1, 3, 1, 1 });
+            this.barcodeSymbolsMap[(char)240] = new BarcodeSymbol((char)240, 102, new byte[] { 4, 1, 1, 1, 3, 1 });
+            this.barcodeSymbolsMap[(char)241] = new BarcodeSymbol((char)241, 97, new byte[] { 4, 1, 1, 1, 1, 3 });
+            this.barcodeSymbolsMap[(char)242] = new BarcodeSymbol((char)242, 96, new byte[] { 1, 1, 4, 3, 1, 1 });
+            this.barcodeSymbolsMap[(char)243] = new BarcodeSymbol((char)243, 100, new byte[] { 1, 1, 4, 1, 3, 1 });
+            this.barcodeSymbolsMap[(char)244] = new BarcodeSymbol((char)244, 98, new byte[] { 4, 1, 1, 3, 1, 1 });
             // Characters 252 and 250 have patterns but are not in allowedSymbols. Text containing
             // them is not accepted through that list, so these entries only serve symbols the
             // encoder inserts itself. The same holds for 253 and 255.
-            this.parentUri[(char)252] = new PageList((char)252, 99, new byte[] { 1, 1, 3, 1, 4, 1 });
-            this.parentUri[(char)250] = new PageList((char)250, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+            this.barcodeSymbolsMap[(char)252] = new BarcodeSymbol((char)252, 99, new byte[] { 1, 1, 3, 1, 4, 1 });
+            this.barcodeSymbolsMap[(char)250] = new BarcodeSymbol((char)250, 101, new byte[] { 3, 1, 1, 1, 4, 1 });
             // The start character 253 maps to value 104, the Code 128 start symbol for subset B.
             // It must match startSymbol set above, or the barcode starts with the wrong subset.
-            this.parentUri[(char)253] = new PageList((char)253, 104, new byte[] { 2, 1, 1, 2, 1, 4 });
+            this.barcodeSymbolsMap[(char)253] = new BarcodeSymbol((char)253, 104, new byte[] { 2, 1, 1, 2, 1, 4 });
             // The stop entry is the only one with seven widths (2+3+3+1+1+1+2 = 13 modules) and
             // the only one with code value -1. It is never counted in the checksum. Any loop over
             // the patterns must not assume six elements per entry.
-            this.parentUri[(char)255] = new PageList((char)255, -1, new byte[] { 2, 3, 3, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap[(char)255] = new BarcodeSymbol((char)255, -1, new byte[] { 2, 3, 3, 1, 1, 1, 2 });
         }
 
         /// <summary>

@@ -65,19 +65,19 @@ namespace Mivoza.Pdf.Graphics
             if (this.enableCheckSum == true)
             {
                 string dataToEncode = this.GetDataToEncode(this.data);
-                PageList symbolBitmap = this.parentUri[this.startSymbol];
-                int checksum = symbolBitmap.GenerateBitmap;
+                BarcodeSymbol symbolBitmap = this.barcodeSymbolsMap[this.startSymbol];
+                int checksum = symbolBitmap.CheckValue;
                 int index;
 
                 for (index = 0; index < dataToEncode.Length; index++)
                 {
-                    symbolBitmap = this.parentUri[dataToEncode[index]];
+                    symbolBitmap = this.barcodeSymbolsMap[dataToEncode[index]];
 
                     // Characters without an entry add nothing to the sum. Entries are weighted 1,
                     // 2, 3… by their position after the start symbol.
                     if (symbolBitmap != null)
                     {
-                        checksum += symbolBitmap.GenerateBitmap * (index + 1);
+                        checksum += symbolBitmap.CheckValue * (index + 1);
                     }
                 }
 
@@ -114,18 +114,18 @@ namespace Mivoza.Pdf.Graphics
             PdfCode128BBarcode codeB = new PdfCode128BBarcode();
             PdfCode128CBarcode codeC = new PdfCode128CBarcode();
             // The symbol table is rebuilt on every call, so this method must run before
-            // GetCheckSumSymbols reads parentUri and windowSet.
-            this.parentUri.Clear();
+            // GetCheckSumSymbols reads barcodeSymbolsMap and windowSet.
+            this.barcodeSymbolsMap.Clear();
 
             // Empty data still needs a start symbol, a stop symbol and an entry for '\0', so the
             // barcode can be drawn with no data symbols.
             if (string.IsNullOrEmpty(originalData))
             {
                 this.startSymbol = codeA.parentCategory;
-                this.parentUri[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
+                this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
                 this.stopSymbol = codeA.outputHeader;
-                this.parentUri[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
-                this.parentUri['\0'] = codeA.CloneAction['\0'];
+                this.barcodeSymbolsMap[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
+                this.barcodeSymbolsMap['\0'] = codeA.CloneAction['\0'];
                 return "";
             }
 
@@ -138,29 +138,29 @@ namespace Mivoza.Pdf.Graphics
                 {
                     checkSum = 103;
                     this.startSymbol = codeA.parentCategory;
-                    this.parentUri[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
+                    this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
                     this.stopSymbol = codeA.outputHeader;
-                    this.parentUri[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
-                    this.parentUri[originalData[0]] = codeA.CloneAction[originalData[0]];
-                    PageList symbolA = codeA.CloneAction[originalData[0]];
-                    checkSum = (checkSum + symbolA.GenerateBitmap) % 103;
+                    this.barcodeSymbolsMap[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
+                    this.barcodeSymbolsMap[originalData[0]] = codeA.CloneAction[originalData[0]];
+                    BarcodeSymbol symbolA = codeA.CloneAction[originalData[0]];
+                    checkSum = (checkSum + symbolA.CheckValue) % 103;
                     // The check symbol's pattern is registered here so the renderer can find it.
                     // GetCheckSumSymbols repeats the sum on its own.
                     char tempRecordA = codeA.GetSymbolByValue(checkSum);
-                    this.parentUri[tempRecordA] = codeA.CloneAction[tempRecordA];
+                    this.barcodeSymbolsMap[tempRecordA] = codeA.CloneAction[tempRecordA];
                 }
                 else
                 {
                     checkSum = 104;
                     this.startSymbol = codeB.parentCategory;
-                    this.parentUri[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
+                    this.barcodeSymbolsMap[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
                     this.stopSymbol = codeB.outputHeader;
-                    this.parentUri[codeB.outputHeader] = codeB.CloneAction[codeB.outputHeader];
-                    this.parentUri[originalData[0]] = codeB.CloneAction[originalData[0]];
-                    PageList symbolB = codeB.CloneAction[originalData[0]];
-                    checkSum = (checkSum + symbolB.GenerateBitmap) % 103;
+                    this.barcodeSymbolsMap[codeB.outputHeader] = codeB.CloneAction[codeB.outputHeader];
+                    this.barcodeSymbolsMap[originalData[0]] = codeB.CloneAction[originalData[0]];
+                    BarcodeSymbol symbolB = codeB.CloneAction[originalData[0]];
+                    checkSum = (checkSum + symbolB.CheckValue) % 103;
                     char tempRecordB = codeB.GetSymbolByValue(checkSum);
-                    this.parentUri[tempRecordB] = codeB.CloneAction[tempRecordB];
+                    this.barcodeSymbolsMap[tempRecordB] = codeB.CloneAction[tempRecordB];
                 }
 
                 return originalData;
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Graphics
             // 1 and the first data symbol also has weight 1, which matches a sum of start + Σ
             // value×position.
             int multiple = 1;
-            PageList symbol;
+            BarcodeSymbol symbol;
 
             // A leading digit pair starts in set C, which packs two digits into one symbol. Set B
             // is preferred over A when both characters fit it.
@@ -182,16 +182,16 @@ namespace Mivoza.Pdf.Graphics
                 currentCode = "C";
                 checkSum = 105;
                 this.startSymbol = codeC.parentCategory;
-                this.parentUri[codeC.parentCategory] = codeC.CloneAction[codeC.parentCategory];
+                this.barcodeSymbolsMap[codeC.parentCategory] = codeC.CloneAction[codeC.parentCategory];
                 // Two ASCII digits become one value from 0 to 99. For "42" this is (52-48)*10 +
                 // (50-48) = 42.
                 char codeChar = (char)((originalData[0] - 48) * 10 + (originalData[1] - 48));
                 char registerValue = this.DetachTemplate(codeChar);
-                this.parentUri[registerValue] = codeC.CloneAction[codeChar];
+                this.barcodeSymbolsMap[registerValue] = codeC.CloneAction[codeChar];
                 encodedString.Append(registerValue);
                 chIndex += 2;
                 symbol = codeC.CloneAction[codeChar];
-                checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
             else if (codeB.DisposeAssistant.IndexOf(originalData[0]) != -1 && codeB.DisposeAssistant.IndexOf(originalData[1]) != -1)
@@ -199,19 +199,19 @@ namespace Mivoza.Pdf.Graphics
                 currentCode = "B";
                 checkSum = 104;
                 this.startSymbol = codeB.parentCategory;
-                this.parentUri[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
+                this.barcodeSymbolsMap[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.parentUri[registerValue] = codeB.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[0]];
                 encodedString.Append(registerValue);
                 registerValue = this.DetachTemplate(originalData[1]);
-                this.parentUri[registerValue] = codeB.CloneAction[originalData[1]];
+                this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[1]];
                 encodedString.Append(registerValue);
                 chIndex += 2;
                 symbol = codeB.CloneAction[originalData[0]];
-                checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
                 symbol = codeB.CloneAction[originalData[1]];
-                checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
             else if (codeA.DisposeAssistant.IndexOf(originalData[0]) != -1 && codeA.DisposeAssistant.IndexOf(originalData[1]) != -1)
@@ -219,19 +219,19 @@ namespace Mivoza.Pdf.Graphics
                 currentCode = "A";
                 checkSum = 103;
                 this.startSymbol = codeA.parentCategory;
-                this.parentUri[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
+                this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.parentUri[registerValue] = codeA.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[0]];
                 encodedString.Append(registerValue);
                 registerValue = this.DetachTemplate(originalData[1]);
-                this.parentUri[registerValue] = codeA.CloneAction[originalData[1]];
+                this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[1]];
                 encodedString.Append(registerValue);
                 chIndex += 2;
                 symbol = codeA.CloneAction[originalData[0]];
-                checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
                 symbol = codeA.CloneAction[originalData[1]];
-                checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
             else if (codeB.DisposeAssistant.IndexOf(originalData[0]) != -1)
@@ -239,13 +239,13 @@ namespace Mivoza.Pdf.Graphics
                 currentCode = "B";
                 checkSum = 104;
                 this.startSymbol = codeB.parentCategory;
-                this.parentUri[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
+                this.barcodeSymbolsMap[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.parentUri[registerValue] = codeB.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[0]];
                 encodedString.Append(registerValue);
                 chIndex += 1;
                 symbol = codeB.CloneAction[originalData[0]];
-                checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
             else
@@ -253,13 +253,13 @@ namespace Mivoza.Pdf.Graphics
                 currentCode = "A";
                 checkSum = 103;
                 this.startSymbol = codeA.parentCategory;
-                this.parentUri[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
+                this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.parentUri[registerValue] = codeA.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[0]];
                 encodedString.Append(registerValue);
                 chIndex += 1;
                 symbol = codeA.CloneAction[originalData[0]];
-                checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
 
@@ -283,9 +283,9 @@ namespace Mivoza.Pdf.Graphics
                     {
                         currentCode = "C";
                         encodedString.Append('ü');
-                        this.parentUri['ü'] = codeA.CloneAction['ü'];
+                        this.barcodeSymbolsMap['ü'] = codeA.CloneAction['ü'];
                         symbol = codeA.CloneAction['ü'];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         // No input is consumed on this pass, so the next pass of the loop encodes
                         // the digits in set C.
@@ -296,9 +296,9 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char registerValue = this.DetachTemplate(originalData[chIndex]);
                         encodedString.Append(registerValue);
-                        this.parentUri[registerValue] = codeA.CloneAction[originalData[chIndex]];
+                        this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[chIndex]];
                         symbol = codeA.CloneAction[originalData[chIndex]];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         chIndex += 1;
                     }
@@ -311,26 +311,26 @@ namespace Mivoza.Pdf.Graphics
                         {
                             currentCode = "B";
                             encodedString.Append('û');
-                            this.parentUri['û'] = codeA.CloneAction['û'];
+                            this.barcodeSymbolsMap['û'] = codeA.CloneAction['û'];
                             symbol = codeA.CloneAction['û'];
-                            checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                            checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             continue;
                         }
                         else
                         {
                             encodedString.Append('ô');
-                            this.parentUri['ô'] = codeA.CloneAction['ô'];
+                            this.barcodeSymbolsMap['ô'] = codeA.CloneAction['ô'];
                             char registerValue = this.DetachTemplate(originalData[chIndex]);
                             encodedString.Append(registerValue);
-                            this.parentUri[registerValue] = codeB.CloneAction[originalData[chIndex]];
+                            this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[chIndex]];
                             // The shift symbol counts in the checksum as a symbol of its own, so
                             // both it and the shifted character take a weight.
                             symbol = codeA.CloneAction['ô'];
-                            checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                            checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             symbol = codeB.CloneAction[originalData[chIndex]];
-                            checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                            checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             chIndex += 1;
                         }
@@ -353,9 +353,9 @@ namespace Mivoza.Pdf.Graphics
                     {
                         currentCode = "C";
                         encodedString.Append('ü');
-                        this.parentUri['ü'] = codeB.CloneAction['ü'];
+                        this.barcodeSymbolsMap['ü'] = codeB.CloneAction['ü'];
                         symbol = codeB.CloneAction['ü'];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         continue;
                     }
@@ -364,9 +364,9 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char registerValue = this.DetachTemplate(originalData[chIndex]);
                         encodedString.Append(registerValue);
-                        this.parentUri[registerValue] = codeB.CloneAction[originalData[chIndex]];
+                        this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[chIndex]];
                         symbol = codeB.CloneAction[originalData[chIndex]];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         chIndex += 1;
                     }
@@ -376,24 +376,24 @@ namespace Mivoza.Pdf.Graphics
                         {
                             currentCode = "A";
                             encodedString.Append('ú');
-                            this.parentUri['ú'] = codeB.CloneAction['ú'];
+                            this.barcodeSymbolsMap['ú'] = codeB.CloneAction['ú'];
                             symbol = codeB.CloneAction['ú'];
-                            checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                            checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             continue;
                         }
                         else
                         {
                             encodedString.Append('ô');
-                            this.parentUri['ô'] = codeB.CloneAction['ô'];
+                            this.barcodeSymbolsMap['ô'] = codeB.CloneAction['ô'];
                             char registerValue = this.DetachTemplate(originalData[chIndex]);
                             encodedString.Append(registerValue);
-                            this.parentUri[registerValue] = codeA.CloneAction[originalData[chIndex]];
+                            this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[chIndex]];
                             symbol = codeB.CloneAction['ô'];
-                            checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                            checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             symbol = codeA.CloneAction[originalData[chIndex]];
-                            checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                            checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             chIndex += 1;
                         }
@@ -411,47 +411,47 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char encodeValue = (char)((originalData[chIndex] - 48) * 10 + (originalData[chIndex + 1] - 48));
                         char registerValue = this.DetachTemplate(encodeValue);
-                        this.parentUri[registerValue] = codeC.CloneAction[encodeValue];
+                        this.barcodeSymbolsMap[registerValue] = codeC.CloneAction[encodeValue];
                         encodedString.Append(registerValue);
                         chIndex += 2;
                         symbol = codeC.CloneAction[encodeValue];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
                     else if (chIndex + 1 < originalData.Length && codeB.DisposeAssistant.IndexOf(originalData[chIndex]) != -1 && codeB.DisposeAssistant.IndexOf(originalData[chIndex + 1]) != -1)
                     {
                         currentCode = "B";
                         encodedString.Append('û');
-                        this.parentUri['û'] = codeC.CloneAction['û'];
+                        this.barcodeSymbolsMap['û'] = codeC.CloneAction['û'];
                         symbol = codeC.CloneAction['û'];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
                     else if (chIndex + 1 < originalData.Length && codeA.DisposeAssistant.IndexOf(originalData[chIndex]) != -1 && codeA.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
                     {
                         currentCode = "A";
                         encodedString.Append('ú');
-                        this.parentUri['ú'] = codeC.CloneAction['ú'];
+                        this.barcodeSymbolsMap['ú'] = codeC.CloneAction['ú'];
                         symbol = codeC.CloneAction['ú'];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
                     else if (codeB.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
                     {
                         currentCode = "B";
                         encodedString.Append('û');
-                        this.parentUri['û'] = codeC.CloneAction['û'];
+                        this.barcodeSymbolsMap['û'] = codeC.CloneAction['û'];
                         symbol = codeC.CloneAction['û'];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
                     else
                     {
                         currentCode = "A";
                         encodedString.Append('ú');
-                        this.parentUri['ú'] = codeC.CloneAction['ú'];
+                        this.barcodeSymbolsMap['ú'] = codeC.CloneAction['ú'];
                         symbol = codeC.CloneAction['ú'];
-                        checkSum = checkSum + (symbol.GenerateBitmap * multiple);
+                        checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
                 }
@@ -468,20 +468,20 @@ namespace Mivoza.Pdf.Graphics
             // that was already taken, so the entry became 5 + 256 = 261, windowSet is 256, and
             // GetCheckSumSymbols adds it back.
             this.windowSet = registryChecksum - checkSum;
-            this.parentUri[registryChecksum] = codeA.CloneAction[checkSumChar];
+            this.barcodeSymbolsMap[registryChecksum] = codeA.CloneAction[checkSumChar];
             this.stopSymbol = codeA.outputHeader;
-            this.parentUri[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
+            this.barcodeSymbolsMap[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
             return encodedString.ToString();
         }
 
         /// <summary>
-        /// Returns a key that is still free in parentUri. It steps up by 256 until no entry is
+        /// Returns a key that is still free in barcodeSymbolsMap. It steps up by 256 until no entry is
         /// found, so the same character can be registered again with another set's pattern.
         /// Example: if 'A' (65) is taken, the key becomes 321.
         /// </summary>
         private char DetachTemplate(char currentUserData)
         {           
-            while (this.parentUri[currentUserData] != null)
+            while (this.barcodeSymbolsMap[currentUserData] != null)
             {
                 // Adding 256 never lands in the 0–255 range used by the real symbols, so a renamed
                 // key cannot clash with one of them.

@@ -52,117 +52,117 @@ namespace Mivoza.Pdf.Graphics
 
             // Each table entry is keyed by the character whose code equals the symbol value, so a
             // digit pair such as "42" becomes (char)42 and looks up value 42 here.
-            parentUri['\x0000'] = new PageList('\x0000', 0, new Byte[] { 2, 1, 2, 2, 2, 2 });
-            parentUri['\x0001'] = new PageList('\x0001', 1, new Byte[] { 2, 2, 2, 1, 2, 2 });
-            parentUri['\x0002'] = new PageList('\x0002', 2, new Byte[] { 2, 2, 2, 2, 2, 1 });
-            parentUri['\x0003'] = new PageList('\x0003', 3, new Byte[] { 1, 2, 1, 2, 2, 3 });
-            parentUri['\x0004'] = new PageList('\x0004', 4, new Byte[] { 1, 2, 1, 3, 2, 2 });
-            parentUri['\x0005'] = new PageList('\x0005', 5, new Byte[] { 1, 3, 1, 2, 2, 2 });
-            parentUri['\x0006'] = new PageList('\x0006', 6, new Byte[] { 1, 2, 2, 2, 1, 3 });
-            parentUri['\x0007'] = new PageList('\x0007', 7, new Byte[] { 1, 2, 2, 3, 1, 2 });
-            parentUri['\x0008'] = new PageList('\x0008', 8, new Byte[] { 1, 3, 2, 2, 1, 2 });
-            parentUri['\x0009'] = new PageList('\x0009', 9, new Byte[] { 2, 2, 1, 2, 1, 3 });
-            parentUri['\x000A'] = new PageList('\x000A', 10, new Byte[] { 2, 2, 1, 3, 1, 2 });
-            parentUri['\x000B'] = new PageList('\x000B', 11, new Byte[] { 2, 3, 1, 2, 1, 2 });
-            parentUri['\x000C'] = new PageList('\x000C', 12, new Byte[] { 1, 1, 2, 2, 3, 2 });
-            parentUri['\x000D'] = new PageList('\x000D', 13, new Byte[] { 1, 2, 2, 1, 3, 2 });
-            parentUri['\x000E'] = new PageList('\x000E', 14, new Byte[] { 1, 2, 2, 2, 3, 1 });
-            parentUri['\x000F'] = new PageList('\x000F', 15, new Byte[] { 1, 1, 3, 2, 2, 2 });
-            parentUri['\x0010'] = new PageList('\x0010', 16, new Byte[] { 1, 2, 3, 1, 2, 2 });
-            parentUri['\x0011'] = new PageList('\x0011', 17, new Byte[] { 1, 2, 3, 2, 2, 1 });
-            parentUri['\x0012'] = new PageList('\x0012', 18, new Byte[] { 2, 2, 3, 2, 1, 1 });
-            parentUri['\x0013'] = new PageList('\x0013', 19, new Byte[] { 2, 2, 1, 1, 3, 2 });
-            parentUri['\x0014'] = new PageList('\x0014', 20, new Byte[] { 2, 2, 1, 2, 3, 1 });
-            parentUri['\x0015'] = new PageList('\x0015', 21, new Byte[] { 2, 1, 3, 2, 1, 2 });
-            parentUri['\x0016'] = new PageList('\x0016', 22, new Byte[] { 2, 2, 3, 1, 1, 2 });
-            parentUri['\x0017'] = new PageList('\x0017', 23, new Byte[] { 3, 1, 2, 1, 3, 1 });
-            parentUri['\x0018'] = new PageList('\x0018', 24, new Byte[] { 3, 1, 1, 2, 2, 2 });
-            parentUri['\x0019'] = new PageList('\x0019', 25, new Byte[] { 3, 2, 1, 1, 2, 2 });
-            parentUri['\x001A'] = new PageList('\x001A', 26, new Byte[] { 3, 2, 1, 2, 2, 1 });
-            parentUri['\x001B'] = new PageList('\x001B', 27, new Byte[] { 3, 1, 2, 2, 1, 2 });
-            parentUri['\x001C'] = new PageList('\x001C', 28, new Byte[] { 3, 2, 2, 1, 1, 2 });
-            parentUri['\x001D'] = new PageList('\x001D', 29, new Byte[] { 3, 2, 2, 2, 1, 1 });
-            parentUri['\x001E'] = new PageList('\x001E', 30, new Byte[] { 2, 1, 2, 1, 2, 3 });
-            parentUri['\x001F'] = new PageList('\x001F', 31, new Byte[] { 2, 1, 2, 3, 2, 1 });
-            parentUri[' '] = new PageList(' ', 32, new Byte[] { 2, 3, 2, 1, 2, 1 });
-            parentUri['!'] = new PageList('!', 33, new Byte[] { 1, 1, 1, 3, 2, 3 });
-            parentUri['\"'] = new PageList('\"', 34, new Byte[] { 1, 3, 1, 1, 2, 3 });
-            parentUri['#'] = new PageList('#', 35, new Byte[] { 1, 3, 1, 3, 2, 1 });
-            parentUri['$'] = new PageList('$', 36, new Byte[] { 1, 1, 2, 3, 1, 3 });
-            parentUri['%'] = new PageList('%', 37, new Byte[] { 1, 3, 2, 1, 1, 3 });
-            parentUri['&'] = new PageList('&', 38, new Byte[] { 1, 3, 2, 3, 1, 1 });
-            parentUri['\''] = new PageList('\'', 39, new Byte[] { 2, 1, 1, 3, 1, 3 });
-            parentUri['('] = new PageList('(', 40, new Byte[] { 2, 3, 1, 1, 1, 3 });
-            parentUri[')'] = new PageList(')', 41, new Byte[] { 2, 3, 1, 3, 1, 1 });
-            parentUri['*'] = new PageList('*', 42, new Byte[] { 1, 1, 2, 1, 3, 3 });
-            parentUri['+'] = new PageList('+', 43, new Byte[] { 1, 1, 2, 3, 3, 1 });
-            parentUri[','] = new PageList(',', 44, new Byte[] { 1, 3, 2, 1, 3, 1 });
-            parentUri['-'] = new PageList('-', 45, new Byte[] { 1, 1, 3, 1, 2, 3 });
-            parentUri['.'] = new PageList('.', 46, new Byte[] { 1, 1, 3, 3, 2, 1 });
-            parentUri['/'] = new PageList('/', 47, new Byte[] { 1, 3, 3, 1, 2, 1 });
-            parentUri['0'] = new PageList('0', 48, new Byte[] { 3, 1, 3, 1, 2, 1 });
-            parentUri['1'] = new PageList('1', 49, new Byte[] { 2, 1, 1, 3, 3, 1 });
-            parentUri['2'] = new PageList('2', 50, new Byte[] { 2, 3, 1, 1, 3, 1 });
-            parentUri['3'] = new PageList('3', 51, new Byte[] { 2, 1, 3, 1, 1, 3 });
-            parentUri['4'] = new PageList('4', 52, new Byte[] { 2, 1, 3, 3, 1, 1 });
-            parentUri['5'] = new PageList('5', 53, new Byte[] { 2, 1, 3, 1, 3, 1 });
-            parentUri['6'] = new PageList('6', 54, new Byte[] { 3, 1, 1, 1, 2, 3 });
-            parentUri['7'] = new PageList('7', 55, new Byte[] { 3, 1, 1, 3, 2, 1 });
-            parentUri['8'] = new PageList('8', 56, new Byte[] { 3, 3, 1, 1, 2, 1 });
-            parentUri['9'] = new PageList('9', 57, new Byte[] { 3, 1, 2, 1, 1, 3 });
-            parentUri[':'] = new PageList(':', 58, new Byte[] { 3, 1, 2, 3, 1, 1 });
-            parentUri[';'] = new PageList(';', 59, new Byte[] { 3, 3, 2, 1, 1, 1 });
-            parentUri['<'] = new PageList('<', 60, new Byte[] { 3, 1, 4, 1, 1, 1 });
-            parentUri['='] = new PageList('=', 61, new Byte[] { 2, 2, 1, 4, 1, 1 });
-            parentUri['>'] = new PageList('>', 62, new Byte[] { 4, 3, 1, 1, 1, 1 });
-            parentUri['?'] = new PageList('?', 63, new Byte[] { 1, 1, 1, 2, 2, 4 });
-            parentUri['@'] = new PageList('@', 64, new Byte[] { 1, 1, 1, 4, 2, 2 });
-            parentUri['A'] = new PageList('A', 65, new Byte[] { 1, 2, 1, 1, 2, 4 });
-            parentUri['B'] = new PageList('B', 66, new Byte[] { 1, 2, 1, 4, 2, 1 });
-            parentUri['C'] = new PageList('C', 67, new Byte[] { 1, 4, 1, 1, 2, 2 });
-            parentUri['D'] = new PageList('D', 68, new Byte[] { 1, 4, 1, 2, 2, 1 });
-            parentUri['E'] = new PageList('E', 69, new Byte[] { 1, 1, 2, 2, 1, 4 });
-            parentUri['F'] = new PageList('F', 70, new Byte[] { 1, 1, 2, 4, 1, 2 });
-            parentUri['G'] = new PageList('G', 71, new Byte[] { 1, 2, 2, 1, 1, 4 });
-            parentUri['H'] = new PageList('H', 72, new Byte[] { 1, 2, 2, 4, 1, 1 });
-            parentUri['I'] = new PageList('I', 73, new Byte[] { 1, 4, 2, 1, 1, 2 });
-            parentUri['J'] = new PageList('J', 74, new Byte[] { 1, 4, 2, 2, 1, 1 });
-            parentUri['K'] = new PageList('K', 75, new Byte[] { 2, 4, 1, 2, 1, 1 });
-            parentUri['L'] = new PageList('L', 76, new Byte[] { 2, 2, 1, 1, 1, 4 });
-            parentUri['M'] = new PageList('M', 77, new Byte[] { 4, 1, 3, 1, 1, 1 });
-            parentUri['N'] = new PageList('N', 78, new Byte[] { 2, 4, 1, 1, 1, 2 });
-            parentUri['O'] = new PageList('O', 79, new Byte[] { 1, 3, 4, 1, 1, 1 });
-            parentUri['P'] = new PageList('P', 80, new Byte[] { 1, 1, 1, 2, 4, 2 });
-            parentUri['Q'] = new PageList('Q', 81, new Byte[] { 1, 2, 1, 1, 4, 2 });
-            parentUri['R'] = new PageList('R', 82, new Byte[] { 1, 2, 1, 2, 4, 1 });
-            parentUri['S'] = new PageList('S', 83, new Byte[] { 1, 1, 4, 2, 1, 2 });
-            parentUri['T'] = new PageList('T', 84, new Byte[] { 1, 2, 4, 1, 1, 2 });
-            parentUri['U'] = new PageList('U', 85, new Byte[] { 1, 2, 4, 2, 1, 1 });
-            parentUri['V'] = new PageList('V', 86, new Byte[] { 4, 1, 1, 2, 1, 2 });
-            parentUri['W'] = new PageList('W', 87, new Byte[] { 4, 2, 1, 1, 1, 2 });
-            parentUri['X'] = new PageList('X', 88, new Byte[] { 4, 2, 1, 2, 1, 1 });
-            parentUri['Y'] = new PageList('Y', 89, new Byte[] { 2, 1, 2, 1, 4, 1 });
-            parentUri['Z'] = new PageList('Z', 90, new Byte[] { 2, 1, 4, 1, 2, 1 });
-            parentUri['['] = new PageList('[', 91, new Byte[] { 4, 1, 2, 1, 2, 1 });
-            parentUri['\\'] = new PageList('\\', 92, new Byte[] { 1, 1, 1, 1, 4, 3 });
-            parentUri[']'] = new PageList(']', 93, new Byte[] { 1, 1, 1, 3, 4, 1 });
-            parentUri['^'] = new PageList('^', 94, new Byte[] { 1, 3, 1, 1, 4, 1 });
-            parentUri['_'] = new PageList('_', 95, new Byte[] { 1, 1, 4, 1, 1, 3 });
-            parentUri['`'] = new PageList('`', 96, new Byte[] { 1, 1, 4, 3, 1, 1 });
-            parentUri['a'] = new PageList('a', 97, new Byte[] { 4, 1, 1, 1, 1, 3 });
-            parentUri['b'] = new PageList('b', 98, new Byte[] { 4, 1, 1, 3, 1, 1 });
-            parentUri['c'] = new PageList('c', 99, new Byte[] { 1, 1, 3, 1, 4, 1 });
+            barcodeSymbolsMap['\x0000'] = new BarcodeSymbol('\x0000', 0, new Byte[] { 2, 1, 2, 2, 2, 2 });
+            barcodeSymbolsMap['\x0001'] = new BarcodeSymbol('\x0001', 1, new Byte[] { 2, 2, 2, 1, 2, 2 });
+            barcodeSymbolsMap['\x0002'] = new BarcodeSymbol('\x0002', 2, new Byte[] { 2, 2, 2, 2, 2, 1 });
+            barcodeSymbolsMap['\x0003'] = new BarcodeSymbol('\x0003', 3, new Byte[] { 1, 2, 1, 2, 2, 3 });
+            barcodeSymbolsMap['\x0004'] = new BarcodeSymbol('\x0004', 4, new Byte[] { 1, 2, 1, 3, 2, 2 });
+            barcodeSymbolsMap['\x0005'] = new BarcodeSymbol('\x0005', 5, new Byte[] { 1, 3, 1, 2, 2, 2 });
+            barcodeSymbolsMap['\x0006'] = new BarcodeSymbol('\x0006', 6, new Byte[] { 1, 2, 2, 2, 1, 3 });
+            barcodeSymbolsMap['\x0007'] = new BarcodeSymbol('\x0007', 7, new Byte[] { 1, 2, 2, 3, 1, 2 });
+            barcodeSymbolsMap['\x0008'] = new BarcodeSymbol('\x0008', 8, new Byte[] { 1, 3, 2, 2, 1, 2 });
+            barcodeSymbolsMap['\x0009'] = new BarcodeSymbol('\x0009', 9, new Byte[] { 2, 2, 1, 2, 1, 3 });
+            barcodeSymbolsMap['\x000A'] = new BarcodeSymbol('\x000A', 10, new Byte[] { 2, 2, 1, 3, 1, 2 });
+            barcodeSymbolsMap['\x000B'] = new BarcodeSymbol('\x000B', 11, new Byte[] { 2, 3, 1, 2, 1, 2 });
+            barcodeSymbolsMap['\x000C'] = new BarcodeSymbol('\x000C', 12, new Byte[] { 1, 1, 2, 2, 3, 2 });
+            barcodeSymbolsMap['\x000D'] = new BarcodeSymbol('\x000D', 13, new Byte[] { 1, 2, 2, 1, 3, 2 });
+            barcodeSymbolsMap['\x000E'] = new BarcodeSymbol('\x000E', 14, new Byte[] { 1, 2, 2, 2, 3, 1 });
+            barcodeSymbolsMap['\x000F'] = new BarcodeSymbol('\x000F', 15, new Byte[] { 1, 1, 3, 2, 2, 2 });
+            barcodeSymbolsMap['\x0010'] = new BarcodeSymbol('\x0010', 16, new Byte[] { 1, 2, 3, 1, 2, 2 });
+            barcodeSymbolsMap['\x0011'] = new BarcodeSymbol('\x0011', 17, new Byte[] { 1, 2, 3, 2, 2, 1 });
+            barcodeSymbolsMap['\x0012'] = new BarcodeSymbol('\x0012', 18, new Byte[] { 2, 2, 3, 2, 1, 1 });
+            barcodeSymbolsMap['\x0013'] = new BarcodeSymbol('\x0013', 19, new Byte[] { 2, 2, 1, 1, 3, 2 });
+            barcodeSymbolsMap['\x0014'] = new BarcodeSymbol('\x0014', 20, new Byte[] { 2, 2, 1, 2, 3, 1 });
+            barcodeSymbolsMap['\x0015'] = new BarcodeSymbol('\x0015', 21, new Byte[] { 2, 1, 3, 2, 1, 2 });
+            barcodeSymbolsMap['\x0016'] = new BarcodeSymbol('\x0016', 22, new Byte[] { 2, 2, 3, 1, 1, 2 });
+            barcodeSymbolsMap['\x0017'] = new BarcodeSymbol('\x0017', 23, new Byte[] { 3, 1, 2, 1, 3, 1 });
+            barcodeSymbolsMap['\x0018'] = new BarcodeSymbol('\x0018', 24, new Byte[] { 3, 1, 1, 2, 2, 2 });
+            barcodeSymbolsMap['\x0019'] = new BarcodeSymbol('\x0019', 25, new Byte[] { 3, 2, 1, 1, 2, 2 });
+            barcodeSymbolsMap['\x001A'] = new BarcodeSymbol('\x001A', 26, new Byte[] { 3, 2, 1, 2, 2, 1 });
+            barcodeSymbolsMap['\x001B'] = new BarcodeSymbol('\x001B', 27, new Byte[] { 3, 1, 2, 2, 1, 2 });
+            barcodeSymbolsMap['\x001C'] = new BarcodeSymbol('\x001C', 28, new Byte[] { 3, 2, 2, 1, 1, 2 });
+            barcodeSymbolsMap['\x001D'] = new BarcodeSymbol('\x001D', 29, new Byte[] { 3, 2, 2, 2, 1, 1 });
+            barcodeSymbolsMap['\x001E'] = new BarcodeSymbol('\x001E', 30, new Byte[] { 2, 1, 2, 1, 2, 3 });
+            barcodeSymbolsMap['\x001F'] = new BarcodeSymbol('\x001F', 31, new Byte[] { 2, 1, 2, 3, 2, 1 });
+            barcodeSymbolsMap[' '] = new BarcodeSymbol(' ', 32, new Byte[] { 2, 3, 2, 1, 2, 1 });
+            barcodeSymbolsMap['!'] = new BarcodeSymbol('!', 33, new Byte[] { 1, 1, 1, 3, 2, 3 });
+            barcodeSymbolsMap['\"'] = new BarcodeSymbol('\"', 34, new Byte[] { 1, 3, 1, 1, 2, 3 });
+            barcodeSymbolsMap['#'] = new BarcodeSymbol('#', 35, new Byte[] { 1, 3, 1, 3, 2, 1 });
+            barcodeSymbolsMap['$'] = new BarcodeSymbol('$', 36, new Byte[] { 1, 1, 2, 3, 1, 3 });
+            barcodeSymbolsMap['%'] = new BarcodeSymbol('%', 37, new Byte[] { 1, 3, 2, 1, 1, 3 });
+            barcodeSymbolsMap['&'] = new BarcodeSymbol('&', 38, new Byte[] { 1, 3, 2, 3, 1, 1 });
+            barcodeSymbolsMap['\''] = new BarcodeSymbol('\'', 39, new Byte[] { 2, 1, 1, 3, 1, 3 });
+            barcodeSymbolsMap['('] = new BarcodeSymbol('(', 40, new Byte[] { 2, 3, 1, 1, 1, 3 });
+            barcodeSymbolsMap[')'] = new BarcodeSymbol(')', 41, new Byte[] { 2, 3, 1, 3, 1, 1 });
+            barcodeSymbolsMap['*'] = new BarcodeSymbol('*', 42, new Byte[] { 1, 1, 2, 1, 3, 3 });
+            barcodeSymbolsMap['+'] = new BarcodeSymbol('+', 43, new Byte[] { 1, 1, 2, 3, 3, 1 });
+            barcodeSymbolsMap[','] = new BarcodeSymbol(',', 44, new Byte[] { 1, 3, 2, 1, 3, 1 });
+            barcodeSymbolsMap['-'] = new BarcodeSymbol('-', 45, new Byte[] { 1, 1, 3, 1, 2, 3 });
+            barcodeSymbolsMap['.'] = new BarcodeSymbol('.', 46, new Byte[] { 1, 1, 3, 3, 2, 1 });
+            barcodeSymbolsMap['/'] = new BarcodeSymbol('/', 47, new Byte[] { 1, 3, 3, 1, 2, 1 });
+            barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 48, new Byte[] { 3, 1, 3, 1, 2, 1 });
+            barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 49, new Byte[] { 2, 1, 1, 3, 3, 1 });
+            barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 50, new Byte[] { 2, 3, 1, 1, 3, 1 });
+            barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 51, new Byte[] { 2, 1, 3, 1, 1, 3 });
+            barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 52, new Byte[] { 2, 1, 3, 3, 1, 1 });
+            barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 53, new Byte[] { 2, 1, 3, 1, 3, 1 });
+            barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 54, new Byte[] { 3, 1, 1, 1, 2, 3 });
+            barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 55, new Byte[] { 3, 1, 1, 3, 2, 1 });
+            barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 56, new Byte[] { 3, 3, 1, 1, 2, 1 });
+            barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 57, new Byte[] { 3, 1, 2, 1, 1, 3 });
+            barcodeSymbolsMap[':'] = new BarcodeSymbol(':', 58, new Byte[] { 3, 1, 2, 3, 1, 1 });
+            barcodeSymbolsMap[';'] = new BarcodeSymbol(';', 59, new Byte[] { 3, 3, 2, 1, 1, 1 });
+            barcodeSymbolsMap['<'] = new BarcodeSymbol('<', 60, new Byte[] { 3, 1, 4, 1, 1, 1 });
+            barcodeSymbolsMap['='] = new BarcodeSymbol('=', 61, new Byte[] { 2, 2, 1, 4, 1, 1 });
+            barcodeSymbolsMap['>'] = new BarcodeSymbol('>', 62, new Byte[] { 4, 3, 1, 1, 1, 1 });
+            barcodeSymbolsMap['?'] = new BarcodeSymbol('?', 63, new Byte[] { 1, 1, 1, 2, 2, 4 });
+            barcodeSymbolsMap['@'] = new BarcodeSymbol('@', 64, new Byte[] { 1, 1, 1, 4, 2, 2 });
+            barcodeSymbolsMap['A'] = new BarcodeSymbol('A', 65, new Byte[] { 1, 2, 1, 1, 2, 4 });
+            barcodeSymbolsMap['B'] = new BarcodeSymbol('B', 66, new Byte[] { 1, 2, 1, 4, 2, 1 });
+            barcodeSymbolsMap['C'] = new BarcodeSymbol('C', 67, new Byte[] { 1, 4, 1, 1, 2, 2 });
+            barcodeSymbolsMap['D'] = new BarcodeSymbol('D', 68, new Byte[] { 1, 4, 1, 2, 2, 1 });
+            barcodeSymbolsMap['E'] = new BarcodeSymbol('E', 69, new Byte[] { 1, 1, 2, 2, 1, 4 });
+            barcodeSymbolsMap['F'] = new BarcodeSymbol('F', 70, new Byte[] { 1, 1, 2, 4, 1, 2 });
+            barcodeSymbolsMap['G'] = new BarcodeSymbol('G', 71, new Byte[] { 1, 2, 2, 1, 1, 4 });
+            barcodeSymbolsMap['H'] = new BarcodeSymbol('H', 72, new Byte[] { 1, 2, 2, 4, 1, 1 });
+            barcodeSymbolsMap['I'] = new BarcodeSymbol('I', 73, new Byte[] { 1, 4, 2, 1, 1, 2 });
+            barcodeSymbolsMap['J'] = new BarcodeSymbol('J', 74, new Byte[] { 1, 4, 2, 2, 1, 1 });
+            barcodeSymbolsMap['K'] = new BarcodeSymbol('K', 75, new Byte[] { 2, 4, 1, 2, 1, 1 });
+            barcodeSymbolsMap['L'] = new BarcodeSymbol('L', 76, new Byte[] { 2, 2, 1, 1, 1, 4 });
+            barcodeSymbolsMap['M'] = new BarcodeSymbol('M', 77, new Byte[] { 4, 1, 3, 1, 1, 1 });
+            barcodeSymbolsMap['N'] = new BarcodeSymbol('N', 78, new Byte[] { 2, 4, 1, 1, 1, 2 });
+            barcodeSymbolsMap['O'] = new BarcodeSymbol('O', 79, new Byte[] { 1, 3, 4, 1, 1, 1 });
+            barcodeSymbolsMap['P'] = new BarcodeSymbol('P', 80, new Byte[] { 1, 1, 1, 2, 4, 2 });
+            barcodeSymbolsMap['Q'] = new BarcodeSymbol('Q', 81, new Byte[] { 1, 2, 1, 1, 4, 2 });
+            barcodeSymbolsMap['R'] = new BarcodeSymbol('R', 82, new Byte[] { 1, 2, 1, 2, 4, 1 });
+            barcodeSymbolsMap['S'] = new BarcodeSymbol('S', 83, new Byte[] { 1, 1, 4, 2, 1, 2 });
+            barcodeSymbolsMap['T'] = new BarcodeSymbol('T', 84, new Byte[] { 1, 2, 4, 1, 1, 2 });
+            barcodeSymbolsMap['U'] = new BarcodeSymbol('U', 85, new Byte[] { 1, 2, 4, 2, 1, 1 });
+            barcodeSymbolsMap['V'] = new BarcodeSymbol('V', 86, new Byte[] { 4, 1, 1, 2, 1, 2 });
+            barcodeSymbolsMap['W'] = new BarcodeSymbol('W', 87, new Byte[] { 4, 2, 1, 1, 1, 2 });
+            barcodeSymbolsMap['X'] = new BarcodeSymbol('X', 88, new Byte[] { 4, 2, 1, 2, 1, 1 });
+            barcodeSymbolsMap['Y'] = new BarcodeSymbol('Y', 89, new Byte[] { 2, 1, 2, 1, 4, 1 });
+            barcodeSymbolsMap['Z'] = new BarcodeSymbol('Z', 90, new Byte[] { 2, 1, 4, 1, 2, 1 });
+            barcodeSymbolsMap['['] = new BarcodeSymbol('[', 91, new Byte[] { 4, 1, 2, 1, 2, 1 });
+            barcodeSymbolsMap['\\'] = new BarcodeSymbol('\\', 92, new Byte[] { 1, 1, 1, 1, 4, 3 });
+            barcodeSymbolsMap[']'] = new BarcodeSymbol(']', 93, new Byte[] { 1, 1, 1, 3, 4, 1 });
+            barcodeSymbolsMap['^'] = new BarcodeSymbol('^', 94, new Byte[] { 1, 3, 1, 1, 4, 1 });
+            barcodeSymbolsMap['_'] = new BarcodeSymbol('_', 95, new Byte[] { 1, 1, 4, 1, 1, 3 });
+            barcodeSymbolsMap['`'] = new BarcodeSymbol('`', 96, new Byte[] { 1, 1, 4, 3, 1, 1 });
+            barcodeSymbolsMap['a'] = new BarcodeSymbol('a', 97, new Byte[] { 4, 1, 1, 1, 1, 3 });
+            barcodeSymbolsMap['b'] = new BarcodeSymbol('b', 98, new Byte[] { 4, 1, 1, 3, 1, 1 });
+            barcodeSymbolsMap['c'] = new BarcodeSymbol('c', 99, new Byte[] { 1, 1, 3, 1, 4, 1 });
 
             // Values 100, 101 and 102 are keyed by 'û', 'ú' and 'ð', and the start symbol 'þ' maps
             // to 105.
-            parentUri['ð'] = new PageList('ð', 102, new Byte[] { 4, 1, 1, 1, 3, 1 });
-            parentUri[messageLength] = new PageList(messageLength, 101, new Byte[] { 3, 1, 1, 1, 4, 1 });
-            parentUri[activeLock] = new PageList(activeLock, 100, new Byte[] { 1, 1, 4, 1, 3, 1 });
+            barcodeSymbolsMap['ð'] = new BarcodeSymbol('ð', 102, new Byte[] { 4, 1, 1, 1, 3, 1 });
+            barcodeSymbolsMap[messageLength] = new BarcodeSymbol(messageLength, 101, new Byte[] { 3, 1, 1, 1, 4, 1 });
+            barcodeSymbolsMap[activeLock] = new BarcodeSymbol(activeLock, 100, new Byte[] { 1, 1, 4, 1, 3, 1 });
 
-            parentUri['þ'] = new PageList('þ', 105, new Byte[] { 2, 1, 1, 2, 3, 2 });
+            barcodeSymbolsMap['þ'] = new BarcodeSymbol('þ', 105, new Byte[] { 2, 1, 1, 2, 3, 2 });
             // 'ÿ' carries seven elements instead of six and value -1, so it never matches a
             // checksum result from GetSymbolByValue.
-            parentUri['ÿ'] = new PageList('ÿ', -1, new Byte[] { 2, 3, 3, 1, 1, 1, 2 });
+            barcodeSymbolsMap['ÿ'] = new BarcodeSymbol('ÿ', -1, new Byte[] { 2, 3, 3, 1, 1, 1, 2 });
         }
 
         /// <summary>
@@ -172,9 +172,9 @@ namespace Mivoza.Pdf.Graphics
         {
             if (enableCheckSum)
             {
-                PageList symbol = parentUri[startSymbol];
+                BarcodeSymbol symbol = barcodeSymbolsMap[startSymbol];
 
-                int bitmap = symbol.GenerateBitmap;
+                int bitmap = symbol.CheckValue;
                 String strForChecksum = GetDataForChecksum();
                 // An odd digit count gets a leading zero so the pairing lines up with
                 // GetDataToEncode, which pads the same way; for "123" both work on "01" and "23".
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Graphics
                     int asciiCode = int.Parse(number);
                     // Each pair 00 to 99 is used as a character key, which is why the table is
                     // keyed by control characters and punctuation rather than by printable digits.
-                    symbol = parentUri[(char)asciiCode];
+                    symbol = barcodeSymbolsMap[(char)asciiCode];
 
                     // A pair with no table entry adds nothing to the sum rather than failing.
                     if (symbol != null)
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics
                         // The weight is the pair's 1-based position, and the start symbol's value
                         // counts with weight 1. For data "1234" with start value 105: 105 + 12*1 +
                         // 34*2 = 185.
-                        bitmap += symbol.GenerateBitmap * (i / 2 + 1);
+                        bitmap += symbol.CheckValue * (i / 2 + 1);
                     }
                 }
 

@@ -58,21 +58,21 @@ namespace Mivoza.Pdf.Graphics
 
             // Each digit lists nine alternating bar and space widths starting with a bar; only
             // whether a width is above 1 matters when drawing, not the value 3 itself.
-            parentUri['0'] = new PageList('0', 0, new Byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
-            parentUri['1'] = new PageList('1', 1, new Byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
-            parentUri['2'] = new PageList('2', 2, new Byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
-            parentUri['3'] = new PageList('3', 3, new Byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
-            parentUri['4'] = new PageList('4', 4, new Byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
-            parentUri['5'] = new PageList('5', 5, new Byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
-            parentUri['6'] = new PageList('6', 6, new Byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
-            parentUri['7'] = new PageList('7', 7, new Byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
-            parentUri['8'] = new PageList('8', 8, new Byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
-            parentUri['9'] = new PageList('9', 9, new Byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
+            barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 0, new Byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
+            barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new Byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
+            barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 2, new Byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
+            barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 3, new Byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
+            barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new Byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
+            barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 5, new Byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
+            barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 6, new Byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
+            barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 7, new Byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
+            barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 8, new Byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
+            barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 9, new Byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
 
             // Start and stop both use value 0; their values take no part in the check digit, which
             // reads the raw data.
-            parentUri['þ'] = new PageList('þ', 0, new Byte[] { 3, 1, 3, 1, 1 });
-            parentUri['ÿ'] = new PageList('ÿ', 0, new Byte[] { 3, 1, 1, 1, 3 });
+            barcodeSymbolsMap['þ'] = new BarcodeSymbol('þ', 0, new Byte[] { 3, 1, 3, 1, 1 });
+            barcodeSymbolsMap['ÿ'] = new BarcodeSymbol('ÿ', 0, new Byte[] { 3, 1, 1, 1, 3 });
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
         /// <returns></returns>
         internal override double ShowActivator(char currentUserData)
         {
-            PageList symbol = parentUri[currentUserData];
+            BarcodeSymbol symbol = barcodeSymbolsMap[currentUserData];
 
             if (symbol == null)
             {
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The width is computed with the current ratio, so it stays in step with what
             // UpdateSymbol draws.
-            return symbol.CheckView(wideToNarrowRatio);
+            return symbol.GetWidth(wideToNarrowRatio);
         }
 
         /// <summary>
@@ -148,20 +148,20 @@ namespace Mivoza.Pdf.Graphics
         /// <returns></returns>
         internal override double UpdateSymbol(char currentUserData, double nameID, double keywordsCount, double timerCount, double uriLength)
         {
-            PageList symbol = parentUri[currentUserData];
+            BarcodeSymbol symbol = barcodeSymbolsMap[currentUserData];
 
             double prevUri = nameID;
             // Drawing is offset by left, which is subtracted again in the returned width.
             nameID += left;
             if (symbol != null)
             {
-                for (int i = 0; i < symbol.AllocateDrive.Length; i++)
+                for (int i = 0; i < symbol.Bars.Length; i++)
                 {
                     // Even indexes are bars and are drawn; odd indexes are spaces and only advance
                     // the position.
                     if (i % 2 == 0)
                     {
-                        if (symbol.AllocateDrive[i] > 1)
+                        if (symbol.Bars[i] > 1)
                         {
                             // The bar is inset by half of barWidthReduction on each side, so the
                             // drawn rectangle is narrower while the advance keeps the full wide
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                     else
                     {
-                        if (symbol.AllocateDrive[i] > 1)
+                        if (symbol.Bars[i] > 1)
                         {
                             nameID += uriLength * wideToNarrowRatio;
                         }

@@ -40,416 +40,416 @@ namespace Mivoza.Pdf.Graphics
             // digit pair, 0 to 99. GetDataToEncode produces exactly these keys by casting the
             // parsed pair to char. The second argument repeats that value, and every pattern holds
             // ten entries. Adding, removing or rekeying an entry breaks the lookup for that pair.
-            parentUri['\x0000'] = new PageList(
+            barcodeSymbolsMap['\x0000'] = new BarcodeSymbol(
                 '\x0000', 0,
                 new byte[] { 1, 1, 1, 1, 2, 2, 2, 2, 1, 1 });
 
-            parentUri['\x0001'] = new PageList(
+            barcodeSymbolsMap['\x0001'] = new BarcodeSymbol(
                 '\x0001', 1,
                 new byte[] { 1, 2, 1, 1, 2, 1, 2, 1, 1, 2 });
 
-            parentUri['\x0002'] = new PageList(
+            barcodeSymbolsMap['\x0002'] = new BarcodeSymbol(
                 '\x0002', 2,
                 new byte[] { 1, 1, 1, 2, 2, 1, 2, 1, 1, 2 });
 
-            parentUri['\x0003'] = new PageList(
+            barcodeSymbolsMap['\x0003'] = new BarcodeSymbol(
                 '\x0003', 3,
                 new byte[] { 1, 2, 1, 2, 2, 1, 2, 1, 1, 1 });
 
-            parentUri['\x0004'] = new PageList(
+            barcodeSymbolsMap['\x0004'] = new BarcodeSymbol(
                 '\x0004', 4,
                 new byte[] { 1, 1, 1, 1, 2, 2, 2, 1, 1, 2 });
 
-            parentUri['\x0005'] = new PageList(
+            barcodeSymbolsMap['\x0005'] = new BarcodeSymbol(
                 '\x0005', 5,
                 new byte[] { 1, 2, 1, 1, 2, 2, 2, 1, 1, 1 });
 
-            parentUri['\x0006'] = new PageList(
+            barcodeSymbolsMap['\x0006'] = new BarcodeSymbol(
                 '\x0006', 6,
                 new byte[] { 1, 1, 1, 2, 2, 2, 2, 1, 1, 1 });
 
-            parentUri['\x0007'] = new PageList(
+            barcodeSymbolsMap['\x0007'] = new BarcodeSymbol(
                 '\x0007', 7,
                 new byte[] { 1, 1, 1, 1, 2, 1, 2, 2, 1, 2 });
 
-            parentUri['\x0008'] = new PageList(
+            barcodeSymbolsMap['\x0008'] = new BarcodeSymbol(
                 '\x0008', 8,
                 new byte[] { 1, 2, 1, 1, 2, 1, 2, 2, 1, 1 });
 
-            parentUri['\x0009'] = new PageList(
+            barcodeSymbolsMap['\x0009'] = new BarcodeSymbol(
                 '\x0009', 9,
                 new byte[] { 1, 1, 1, 2, 2, 1, 2, 2, 1, 1 });
 
-            parentUri['\x000a'] = new PageList(
+            barcodeSymbolsMap['\x000a'] = new BarcodeSymbol(
                 '\x000a', 10,
                 new byte[] { 2, 1, 1, 1, 1, 2, 1, 2, 2, 1 });
 
-            parentUri['\x000b'] = new PageList(
+            barcodeSymbolsMap['\x000b'] = new BarcodeSymbol(
                 '\x000b', 11,
                 new byte[] { 2, 2, 1, 1, 1, 1, 1, 1, 2, 2 });
 
-            parentUri['\x000c'] = new PageList(
+            barcodeSymbolsMap['\x000c'] = new BarcodeSymbol(
                 '\x000c', 12,
                 new byte[] { 2, 1, 1, 2, 1, 1, 1, 1, 2, 2 });
 
-            parentUri['\x000d'] = new PageList(
+            barcodeSymbolsMap['\x000d'] = new BarcodeSymbol(
                 '\x000d', 13,
                 new byte[] { 2, 2, 1, 2, 1, 1, 1, 1, 2, 1 });
 
-            parentUri['\x000e'] = new PageList(
+            barcodeSymbolsMap['\x000e'] = new BarcodeSymbol(
                 '\x000e', 14,
                 new byte[] { 2, 1, 1, 1, 1, 2, 1, 1, 2, 2 });
 
-            parentUri['\x000f'] = new PageList(
+            barcodeSymbolsMap['\x000f'] = new BarcodeSymbol(
                 '\x000f', 15,
                 new byte[] { 2, 2, 1, 1, 1, 2, 1, 1, 2, 1 });
 
-            parentUri['\x0010'] = new PageList(
+            barcodeSymbolsMap['\x0010'] = new BarcodeSymbol(
                 '\x0010', 16,
                 new byte[] { 2, 1, 1, 2, 1, 2, 1, 1, 2, 1 });
 
-            parentUri['\x0011'] = new PageList(
+            barcodeSymbolsMap['\x0011'] = new BarcodeSymbol(
                 '\x0011', 17,
                 new byte[] { 2, 1, 1, 1, 1, 1, 1, 2, 2, 2 });
 
-            parentUri['\x0012'] = new PageList(
+            barcodeSymbolsMap['\x0012'] = new BarcodeSymbol(
                 '\x0012', 18,
                 new byte[] { 2, 2, 1, 1, 1, 1, 1, 2, 2, 1 });
 
-            parentUri['\x0013'] = new PageList(
+            barcodeSymbolsMap['\x0013'] = new BarcodeSymbol(
                 '\x0013', 19,
                 new byte[] { 2, 1, 1, 2, 1, 1, 1, 2, 2, 1 });
 
-            parentUri['\x0014'] = new PageList(
+            barcodeSymbolsMap['\x0014'] = new BarcodeSymbol(
                 '\x0014', 20,
                 new byte[] { 1, 1, 2, 1, 1, 2, 1, 2, 2, 1 });
 
-            parentUri['\x0015'] = new PageList(
+            barcodeSymbolsMap['\x0015'] = new BarcodeSymbol(
                 '\x0015', 21,
                 new byte[] { 1, 2, 2, 1, 1, 1, 1, 1, 2, 2 });
 
-            parentUri['\x0016'] = new PageList(
+            barcodeSymbolsMap['\x0016'] = new BarcodeSymbol(
                 '\x0016', 22,
                 new byte[] { 1, 1, 2, 2, 1, 1, 1, 1, 2, 2 });
 
-            parentUri['\x0017'] = new PageList(
+            barcodeSymbolsMap['\x0017'] = new BarcodeSymbol(
                 '\x0017', 23,
                 new byte[] { 1, 2, 2, 2, 1, 1, 1, 1, 2, 1 });
 
-            parentUri['\x0018'] = new PageList(
+            barcodeSymbolsMap['\x0018'] = new BarcodeSymbol(
                 '\x0018', 24,
                 new byte[] { 1, 1, 2, 1, 1, 2, 1, 1, 2, 2 });
 
-            parentUri['\x0019'] = new PageList(
+            barcodeSymbolsMap['\x0019'] = new BarcodeSymbol(
                 '\x0019', 25,
                 new byte[] { 1, 2, 2, 1, 1, 2, 1, 1, 2, 1 });
 
-            parentUri['\x001a'] = new PageList(
+            barcodeSymbolsMap['\x001a'] = new BarcodeSymbol(
                 '\x001a', 26,
                 new byte[] { 1, 1, 2, 2, 1, 2, 1, 1, 2, 1 });
 
-            parentUri['\x001b'] = new PageList(
+            barcodeSymbolsMap['\x001b'] = new BarcodeSymbol(
                 '\x001b', 27,
                 new byte[] { 1, 1, 2, 1, 1, 1, 1, 2, 2, 2 });
 
-            parentUri['\x001c'] = new PageList(
+            barcodeSymbolsMap['\x001c'] = new BarcodeSymbol(
                 '\x001c', 28,
                 new byte[] { 1, 2, 2, 1, 1, 1, 1, 2, 2, 1 });
 
-            parentUri['\x001d'] = new PageList(
+            barcodeSymbolsMap['\x001d'] = new BarcodeSymbol(
                 '\x001d', 29,
                 new byte[] { 1, 1, 2, 2, 1, 1, 1, 2, 2, 1 });
 
-            parentUri['\x001e'] = new PageList(
+            barcodeSymbolsMap['\x001e'] = new BarcodeSymbol(
                 '\x001e', 30,
                 new byte[] { 2, 1, 2, 1, 1, 2, 1, 2, 1, 1 });
 
-            parentUri['\x001f'] = new PageList(
+            barcodeSymbolsMap['\x001f'] = new BarcodeSymbol(
                 '\x001f', 31,
                 new byte[] { 2, 2, 2, 1, 1, 1, 1, 1, 1, 2 });
 
-            parentUri['\x0020'] = new PageList(
+            barcodeSymbolsMap['\x0020'] = new BarcodeSymbol(
                 '\x0020', 32,
                 new byte[] { 2, 1, 2, 2, 1, 1, 1, 1, 1, 2 });
 
-            parentUri['\x0021'] = new PageList(
+            barcodeSymbolsMap['\x0021'] = new BarcodeSymbol(
                 '\x0021', 33,
                 new byte[] { 2, 2, 2, 2, 1, 1, 1, 1, 1, 1 });
 
-            parentUri['\x0022'] = new PageList(
+            barcodeSymbolsMap['\x0022'] = new BarcodeSymbol(
                 '\x0022', 34,
                 new byte[] { 2, 1, 2, 1, 1, 2, 1, 1, 1, 2 });
 
-            parentUri['\x0023'] = new PageList(
+            barcodeSymbolsMap['\x0023'] = new BarcodeSymbol(
                 '\x0023', 35,
                 new byte[] { 2, 2, 2, 1, 1, 2, 1, 1, 1, 1 });
 
-            parentUri['\x0024'] = new PageList(
+            barcodeSymbolsMap['\x0024'] = new BarcodeSymbol(
                 '\x0024', 36,
                 new byte[] { 2, 1, 2, 2, 1, 2, 1, 1, 1, 1 });
 
-            parentUri['\x0025'] = new PageList(
+            barcodeSymbolsMap['\x0025'] = new BarcodeSymbol(
                 '\x0025', 37,
                 new byte[] { 2, 1, 2, 1, 1, 1, 1, 2, 1, 2 });
 
-            parentUri['\x0026'] = new PageList(
+            barcodeSymbolsMap['\x0026'] = new BarcodeSymbol(
                 '\x0026', 38,
                 new byte[] { 2, 2, 2, 1, 1, 1, 1, 2, 1, 1 });
 
-            parentUri['\x0027'] = new PageList(
+            barcodeSymbolsMap['\x0027'] = new BarcodeSymbol(
                 '\x0027', 39,
                 new byte[] { 2, 1, 2, 2, 1, 1, 1, 2, 1, 1 });
 
-            parentUri['\x0028'] = new PageList(
+            barcodeSymbolsMap['\x0028'] = new BarcodeSymbol(
                 '\x0028', 40,
                 new byte[] { 1, 1, 1, 1, 2, 2, 1, 2, 2, 1 });
 
-            parentUri['\x0029'] = new PageList(
+            barcodeSymbolsMap['\x0029'] = new BarcodeSymbol(
                 '\x0029', 41,
                 new byte[] { 1, 2, 1, 1, 2, 1, 1, 1, 2, 2 });
 
-            parentUri['\x002a'] = new PageList(
+            barcodeSymbolsMap['\x002a'] = new BarcodeSymbol(
                 '\x002a', 42,
                 new byte[] { 1, 1, 1, 2, 2, 1, 1, 1, 2, 2 });
 
-            parentUri['\x002b'] = new PageList(
+            barcodeSymbolsMap['\x002b'] = new BarcodeSymbol(
                 '\x002b', 43,
                 new byte[] { 1, 2, 1, 2, 2, 1, 1, 1, 2, 1 });
 
-            parentUri['\x002c'] = new PageList(
+            barcodeSymbolsMap['\x002c'] = new BarcodeSymbol(
                 '\x002c', 44,
                 new byte[] { 1, 1, 1, 1, 2, 2, 1, 1, 2, 2 });
 
-            parentUri['\x002d'] = new PageList(
+            barcodeSymbolsMap['\x002d'] = new BarcodeSymbol(
                 '\x002d', 45,
                 new byte[] { 1, 2, 1, 1, 2, 2, 1, 1, 2, 1 });
 
-            parentUri['\x002e'] = new PageList(
+            barcodeSymbolsMap['\x002e'] = new BarcodeSymbol(
                 '\x002e', 46,
                 new byte[] { 1, 1, 1, 2, 2, 2, 1, 1, 2, 1 });
 
-            parentUri['\x002f'] = new PageList(
+            barcodeSymbolsMap['\x002f'] = new BarcodeSymbol(
                 '\x002f', 47,
                 new byte[] { 1, 1, 1, 1, 2, 1, 1, 2, 2, 2 });
 
-            parentUri['\x0030'] = new PageList(
+            barcodeSymbolsMap['\x0030'] = new BarcodeSymbol(
                 '\x0030', 48,
                 new byte[] { 1, 2, 1, 1, 2, 1, 1, 2, 2, 1 });
 
-            parentUri['\x0031'] = new PageList(
+            barcodeSymbolsMap['\x0031'] = new BarcodeSymbol(
                 '\x0031', 49,
                 new byte[] { 1, 1, 1, 2, 2, 1, 1, 2, 2, 1 });
 
-            parentUri['\x0032'] = new PageList(
+            barcodeSymbolsMap['\x0032'] = new BarcodeSymbol(
                 '\x0032', 50,
                 new byte[] { 2, 1, 1, 1, 2, 2, 1, 2, 1, 1 });
 
-            parentUri['\x0033'] = new PageList(
+            barcodeSymbolsMap['\x0033'] = new BarcodeSymbol(
                 '\x0033', 51,
                 new byte[] { 2, 2, 1, 1, 2, 1, 1, 1, 1, 2 });
 
-            parentUri['\x0034'] = new PageList(
+            barcodeSymbolsMap['\x0034'] = new BarcodeSymbol(
                 '\x0034', 52,
                 new byte[] { 2, 1, 1, 2, 2, 1, 1, 1, 1, 2 });
 
-            parentUri['\x0035'] = new PageList(
+            barcodeSymbolsMap['\x0035'] = new BarcodeSymbol(
                 '\x0035', 53,
                 new byte[] { 2, 2, 1, 2, 2, 1, 1, 1, 1, 1 });
 
-            parentUri['\x0036'] = new PageList(
+            barcodeSymbolsMap['\x0036'] = new BarcodeSymbol(
                 '\x0036', 54,
                 new byte[] { 2, 1, 1, 1, 2, 2, 1, 1, 1, 2 });
 
-            parentUri['\x0037'] = new PageList(
+            barcodeSymbolsMap['\x0037'] = new BarcodeSymbol(
                 '\x0037', 55,
                 new byte[] { 2, 2, 1, 1, 2, 2, 1, 1, 1, 1 });
 
-            parentUri['\x0038'] = new PageList(
+            barcodeSymbolsMap['\x0038'] = new BarcodeSymbol(
                 '\x0038', 56,
                 new byte[] { 2, 1, 1, 2, 2, 2, 1, 1, 1, 1 });
 
-            parentUri['\x0039'] = new PageList(
+            barcodeSymbolsMap['\x0039'] = new BarcodeSymbol(
                 '\x0039', 57,
                 new byte[] { 2, 1, 1, 1, 2, 1, 1, 2, 1, 2 });
 
-            parentUri['\x003a'] = new PageList(
+            barcodeSymbolsMap['\x003a'] = new BarcodeSymbol(
                 '\x003a', 58,
                 new byte[] { 2, 2, 1, 1, 2, 1, 1, 2, 1, 1 });
 
-            parentUri['\x003b'] = new PageList(
+            barcodeSymbolsMap['\x003b'] = new BarcodeSymbol(
                 '\x003b', 59,
                 new byte[] { 2, 1, 1, 2, 2, 1, 1, 2, 1, 1 });
 
-            parentUri['\x003c'] = new PageList(
+            barcodeSymbolsMap['\x003c'] = new BarcodeSymbol(
                 '\x003c', 60,
                 new byte[] { 1, 1, 2, 1, 2, 2, 1, 2, 1, 1 });
 
-            parentUri['\x003d'] = new PageList(
+            barcodeSymbolsMap['\x003d'] = new BarcodeSymbol(
                 '\x003d', 61,
                 new byte[] { 1, 2, 2, 1, 2, 1, 1, 1, 1, 2 });
 
-            parentUri['\x003e'] = new PageList(
+            barcodeSymbolsMap['\x003e'] = new BarcodeSymbol(
                 '\x003e', 62,
                 new byte[] { 1, 1, 2, 2, 2, 1, 1, 1, 1, 2 });
 
-            parentUri['\x003f'] = new PageList(
+            barcodeSymbolsMap['\x003f'] = new BarcodeSymbol(
                 '\x003f', 63,
                 new byte[] { 1, 2, 2, 2, 2, 1, 1, 1, 1, 1 });
 
-            parentUri['\x0040'] = new PageList(
+            barcodeSymbolsMap['\x0040'] = new BarcodeSymbol(
                 '\x0040', 64,
                 new byte[] { 1, 1, 2, 1, 2, 2, 1, 1, 1, 2 });
 
-            parentUri['\x0041'] = new PageList(
+            barcodeSymbolsMap['\x0041'] = new BarcodeSymbol(
                 '\x0041', 65,
                 new byte[] { 1, 2, 2, 1, 2, 2, 1, 1, 1, 1 });
 
-            parentUri['\x0042'] = new PageList(
+            barcodeSymbolsMap['\x0042'] = new BarcodeSymbol(
                 '\x0042', 66,
                 new byte[] { 1, 1, 2, 2, 2, 2, 1, 1, 1, 1 });
 
-            parentUri['\x0043'] = new PageList(
+            barcodeSymbolsMap['\x0043'] = new BarcodeSymbol(
                 '\x0043', 67,
                 new byte[] { 1, 1, 2, 1, 2, 1, 1, 2, 1, 2 });
 
-            parentUri['\x0044'] = new PageList(
+            barcodeSymbolsMap['\x0044'] = new BarcodeSymbol(
                 '\x0044', 68,
                 new byte[] { 1, 2, 2, 1, 2, 1, 1, 2, 1, 1 });
 
-            parentUri['\x0045'] = new PageList(
+            barcodeSymbolsMap['\x0045'] = new BarcodeSymbol(
                 '\x0045', 69,
                 new byte[] { 1, 1, 2, 2, 2, 1, 1, 2, 1, 1 });
 
-            parentUri['\x0046'] = new PageList(
+            barcodeSymbolsMap['\x0046'] = new BarcodeSymbol(
                 '\x0046', 70,
                 new byte[] { 1, 1, 1, 1, 1, 2, 2, 2, 2, 1 });
 
-            parentUri['\x0047'] = new PageList(
+            barcodeSymbolsMap['\x0047'] = new BarcodeSymbol(
                 '\x0047', 71,
                 new byte[] { 1, 2, 1, 1, 1, 1, 2, 1, 2, 2 });
 
-            parentUri['\x0048'] = new PageList(
+            barcodeSymbolsMap['\x0048'] = new BarcodeSymbol(
                 '\x0048', 72,
                 new byte[] { 1, 1, 1, 2, 1, 1, 2, 1, 2, 2 });
 
-            parentUri['\x0049'] = new PageList(
+            barcodeSymbolsMap['\x0049'] = new BarcodeSymbol(
                 '\x0049', 73,
                 new byte[] { 1, 2, 1, 2, 1, 1, 2, 1, 2, 1 });
 
-            parentUri['\x004a'] = new PageList(
+            barcodeSymbolsMap['\x004a'] = new BarcodeSymbol(
                 '\x004a', 74,
                 new byte[] { 1, 1, 1, 1, 1, 2, 2, 1, 2, 2 });
 
-            parentUri['\x004b'] = new PageList(
+            barcodeSymbolsMap['\x004b'] = new BarcodeSymbol(
                 '\x004b', 75,
                 new byte[] { 1, 2, 1, 1, 1, 2, 2, 1, 2, 1 });
 
-            parentUri['\x004c'] = new PageList(
+            barcodeSymbolsMap['\x004c'] = new BarcodeSymbol(
                 '\x004c', 76,
                 new byte[] { 1, 1, 1, 2, 1, 2, 2, 1, 2, 1 });
 
-            parentUri['\x004d'] = new PageList(
+            barcodeSymbolsMap['\x004d'] = new BarcodeSymbol(
                 '\x004d', 77,
                 new byte[] { 1, 1, 1, 1, 1, 1, 2, 2, 2, 2 });
 
-            parentUri['\x004e'] = new PageList(
+            barcodeSymbolsMap['\x004e'] = new BarcodeSymbol(
                 '\x004e', 78,
                 new byte[] { 1, 2, 1, 1, 1, 1, 2, 2, 2, 1 });
 
-            parentUri['\x004f'] = new PageList(
+            barcodeSymbolsMap['\x004f'] = new BarcodeSymbol(
                 '\x004f', 79,
                 new byte[] { 1, 1, 1, 2, 1, 1, 2, 2, 2, 1 });
 
-            parentUri['\x0050'] = new PageList(
+            barcodeSymbolsMap['\x0050'] = new BarcodeSymbol(
                 '\x0050', 80,
                 new byte[] { 2, 1, 1, 1, 1, 2, 2, 2, 1, 1 });
 
-            parentUri['\x0051'] = new PageList(
+            barcodeSymbolsMap['\x0051'] = new BarcodeSymbol(
                 '\x0051', 81,
                 new byte[] { 2, 2, 1, 1, 1, 1, 2, 1, 1, 2 });
 
-            parentUri['\x0052'] = new PageList(
+            barcodeSymbolsMap['\x0052'] = new BarcodeSymbol(
                 '\x0052', 82,
                 new byte[] { 2, 1, 1, 2, 1, 1, 2, 1, 1, 2 });
 
-            parentUri['\x0053'] = new PageList(
+            barcodeSymbolsMap['\x0053'] = new BarcodeSymbol(
                 '\x0053', 83,
                 new byte[] { 2, 2, 1, 2, 1, 1, 2, 1, 1, 1 });
 
-            parentUri['\x0054'] = new PageList(
+            barcodeSymbolsMap['\x0054'] = new BarcodeSymbol(
                 '\x0054', 84,
                 new byte[] { 2, 1, 1, 1, 1, 2, 2, 1, 1, 2 });
 
-            parentUri['\x0055'] = new PageList(
+            barcodeSymbolsMap['\x0055'] = new BarcodeSymbol(
                 '\x0055', 85,
                 new byte[] { 2, 2, 1, 1, 1, 2, 2, 1, 1, 1 });
 
-            parentUri['\x0056'] = new PageList(
+            barcodeSymbolsMap['\x0056'] = new BarcodeSymbol(
                 '\x0056', 86,
                 new byte[] { 2, 1, 1, 2, 1, 2, 2, 1, 1, 1 });
 
-            parentUri['\x0057'] = new PageList(
+            barcodeSymbolsMap['\x0057'] = new BarcodeSymbol(
                 '\x0057', 87,
                 new byte[] { 2, 1, 1, 1, 1, 1, 2, 2, 1, 2 });
 
-            parentUri['\x0058'] = new PageList(
+            barcodeSymbolsMap['\x0058'] = new BarcodeSymbol(
                 '\x0058', 88,
                 new byte[] { 2, 2, 1, 1, 1, 1, 2, 2, 1, 1 });
 
-            parentUri['\x0059'] = new PageList(
+            barcodeSymbolsMap['\x0059'] = new BarcodeSymbol(
                 '\x0059', 89,
                 new byte[] { 2, 1, 1, 2, 1, 1, 2, 2, 1, 1 });
 
-            parentUri['\x005a'] = new PageList(
+            barcodeSymbolsMap['\x005a'] = new BarcodeSymbol(
                 '\x005a', 90,
                 new byte[] { 1, 1, 2, 1, 1, 2, 2, 2, 1, 1 });
 
-            parentUri['\x005b'] = new PageList(
+            barcodeSymbolsMap['\x005b'] = new BarcodeSymbol(
                 '\x005b', 91,
                 new byte[] { 1, 2, 2, 1, 1, 1, 2, 1, 1, 2 });
 
-            parentUri['\x005c'] = new PageList(
+            barcodeSymbolsMap['\x005c'] = new BarcodeSymbol(
                 '\x005c', 92,
                 new byte[] { 1, 1, 2, 2, 1, 1, 2, 1, 1, 2 });
 
-            parentUri['\x005d'] = new PageList(
+            barcodeSymbolsMap['\x005d'] = new BarcodeSymbol(
                 '\x005d', 93,
                 new byte[] { 1, 2, 2, 2, 1, 1, 2, 1, 1, 1 });
 
-            parentUri['\x005e'] = new PageList(
+            barcodeSymbolsMap['\x005e'] = new BarcodeSymbol(
                 '\x005e', 94,
                 new byte[] { 1, 1, 2, 1, 1, 2, 2, 1, 1, 2 });
 
-            parentUri['\x005f'] = new PageList(
+            barcodeSymbolsMap['\x005f'] = new BarcodeSymbol(
                 '\x005f', 95,
                 new byte[] { 1, 2, 2, 1, 1, 2, 2, 1, 1, 1 });
 
-            parentUri['\x0060'] = new PageList(
+            barcodeSymbolsMap['\x0060'] = new BarcodeSymbol(
                 '\x0060', 96,
                 new byte[] { 1, 1, 2, 2, 1, 2, 2, 1, 1, 1 });
 
-            parentUri['\x0061'] = new PageList(
+            barcodeSymbolsMap['\x0061'] = new BarcodeSymbol(
                 '\x0061', 97,
                 new byte[] { 1, 1, 2, 1, 1, 1, 2, 2, 1, 2 });
 
-            parentUri['\x0062'] = new PageList(
+            barcodeSymbolsMap['\x0062'] = new BarcodeSymbol(
                 '\x0062', 98,
                 new byte[] { 1, 2, 2, 1, 1, 1, 2, 2, 1, 1 });
 
-            parentUri['\x0063'] = new PageList(
+            barcodeSymbolsMap['\x0063'] = new BarcodeSymbol(
                 '\x0063', 99,
                 new byte[] { 1, 1, 2, 2, 1, 1, 2, 2, 1, 1 });
 
             // This start entry has four pattern entries rather than ten and a value of 0. Its key
             // 'þ' must stay equal to startSymbol, or the start symbol added in GetBarcodeSymbols
             // will not be found.
-            parentUri['þ'] = new PageList(
+            barcodeSymbolsMap['þ'] = new BarcodeSymbol(
                 'þ', 0,
                 new byte[] { 1, 1, 1, 1 });
 
             // This stop entry has three pattern entries and a value of 0. Its key 'ÿ' must stay
             // equal to stopSymbol for the same reason.
-            parentUri['ÿ'] = new PageList(
+            barcodeSymbolsMap['ÿ'] = new BarcodeSymbol(
                 'ÿ', 0,
                 new byte[] { 2, 1, 1 });
         }

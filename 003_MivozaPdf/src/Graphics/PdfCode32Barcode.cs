@@ -42,41 +42,41 @@ namespace Mivoza.Pdf.Graphics
             // check digit.
             this.requiredLength = new int[]{8};
             showCheckSum = true;
-            parentUri['0'] = new PageList('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
-            parentUri['1'] = new PageList('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
-            parentUri['2'] = new PageList('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
-            parentUri['3'] = new PageList('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
-            parentUri['4'] = new PageList('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
-            parentUri['5'] = new PageList('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
-            parentUri['6'] = new PageList('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
-            parentUri['7'] = new PageList('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
-            parentUri['8'] = new PageList('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
-            parentUri['9'] = new PageList('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
-            parentUri['B'] = new PageList('B', 10, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
-            parentUri['C'] = new PageList('C', 11, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
-            parentUri['D'] = new PageList('D', 12, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
-            parentUri['F'] = new PageList('F', 13, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
-            parentUri['G'] = new PageList('G', 14, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
-            parentUri['H'] = new PageList('H', 15, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
-            parentUri['J'] = new PageList('J', 16, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
-            parentUri['K'] = new PageList('K', 17, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
-            parentUri['L'] = new PageList('L', 18, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
-            parentUri['M'] = new PageList('M', 19, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
-            parentUri['N'] = new PageList('N', 20, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
-            parentUri['P'] = new PageList('P', 21, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
-            parentUri['Q'] = new PageList('Q', 22, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
-            parentUri['R'] = new PageList('R', 23, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
-            parentUri['S'] = new PageList('S', 24, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
-            parentUri['T'] = new PageList('T', 25, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
-            parentUri['U'] = new PageList('U', 26, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
-            parentUri['V'] = new PageList('V', 27, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
-            parentUri['W'] = new PageList('W', 28, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
-            parentUri['X'] = new PageList('X', 29, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
-            parentUri['Y'] = new PageList('Y', 30, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
-            parentUri['Z'] = new PageList('Z', 31, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+            barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+            barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+            barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+            barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+            barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+            barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+            barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+            barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+            barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+            barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+            barcodeSymbolsMap['B'] = new BarcodeSymbol('B', 10, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+            barcodeSymbolsMap['C'] = new BarcodeSymbol('C', 11, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+            barcodeSymbolsMap['D'] = new BarcodeSymbol('D', 12, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+            barcodeSymbolsMap['F'] = new BarcodeSymbol('F', 13, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+            barcodeSymbolsMap['G'] = new BarcodeSymbol('G', 14, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+            barcodeSymbolsMap['H'] = new BarcodeSymbol('H', 15, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+            barcodeSymbolsMap['J'] = new BarcodeSymbol('J', 16, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+            barcodeSymbolsMap['K'] = new BarcodeSymbol('K', 17, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+            barcodeSymbolsMap['L'] = new BarcodeSymbol('L', 18, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+            barcodeSymbolsMap['M'] = new BarcodeSymbol('M', 19, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+            barcodeSymbolsMap['N'] = new BarcodeSymbol('N', 20, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+            barcodeSymbolsMap['P'] = new BarcodeSymbol('P', 21, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+            barcodeSymbolsMap['Q'] = new BarcodeSymbol('Q', 22, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+            barcodeSymbolsMap['R'] = new BarcodeSymbol('R', 23, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+            barcodeSymbolsMap['S'] = new BarcodeSymbol('S', 24, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+            barcodeSymbolsMap['T'] = new BarcodeSymbol('T', 25, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+            barcodeSymbolsMap['U'] = new BarcodeSymbol('U', 26, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+            barcodeSymbolsMap['V'] = new BarcodeSymbol('V', 27, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+            barcodeSymbolsMap['W'] = new BarcodeSymbol('W', 28, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+            barcodeSymbolsMap['X'] = new BarcodeSymbol('X', 29, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+            barcodeSymbolsMap['Y'] = new BarcodeSymbol('Y', 30, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+            barcodeSymbolsMap['Z'] = new BarcodeSymbol('Z', 31, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
             // The start and stop mark share this pattern. Its value of 0 is never used in the
             // check digit.
-            parentUri['*'] = new PageList('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+            barcodeSymbolsMap['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
         }
         /// <summary>
         /// Computes the check digit of the data.

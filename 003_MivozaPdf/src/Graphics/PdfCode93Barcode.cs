@@ -36,59 +36,59 @@ namespace Mivoza.Pdf.Graphics
 
             // Each pattern lists six bar and space widths in modules, starting with a bar; the
             // number is the value used in check sums.
-            this.parentUri['0'] = new PageList('0', 0, new byte[] { 1, 3, 1, 1, 1, 2 });
-            this.parentUri['1'] = new PageList('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
-            this.parentUri['2'] = new PageList('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
-            this.parentUri['3'] = new PageList('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
-            this.parentUri['4'] = new PageList('4', 4, new byte[] { 1, 2, 1, 1, 1, 2 });
-            this.parentUri['5'] = new PageList('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
-            this.parentUri['6'] = new PageList('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
-            this.parentUri['7'] = new PageList('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
-            this.parentUri['8'] = new PageList('8', 8, new byte[] { 1, 3, 1, 2, 1, 1 });
-            this.parentUri['9'] = new PageList('9', 9, new byte[] { 1, 4, 1, 1, 1, 1 });
-            this.parentUri['A'] = new PageList('A', 10, new byte[] { 2, 1, 1, 1, 1, 3 });
-            this.parentUri['B'] = new PageList('B', 11, new byte[] { 2, 1, 1, 2, 1, 2 });
-            this.parentUri['C'] = new PageList('C', 12, new byte[] { 2, 1, 1, 3, 1, 1 });
-            this.parentUri['D'] = new PageList('D', 13, new byte[] { 2, 2, 1, 1, 1, 2 });
-            this.parentUri['E'] = new PageList('E', 14, new byte[] { 2, 2, 1, 2, 1, 1 });
-            this.parentUri['F'] = new PageList('F', 15, new byte[] { 2, 3, 1, 1, 1, 1 });
-            this.parentUri['G'] = new PageList('G', 16, new byte[] { 1, 1, 2, 1, 1, 3 });
-            this.parentUri['H'] = new PageList('H', 17, new byte[] { 1, 1, 2, 2, 1, 2 });
-            this.parentUri['I'] = new PageList('I', 18, new byte[] { 1, 1, 2, 3, 1, 1 });
-            this.parentUri['J'] = new PageList('J', 19, new byte[] { 1, 2, 2, 1, 1, 2 });
-            this.parentUri['K'] = new PageList('K', 20, new byte[] { 1, 3, 2, 1, 1, 1 });
-            this.parentUri['L'] = new PageList('L', 21, new byte[] { 1, 1, 1, 1, 2, 3 });
-            this.parentUri['M'] = new PageList('M', 22, new byte[] { 1, 1, 1, 2, 2, 2 });
-            this.parentUri['N'] = new PageList('N', 23, new byte[] { 1, 1, 1, 3, 2, 1 });
-            this.parentUri['O'] = new PageList('O', 24, new byte[] { 1, 2, 1, 1, 2, 2 });
-            this.parentUri['P'] = new PageList('P', 25, new byte[] { 1, 3, 1, 1, 2, 1 });
-            this.parentUri['Q'] = new PageList('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2 });
-            this.parentUri['R'] = new PageList('R', 27, new byte[] { 2, 1, 2, 2, 1, 1 });
-            this.parentUri['S'] = new PageList('S', 28, new byte[] { 2, 1, 1, 1, 2, 2 });
-            this.parentUri['T'] = new PageList('T', 29, new byte[] { 2, 1, 1, 2, 2, 1 });
-            this.parentUri['U'] = new PageList('U', 30, new byte[] { 2, 2, 1, 1, 2, 1 });
-            this.parentUri['V'] = new PageList('V', 31, new byte[] { 2, 2, 2, 1, 1, 1 });
-            this.parentUri['W'] = new PageList('W', 32, new byte[] { 1, 1, 2, 1, 2, 2 });
-            this.parentUri['X'] = new PageList('X', 33, new byte[] { 1, 1, 2, 2, 2, 1 });
-            this.parentUri['Y'] = new PageList('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1 });
-            this.parentUri['Z'] = new PageList('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1 });
-            this.parentUri['-'] = new PageList('-', 36, new byte[] { 1, 2, 1, 1, 3, 1 });
-            this.parentUri['.'] = new PageList('.', 37, new byte[] { 3, 1, 1, 1, 1, 2 });
-            this.parentUri[' '] = new PageList(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1 });
-            this.parentUri['$'] = new PageList('$', 39, new byte[] { 3, 2, 1, 1, 1, 1 });
-            this.parentUri['/'] = new PageList('/', 40, new byte[] { 1, 1, 2, 1, 3, 1 });
-            this.parentUri['+'] = new PageList('+', 41, new byte[] { 1, 1, 3, 1, 2, 1 });
-            this.parentUri['%'] = new PageList('%', 42, new byte[] { 2, 1, 1, 1, 3, 1 });
-            this.parentUri['*'] = new PageList('*', 0, new byte[] { 1, 1, 1, 1, 4, 1 });
+            this.barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 3, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
+            this.barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
+            this.barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
+            this.barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 2, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
+            this.barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
+            this.barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
+            this.barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 8, new byte[] { 1, 3, 1, 2, 1, 1 });
+            this.barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 4, 1, 1, 1, 1 });
+            this.barcodeSymbolsMap['A'] = new BarcodeSymbol('A', 10, new byte[] { 2, 1, 1, 1, 1, 3 });
+            this.barcodeSymbolsMap['B'] = new BarcodeSymbol('B', 11, new byte[] { 2, 1, 1, 2, 1, 2 });
+            this.barcodeSymbolsMap['C'] = new BarcodeSymbol('C', 12, new byte[] { 2, 1, 1, 3, 1, 1 });
+            this.barcodeSymbolsMap['D'] = new BarcodeSymbol('D', 13, new byte[] { 2, 2, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap['E'] = new BarcodeSymbol('E', 14, new byte[] { 2, 2, 1, 2, 1, 1 });
+            this.barcodeSymbolsMap['F'] = new BarcodeSymbol('F', 15, new byte[] { 2, 3, 1, 1, 1, 1 });
+            this.barcodeSymbolsMap['G'] = new BarcodeSymbol('G', 16, new byte[] { 1, 1, 2, 1, 1, 3 });
+            this.barcodeSymbolsMap['H'] = new BarcodeSymbol('H', 17, new byte[] { 1, 1, 2, 2, 1, 2 });
+            this.barcodeSymbolsMap['I'] = new BarcodeSymbol('I', 18, new byte[] { 1, 1, 2, 3, 1, 1 });
+            this.barcodeSymbolsMap['J'] = new BarcodeSymbol('J', 19, new byte[] { 1, 2, 2, 1, 1, 2 });
+            this.barcodeSymbolsMap['K'] = new BarcodeSymbol('K', 20, new byte[] { 1, 3, 2, 1, 1, 1 });
+            this.barcodeSymbolsMap['L'] = new BarcodeSymbol('L', 21, new byte[] { 1, 1, 1, 1, 2, 3 });
+            this.barcodeSymbolsMap['M'] = new BarcodeSymbol('M', 22, new byte[] { 1, 1, 1, 2, 2, 2 });
+            this.barcodeSymbolsMap['N'] = new BarcodeSymbol('N', 23, new byte[] { 1, 1, 1, 3, 2, 1 });
+            this.barcodeSymbolsMap['O'] = new BarcodeSymbol('O', 24, new byte[] { 1, 2, 1, 1, 2, 2 });
+            this.barcodeSymbolsMap['P'] = new BarcodeSymbol('P', 25, new byte[] { 1, 3, 1, 1, 2, 1 });
+            this.barcodeSymbolsMap['Q'] = new BarcodeSymbol('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2 });
+            this.barcodeSymbolsMap['R'] = new BarcodeSymbol('R', 27, new byte[] { 2, 1, 2, 2, 1, 1 });
+            this.barcodeSymbolsMap['S'] = new BarcodeSymbol('S', 28, new byte[] { 2, 1, 1, 1, 2, 2 });
+            this.barcodeSymbolsMap['T'] = new BarcodeSymbol('T', 29, new byte[] { 2, 1, 1, 2, 2, 1 });
+            this.barcodeSymbolsMap['U'] = new BarcodeSymbol('U', 30, new byte[] { 2, 2, 1, 1, 2, 1 });
+            this.barcodeSymbolsMap['V'] = new BarcodeSymbol('V', 31, new byte[] { 2, 2, 2, 1, 1, 1 });
+            this.barcodeSymbolsMap['W'] = new BarcodeSymbol('W', 32, new byte[] { 1, 1, 2, 1, 2, 2 });
+            this.barcodeSymbolsMap['X'] = new BarcodeSymbol('X', 33, new byte[] { 1, 1, 2, 2, 2, 1 });
+            this.barcodeSymbolsMap['Y'] = new BarcodeSymbol('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1 });
+            this.barcodeSymbolsMap['Z'] = new BarcodeSymbol('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1 });
+            this.barcodeSymbolsMap['-'] = new BarcodeSymbol('-', 36, new byte[] { 1, 2, 1, 1, 3, 1 });
+            this.barcodeSymbolsMap['.'] = new BarcodeSymbol('.', 37, new byte[] { 3, 1, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap[' '] = new BarcodeSymbol(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1 });
+            this.barcodeSymbolsMap['$'] = new BarcodeSymbol('$', 39, new byte[] { 3, 2, 1, 1, 1, 1 });
+            this.barcodeSymbolsMap['/'] = new BarcodeSymbol('/', 40, new byte[] { 1, 1, 2, 1, 3, 1 });
+            this.barcodeSymbolsMap['+'] = new BarcodeSymbol('+', 41, new byte[] { 1, 1, 3, 1, 2, 1 });
+            this.barcodeSymbolsMap['%'] = new BarcodeSymbol('%', 42, new byte[] { 2, 1, 1, 1, 3, 1 });
+            this.barcodeSymbolsMap['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 1, 1, 1, 4, 1 });
             // The stop pattern carries a seventh width, the closing bar after the start pattern;
             // its value 0 keeps it out of check sums.
-            this.parentUri['ÿ'] = new PageList('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
+            this.barcodeSymbolsMap['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
             // The four symbols with values 43 to 46 never appear in allowedSymbols, so they enter
             // a barcode only as check characters.
-            this.parentUri['û'] = new PageList('û', 43, new byte[] { 1, 2, 1, 2, 2, 0 });
-            this.parentUri['ü'] = new PageList('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
-            this.parentUri['ý'] = new PageList('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
-            this.parentUri['þ'] = new PageList('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
+            this.barcodeSymbolsMap['û'] = new BarcodeSymbol('û', 43, new byte[] { 1, 2, 1, 2, 2, 0 });
+            this.barcodeSymbolsMap['ü'] = new BarcodeSymbol('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
+            this.barcodeSymbolsMap['ý'] = new BarcodeSymbol('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
+            this.barcodeSymbolsMap['þ'] = new BarcodeSymbol('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
         }
 
         /// <summary>
@@ -118,10 +118,10 @@ namespace Mivoza.Pdf.Graphics
 
                     // A character with no table entry adds nothing to the sum, so unsupported
                     // characters change neither check value.
-                    PageList symbolValue = this.parentUri[modifiedData[i]];
+                    BarcodeSymbol symbolValue = this.barcodeSymbolsMap[modifiedData[i]];
                     if (symbolValue != null)
                     {
-                        values += symbolValue.GenerateBitmap * checkPosition;
+                        values += symbolValue.CheckValue * checkPosition;
                     }
                 }
 
@@ -152,10 +152,10 @@ namespace Mivoza.Pdf.Graphics
                         checkPosition = 15;
                     }
 
-                    PageList symbolValue = this.parentUri[modifiedData[i]];
+                    BarcodeSymbol symbolValue = this.barcodeSymbolsMap[modifiedData[i]];
                     if (symbolValue != null)
                     {
-                        values += symbolValue.GenerateBitmap * checkPosition;
+                        values += symbolValue.CheckValue * checkPosition;
                     }
                 }
 

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Sets up the digit set, the width ratio and the bar patterns used to draw each symbol.
-		/// The start and stop symbols are entries in the same parentUri table as the digits.
+		/// The start and stop symbols are entries in the same barcodeSymbolsMap table as the digits.
 		/// </summary>
 		protected override void Initialize()
 		{
@@ -43,20 +43,20 @@ namespace Mivoza.Pdf.Graphics
 			// Each digit uses five elements, exactly two of them wide. For example 0 is wide,
 			// wide, narrow, narrow, narrow. Patterns must stay distinct so that each digit can be
 			// read back.
-			parentUri['0'] = new PageList('0', 0, new byte[] { (byte)2, (byte)2, (byte)1, (byte)1, (byte)1 });
-			parentUri['1'] = new PageList('1', 1, new byte[] { (byte)1, (byte)1, (byte)1, (byte)2, (byte)2 });
-			parentUri['2'] = new PageList('2', 2, new byte[] { (byte)1, (byte)1, (byte)2, (byte)1, (byte)2 });
-			parentUri['3'] = new PageList('3', 3, new byte[] { (byte)1, (byte)1, (byte)2, (byte)2, (byte)1 });
-			parentUri['4'] = new PageList('4', 4, new byte[] { (byte)1, (byte)2, (byte)1, (byte)1, (byte)2 });
-			parentUri['5'] = new PageList('5', 5, new byte[] { (byte)1, (byte)2, (byte)1, (byte)2, (byte)1 });
-			parentUri['6'] = new PageList('6', 6, new byte[] { (byte)1, (byte)2, (byte)2, (byte)1, (byte)1 });
-			parentUri['7'] = new PageList('7', 7, new byte[] { (byte)2, (byte)1, (byte)1, (byte)1, (byte)2 });
-			parentUri['8'] = new PageList('8', 8, new byte[] { (byte)2, (byte)1, (byte)1, (byte)2, (byte)1 });
-			parentUri['9'] = new PageList('9', 9, new byte[] { (byte)2, (byte)1, (byte)2, (byte)1, (byte)1 });
+			barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 0, new byte[] { (byte)2, (byte)2, (byte)1, (byte)1, (byte)1 });
+			barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new byte[] { (byte)1, (byte)1, (byte)1, (byte)2, (byte)2 });
+			barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 2, new byte[] { (byte)1, (byte)1, (byte)2, (byte)1, (byte)2 });
+			barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 3, new byte[] { (byte)1, (byte)1, (byte)2, (byte)2, (byte)1 });
+			barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new byte[] { (byte)1, (byte)2, (byte)1, (byte)1, (byte)2 });
+			barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 5, new byte[] { (byte)1, (byte)2, (byte)1, (byte)2, (byte)1 });
+			barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 6, new byte[] { (byte)1, (byte)2, (byte)2, (byte)1, (byte)1 });
+			barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 7, new byte[] { (byte)2, (byte)1, (byte)1, (byte)1, (byte)2 });
+			barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 8, new byte[] { (byte)2, (byte)1, (byte)1, (byte)2, (byte)1 });
+			barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 9, new byte[] { (byte)2, (byte)1, (byte)2, (byte)1, (byte)1 });
 			// Start and stop use three elements each with value 0. Their patterns are mirror
 			// images: 2,1,2 for start and 1,2,2 for stop.
-			parentUri['þ'] = new PageList('þ', 0, new byte[] { (byte)2, (byte)1, (byte)2 });
-			parentUri['ÿ'] = new PageList('ÿ', 0, new byte[] { (byte)1, (byte)2, (byte)2 });
+			barcodeSymbolsMap['þ'] = new BarcodeSymbol('þ', 0, new byte[] { (byte)2, (byte)1, (byte)2 });
+			barcodeSymbolsMap['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { (byte)1, (byte)2, (byte)2 });
 		}
 	}
 }

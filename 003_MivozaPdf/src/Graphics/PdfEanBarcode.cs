@@ -158,41 +158,41 @@ namespace Mivoza.Pdf.Graphics
             supplement5Parity[8] = new byte[5] { 0, 16, 0, 0, 16 };
             supplement5Parity[9] = new byte[5] { 0, 0, 16, 0, 16 };
 
-            parentUri['\u0000'] = new PageList('\u0000', 0, new byte[] { 0, 3, 2, 1, 1 });
-            parentUri['\u0001'] = new PageList('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
-            parentUri['\u0002'] = new PageList('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
-            parentUri['\u0003'] = new PageList('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
-            parentUri['\u0004'] = new PageList('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
-            parentUri['\u0005'] = new PageList('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
-            parentUri['\u0006'] = new PageList('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
-            parentUri['\u0007'] = new PageList('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
-            parentUri['\u0008'] = new PageList('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
-            parentUri['\u0009'] = new PageList('\u0009', 9, new byte[] { 0, 3, 1, 1, 2 });
-            parentUri['\u0010'] = new PageList('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
-            parentUri['\u0011'] = new PageList('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
-            parentUri['\u0012'] = new PageList('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
-            parentUri['\u0013'] = new PageList('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
-            parentUri['\u0014'] = new PageList('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
-            parentUri['\u0015'] = new PageList('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
-            parentUri['\u0016'] = new PageList('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
-            parentUri['\u0017'] = new PageList('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
-            parentUri['\u0018'] = new PageList('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
-            parentUri['\u0019'] = new PageList('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
-            parentUri['0'] = new PageList('0', 0, new byte[] { 3, 2, 1, 1 });
-            parentUri['1'] = new PageList('1', 1, new byte[] { 2, 2, 2, 1 });
-            parentUri['2'] = new PageList('2', 2, new byte[] { 2, 1, 2, 2 });
-            parentUri['3'] = new PageList('3', 3, new byte[] { 1, 4, 1, 1 });
-            parentUri['4'] = new PageList('4', 4, new byte[] { 1, 1, 3, 2 });
-            parentUri['5'] = new PageList('5', 5, new byte[] { 1, 2, 3, 1 });
-            parentUri['6'] = new PageList('6', 6, new byte[] { 1, 1, 1, 4 });
-            parentUri['7'] = new PageList('7', 7, new byte[] { 1, 3, 1, 2 });
-            parentUri['8'] = new PageList('8', 8, new byte[] { 1, 2, 1, 3 });
-            parentUri['9'] = new PageList('9', 9, new byte[] { 3, 1, 1, 2 });
-            parentUri['\u00F0'] = new PageList('\u00F0', 0, new byte[] { 1, 1, 2 });
-            parentUri['\u00F1'] = new PageList('\u00F1', 1, new byte[] { 0, 1, 1 });
-            parentUri['\u00FD'] = new PageList('\u00FD', 0, new byte[] { 1, 1, 1 });
-            parentUri['\u00FE'] = new PageList('\u00FE', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
-            parentUri['\u00FF'] = new PageList('\u00FF', 0, new byte[] { 1, 1, 1 });
+            barcodeSymbolsMap['\u0000'] = new BarcodeSymbol('\u0000', 0, new byte[] { 0, 3, 2, 1, 1 });
+            barcodeSymbolsMap['\u0001'] = new BarcodeSymbol('\u0001', 1, new byte[] { 0, 2, 2, 2, 1 });
+            barcodeSymbolsMap['\u0002'] = new BarcodeSymbol('\u0002', 2, new byte[] { 0, 2, 1, 2, 2 });
+            barcodeSymbolsMap['\u0003'] = new BarcodeSymbol('\u0003', 3, new byte[] { 0, 1, 4, 1, 1 });
+            barcodeSymbolsMap['\u0004'] = new BarcodeSymbol('\u0004', 4, new byte[] { 0, 1, 1, 3, 2 });
+            barcodeSymbolsMap['\u0005'] = new BarcodeSymbol('\u0005', 5, new byte[] { 0, 1, 2, 3, 1 });
+            barcodeSymbolsMap['\u0006'] = new BarcodeSymbol('\u0006', 6, new byte[] { 0, 1, 1, 1, 4 });
+            barcodeSymbolsMap['\u0007'] = new BarcodeSymbol('\u0007', 7, new byte[] { 0, 1, 3, 1, 2 });
+            barcodeSymbolsMap['\u0008'] = new BarcodeSymbol('\u0008', 8, new byte[] { 0, 1, 2, 1, 3 });
+            barcodeSymbolsMap['\u0009'] = new BarcodeSymbol('\u0009', 9, new byte[] { 0, 3, 1, 1, 2 });
+            barcodeSymbolsMap['\u0010'] = new BarcodeSymbol('\u0010', 0, new byte[] { 0, 1, 1, 2, 3 });
+            barcodeSymbolsMap['\u0011'] = new BarcodeSymbol('\u0011', 1, new byte[] { 0, 1, 2, 2, 2 });
+            barcodeSymbolsMap['\u0012'] = new BarcodeSymbol('\u0012', 2, new byte[] { 0, 2, 2, 1, 2 });
+            barcodeSymbolsMap['\u0013'] = new BarcodeSymbol('\u0013', 3, new byte[] { 0, 1, 1, 4, 1 });
+            barcodeSymbolsMap['\u0014'] = new BarcodeSymbol('\u0014', 4, new byte[] { 0, 2, 3, 1, 1 });
+            barcodeSymbolsMap['\u0015'] = new BarcodeSymbol('\u0015', 5, new byte[] { 0, 1, 3, 2, 1 });
+            barcodeSymbolsMap['\u0016'] = new BarcodeSymbol('\u0016', 6, new byte[] { 0, 4, 1, 1, 1 });
+            barcodeSymbolsMap['\u0017'] = new BarcodeSymbol('\u0017', 7, new byte[] { 0, 2, 1, 3, 1 });
+            barcodeSymbolsMap['\u0018'] = new BarcodeSymbol('\u0018', 8, new byte[] { 0, 3, 1, 2, 1 });
+            barcodeSymbolsMap['\u0019'] = new BarcodeSymbol('\u0019', 9, new byte[] { 0, 2, 1, 1, 3 });
+            barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 0, new byte[] { 3, 2, 1, 1 });
+            barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 2, 2, 1 });
+            barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 2, new byte[] { 2, 1, 2, 2 });
+            barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 4, 1, 1 });
+            barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 3, 2 });
+            barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 3, 1 });
+            barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 1, 4 });
+            barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 3, 1, 2 });
+            barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 8, new byte[] { 1, 2, 1, 3 });
+            barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 9, new byte[] { 3, 1, 1, 2 });
+            barcodeSymbolsMap['\u00F0'] = new BarcodeSymbol('\u00F0', 0, new byte[] { 1, 1, 2 });
+            barcodeSymbolsMap['\u00F1'] = new BarcodeSymbol('\u00F1', 1, new byte[] { 0, 1, 1 });
+            barcodeSymbolsMap['\u00FD'] = new BarcodeSymbol('\u00FD', 0, new byte[] { 1, 1, 1 });
+            barcodeSymbolsMap['\u00FE'] = new BarcodeSymbol('\u00FE', 0, new byte[] { 0, 1, 1, 1, 1, 1 });
+            barcodeSymbolsMap['\u00FF'] = new BarcodeSymbol('\u00FF', 0, new byte[] { 1, 1, 1 });
         }
 
         /// <summary>
@@ -387,8 +387,8 @@ namespace Mivoza.Pdf.Graphics
                 string barData = GetSupplementSymbols();
                 for (int i = 0; i < barData.Length; i++)
                 {
-                    PageList pattern = parentUri[barData[i]];
-                    result += pattern.CheckView(1.0d) * xDimension;
+                    BarcodeSymbol pattern = barcodeSymbolsMap[barData[i]];
+                    result += pattern.GetWidth(1.0d) * xDimension;
                 }
                 // The width includes the gap before the supplement and the right margin, so
                 // GetActualWidth reserves room for the whole add-on.
@@ -560,24 +560,24 @@ namespace Mivoza.Pdf.Graphics
                     break;
             }
 
-            PageList pattern = parentUri[symbol];
+            BarcodeSymbol pattern = barcodeSymbolsMap[symbol];
             double currentStart = startHorz;
             startHorz += left;
             if (pattern != null)
             {
                 double startHorz2 = uwidth * drawH;
-                for (int j = 0; j < pattern.AllocateDrive.Length; j++)
+                for (int j = 0; j < pattern.Bars.Length; j++)
                 {
                     // Only even-index entries are bars. If barWidthReduction would make a bar
                     // zero-width or negative, that bar is skipped.
-                    if (j % 2 == 0 && (pattern.AllocateDrive[j] * uwidth - barWidthReduction) > 0)
-                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr, (pattern.AllocateDrive[j] * uwidth - barWidthReduction - startHorz2), v2, barColor);
+                    if (j % 2 == 0 && (pattern.Bars[j] * uwidth - barWidthReduction) > 0)
+                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr, (pattern.Bars[j] * uwidth - barWidthReduction - startHorz2), v2, barColor);
 
                     // Zero-width entries do not advance the position or flip the correction sign.
                     // This keeps the alternation in step for patterns that begin with a space.
-                    if (pattern.AllocateDrive[j] > 0)
+                    if (pattern.Bars[j] > 0)
                     {
-                        startHorz = startHorz + pattern.AllocateDrive[j] * uwidth + drawRect * startHorz2;
+                        startHorz = startHorz + pattern.Bars[j] * uwidth + drawRect * startHorz2;
                         drawRect = -drawRect;
                     }
                 }

@@ -1143,7 +1143,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         void DrawFormattedContentCore(PdfFormattedContent formattedContent, double x, double y, double width, double height, double rotation)
         {
-            StreamCollection convertedBlocks = formattedContent.OpenStream(width);
+            FormattedRowCollection convertedBlocks = formattedContent.OpenStream(width);
             double totalHeight = convertedBlocks.DeleteDrive;
             // Nothing was laid out (zero or negative total height), so no operators, resources or
             // annotations are written at all.
@@ -1235,7 +1235,7 @@ namespace Mivoza.Pdf.Graphics
         /// top of the paragraph to its last line plus spacing after. The running height grows
         /// downward from the first baseline and is only tracked, never emitted as a move.
         /// </summary>
-        private void DrawParagraphBackgrounds(StreamCollection lines, int lineCount, double width)
+        private void DrawParagraphBackgrounds(FormattedRowCollection lines, int lineCount, double width)
         {
             double paragraphBackgroundBlockHeightOffset = 0;
             double layoutBlockHeight = 0f;
@@ -1298,7 +1298,7 @@ namespace Mivoza.Pdf.Graphics
         /// a background colour. The x position accumulates block widths across the line; the y
         /// position tracks baselines line by line with the same rules as the text pass.
         /// </summary>
-        private void DrawBlockBackgrounds(StreamCollection lines, int lineCount)
+        private void DrawBlockBackgrounds(FormattedRowCollection lines, int lineCount)
         {
             PdfFormattedTextBlock currentBlock = null;
             PdfFormattedBlockCollection currentLineCollection = null;
@@ -1422,7 +1422,7 @@ namespace Mivoza.Pdf.Graphics
         /// moves right by its left offset, blocks move right by their widths, and at a line end the
         /// move goes back left by everything advanced and down by the line's spacing.
         /// </summary>
-        private void DrawFormattedText(StreamCollection lines, int lineCount, double width)
+        private void DrawFormattedText(FormattedRowCollection lines, int lineCount, double width)
         {
             PdfFormattedTextBlock currentBlock = null;
             string currentBlockEncodedText = "";
@@ -1772,7 +1772,7 @@ namespace Mivoza.Pdf.Graphics
         /// same layout space used by the backgrounds; the x and y rules mirror
         /// DrawBlockBackgrounds.
         /// </summary>
-        private void DrawTextDecorations(StreamCollection lines, int lineCount)
+        private void DrawTextDecorations(FormattedRowCollection lines, int lineCount)
         {
             PdfFormattedTextBlock currentBlock = null;
             PdfFormattedBlockCollection currentLineCollection = null;
@@ -1926,7 +1926,7 @@ namespace Mivoza.Pdf.Graphics
         /// same x and y rules as the drawing passes. It does nothing unless the container is a
         /// page, since only pages own annotations.
         /// </summary>
-        private void CreateLinkAnnotations(StreamCollection lines, double x, double y, int lineCount, double width, PdfStructureElement parentStructureElement)
+        private void CreateLinkAnnotations(FormattedRowCollection lines, double x, double y, int lineCount, double width, PdfStructureElement parentStructureElement)
         {
             PdfFormattedTextBlock currentBlock = null;
             PdfFormattedBlockCollection currentLineCollection = null;

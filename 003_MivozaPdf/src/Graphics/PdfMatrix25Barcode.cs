@@ -23,17 +23,17 @@ namespace Mivoza.Pdf.Graphics
             // Wide elements are twice the narrow width.
             wideToNarrowRatio = 2d;
 
-            parentUri['0'] = new PageList('0', 0, new byte[] { 1, 1, 2, 2, 1 });
-            parentUri['1'] = new PageList('1', 1, new byte[] { 2, 1, 1, 1, 2 });
-            parentUri['2'] = new PageList('2', 2, new byte[] { 1, 2, 1, 1, 2 });
-            parentUri['3'] = new PageList('3', 3, new byte[] { 2, 2, 1, 1, 1 });
-            parentUri['4'] = new PageList('4', 4, new byte[] { 1, 1, 2, 1, 2 });
-            parentUri['5'] = new PageList('5', 5, new byte[] { 2, 1, 2, 1, 1 });
-            parentUri['6'] = new PageList('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            parentUri['7'] = new PageList('7', 7, new byte[] { 1, 1, 1, 2, 2 });
-            parentUri['8'] = new PageList('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            parentUri['9'] = new PageList('9', 9, new byte[] { 1, 2, 1, 2, 1 });
-            parentUri['ÿ'] = new PageList('ÿ', 0, new byte[] { 2, 1, 1, 1, 1 });
+            barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 2, 2, 1 });
+            barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+            barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+            barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+            barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+            barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+            barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+            barcodeSymbolsMap['8'] = new BarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            barcodeSymbolsMap['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 2, 1, 2, 1 });
+            barcodeSymbolsMap['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 2, 1, 1, 1, 1 });
         }
     }
 }

@@ -42,19 +42,19 @@ namespace Mivoza.Pdf.Graphics
 
             allowedSymbols = "0123456789";
 
-            parentUri['0'] = new PageList('0', 0, new byte[] { 3 });
-            parentUri['1'] = new PageList('1', 1, new byte[] { 1 });
+            barcodeSymbolsMap['0'] = new BarcodeSymbol('0', 0, new byte[] { 3 });
+            barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new byte[] { 1 });
         }
 
         internal override double UpdateSymbol(char character, double x, double y, double height, double width)
         {
-            var symbol = parentUri[character];
+            var symbol = barcodeSymbolsMap[character];
 
             var originalX = x;
             x = left + x;
 
             // A stored width of 3 marks the wide bar for '0'; every other symbol is drawn narrow.
-            if (symbol.AllocateDrive[0] > 1)
+            if (symbol.Bars[0] > 1)
             {
                 // The bar is shrunk by barWidthReduction and centred by moving it half of that to
                 // the right.

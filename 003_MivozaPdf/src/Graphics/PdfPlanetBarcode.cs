@@ -21,18 +21,18 @@ namespace Mivoza.Pdf.Graphics
             // Only totals of 12 or 14 digits are accepted.
             requiredLength = new int[] { 12, 14 };
 
-            parentUri['0'] = new Pcl.ActivatorQueue('0', 0, new byte[5] { 2, 2, 1, 1, 1 });
-            parentUri['1'] = new Pcl.ActivatorQueue('1', 1, new byte[5] { 1, 1, 1, 2, 2 });
-            parentUri['2'] = new Pcl.ActivatorQueue('2', 2, new byte[5] { 1, 1, 2, 1, 2 });
-            parentUri['3'] = new Pcl.ActivatorQueue('3', 3, new byte[5] { 1, 1, 2, 2, 1 });
-            parentUri['4'] = new Pcl.ActivatorQueue('4', 4, new byte[5] { 1, 2, 1, 1, 2 });
-            parentUri['5'] = new Pcl.ActivatorQueue('5', 5, new byte[5] { 1, 2, 1, 2, 1 });
-            parentUri['6'] = new Pcl.ActivatorQueue('6', 6, new byte[5] { 1, 2, 2, 1, 1 });
-            parentUri['7'] = new Pcl.ActivatorQueue('7', 7, new byte[5] { 2, 1, 1, 1, 2 });
-            parentUri['8'] = new Pcl.ActivatorQueue('8', 8, new byte[5] { 2, 1, 1, 2, 1 });
-            parentUri['9'] = new Pcl.ActivatorQueue('9', 9, new byte[5] { 2, 1, 2, 1, 1 });
+            barcodeSymbolsMap['0'] = new Pcl.UniformBarcodeSymbol('0', 0, new byte[5] { 2, 2, 1, 1, 1 });
+            barcodeSymbolsMap['1'] = new Pcl.UniformBarcodeSymbol('1', 1, new byte[5] { 1, 1, 1, 2, 2 });
+            barcodeSymbolsMap['2'] = new Pcl.UniformBarcodeSymbol('2', 2, new byte[5] { 1, 1, 2, 1, 2 });
+            barcodeSymbolsMap['3'] = new Pcl.UniformBarcodeSymbol('3', 3, new byte[5] { 1, 1, 2, 2, 1 });
+            barcodeSymbolsMap['4'] = new Pcl.UniformBarcodeSymbol('4', 4, new byte[5] { 1, 2, 1, 1, 2 });
+            barcodeSymbolsMap['5'] = new Pcl.UniformBarcodeSymbol('5', 5, new byte[5] { 1, 2, 1, 2, 1 });
+            barcodeSymbolsMap['6'] = new Pcl.UniformBarcodeSymbol('6', 6, new byte[5] { 1, 2, 2, 1, 1 });
+            barcodeSymbolsMap['7'] = new Pcl.UniformBarcodeSymbol('7', 7, new byte[5] { 2, 1, 1, 1, 2 });
+            barcodeSymbolsMap['8'] = new Pcl.UniformBarcodeSymbol('8', 8, new byte[5] { 2, 1, 1, 2, 1 });
+            barcodeSymbolsMap['9'] = new Pcl.UniformBarcodeSymbol('9', 9, new byte[5] { 2, 1, 2, 1, 1 });
             // '*' is the frame bar at both ends.
-            parentUri['*'] = new Pcl.ActivatorQueue('*', 0, new byte[1] { 2 });
+            barcodeSymbolsMap['*'] = new Pcl.UniformBarcodeSymbol('*', 0, new byte[1] { 2 });
         }
 
         protected internal override char[] GetCheckSumSymbols()

@@ -24,17 +24,17 @@ namespace Mivoza.Pdf.Graphics
             // forms.
             requiredLength = new int[] { 5, 9, 11 };
 
-            parentUri['0'] = new ActivatorQueue('0', 0, new byte[] { 2, 2, 1, 1, 1 });
-            parentUri['1'] = new ActivatorQueue('1', 1, new byte[] { 1, 1, 1, 2, 2 });
-            parentUri['2'] = new ActivatorQueue('2', 2, new byte[] { 1, 1, 2, 1, 2 });
-            parentUri['3'] = new ActivatorQueue('3', 3, new byte[] { 1, 1, 2, 2, 1 });
-            parentUri['4'] = new ActivatorQueue('4', 4, new byte[] { 1, 2, 1, 1, 2 });
-            parentUri['5'] = new ActivatorQueue('5', 5, new byte[] { 1, 2, 1, 2, 1 });
-            parentUri['6'] = new ActivatorQueue('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            parentUri['7'] = new ActivatorQueue('7', 7, new byte[] { 2, 1, 1, 1, 2 });
-            parentUri['8'] = new ActivatorQueue('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            parentUri['9'] = new ActivatorQueue('9', 9, new byte[] { 2, 1, 2, 1, 1 });
-            parentUri['*'] = new ActivatorQueue('*', 0, new byte[] { 2 });
+            barcodeSymbolsMap['0'] = new UniformBarcodeSymbol('0', 0, new byte[] { 2, 2, 1, 1, 1 });
+            barcodeSymbolsMap['1'] = new UniformBarcodeSymbol('1', 1, new byte[] { 1, 1, 1, 2, 2 });
+            barcodeSymbolsMap['2'] = new UniformBarcodeSymbol('2', 2, new byte[] { 1, 1, 2, 1, 2 });
+            barcodeSymbolsMap['3'] = new UniformBarcodeSymbol('3', 3, new byte[] { 1, 1, 2, 2, 1 });
+            barcodeSymbolsMap['4'] = new UniformBarcodeSymbol('4', 4, new byte[] { 1, 2, 1, 1, 2 });
+            barcodeSymbolsMap['5'] = new UniformBarcodeSymbol('5', 5, new byte[] { 1, 2, 1, 2, 1 });
+            barcodeSymbolsMap['6'] = new UniformBarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            barcodeSymbolsMap['7'] = new UniformBarcodeSymbol('7', 7, new byte[] { 2, 1, 1, 1, 2 });
+            barcodeSymbolsMap['8'] = new UniformBarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            barcodeSymbolsMap['9'] = new UniformBarcodeSymbol('9', 9, new byte[] { 2, 1, 2, 1, 1 });
+            barcodeSymbolsMap['*'] = new UniformBarcodeSymbol('*', 0, new byte[] { 2 });
         }
 
         protected internal override char[] GetCheckSumSymbols()

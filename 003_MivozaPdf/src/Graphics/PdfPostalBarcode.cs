@@ -67,37 +67,37 @@ namespace Mivoza.Pdf.Graphics
 
         internal override double UpdateSymbol(char symbol, double startHorz, double startBr, double v2, double uwidth)
         {
-            ActivatorQueue dimmer = (ActivatorQueue)parentUri[symbol];
+            UniformBarcodeSymbol dimmer = (UniformBarcodeSymbol)barcodeSymbolsMap[symbol];
 
             double result = startHorz;
             startHorz = left + startHorz;
 
             if (dimmer != null)
             {
-                for (int i = 0; i < dimmer.AllocateDrive.Length; i++)
+                for (int i = 0; i < dimmer.Bars.Length; i++)
                 {
                     // Bar codes: 1 is the lower half, 2 is full height, 3 is the top 5/8, 0 is the
                     // central 2/8 band and 6 is the lower 5/8. Any other value draws nothing but
                     // still takes a slot.
-                    if (dimmer.AllocateDrive[i] == 1)
+                    if (dimmer.Bars[i] == 1)
                         currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr + v2 / 2, uwidth - barWidthReduction, v2 / 2, barColor);
 
-                    if (dimmer.AllocateDrive[i] == 2)
+                    if (dimmer.Bars[i] == 2)
                         currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr, uwidth - barWidthReduction, v2, barColor);
 
-                    if (dimmer.AllocateDrive[i] == 3)
+                    if (dimmer.Bars[i] == 3)
                         currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr, uwidth - barWidthReduction, 5 * v2 / 8, barColor);
 
-                    if (dimmer.AllocateDrive[i] == 0)
+                    if (dimmer.Bars[i] == 0)
                         currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr + 3 * v2 / 8, uwidth - barWidthReduction, 2 * v2 / 8, barColor);
 
-                    if (dimmer.AllocateDrive[i] == 6)
+                    if (dimmer.Bars[i] == 6)
                         currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr + 3 * v2 / 8, uwidth - barWidthReduction, 5 * v2 / 8, barColor);
 
                     startHorz += uwidth;
                     // Bars are one module wide with one-module spaces between them. No trailing
                     // space is added after the last bar of a symbol.
-                    if (i != dimmer.AllocateDrive.Length - 1)
+                    if (i != dimmer.Bars.Length - 1)
                         startHorz += uwidth;
                 }
             }

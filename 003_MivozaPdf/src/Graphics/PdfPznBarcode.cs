@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
             var encodedData = GetDataToEncode(data);
             for (var i = 0; i < encodedData.Length; i++)
             {
-                var symbol = parentUri[encodedData[i]];
+                var symbol = barcodeSymbolsMap[encodedData[i]];
                 checkSum += symbol.GenerateBitmap * factor;
                 factor++;
             }

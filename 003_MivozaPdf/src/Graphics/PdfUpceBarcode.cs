@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
             parityPatterns[18] = new byte[] { 0, 16, 0, 16, 16, 0 };
             parityPatterns[19] = new byte[] { 0, 16, 16, 0, 16, 0 };
             // The stop pattern is registered under this character for the UPC-E guard.
-            parentUri['\u00FF'] = new Mivoza.Pdf.Pcl.PageList('\u00FF', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
+            barcodeSymbolsMap['\u00FF'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('\u00FF', 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
         }
 
         /// <summary>

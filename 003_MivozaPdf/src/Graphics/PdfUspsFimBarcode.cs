@@ -40,10 +40,10 @@ namespace Mivoza.Pdf.Graphics
 
             // The bar widths in each array make up that letter's complete pattern, since no start
             // or stop is added.
-            parentUri['A'] = new Mivoza.Pdf.Pcl.PageList('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
-            parentUri['B'] = new Mivoza.Pdf.Pcl.PageList('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
-            parentUri['C'] = new Mivoza.Pdf.Pcl.PageList('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
-            parentUri['D'] = new Mivoza.Pdf.Pcl.PageList('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
+            barcodeSymbolsMap['A'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('A', 0, new byte[] { 1, 1, 1, 5, 1, 5, 1, 1, 1 });
+            barcodeSymbolsMap['B'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('B', 1, new byte[] { 1, 3, 1, 1, 1, 3, 1, 1, 1, 3, 1 });
+            barcodeSymbolsMap['C'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('C', 2, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+            barcodeSymbolsMap['D'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('D', 3, new byte[] { 1, 1, 1, 1, 1, 3, 1, 3, 1, 1, 1, 1, 1 });
         }
     }
 }

@@ -38,8 +38,8 @@ namespace Mivoza.Pdf.Graphics
             yDimension = 72;
             intercharacterGapSize = 0;
 
-            parentUri['1'] = new Mivoza.Pdf.Pcl.PageList('1', 1, new byte[] { 1, 1 });
-            parentUri['E'] = new Mivoza.Pdf.Pcl.PageList('E', 1, new byte[] { 1 });
+            barcodeSymbolsMap['1'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('1', 1, new byte[] { 1, 1 });
+            barcodeSymbolsMap['E'] = new Mivoza.Pdf.Pcl.BarcodeSymbol('E', 1, new byte[] { 1 });
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
         private void DoSetup(System.IO.Stream stream, Mivoza.Pdf.Pcl.DockingPaneHelper create, long size)
         {
             // The size is narrowed to int, so stream lengths above int.MaxValue would not fit.
-            create.OpenStream.ChangeToolbox(stream, create.QuoteIcon, (int)size, 0);
+            create.SecurityHandler.ChangeToolbox(stream, create.InputStream, (int)size, 0);
         }
         #endregion
 

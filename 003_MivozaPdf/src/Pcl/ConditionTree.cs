@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal long ReplaceActivity(DockingPaneHelper paneHelper, long objectNumber)
         {
-            if (paneHelper.ListAspect != uriLength)
+            if (paneHelper.FileVersion != uriLength)
             {
-                uriLength = paneHelper.ListAspect;
+                uriLength = paneHelper.FileVersion;
 
                 keywordsCount = objectNumber;
                 objectNumber = keywordsCount + 1;
@@ -80,15 +80,15 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal override void ChangeToolbox(DockingPaneHelper paneHelper, long objectNumber)
         {
-            if (paneHelper.ListAspect != dataList)
+            if (paneHelper.FileVersion != dataList)
             {
-                dataList = paneHelper.ListAspect;
-                paneHelper.FormatClient[keywordsCount] = paneHelper.QuoteIcon.Position;
-                ControlSerializer.GenerateBitmap(paneHelper.QuoteIcon, keywordsCount);
-                ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "0 obj\n");
+                dataList = paneHelper.FileVersion;
+                paneHelper.FileOffsets[keywordsCount] = paneHelper.InputStream.Position;
+                ControlSerializer.GenerateBitmap(paneHelper.InputStream, keywordsCount);
+                ControlSerializer.AddToolbar(paneHelper.InputStream, "0 obj\n");
                 // The wrapped object is written with this wrapper's number, not the caller's.
                 SaveQueue.ChangeToolbox(paneHelper, keywordsCount);
-                ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nendobj\n");
+                ControlSerializer.AddToolbar(paneHelper.InputStream, "\nendobj\n");
             }
         }
 

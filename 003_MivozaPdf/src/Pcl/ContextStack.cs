@@ -56,8 +56,8 @@ namespace Mivoza.Pdf.Pcl
         internal override void ChangeToolbox(DockingPaneHelper currentUserData, long nameID)
         {
             // The object number and generation number are written together before the R keyword.
-            Mivoza.Pdf.Pcl.ControlSerializer.GenerateBitmap(currentUserData.QuoteIcon, new long[2] { this.keywordsCount, this.timerCount });
-            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "R");
+            Mivoza.Pdf.Pcl.ControlSerializer.GenerateBitmap(currentUserData.InputStream, new long[2] { this.keywordsCount, this.timerCount });
+            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, "R");
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 internal override void ChangeToolbox(DockingPaneHelper context, long objectId) {
-                        ControlSerializer.AddToolbar(context.QuoteIcon, ToString());
+                        ControlSerializer.AddToolbar(context.InputStream, ToString());
                 }
 
                 protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch) {

@@ -869,7 +869,7 @@ using System.IO;
             switch (this.nameID)
             {
                 case ViewSettings.currentUserData:
-                    nameID.OpenStream.ResolveFunction((int)keywordsCount, 0);
+                    nameID.SecurityHandler.ResolveFunction((int)keywordsCount, 0);
 
                     for (int i = 0; i < this.cancelInstance.Length; i++)
                     {
@@ -889,13 +889,13 @@ using System.IO;
                                 }
                                 stream.Position = 0;
                                 stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                                nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                             }
                             else
                             {
                                 stream.Position = 0;
                                 stride.NavigateQueue(imageBuffer, 0, read);
-                                nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                             }
 
                             read = chunkStream.Read(imageBuffer, 0, imageBuffer.Length);
@@ -904,8 +904,8 @@ using System.IO;
                     stream.Position = 0;
                     stride.SplitMenu();
                     stride.IncreaseDeployment();
-                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
-                    nameID.OpenStream.ResolveAssembly(nameID.QuoteIcon);
+                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
+                    nameID.SecurityHandler.ResolveAssembly(nameID.InputStream);
                     break;
                 case ViewSettings.childLock:
                 case ViewSettings.parentCategory:
@@ -916,7 +916,7 @@ using System.IO;
                         var memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
                         var psStream = new ResourceDictionary(memoryStream, WindowSet.nameID, MemoryType.parentCategory);
 
-                        nameID.OpenStream.ResolveFunction((int)keywordsCount, 0);
+                        nameID.SecurityHandler.ResolveFunction((int)keywordsCount, 0);
 
                         for (int i = 0; i < this.cancelInstance.Length; i++)
                         {
@@ -948,13 +948,13 @@ using System.IO;
                                     }
                                     stream.Position = 0;
                                     stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                                 }
                                 else
                                 {
                                     stream.Position = 0;
                                     stride.NavigateQueue(byteArray, 0, (int)bytesProcessed);
-                                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                                 }
 
                                 read = streamChunk.Read(imageBuffer, 0, imageBuffer.Length);
@@ -987,21 +987,21 @@ using System.IO;
                                     }
                                     stream.Position = 0;
                                     stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                                 }
                                 else
                                 {
                                     stream.Position = 0;
                                     stride.NavigateQueue(byteArray, 0, (int)bytesProcessed);
-                                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                                 }
                             }
                         }
                         stream.Position = 0;
                         stride.SplitMenu();
                         stride.IncreaseDeployment();
-                        nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
-                        nameID.OpenStream.ResolveAssembly(nameID.QuoteIcon);
+                        nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
+                        nameID.SecurityHandler.ResolveAssembly(nameID.InputStream);
                     }
                     break;
 
@@ -1038,7 +1038,7 @@ using System.IO;
 
                         int width = this.DeployFile;
 
-                        nameID.OpenStream.ResolveFunction((int)keywordsCount, 0);
+                        nameID.SecurityHandler.ResolveFunction((int)keywordsCount, 0);
 
                         for (int i = 0; i < this.cancelInstance.Length; i++)
                         {
@@ -1101,13 +1101,13 @@ using System.IO;
                                     }
                                     stream.Position = 0;
                                     stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                                 }
                                 else
                                 {
                                     stream.Position = 0;
                                     stride.NavigateQueue(byteArray, 0, (int)bytesProcessed);
-                                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                                 }
 
                                 read = streamChunk.Read(imageBuffer, 0, imageBuffer.Length);
@@ -1117,8 +1117,8 @@ using System.IO;
                         stream.Position = 0;
                         stride.SplitMenu();
                         stride.IncreaseDeployment();
-                        nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
-                        nameID.OpenStream.ResolveAssembly(nameID.QuoteIcon);
+                        nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
+                        nameID.SecurityHandler.ResolveAssembly(nameID.InputStream);
                     }
                     break;
                 case ViewSettings.nameID:
@@ -1151,9 +1151,9 @@ using System.IO;
 
                         ccittDiffBuffer = (PdfBlockStream)encoder.Encode();
 
-                        ccittDiffBuffer = (PdfBlockStream)nameID.OpenStream.ExitAssembly(ccittDiffBuffer, (int)keywordsCount, 0);
+                        ccittDiffBuffer = (PdfBlockStream)nameID.SecurityHandler.ExitAssembly(ccittDiffBuffer, (int)keywordsCount, 0);
 
-                        ccittDiffBuffer.WriteTo(nameID.QuoteIcon);
+                        ccittDiffBuffer.WriteTo(nameID.InputStream);
                     }
                     break;
 
@@ -1192,7 +1192,7 @@ using System.IO;
             switch (this.nameID)
             {
                 case ViewSettings.currentUserData:
-                    nameID.OpenStream.ResolveFunction((int)keywordsCount, 0);
+                    nameID.SecurityHandler.ResolveFunction((int)keywordsCount, 0);
 
                     for (int i = 0; i < this.cancelInstance.Length; i++)
                     {
@@ -1209,7 +1209,7 @@ using System.IO;
 
                             stream.Position = 0;
                             stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                            nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                            nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
 
                             read = chunkStream.Read(imageBuffer, 0, imageBuffer.Length);
                         }
@@ -1217,8 +1217,8 @@ using System.IO;
                     stream.Position = 0;
                     stride.SplitMenu();
                     stride.IncreaseDeployment();
-                    nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
-                    nameID.OpenStream.ResolveAssembly(nameID.QuoteIcon);
+                    nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
+                    nameID.SecurityHandler.ResolveAssembly(nameID.InputStream);
                     break;
                 case ViewSettings.childLock:
                 case ViewSettings.parentCategory:
@@ -1229,7 +1229,7 @@ using System.IO;
                         var memoryStream = new PdfMemoryStream(1024 * 1024 * 8);
                         var psStream = new ResourceDictionary(memoryStream, WindowSet.nameID, MemoryType.parentCategory);
 
-                        nameID.OpenStream.ResolveFunction((int)keywordsCount, 0);
+                        nameID.SecurityHandler.ResolveFunction((int)keywordsCount, 0);
 
                         for (int i = 0; i < this.cancelInstance.Length; i++)
                         {
@@ -1254,7 +1254,7 @@ using System.IO;
 
                                 stream.Position = 0;
                                 stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                                nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
 
                                 read = streamChunk.Read(imageBuffer, 0, imageBuffer.Length);
                             }
@@ -1279,14 +1279,14 @@ using System.IO;
 
                                 stream.Position = 0;
                                 stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                                nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
                             }
                         }
                         stream.Position = 0;
                         stride.SplitMenu();
                         stride.IncreaseDeployment();
-                        nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
-                        nameID.OpenStream.ResolveAssembly(nameID.QuoteIcon);
+                        nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
+                        nameID.SecurityHandler.ResolveAssembly(nameID.InputStream);
                     }
                     break;
 
@@ -1312,7 +1312,7 @@ using System.IO;
 
                         int width = this.DeployFile;
 
-                        nameID.OpenStream.ResolveFunction((int)keywordsCount, 0);
+                        nameID.SecurityHandler.ResolveFunction((int)keywordsCount, 0);
 
                         for (int i = 0; i < this.cancelInstance.Length; i++)
                         {
@@ -1367,7 +1367,7 @@ using System.IO;
 
                                 stream.Position = 0;
                                 stride.NavigateQueue(decodeBuffer, 0, nonAlphaIndex);
-                                nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
+                                nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
 
                                 read = streamChunk.Read(imageBuffer, 0, imageBuffer.Length);
                             }
@@ -1376,8 +1376,8 @@ using System.IO;
                         stream.Position = 0;
                         stride.SplitMenu();
                         stride.IncreaseDeployment();
-                        nameID.OpenStream.ChangeResource(buffer, 0, (int)(stream.Position), nameID.QuoteIcon);
-                        nameID.OpenStream.ResolveAssembly(nameID.QuoteIcon);
+                        nameID.SecurityHandler.ChangeResource(buffer, 0, (int)(stream.Position), nameID.InputStream);
+                        nameID.SecurityHandler.ResolveAssembly(nameID.InputStream);
                     }
                     break;
                 case ViewSettings.nameID:

@@ -59,19 +59,19 @@ namespace Mivoza.Pdf.Pcl
 
         internal override void ChangeToolbox(DockingPaneHelper paneHelper, long objectNumber)
         {
-            if (OrderDisk || !paneHelper.SplitMenu)
+            if (OrderDisk || !paneHelper.ReverseBytes)
             {
-                if (paneHelper.ListAspect != saveContextID)
+                if (paneHelper.FileVersion != saveContextID)
                 {
-                    saveContextID = paneHelper.ListAspect;
-                    paneHelper.FormatClient[DisposeDatabase] = paneHelper.QuoteIcon.Position;
-                    ControlSerializer.GenerateBitmap(paneHelper.QuoteIcon, DisposeDatabase);
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "0 obj\n");
+                    saveContextID = paneHelper.FileVersion;
+                    paneHelper.FileOffsets[DisposeDatabase] = paneHelper.InputStream.Position;
+                    ControlSerializer.GenerateBitmap(paneHelper.InputStream, DisposeDatabase);
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "0 obj\n");
                     DisposeBuilder(paneHelper, DisposeDatabase);
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nstream\n");
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "\nstream\n");
                     // Length covers only the bytes the writer puts between "stream" and
                     // "endstream", e.g. 1200 to 1700 gives 500.
-                    long startPosition = paneHelper.QuoteIcon.Position;
+                    long startPosition = paneHelper.InputStream.Position;
 
                     // With no writer set, the stream body is empty and Length is 0.
                     if (cancelCount != null)
@@ -79,10 +79,10 @@ namespace Mivoza.Pdf.Pcl
                         cancelCount(managerEnabled, paneHelper, DisposeDatabase);
                     }
 
-                    long endPosition = paneHelper.QuoteIcon.Position;
+                    long endPosition = paneHelper.InputStream.Position;
 
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nendstream");
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nendobj\n");
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "\nendstream");
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "\nendobj\n");
 
                     //Update stream length.
                     ConditionTree expected = this[PdfNames.Length] as ConditionTree;

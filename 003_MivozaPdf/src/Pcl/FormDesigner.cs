@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal override void ChangeToolbox(DockingPaneHelper currentUserData, long nameID)
         {
-            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "null");
+            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, "null");
         }
     }
 }

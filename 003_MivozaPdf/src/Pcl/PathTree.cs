@@ -101,42 +101,42 @@ namespace Mivoza.Pdf.Pcl
             int a = 4096;
             this[PdfNames.Contents] = new DeploymentProvider(Component.DisconnectServer(new byte[a]));
 
-            currentUserData.FormatClient[this.DisposeDatabase] = currentUserData.QuoteIcon.Position;
-            ControlSerializer.GenerateBitmap(currentUserData.QuoteIcon, this.DisposeDatabase);
-            ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "0 obj\n");
-            ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "<<\n");
+            currentUserData.FileOffsets[this.DisposeDatabase] = currentUserData.InputStream.Position;
+            ControlSerializer.GenerateBitmap(currentUserData.InputStream, this.DisposeDatabase);
+            ControlSerializer.AddToolbar(currentUserData.InputStream, "0 obj\n");
+            ControlSerializer.AddToolbar(currentUserData.InputStream, "<<\n");
 
             foreach (KeyValuePair<PdfCosName, PdfCosObject> childitem in this.ReduceNode)
             {
                 PdfCosDictionaryContainer dictionary = childitem.Value as PdfCosDictionaryContainer;
                 if (dictionary != null)
                 {
-                    ControlSerializer.AddToolbar(currentUserData.QuoteIcon, childitem.Key.Value + " ");
-                    ControlSerializer.GenerateBitmap(currentUserData.QuoteIcon, dictionary.DisposeDatabase);
-                    ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "0 R\n");
+                    ControlSerializer.AddToolbar(currentUserData.InputStream, childitem.Key.Value + " ");
+                    ControlSerializer.GenerateBitmap(currentUserData.InputStream, dictionary.DisposeDatabase);
+                    ControlSerializer.AddToolbar(currentUserData.InputStream, "0 R\n");
                 }
                 else
                 {
-                    ControlSerializer.AddToolbar(currentUserData.QuoteIcon, childitem.Key.Value + " ");
+                    ControlSerializer.AddToolbar(currentUserData.InputStream, childitem.Key.Value + " ");
                     // The position is taken after the key and before the value, so it points at
                     // the value itself.
-                    if (childitem.Key.Equals(PdfNames.ByteRange)) this.lineInstance = currentUserData.QuoteIcon.Position;
+                    if (childitem.Key.Equals(PdfNames.ByteRange)) this.lineInstance = currentUserData.InputStream.Position;
 
                     if (childitem.Key.Equals(PdfNames.Contents))
-                        this.lastKeywords = currentUserData.QuoteIcon.Position;
+                        this.lastKeywords = currentUserData.InputStream.Position;
 
                     childitem.Value.ChangeToolbox(currentUserData, nameID);
 
                     // Taking the positions before and after the write gives the exact span of the
                     // /Contents value.
                     if (childitem.Key.Equals(PdfNames.Contents))
-                        this.handlerToken = currentUserData.QuoteIcon.Position;
+                        this.handlerToken = currentUserData.InputStream.Position;
                     
                 }
             }
 
-            ControlSerializer.AddToolbar(currentUserData.QuoteIcon, ">>");
-            ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "\nendobj\r\n");
+            ControlSerializer.AddToolbar(currentUserData.InputStream, ">>");
+            ControlSerializer.AddToolbar(currentUserData.InputStream, "\nendobj\r\n");
         }
     }
 }

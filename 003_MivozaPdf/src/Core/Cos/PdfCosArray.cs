@@ -404,24 +404,24 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void ChangeToolbox(DockingPaneHelper currentUserData, long nameID)
         {
-            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "[");
+            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, "[");
 
             for (int i = 0; i < rootWrapper.Count; i++)
             {
                 PdfCosDictionaryContainer n = rootWrapper[i] as  PdfCosDictionaryContainer;
                 if (n != null)
                 {
-                    Mivoza.Pdf.Pcl.ControlSerializer.GenerateBitmap(currentUserData.QuoteIcon, n.DisposeDatabase);
-                    Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "0 R ");
+                    Mivoza.Pdf.Pcl.ControlSerializer.GenerateBitmap(currentUserData.InputStream, n.DisposeDatabase);
+                    Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, "0 R ");
                 }
                 else
                 {
                     rootWrapper[i].ChangeToolbox(currentUserData, nameID);
-                    Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, " ");
+                    Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, " ");
                 }
             }
 
-            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "]");
+            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, "]");
         }
 
 
@@ -562,22 +562,22 @@ namespace Mivoza.Pdf.Core.Cos
         {
             String a = "0123456789ABCDEF";
             int b = 0;
-            byte[] c = currentUserData.OpenStream.ExitAssembly(dataAvailable, (int)nameID, 0);
+            byte[] c = currentUserData.SecurityHandler.ExitAssembly(dataAvailable, (int)nameID, 0);
 
-            currentUserData.QuoteIcon.WriteByte((byte)'<');
+            currentUserData.InputStream.WriteByte((byte)'<');
             // If the transform returns null, only the empty brackets <> are written.
             if (c != null)
             {
                 for (int i = 0; i < c.Length; i++)
                 {
                     b = (c[i] >> 4) & 0xF;
-                    currentUserData.QuoteIcon.WriteByte((byte)a[b]);
+                    currentUserData.InputStream.WriteByte((byte)a[b]);
 
                     b = c[i] & 0xF;
-                    currentUserData.QuoteIcon.WriteByte((byte)a[b]);
+                    currentUserData.InputStream.WriteByte((byte)a[b]);
                 }
             }
-            currentUserData.QuoteIcon.WriteByte((byte)'>');
+            currentUserData.InputStream.WriteByte((byte)'>');
         }
 
 

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void ChangeToolbox(DockingPaneHelper currentUserData, long nameID)
         {
-            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, dataAvailable ? "true" : "false");
+            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, dataAvailable ? "true" : "false");
         }
 
         /// <summary>

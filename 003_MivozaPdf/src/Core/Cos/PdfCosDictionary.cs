@@ -428,24 +428,24 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal void DisposeBuilder(DockingPaneHelper paneHelper, long objectNumber)
         {
-            ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "<<");
+            ControlSerializer.AddToolbar(paneHelper.InputStream, "<<");
             RebuildToolbar(paneHelper, objectNumber);
-            ControlSerializer.AddToolbar(paneHelper.QuoteIcon, ">>");
+            ControlSerializer.AddToolbar(paneHelper.InputStream, ">>");
         }
 
         internal void RebuildToolbar(DockingPaneHelper paneHelper, long objectNumber)
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValue in items)
             {                
-                ControlSerializer.AddToolbar(paneHelper.QuoteIcon, AspectContext.DetachAspect(keyValue.Key.Value, true));
-                paneHelper.QuoteIcon.WriteByte(0x20);
+                ControlSerializer.AddToolbar(paneHelper.InputStream, AspectContext.DetachAspect(keyValue.Key.Value, true));
+                paneHelper.InputStream.WriteByte(0x20);
                 // Numbered objects are written only as "N 0 R" here; their body is written
                 // elsewhere.
                 MemoryDesigner container = keyValue.Value as MemoryDesigner;
                 if (container != null)
                 {
-                    ControlSerializer.GenerateBitmap(paneHelper.QuoteIcon, container.Number);
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "0 R");
+                    ControlSerializer.GenerateBitmap(paneHelper.InputStream, container.Number);
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "0 R");
                 }
                 else
                 {

@@ -121,10 +121,10 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal virtual long ReplaceActivity(DockingPaneHelper paneHelper, long objectNumber)
         {
-            if (paneHelper.ListAspect != setObjectNumberContextID)
+            if (paneHelper.FileVersion != setObjectNumberContextID)
             {
-                setObjectNumberContextID = paneHelper.ListAspect;
-                if (!paneHelper.SplitMenu)
+                setObjectNumberContextID = paneHelper.FileVersion;
+                if (!paneHelper.ReverseBytes)
                 {
                     keywordsCount = objectNumber;
                     objectNumber = keywordsCount + 1;
@@ -157,19 +157,19 @@ namespace Mivoza.Pdf.Core.Cos
         {
             // When SplitMenu is set, only changed objects are written; otherwise all are written.
             // Each object is written at most once per context.
-            if (OrderDisk || !paneHelper.SplitMenu)
+            if (OrderDisk || !paneHelper.ReverseBytes)
             {
-                if (paneHelper.ListAspect != saveContextID)
+                if (paneHelper.FileVersion != saveContextID)
                 {
-                    saveContextID = paneHelper.ListAspect;
+                    saveContextID = paneHelper.FileVersion;
                     // The offset is recorded before any bytes are written, so it points at "N 0
                     // obj".
-                    paneHelper.FormatClient[keywordsCount] = paneHelper.QuoteIcon.Position;
+                    paneHelper.FileOffsets[keywordsCount] = paneHelper.InputStream.Position;
 
-                    ControlSerializer.GenerateBitmap(paneHelper.QuoteIcon, keywordsCount);
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "0 obj\n");
+                    ControlSerializer.GenerateBitmap(paneHelper.InputStream, keywordsCount);
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "0 obj\n");
                     base.ChangeToolbox(paneHelper, keywordsCount);
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nendobj\r\n");
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "\nendobj\r\n");
                 }
             }            
         }

@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Core.Cos
         internal override void ChangeToolbox(DockingPaneHelper currentUserData, long nameID)
         {
             // Output goes through AspectContext.DetachAspect and is not written raw.
-            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, AspectContext.DetachAspect(dataAvailable, true));
+            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, AspectContext.DetachAspect(dataAvailable, true));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void ChangeToolbox(DockingPaneHelper currentUserData, long nameID)
         {
-            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.QuoteIcon, "null");
+            Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(currentUserData.InputStream, "null");
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Cos {
                 }
 
                 internal override void ChangeToolbox(Pcl.DockingPaneHelper context, long objectId) {
-                        Pcl.ControlSerializer.DetachAspect(context.QuoteIcon, new double[] { this.numberValue });
+                        Pcl.ControlSerializer.DetachAspect(context.InputStream, new double[] { this.numberValue });
                 }
 
                 protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch) {

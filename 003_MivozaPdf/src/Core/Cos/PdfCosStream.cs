@@ -208,11 +208,11 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void ChangeToolbox(DockingPaneHelper paneHelper, long objectNumber)
         {
-            if (OrderDisk || !paneHelper.SplitMenu)
+            if (OrderDisk || !paneHelper.ReverseBytes)
             {
-                if (paneHelper.ListAspect != saveContextID)
+                if (paneHelper.FileVersion != saveContextID)
                 {
-                    saveContextID = paneHelper.ListAspect;
+                    saveContextID = paneHelper.FileVersion;
 
                     PdfStream memoryStream = activeUri;
 
@@ -220,25 +220,25 @@ namespace Mivoza.Pdf.Core.Cos
                     {
                         // ExitAssembly runs from the start and is given this object number.
                         memoryStream.Position = 0;
-                        memoryStream = paneHelper.OpenStream.ExitAssembly(memoryStream, (int)DisposeDatabase, 0) as PdfStream;
+                        memoryStream = paneHelper.SecurityHandler.ExitAssembly(memoryStream, (int)DisposeDatabase, 0) as PdfStream;
 
                         //Update stream length.
                         this["/Length"] = new PdfCosNumber(memoryStream.Length);
                     }
 
-                    paneHelper.FormatClient[DisposeDatabase] = paneHelper.QuoteIcon.Position;
-                    ControlSerializer.GenerateBitmap(paneHelper.QuoteIcon, DisposeDatabase);
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "0 obj\n");
+                    paneHelper.FileOffsets[DisposeDatabase] = paneHelper.InputStream.Position;
+                    ControlSerializer.GenerateBitmap(paneHelper.InputStream, DisposeDatabase);
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "0 obj\n");
                     DisposeBuilder(paneHelper, DisposeDatabase);
 
                     if (memoryStream != null)
                     {
-                        ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nstream\n");
-                        memoryStream.WriteTo(paneHelper.QuoteIcon);
-                        ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nendstream");
+                        ControlSerializer.AddToolbar(paneHelper.InputStream, "\nstream\n");
+                        memoryStream.WriteTo(paneHelper.InputStream);
+                        ControlSerializer.AddToolbar(paneHelper.InputStream, "\nendstream");
                     }
 
-                    ControlSerializer.AddToolbar(paneHelper.QuoteIcon, "\nendobj\r\n");
+                    ControlSerializer.AddToolbar(paneHelper.InputStream, "\nendobj\r\n");
                 }
             }            
         }        

@@ -54,10 +54,10 @@ namespace Mivoza.Pdf.Core.Cos {
                                 // The bytes are transformed with the object id before escaping, so
                                 // the escape step sees the final bytes. A null result from the
                                 // text conversion skips this step and writes "()".
-                                bytes = context.OpenStream.ExitAssembly(bytes, (int)objectId, 0);
+                                bytes = context.SecurityHandler.ExitAssembly(bytes, (int)objectId, 0);
                         }
 
-                        ViewFile(context.QuoteIcon, bytes);
+                        ViewFile(context.InputStream, bytes);
                 }
 
                 /// <summary>

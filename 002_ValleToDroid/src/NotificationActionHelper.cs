@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ValleTo.Clases;
+using ValleTo.Controllers;
+using ValleTo.Models.Chat;
+using ValleTo.Views.Chats;
+using ValleTo.Views.Home;
+using Xamarin.Forms;
+
+namespace ValleTo.Droid
+{
+    /// <summary>
+    /// Opens the page a tapped push notification is about, from what MainActivity copied out of
+    /// its extras into App. App.CodePage (the payload's tipoNotificacion): "1" the order App.IdPedido
+    /// on HomeV4_2, "2" the next-orders list (NextOrdersv4_2), "3" the chat of the order
+    /// (App.IdChat / App.TipoChat). Built after the saved session signs in (App.NotificationEvent)
+    /// or, with the app open, when the tap arrives (OnNewIntent).
+    /// </summary>
+    public class NotificationActionHelper
+    {
+        public const string ORDER = "1";
+        public const string NEXT_ORDERS = "2";
+        public const string CHAT = "3";
+
+        public NotificationActionHelper()
+        {
+            OpenPage();
+        }
+
+        async void OpenPage()
+        {
+            try
+            {
+                var codePage = App.CodePage;
+                if (codePage == null && !App.NotificationAction)
+                    return;
+                // Handled once: a later tap or start without notification changes nothing.
+                App.CodePage = null;
+                App.NotificationAction = false;
+
+                // A notification for another branch than the signed-in driver's is not opened.
+                if (DataApplication.DataUser?.MiUsuario == null ||
+                    (App.IdSucursal != Guid.Empty && App.IdSucursal != DataApplication.DataUser.MiUsuario.id_sucursal))
+                    return;
+
+                // Back to the home page: the notification's page opens on top of it.
+                App.CloseAllPopUp();
+                App.CloseAllPages(new List<Type>() { typeof(HomeV4_2) });
+
+                switch (codePage)
+                {
+                    case ORDER:
+                        DataApplication.orderHelper = new Models.OrdersUI.OrderHelperHome() { idOrder = App.IdPedido, idTipoServicio = App.TipoServicio };
+                        App.Page = "Home";
+                        MessagingCenter.Send("NotificationActionHelper", "RefreshOrders");
+                        break;
+                    case NEXT_ORDERS:
+                        MessagingCenter.Send("NotificationActionHelper", "OpenNextList");
+                        break;
+                    case CHAT:
+                        var transChats = await ApiCalls.GetChatsByIdOrder(App.IdPedido, App.TipoServicio);
+                        if (!transChats.IsSuccess() || !transChats.Result.IsSuccess() || transChats.Result.Result == null)
+                            return;
+                        var chats = transChats.Result.Result;
+                        var negocio = chats.FirstOrDefault(c => c.tipoChat == 1);
+                        var reparto = chats.FirstOrDefault(c => c.tipoChat == 2);
+                        var chatUI = new ChatListUI()
+                        {
+                            IdOrder = App.IdPedido,
+                            IDChatNegocio = negocio?.ID ?? 0,
+                            IDChatReparto = reparto?.ID ?? 0,
+                            IntegrantesNegocio = negocio?.Integrantes,
+                            IntegrantesReparto = reparto?.Integrantes,
+                            TypeChatNotification = chats.FirstOrDefault(c => c.ID == App.IdChat)?.tipoChat ?? App.TipoChat
+                        };
+                        await Application.Current.MainPage.Navigation.PushAsync(new ChatAndroid(chatUI));
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                ApiCalls.SendLogError(Methods.Methods.GetInfoDevice(ex.Message + ex.StackTrace, "NotificationActionHelper", "OpenPage"));
+            }
+        }
+    }
+}

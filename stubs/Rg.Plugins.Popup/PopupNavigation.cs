@@ -1,0 +1,140 @@
+// Replaces Rg.Plugins.Popup (NuGet, not served): the popup stack (Rg.Plugins.Popup.Services.PopupNavigation,
+// Contracts.IPopupNavigation) and the INavigation extensions. Pushing gives the page Application.Current as parent and
+// sends it Appearing; removing sends Disappearing and detaches it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Contracts;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup
+{
+    // The package's root namespace (its Android side, Popup.Init and Popup.SendBackPressed, lives with the Android
+    // stand-in).
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace Rg.Plugins.Popup.Contracts
+{
+    public interface IPopupNavigation
+    {
+        IReadOnlyList<PopupPage> PopupStack { get; }
+
+        Task PushAsync(PopupPage page, bool animate = true);
+
+        Task PopAsync(bool animate = true);
+
+        Task PopAllAsync(bool animate = true);
+
+        Task RemovePageAsync(PopupPage page, bool animate = true);
+    }
+}
+
+namespace Rg.Plugins.Popup.Services
+{
+    public static class PopupNavigation
+    {
+        static readonly Lazy<IPopupNavigation> instance = new Lazy<IPopupNavigation>(() => new PopupNavigationImpl());
+
+        public static IPopupNavigation Instance => instance.Value;
+
+        // The package's older static calls; they act on Instance.
+        public static IReadOnlyList<PopupPage> PopupStack => Instance.PopupStack;
+
+        public static Task PushAsync(PopupPage page, bool animate = true) => Instance.PushAsync(page, animate);
+
+        public static Task PopAsync(bool animate = true) => Instance.PopAsync(animate);
+
+        public static Task PopAllAsync(bool animate = true) => Instance.PopAllAsync(animate);
+
+        public static Task RemovePageAsync(PopupPage page, bool animate = true) => Instance.RemovePageAsync(page, animate);
+    }
+
+    internal sealed class PopupNavigationImpl : IPopupNavigation
+    {
+        readonly object gate = new object();
+        readonly List<PopupPage> stack = new List<PopupPage>();
+
+        public IReadOnlyList<PopupPage> PopupStack
+        {
+            get { lock (gate) return stack.ToList(); }
+        }
+
+        public Task PushAsync(PopupPage page, bool animate = true)
+        {
+            if (page == null)
+                throw new ArgumentNullException(nameof(page));
+            lock (gate)
+            {
+                if (stack.Contains(page))
+                    throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
+                stack.Add(page);
+            }
+            page.Parent = Application.Current;
+            page.SendAppearing();
+            return Task.CompletedTask;
+        }
+
+        public Task PopAsync(bool animate = true)
+        {
+            PopupPage last;
+            lock (gate)
+            {
+                if (stack.Count == 0)
+                    throw new IndexOutOfRangeException("No Page in PopupStack");
+                last = stack[stack.Count - 1];
+            }
+            return RemovePageAsync(last, animate);
+        }
+
+        public async Task PopAllAsync(bool animate = true)
+        {
+            List<PopupPage> pages;
+            lock (gate)
+            {
+                if (stack.Count == 0)
+                    throw new IndexOutOfRangeException("No Page in PopupStack");
+                pages = stack.ToList();
+            }
+            for (var i = pages.Count - 1; i >= 0; i--)
+                await RemovePageAsync(pages[i], animate);
+        }
+
+        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        {
+            if (page == null)
+                throw new ArgumentNullException(nameof(page));
+            lock (gate)
+            {
+                if (!stack.Remove(page))
+                    throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
+            }
+            page.SendDisappearing();
+            page.Parent = null;
+            return Task.CompletedTask;
+        }
+    }
+}
+
+namespace Rg.Plugins.Popup.Extensions
+{
+    public static class NavigationExtension
+    {
+        public static Task PushPopupAsync(this INavigation sender, PopupPage page, bool animate = true)
+            => PopupNavigation.Instance.PushAsync(page, animate);
+
+        public static Task PopPopupAsync(this INavigation sender, bool animate = true)
+            => PopupNavigation.Instance.PopAsync(animate);
+
+        public static Task PopAllPopupAsync(this INavigation sender, bool animate = true)
+            => PopupNavigation.Instance.PopAllAsync(animate);
+
+        public static Task RemovePopupPageAsync(this INavigation sender, PopupPage page, bool animate = true)
+            => PopupNavigation.Instance.RemovePageAsync(page, animate);
+    }
+}
