@@ -50,6 +50,13 @@ namespace ValleTo
         public App()
         {
             InitializeComponent();
+            // The font resources are declared per platform (OnPlatform); the pages that build their
+            // screen in code read them as plain strings, so each holds the running platform's value.
+            foreach (var key in Resources.Keys.ToList())
+            {
+                if (Resources[key] is OnPlatform<string> onPlatform)
+                    Resources[key] = (string)onPlatform;
+            }
 
             ApiServices.URL = ApiServices.API_URL;
 
@@ -110,7 +117,7 @@ namespace ValleTo
                 return true;
 
             var allStatus = true;
-            foreach (var item in PopupNavigation.PopupStack)
+            foreach (var item in PopupNavigation.PopupStack.ToList())
             {
                 // The &= keeps closing the rest after a failure, yet the result is false if any
                 // one failed.
@@ -130,7 +137,7 @@ namespace ValleTo
 
             var allStatus = true;
             // A null exclude list closes every page in the stack.
-            var pages = Current.MainPage.Navigation.NavigationStack.Where(p => !CheckType(p, exclude));
+            var pages = Current.MainPage.Navigation.NavigationStack.Where(p => !CheckType(p, exclude)).ToList();
             foreach (var item in pages)
             {
                 allStatus &= ClosePage(item);

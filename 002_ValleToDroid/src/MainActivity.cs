@@ -19,7 +19,6 @@ using ValleTo.Controllers;
 using ValleTo.Controls;
 using ValleTo.Droid.Services;
 using ValleTo.Enums;
-using ValleTo.Firebase;
 using ValleTo.Helpers;
 using ValleTo.IServices;
 using ValleTo.Methods;

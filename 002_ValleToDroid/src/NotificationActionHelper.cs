@@ -25,7 +25,8 @@ namespace ValleTo.Droid
 
         public NotificationActionHelper()
         {
-            OpenPage();
+            // After the caller is done (SplashScreen removes itself once the event has run).
+            Device.BeginInvokeOnMainThread(OpenPage);
         }
 
         async void OpenPage()
@@ -35,13 +36,15 @@ namespace ValleTo.Droid
                 var codePage = App.CodePage;
                 if (codePage == null && !App.NotificationAction)
                     return;
+                var idSucursal = App.IdSucursal;
                 // Handled once: a later tap or start without notification changes nothing.
                 App.CodePage = null;
                 App.NotificationAction = false;
+                App.IdSucursal = Guid.Empty;
 
                 // A notification for another branch than the signed-in driver's is not opened.
                 if (DataApplication.DataUser?.MiUsuario == null ||
-                    (App.IdSucursal != Guid.Empty && App.IdSucursal != DataApplication.DataUser.MiUsuario.id_sucursal))
+                    (idSucursal != Guid.Empty && idSucursal != DataApplication.DataUser.MiUsuario.id_sucursal))
                     return;
 
                 // Back to the home page: the notification's page opens on top of it.

@@ -504,7 +504,7 @@ namespace Mivoza.Pdf
                 PdfVersion version = PdfVersion.Unknown;
                 // Reads /Version from the catalog first; when it is absent, the file header
                 // version is used with a leading slash so both sources match the same cases.
-                string ver = GenerateMemory.FormatClient.GetKeyValueAsString(PdfNames.Version, "");
+                string ver = InternalPdfFile.FormatClient.GetKeyValueAsString(PdfNames.Version, "");
 
                 if (ver == "")
                 {
@@ -587,7 +587,7 @@ namespace Mivoza.Pdf
 
                 // The version is written only to the catalog /Version entry, which overrides the
                 // header version on read.
-                GenerateMemory.FormatClient[PdfNames.Version] = new PdfCosName(ver);
+                InternalPdfFile.FormatClient[PdfNames.Version] = new PdfCosName(ver);
             }
         }
 
@@ -610,11 +610,11 @@ namespace Mivoza.Pdf
                     versionExtension = value;
                     if (versionExtension != null)
                     {
-                        PdfCosDictionary extensions = GenerateMemory.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary extensions = InternalPdfFile.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
                         if (extensions == null)
                         {
                             extensions = new PdfCosDictionary();
-                            GenerateMemory.FormatClient[PdfNames.Extensions] = extensions;
+                            InternalPdfFile.FormatClient[PdfNames.Extensions] = extensions;
                         }
 
                         // An existing entry for this developer is updated in place for
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf
                     }
                     else
                     {
-                        PdfCosDictionary extensions = GenerateMemory.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
+                        PdfCosDictionary extensions = InternalPdfFile.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
                         if (extensions != null)
                         {
                             // Clearing only empties the ADBE entry's level and version, whatever
@@ -790,11 +790,11 @@ namespace Mivoza.Pdf
                 openAction = value;
                 if (openAction != null)
                 {
-                    GenerateMemory.FormatClient[PdfNames.OpenAction] = openAction.CosAction;
+                    InternalPdfFile.FormatClient[PdfNames.OpenAction] = openAction.CosAction;
                 }
                 else
                 {
-                    GenerateMemory.FormatClient[PdfNames.OpenAction] = null;
+                    InternalPdfFile.FormatClient[PdfNames.OpenAction] = null;
                 }
             }
         }
@@ -885,13 +885,13 @@ namespace Mivoza.Pdf
                     {
                         // The information dictionary is held by the trailer-side object, not by
                         // the catalog.
-                        GenerateMemory.NavigateQueue = documentInformation.AddToolbar;
+                        InternalPdfFile.NavigateQueue = documentInformation.DictionaryContainer;
                     }
                     else
                     {
-                        GenerateMemory.NavigateQueue = null;
+                        InternalPdfFile.NavigateQueue = null;
                         // Removing document information also removes the catalog XMP metadata.
-                        GenerateMemory.FormatClient[PdfNames.Metadata] = null;
+                        InternalPdfFile.FormatClient[PdfNames.Metadata] = null;
                     }
                 }
             }
@@ -910,11 +910,11 @@ namespace Mivoza.Pdf
                     viewerPreferences = value;
                     if (viewerPreferences != null)
                     {
-                        GenerateMemory.FormatClient[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
+                        InternalPdfFile.FormatClient[PdfNames.ViewerPreferences] = viewerPreferences.CosDictionary;
                     }
                     else
                     {
-                        GenerateMemory.FormatClient[PdfNames.ViewerPreferences] = null;
+                        InternalPdfFile.FormatClient[PdfNames.ViewerPreferences] = null;
                     }
                 }
             }
@@ -931,7 +931,7 @@ namespace Mivoza.Pdf
                 PdfDisplayMode disMode = PdfDisplayMode.UseNone;
                 // A missing /PageMode means /UseNone, and an unrecognised value also reads back as
                 // UseNone.
-                string strDisMode = GenerateMemory.FormatClient.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
+                string strDisMode = InternalPdfFile.FormatClient.GetKeyValueAsString(PdfNames.PageMode, "/UseNone");
                 if (strDisMode == "/UseNone") disMode = PdfDisplayMode.UseNone;
                 else if (strDisMode == "/UseOutlines") disMode = PdfDisplayMode.UseOutlines;
                 else if (strDisMode == "/UseThumbs") disMode = PdfDisplayMode.UseThumbs;
@@ -949,7 +949,7 @@ namespace Mivoza.Pdf
                 {
                     // The name is built from the enum member name, so the enum member names must
                     // match the PDF names exactly.
-                    GenerateMemory.FormatClient[PdfNames.PageMode] = new PdfCosName("/" + value.ToString());
+                    InternalPdfFile.FormatClient[PdfNames.PageMode] = new PdfCosName("/" + value.ToString());
                 }
             }
         }
@@ -965,7 +965,7 @@ namespace Mivoza.Pdf
                 PdfPageLayout layout = PdfPageLayout.SinglePage;
                 // A missing /PageLayout reads as SinglePage, and unknown values fall back to it as
                 // well.
-                string strLayout = GenerateMemory.FormatClient.EditComponent("/PageLayout", "/SinglePage");
+                string strLayout = InternalPdfFile.FormatClient.EditComponent("/PageLayout", "/SinglePage");
                 if (strLayout == "/SinglePage") layout = PdfPageLayout.SinglePage;
                 else if (strLayout == "/OneColumn") layout = PdfPageLayout.OneColumn;
                 else if (strLayout == "/TwoColumnLeft") layout = PdfPageLayout.TwoColumnLeft;
@@ -979,7 +979,7 @@ namespace Mivoza.Pdf
             {
                 if (this.PageLayout != value)
                 {
-                    GenerateMemory.FormatClient[PdfNames.PageLayout] = new PdfCosName("/" + value.ToString());
+                    InternalPdfFile.FormatClient[PdfNames.PageLayout] = new PdfCosName("/" + value.ToString());
                 }
             }
         }
@@ -996,13 +996,13 @@ namespace Mivoza.Pdf
                 structureTree = value;
                 if (structureTree != null)
                 {
-                    GenerateMemory.FormatClient[PdfNames.StructTreeRoot] = structureTree.ListAspect;
+                    InternalPdfFile.FormatClient[PdfNames.StructTreeRoot] = structureTree.CosDictionary;
                     // The tree is linked back to this document only when it is set here.
-                    structureTree.QuoteIcon = this;
+                    structureTree.PdfDocument = this;
                 }
                 else
                 {
-                    GenerateMemory.FormatClient[PdfNames.StructTreeRoot] = null;
+                    InternalPdfFile.FormatClient[PdfNames.StructTreeRoot] = null;
                 }
             }
         }
@@ -1019,11 +1019,11 @@ namespace Mivoza.Pdf
                 markInformation = value;
                 if (markInformation != null)
                 {
-                    GenerateMemory.FormatClient[PdfNames.MarkInfo] = markInformation.AddToolbar;
+                    InternalPdfFile.FormatClient[PdfNames.MarkInfo] = markInformation.AddToolbar;
                 }
                 else
                 {
-                    GenerateMemory.FormatClient[PdfNames.MarkInfo] = null;
+                    InternalPdfFile.FormatClient[PdfNames.MarkInfo] = null;
                 }
             }
         }
@@ -1041,23 +1041,23 @@ namespace Mivoza.Pdf
 
             if (action != null)
             {
-                aa = GenerateMemory.FormatClient[PdfNames.AA] as PdfCosDictionary;
+                aa = InternalPdfFile.FormatClient[PdfNames.AA] as PdfCosDictionary;
                 if (aa == null)
                 {
                     aa = new PdfCosDictionary();
-                    GenerateMemory.FormatClient[PdfNames.AA] = aa;
+                    InternalPdfFile.FormatClient[PdfNames.AA] = aa;
                 }
                 aa[actionName] = action.CosAction;
             }
             else
             {
-                aa = GenerateMemory.FormatClient[PdfNames.AA] as PdfCosDictionary;
+                aa = InternalPdfFile.FormatClient[PdfNames.AA] as PdfCosDictionary;
                 if (aa != null)
                 {
                     aa[actionName] = null;
                     if (aa.Count == 0)
                     {
-                        GenerateMemory.FormatClient[PdfNames.AA] = null;
+                        InternalPdfFile.FormatClient[PdfNames.AA] = null;
                     }
                 }
             }
@@ -1144,8 +1144,8 @@ namespace Mivoza.Pdf
 
                 // The blocks are rebuilt before their name array is taken, so the tree holds the
                 // current collection.
-                javaScriptBlocks.DetachAspect();
-                javaScriptNameTree[PdfNames.Names] = javaScriptBlocks.AddToolbar;
+                javaScriptBlocks.Sort();
+                javaScriptNameTree[PdfNames.Names] = javaScriptBlocks.Names;
             }
         }
 
@@ -1180,11 +1180,11 @@ namespace Mivoza.Pdf
         {
             if ((fileAttachments != null) && (fileAttachments.Count > 0))
             {
-                PdfCosDictionary names = GenerateMemory.FormatClient[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary names = InternalPdfFile.FormatClient[PdfNames.Names] as PdfCosDictionary;
                 if (names == null)
                 {
                     names = new PdfCosDictionary();
-                    GenerateMemory.FormatClient[PdfNames.Names] = names;
+                    InternalPdfFile.FormatClient[PdfNames.Names] = names;
                 }
 
                 PdfCosDictionary embeddedFilesNameTree = names[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -1194,9 +1194,9 @@ namespace Mivoza.Pdf
                     names[PdfNames.EmbeddedFiles] = embeddedFilesNameTree;
                 }
 
-                fileAttachments.GenerateBitmap();
+                fileAttachments.Sort();
 
-                embeddedFilesNameTree[PdfNames.Names] = fileAttachments.DisconnectServer;
+                embeddedFilesNameTree[PdfNames.Names] = fileAttachments.Names;
             }
         }
 
@@ -1225,7 +1225,7 @@ namespace Mivoza.Pdf
             if (pageLabelingRanges.Count == 0)
             {
                 bool isModified = pdfFile.FormatClient.OrderDisk;
-                GenerateMemory.FormatClient[PdfNames.PageLabels] = null;
+                InternalPdfFile.FormatClient[PdfNames.PageLabels] = null;
                 pdfFile.FormatClient.OrderDisk = isModified;
             }
         }
@@ -1268,17 +1268,17 @@ namespace Mivoza.Pdf
                         optionalContentProperties.OpenStream.Add(optionalContentProperties.CopyMenuItem[i]);
                     }
 
-                    if (optionalContentProperties.CopyMenuItem[i].VisibilityState != PdfOptionalContentGroupVisibilityState.Hidden)
+                    if (optionalContentProperties.CopyMenuItem[i].VisibilityState != PdfOptionalContentGroupVisibilityState.NeverVisible)
                     {
                         onArray.Add(optionalContentProperties.CopyMenuItem[i].DetachAspect);
                     }
 
-                    if (optionalContentProperties.CopyMenuItem[i].PrintState != PdfOptionalContentGroupPrintState.Hidden)
+                    if (optionalContentProperties.CopyMenuItem[i].PrintState != PdfOptionalContentGroupPrintState.NeverPrint)
                     {
                         onPrintArray.Add(optionalContentProperties.CopyMenuItem[i].DetachAspect);
                     }
 
-                    if (optionalContentProperties.CopyMenuItem[i].ExportState != PdfOptionalContentGroupExportState.Hidden)
+                    if (optionalContentProperties.CopyMenuItem[i].ExportState != PdfOptionalContentGroupExportState.NeverExport)
                     {
                         onExportArray.Add(optionalContentProperties.CopyMenuItem[i].DetachAspect);
                     }
@@ -1287,7 +1287,7 @@ namespace Mivoza.Pdf
 
                 PdfCosDictionary d = optionalContentProperties.AllocateDrive[PdfNames.D] as PdfCosDictionary;
                 // /Order is regenerated from the display tree on every save.
-                d[PdfNames.Order] = optionalContentProperties.DisplayTree.Nodes.DeleteDrive();
+                d[PdfNames.Order] = optionalContentProperties.DisplayTree.Nodes.ToArray();
 
                 PdfCosArray applicationArray = null;
 
@@ -1358,7 +1358,7 @@ namespace Mivoza.Pdf
             }
 
             if (structureTree != null)
-                structureTree.NavigateQueue();
+                structureTree.Complete();
 
             // The preparation steps run in this order; EndSave repeats the same sequence.
             MergeFieldResources();
@@ -1401,6 +1401,29 @@ namespace Mivoza.Pdf
             }
 
             OnSaved(stream);
+        }
+
+        /// <summary>
+        /// Runs the preparation steps of a save, so that a standard formatter checks the document
+        /// as it will be written.
+        /// </summary>
+        internal void PrepareForValidation()
+        {
+            MergeFieldResources();
+
+            CleanupOutline();
+
+            CleanupPageLabels();
+
+            SaveJavaScriptBlocks();
+
+            SaveNamedDestinations();
+
+            UpdateFileAttachments();
+
+            SaveOptionalContent();
+
+            UpdateXmpMetadata();
         }
 
         /// <summary>
@@ -1615,7 +1638,7 @@ namespace Mivoza.Pdf
                 {
                     if (pdfFile.IncreaseDeployment.ProcessActivator[i] != null)
                     {
-                        cosObjects[i] = pdfFile.IncreaseDeployment.ProcessActivator[i].CopyMenuItem;
+                        cosObjects[i] = pdfFile.IncreaseDeployment.ProcessActivator[i].Target;
                     }
                 }
             }
@@ -1623,7 +1646,7 @@ namespace Mivoza.Pdf
 
         private void LoadVersionExtension()
         {
-            PdfCosDictionary extensions = GenerateMemory.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
+            PdfCosDictionary extensions = InternalPdfFile.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
             if (extensions != null)
             {
                 PdfCosDictionary adobeext = extensions[PdfNames.ADBE] as PdfCosDictionary;
@@ -1655,7 +1678,7 @@ namespace Mivoza.Pdf
                             PdfCosDictionary page = goToAction.Destination.GenerateBitmap[0] as PdfCosDictionary;
                             if (page != null)
                             {
-                                int pageIndex = this.Pages.DisconnectServer(page);
+                                int pageIndex = this.Pages.IndexOfPageDictionary(page);
                                 if (pageIndex != -1 && pageIndex < this.Pages.Count)
                                 {
                                     (goToAction.Destination as PdfPageDirectDestination).Page = this.Pages[pageIndex];
@@ -1670,7 +1693,7 @@ namespace Mivoza.Pdf
                                 PdfCosDictionary page = destination.GenerateBitmap[0] as PdfCosDictionary;
                                 if (page != null)
                                 {
-                                    int pageIndex = this.Pages.DisconnectServer(page);
+                                    int pageIndex = this.Pages.IndexOfPageDictionary(page);
                                     if (pageIndex != -1 && pageIndex < this.Pages.Count)
                                     {
                                         destination.Page = this.Pages[pageIndex];
@@ -1688,7 +1711,7 @@ namespace Mivoza.Pdf
             outlineItems = new PdfOutlineItemCollection(null);
             outlineItems.DetachAspect = this;
 
-            PdfCosDictionary outline = GenerateMemory.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
+            PdfCosDictionary outline = InternalPdfFile.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
             if (outline != null)
             {
                 PdfCosDictionary first = outline[PdfNames.First] as PdfCosDictionary;
@@ -1705,7 +1728,7 @@ namespace Mivoza.Pdf
                 outline["/Source:MIVOZA.Pdf"] = new PdfCosBoolean(true);
                 outline.OrderDisk = false;
 
-                GenerateMemory.FormatClient[PdfNames.Outlines] = outline;
+                InternalPdfFile.FormatClient[PdfNames.Outlines] = outline;
             }
         }
 
@@ -1788,13 +1811,13 @@ namespace Mivoza.Pdf
         private void LoadActions()
         {
             // Get document level actions
-            PdfCosDictionary oa = GenerateMemory.FormatClient[PdfNames.OpenAction] as PdfCosDictionary;
+            PdfCosDictionary oa = InternalPdfFile.FormatClient[PdfNames.OpenAction] as PdfCosDictionary;
             if (oa != null)
             {
                 openAction = PdfAction.CreateAction(oa);
             }
 
-            PdfCosDictionary aa = GenerateMemory.FormatClient[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary aa = InternalPdfFile.FormatClient[PdfNames.AA] as PdfCosDictionary;
             if (aa != null)
             {
                 PdfCosDictionary wc = aa[PdfNames.WC] as PdfCosDictionary;
@@ -1833,20 +1856,20 @@ namespace Mivoza.Pdf
         private void LoadDocumentInformation()
         {
             // Load document information dictionary
-            if (GenerateMemory.NavigateQueue != null)
+            if (InternalPdfFile.NavigateQueue != null)
             {
-                documentInformation = new PdfDocumentInformation(GenerateMemory.NavigateQueue);
+                documentInformation = new PdfDocumentInformation(InternalPdfFile.NavigateQueue);
             }
 
             // Load viewer preferences
-            PdfCosDictionary viewerPrefs = GenerateMemory.FormatClient[PdfNames.ViewerPreferences] as PdfCosDictionary;
+            PdfCosDictionary viewerPrefs = InternalPdfFile.FormatClient[PdfNames.ViewerPreferences] as PdfCosDictionary;
             if (viewerPrefs != null)
             {
                 viewerPreferences = new PdfViewerPreferences(viewerPrefs);
             }
 
             // Prepare XMP Metadata
-            PdfCosStream metadata = GenerateMemory.FormatClient[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadata = InternalPdfFile.FormatClient[PdfNames.Metadata] as PdfCosStream;
             if (metadata != null)
             {
                 xmpMetadata = new PdfXmpMetadata(metadata);
@@ -1892,7 +1915,7 @@ namespace Mivoza.Pdf
 
         private void LoadOutputIntents()
         {
-            PdfCosArray oi = GenerateMemory.FormatClient[PdfNames.OutputIntents] as PdfCosArray;
+            PdfCosArray oi = InternalPdfFile.FormatClient[PdfNames.OutputIntents] as PdfCosArray;
             if (oi != null)
             {
                 outputIntents = new PdfOutputIntentCollection(oi);

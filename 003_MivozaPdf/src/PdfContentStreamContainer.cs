@@ -378,7 +378,7 @@ namespace Mivoza.Pdf
             
             foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in areaList.ReduceNode)
             {
-                if (pair.Value == shading.GenerateBitmap)
+                if (pair.Value == shading.Dictionary)
                 {
                     rowKey = pair.Key.Value;
                     break;
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf
                     rowKey = string.Format("/SH{0}", nameValue);
                 }
 
-                areaList[rowKey] = shading.GenerateBitmap;
+                areaList[rowKey] = shading.Dictionary;
             }
 
             return rowKey;

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf
 		{
 			get
 			{
-				return this.pdfFile.Trailer;
+				return this.pdfFile.FormatClient;
 			}
 		}
 
@@ -88,11 +88,11 @@ namespace Mivoza.Pdf
 				if (this.documentSecurityStore == null)
 				{
 					// Null removes the DSS entry from the trailer.
-					this.pdfFile.Trailer[PdfNames.DSS] = null;
+					this.pdfFile.FormatClient[PdfNames.DSS] = null;
 				}
 				else
 				{
-					this.pdfFile.Trailer[PdfNames.DSS] = this.documentSecurityStore.Dictionary;
+					this.pdfFile.FormatClient[PdfNames.DSS] = this.documentSecurityStore.Dictionary;
 				}
 			}
 		}
@@ -101,12 +101,12 @@ namespace Mivoza.Pdf
 		{
 			get 
 			{ 
-				return pdfFile.Trailer.GetKeyValueAsString(PdfNames.Lang, null); 
+				return pdfFile.FormatClient.GetKeyValueAsString(PdfNames.Lang, null); 
 			}
 			set 
 			{
 				// Null removes the Lang entry from the trailer.
-				pdfFile.Trailer[PdfNames.Lang] = value != null ? new PdfCosString(value) : null; 
+				pdfFile.FormatClient[PdfNames.Lang] = value != null ? new PdfCosString(value) : null; 
 			}
 		}
 
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf
 		{
 			// The handler passed here is used for this save; the SecurityHandler property is not
 			// consulted.
-			this.pdfFile.Save(stream, this.id, securityHandler, enableObjectCompression);
+			this.pdfFile.DeployFile(stream, this.id, securityHandler, enableObjectCompression);
 		}
 
 		#endregion

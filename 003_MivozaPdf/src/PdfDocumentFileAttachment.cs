@@ -9,7 +9,7 @@ namespace Mivoza.Pdf
 	/// </summary>
 	public class PdfDocumentFileAttachment
 	{
-		private FileSpecification fileConditionSet;
+		private ConditionSet fileConditionSet;
 		private PdfCosString fileName;
 
 		/// <summary>
@@ -19,10 +19,10 @@ namespace Mivoza.Pdf
 		{
 			// A new attachment builds the full chain of file specification, embedded file
 			// dictionary and stream, so the date setters below find it in place.
-			EmbeddedFileStream param = new EmbeddedFileStream();
-			EmbeddedFileDictionary attr = new EmbeddedFileDictionary();
-			attr.File = param;
-			this.fileConditionSet = new FileSpecification();
+			DeploymentQueue param = new DeploymentQueue();
+			ResourceAttribute attr = new ResourceAttribute();
+			attr.EmbeddedFile = param;
+			this.fileConditionSet = new ConditionSet();
 			this.fileConditionSet.EmbeddedFiles = attr;
 			this.RelationshipToOwner = PdfFileAttachmentRelationship.Unspecified;
 			this.fileName = new PdfCosString();
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf
 		{
 			this.fileName = new PdfCosString();
 			// Setting the dates here overwrites any dates read from the existing dictionary.
-			this.fileConditionSet = new FileSpecification(dictionary);
+			this.fileConditionSet = new ConditionSet(dictionary);
 			var now = System.DateTime.Now;
 			this.CreationDate = now;
 			this.ModifyDate = now;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf
 
 		#region internal members
 
-		internal FileSpecification FileConditionSet
+		internal ConditionSet DisconnectServer
 		{
 			get
 			{
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf
 			}
 		}
 
-		internal PdfCosString Name
+		internal PdfCosString CheckView
 		{
 			get
 			{
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf
 				var rel = PdfFileAttachmentRelationship.Unspecified;
 				// A missing AFRelationship reads as Unspecified, and so does any name that is not
 				// recognised.
-				var s = this.fileConditionSet.Dictionary.GetElementAsName("/AFRelationship", "/Unspecified");
+				var s = this.fileConditionSet.CosDictionary.EditComponent("/AFRelationship", "/Unspecified");
 				if (s == "/Source") { rel = PdfFileAttachmentRelationship.Source; }
 				else if (s == "/Data") { rel = PdfFileAttachmentRelationship.Data; }
 				else if (s == "/Alternative") { rel = PdfFileAttachmentRelationship.Alternative; }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf
 			set
 			{
 				// The enum member name is written as the PDF name, for example "/Data".
-				this.fileConditionSet.Dictionary["/AFRelationship"] = new PdfCosName("/" + value.ToString());
+				this.fileConditionSet.CosDictionary["/AFRelationship"] = new PdfCosName("/" + value.ToString());
 			}
 		}
 
@@ -113,9 +113,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				byte[] data = null;
-				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.File != null)
+				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.EmbeddedFile != null)
 				{
-					data = this.fileConditionSet.EmbeddedFiles.File.Data;
+					data = this.fileConditionSet.EmbeddedFiles.EmbeddedFile.FileData;
 				}
 				return data;
 			}
@@ -130,23 +130,23 @@ namespace Mivoza.Pdf
 
 				if (this.fileConditionSet == null)
 				{
-					this.fileConditionSet = new FileSpecification();
+					this.fileConditionSet = new ConditionSet();
 				}
 
 				if (this.fileConditionSet.EmbeddedFiles == null)
 				{
-					this.fileConditionSet.EmbeddedFiles = new EmbeddedFileDictionary();
+					this.fileConditionSet.EmbeddedFiles = new ResourceAttribute();
 				}
 
-				if (this.fileConditionSet.EmbeddedFiles.File == null)
+				if (this.fileConditionSet.EmbeddedFiles.EmbeddedFile == null)
 				{
-					this.fileConditionSet.EmbeddedFiles.File = new EmbeddedFileStream();
+					this.fileConditionSet.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
 				}
 
-				this.fileConditionSet.EmbeddedFiles.File.Data = value;
+				this.fileConditionSet.EmbeddedFiles.EmbeddedFile.FileData = value;
 				// Each new payload resets both the creation and modify dates to now.
-				this.fileConditionSet.EmbeddedFiles.File.CreationDate = System.DateTime.Now;
-				this.fileConditionSet.EmbeddedFiles.File.ModifyDate = System.DateTime.Now;
+				this.fileConditionSet.EmbeddedFiles.EmbeddedFile.CreationDate = System.DateTime.Now;
+				this.fileConditionSet.EmbeddedFiles.EmbeddedFile.ModifyDate = System.DateTime.Now;
 			}
 		}
 
@@ -179,9 +179,9 @@ namespace Mivoza.Pdf
 			get
 			{
 				string mimeType = null;
-				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.File != null)
+				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.EmbeddedFile != null)
 				{
-					mimeType = this.fileConditionSet.EmbeddedFiles.File.MimeType;
+					mimeType = this.fileConditionSet.EmbeddedFiles.EmbeddedFile.FileType;
 				}
 				return mimeType;
 			}
@@ -189,21 +189,21 @@ namespace Mivoza.Pdf
 			{
 				if (this.fileConditionSet == null)
 				{
-					this.fileConditionSet = new FileSpecification();
+					this.fileConditionSet = new ConditionSet();
 				}
 
 				if (this.fileConditionSet.EmbeddedFiles == null)
 				{
-					this.fileConditionSet.EmbeddedFiles = new EmbeddedFileDictionary();
+					this.fileConditionSet.EmbeddedFiles = new ResourceAttribute();
 				}
 
-				if (this.fileConditionSet.EmbeddedFiles.File == null)
+				if (this.fileConditionSet.EmbeddedFiles.EmbeddedFile == null)
 				{
-					this.fileConditionSet.EmbeddedFiles.File = new EmbeddedFileStream();
+					this.fileConditionSet.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
 				}
 
-				this.fileConditionSet.EmbeddedFiles.File.MimeType = value;
-				this.fileConditionSet.EmbeddedFiles.File.ModifyDate = System.DateTime.Now;
+				this.fileConditionSet.EmbeddedFiles.EmbeddedFile.FileType = value;
+				this.fileConditionSet.EmbeddedFiles.EmbeddedFile.ModifyDate = System.DateTime.Now;
 			}
 		}
 
@@ -233,9 +233,9 @@ namespace Mivoza.Pdf
 			{
 				// Returns DateTime.MinValue when no embedded file stream exists.
 				System.DateTime date = System.DateTime.MinValue;
-				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.File != null)
+				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.EmbeddedFile != null)
 				{
-					date = this.fileConditionSet.EmbeddedFiles.File.CreationDate;
+					date = this.fileConditionSet.EmbeddedFiles.EmbeddedFile.CreationDate;
 				}
 				return date;
 			}
@@ -243,20 +243,20 @@ namespace Mivoza.Pdf
 			{
 				if (this.fileConditionSet == null)
 				{
-					this.fileConditionSet = new FileSpecification();
+					this.fileConditionSet = new ConditionSet();
 				}
 
 				if (this.fileConditionSet.EmbeddedFiles == null)
 				{
-					this.fileConditionSet.EmbeddedFiles = new EmbeddedFileDictionary();
+					this.fileConditionSet.EmbeddedFiles = new ResourceAttribute();
 				}
 
-				if (this.fileConditionSet.EmbeddedFiles.File == null)
+				if (this.fileConditionSet.EmbeddedFiles.EmbeddedFile == null)
 				{
-					this.fileConditionSet.EmbeddedFiles.File = new EmbeddedFileStream();
+					this.fileConditionSet.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
 				}
 
-				this.fileConditionSet.EmbeddedFiles.File.CreationDate = value;
+				this.fileConditionSet.EmbeddedFiles.EmbeddedFile.CreationDate = value;
 			}
 		}
 
@@ -269,9 +269,9 @@ namespace Mivoza.Pdf
 			{
 				// Returns DateTime.MinValue when no embedded file stream exists.
 				System.DateTime date = System.DateTime.MinValue;
-				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.File != null)
+				if (this.fileConditionSet != null && this.fileConditionSet.EmbeddedFiles != null && this.fileConditionSet.EmbeddedFiles.EmbeddedFile != null)
 				{
-					date = this.fileConditionSet.EmbeddedFiles.File.ModifyDate;
+					date = this.fileConditionSet.EmbeddedFiles.EmbeddedFile.ModifyDate;
 				}
 				return date;
 			}
@@ -279,20 +279,20 @@ namespace Mivoza.Pdf
 			{
 				if (this.fileConditionSet == null)
 				{
-					this.fileConditionSet = new FileSpecification();
+					this.fileConditionSet = new ConditionSet();
 				}
 
 				if (this.fileConditionSet.EmbeddedFiles == null)
 				{
-					this.fileConditionSet.EmbeddedFiles = new EmbeddedFileDictionary();
+					this.fileConditionSet.EmbeddedFiles = new ResourceAttribute();
 				}
 
-				if (this.fileConditionSet.EmbeddedFiles.File == null)
+				if (this.fileConditionSet.EmbeddedFiles.EmbeddedFile == null)
 				{
-					this.fileConditionSet.EmbeddedFiles.File = new EmbeddedFileStream();
+					this.fileConditionSet.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
 				}
 
-				this.fileConditionSet.EmbeddedFiles.File.ModifyDate = value;
+				this.fileConditionSet.EmbeddedFiles.EmbeddedFile.ModifyDate = value;
 			}
 		}
 

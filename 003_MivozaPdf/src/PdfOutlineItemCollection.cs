@@ -61,7 +61,7 @@ namespace Mivoza.Pdf
             {
                 // Top-level items need the document, which must be assigned before the first
                 // insert.
-                PdfCosDictionary catalog = document.GenerateMemory.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
+                PdfCosDictionary catalog = document.InternalPdfFile.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
                 if (catalog != null)
                 {
                     newItem.GenerateBitmap[PdfNames.Parent] = catalog;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                parent = document.GenerateMemory.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
+                parent = document.InternalPdfFile.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
             }
            
             if (!suppressCountUpdate)
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                parent = document.GenerateMemory.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
+                parent = document.InternalPdfFile.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
             }
            
             // After the removal, index equal to Count means the removed item was the last one.
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf
             }
             else
             {
-                parent = document.GenerateMemory.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
+                parent = document.InternalPdfFile.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
             }
            
             // The parent entries are reset first; each child subtree is then cleared recursively
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    parent = document.GenerateMemory.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
+                    parent = document.InternalPdfFile.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
                 }
                
                 parent[PdfNames.First] = item.GenerateBitmap;
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf
                 }
                 else
                 {
-                    parent = document.GenerateMemory.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
+                    parent = document.InternalPdfFile.FormatClient[PdfNames.Outlines] as PdfCosDictionary;
                 }
                
                 parent[PdfNames.Last] = item.GenerateBitmap;

@@ -70,13 +70,13 @@ namespace Mivoza.Pdf {
 			
 			PdfCosArray contentArray= new PdfCosArray();
 			this.ContentStreamContainer[PdfNames.Contents]= contentArray;
-			contentArray.Add(this.pageGraphics.BuildDatabase);
+			contentArray.Add(this.pageGraphics.PageContent1);
 			contentArray.Add(this.pageGraphics.AllocateDrive);
-			contentArray.Add(this.pageGraphics.ResolveReference);
+			contentArray.Add(this.pageGraphics.PageContent2);
 			
 			// A new page defaults to 612 x 792 points.
 			this.MediaBox= new PdfStandardRectangle(0, 0, 612, 792);
-			this.pageGraphics.DeployFile((this.cropBox != null) ? this.cropBox : this.mediaBox);
+			this.pageGraphics.SetClippingArea((this.cropBox != null) ? this.cropBox : this.mediaBox);
 			this.activeGraphics= pageGraphics;
 			this.annotations= new PdfAnnotationCollection(this);
 			this.fields= new PdfFieldCollection(null);
@@ -282,16 +282,16 @@ namespace Mivoza.Pdf {
 
 			// These three must stay ahead of the " q" stream so that background drawing ends up
 			// underneath the existing page content.
-			contentsArray.Insert(0, this.backgroundGraphics.BuildDatabase);
+			contentsArray.Insert(0, this.backgroundGraphics.PageContent1);
 			contentsArray.Insert(1, this.backgroundGraphics.AllocateDrive);
-			contentsArray.Insert(2, this.backgroundGraphics.ResolveReference);
+			contentsArray.Insert(2, this.backgroundGraphics.PageContent2);
 
-			contentsArray.Add(this.pageGraphics.BuildDatabase);
+			contentsArray.Add(this.pageGraphics.PageContent1);
 			contentsArray.Add(this.pageGraphics.AllocateDrive);
-			contentsArray.Add(this.pageGraphics.ResolveReference);
+			contentsArray.Add(this.pageGraphics.PageContent2);
 			
-			this.backgroundGraphics.DeployFile((this.cropBox != null) ? this.cropBox : this.mediaBox);
-			this.pageGraphics.DeployFile((this.cropBox != null) ? this.cropBox : this.mediaBox);
+			this.backgroundGraphics.SetClippingArea((this.cropBox != null) ? this.cropBox : this.mediaBox);
+			this.pageGraphics.SetClippingArea((this.cropBox != null) ? this.cropBox : this.mediaBox);
 			this.activeGraphics= pageGraphics;
 		}
 
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf {
 					PdfFieldWidget fieldWidget= this.annotations[annotationIndex] as PdfFieldWidget;
 					if(fieldWidget != null) {
 						// Hidden widgets are dropped without being drawn.
-						if(fieldWidget.Visibility == PdfFieldWidgetVisibility.Visible || fieldWidget.Visibility == PdfFieldWidgetVisibility.NoPrint) {
+						if(fieldWidget.Visibility == PdfFieldWidgetVisibility.Visible || fieldWidget.Visibility == PdfFieldWidgetVisibility.VisibleNonPrintable) {
 							fieldWidget.EnableComponent(streamOrigin.InternalStream);
 							pageContentsStreamNotEmpty= true;
 						}
@@ -560,17 +560,17 @@ namespace Mivoza.Pdf {
 				}
 				if (this.mediaBox != value) {
 					this.mediaBox= value;
-					this.ContentStreamContainer[PdfNames.MediaBox]= this.mediaBox.AddToolbar;
+					this.ContentStreamContainer[PdfNames.MediaBox]= this.mediaBox.COSObject;
 				}
 
 				// The graphics follow the crop box when it exists, so a media box change only
 				// redeploys them when there is no crop box.
 				if(this.cropBox == null) {
 					if (this.pageGraphics != null) {
-						this.pageGraphics.DeployFile(this.mediaBox); 
+						this.pageGraphics.SetClippingArea(this.mediaBox); 
 					}
 					if (this.backgroundGraphics != null) {
-						this.backgroundGraphics.DeployFile(this.mediaBox); 
+						this.backgroundGraphics.SetClippingArea(this.mediaBox); 
 					}
 				}
 			}
@@ -587,14 +587,14 @@ namespace Mivoza.Pdf {
 				}
 				else if (this.cropBox != value) {
 					this.cropBox= value;
-					this.ContentStreamContainer[PdfNames.CropBox]= this.cropBox.AddToolbar;
+					this.ContentStreamContainer[PdfNames.CropBox]= this.cropBox.COSObject;
 				}
 
 				if (this.pageGraphics != null) {
-					this.pageGraphics.DeployFile((cropBox != null) ? cropBox : mediaBox); 
+					this.pageGraphics.SetClippingArea((cropBox != null) ? cropBox : mediaBox); 
 				}
 				if (this.backgroundGraphics != null) {
-					this.backgroundGraphics.DeployFile((cropBox != null) ? cropBox : mediaBox); 
+					this.backgroundGraphics.SetClippingArea((cropBox != null) ? cropBox : mediaBox); 
 				}
 			}
 		}
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf {
 				}
 				else if(this.artBox != value) {
 					this.artBox= value;
-					this.ContentStreamContainer[PdfNames.ArtBox]= this.artBox.AddToolbar;
+					this.ContentStreamContainer[PdfNames.ArtBox]= this.artBox.COSObject;
 				}
 			}
 		}
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf {
 				}
 				else if(this.trimBox != value) {
 					this.trimBox= value;
-					this.ContentStreamContainer[PdfNames.TrimBox]= this.trimBox.AddToolbar;
+					this.ContentStreamContainer[PdfNames.TrimBox]= this.trimBox.COSObject;
 				}
 			}
 		}
@@ -636,7 +636,7 @@ namespace Mivoza.Pdf {
 				}
 				else if(this.bleedBox != value) {
 					this.bleedBox= value;
-					this.ContentStreamContainer[PdfNames.BleedBox]= this.bleedBox.AddToolbar;
+					this.ContentStreamContainer[PdfNames.BleedBox]= this.bleedBox.COSObject;
 				}
 			}
 		}
@@ -742,10 +742,10 @@ namespace Mivoza.Pdf {
 						if(this.Rotation != value) {
 							this.ContentStreamContainer[PdfNames.Rotate]= new PdfCosNumber(value);
 							if (this.pageGraphics != null) {
-								this.pageGraphics.DeployFile((this.cropBox != null) ? this.cropBox : this.mediaBox); 
+								this.pageGraphics.SetClippingArea((this.cropBox != null) ? this.cropBox : this.mediaBox); 
 							}
 							if (this.backgroundGraphics != null) {
-								this.backgroundGraphics.DeployFile((this.cropBox != null) ? this.cropBox : this.mediaBox); 
+								this.backgroundGraphics.SetClippingArea((this.cropBox != null) ? this.cropBox : this.mediaBox); 
 							}
 						}
 						break;
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf {
 
 			// Object numbers are assigned to every object of the page before any is written.
 			// References between them can then be written with their final numbers.
-			Dictionary<MemoryDesigner,bool> pageContents= this.document.GenerateMemory.FormatClient.ExitRegistry(this.contentStreamContainer);
+			Dictionary<MemoryDesigner,bool> pageContents= this.document.InternalPdfFile.FormatClient.ExitRegistry(this.contentStreamContainer);
 			long nextObjectnUmber= this.document.ShowActivator.InputCount;
 			foreach( KeyValuePair<MemoryDesigner,bool> keyValue in pageContents){
 				nextObjectnUmber= keyValue.Key.AssignObjectNumber(this.document.ShowActivator, nextObjectnUmber);
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf {
 					foreach(string key in xObjectsKeys) {
 						PdfCosStream stream= xObjectDictionary[key] as PdfCosStream;
 						if(stream != null) {
-							Dictionary<MemoryDesigner,bool> streamContents= this.document.GenerateMemory.FormatClient.ExitRegistry(stream);
+							Dictionary<MemoryDesigner,bool> streamContents= this.document.InternalPdfFile.FormatClient.ExitRegistry(stream);
 							foreach( KeyValuePair<MemoryDesigner,bool> keyValue in streamContents){
 								pageContents.Add(keyValue.Key);
 							}

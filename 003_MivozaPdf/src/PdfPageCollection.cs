@@ -29,9 +29,9 @@ namespace Mivoza.Pdf
             // Every later tree edit goes through this node, so the document must already have a
             // Pages entry that is a dictionary container; otherwise this cast yields null and the
             // next line throws.
-            this.pagesRoot = (document.PdfCache.DocumentFormat[PdfNames.Pages] as PdfCosDictionaryContainer);
+            this.pagesRoot = (document.InternalPdfFile.FormatClient[PdfNames.Pages] as PdfCosDictionaryContainer);
 
-            int pageCount = pagesRoot.GetInteger("/Count", 0);
+            int pageCount = pagesRoot.RegisterMemory("/Count", 0);
 
             PdfCosArray pageArray = pagesRoot[PdfNames.Kids] as PdfCosArray;
             // A Pages node without Kids gets an empty array and a zero Count, so InsertItem can
@@ -43,19 +43,19 @@ namespace Mivoza.Pdf
                 pagesRoot[PdfNames.Count] = new PdfCosNumber(0);
             }
 
-            // The cached directory's size overrides /Count. When ReferenceOf is null the count
+            // The parsed page list overrides /Count. When the file has no parser the count
             // from /Count stays, and a nonzero value then fails on the directory lookup in the
             // loop.
-            if (document.PdfCache.ReferenceOf != null)
+            if (document.InternalPdfFile.IncreaseDeployment != null)
             {
-                pageCount = document.PdfCache.ReferenceOf.Directory.Count;
+                pageCount = document.InternalPdfFile.IncreaseDeployment.OrderDisk.Count;
             }
 
             for (int i = 0; i < pageCount; i++)
             {
-                PdfPage page = new PdfPage(document.PdfCache.ReferenceOf.Directory[i] as PdfCosDictionaryContainer, initBookmarks, initFields, initAssociatedFiles);
+                PdfPage page = new PdfPage(document.InternalPdfFile.IncreaseDeployment.OrderDisk[i] as PdfCosDictionaryContainer, initBookmarks, initFields, initAssociatedFiles);
                 page.Document = document;
-                page.ContentStreamContainer.ReferenceOf = false;
+                page.ContentStreamContainer.OrderDisk = false;
                 // The base call skips the override, so loaded pages are not re-linked into the
                 // tree and do not trip the "already belongs" check after Document is set.
                 base.InsertItem(i, page);
@@ -107,12 +107,12 @@ namespace Mivoza.Pdf
                 {
                     var documentField = this.document.Form.Fields[newItem.Fields[i].Name];
 
-                    this.document.Form.Fields.UpdateFieldStreamCache(newItem.Fields[i]);
+                    this.document.Form.Fields.GenerateBitmap(newItem.Fields[i]);
 
                     if (documentField != null)
                     {
-                        newItem.Fields.UpdatePageFieldObject(newItem.Fields[i]);
-                        newItem.Fields.ReferenceDictionaryStreams(i, documentField);
+                        newItem.Fields.AllocateDrive(newItem.Fields[i]);
+                        newItem.Fields.ListAspect(i, documentField);
                     }
                 }
 
@@ -128,19 +128,19 @@ namespace Mivoza.Pdf
 
                     for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
                     {
-                        var ocg = this.document.OptionalContentProperties.ContentGroups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].PdfCacheContext);
+                        var ocg = this.document.OptionalContentProperties.CopyMenuItem.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].DetachAspect);
 
                         if (ocg == null)
                         {
-                            this.document.OptionalContentProperties.ContentGroups.Add(newItem.OptionalContentGroups[i]);
+                            this.document.OptionalContentProperties.CopyMenuItem.Add(newItem.OptionalContentGroups[i]);
                         }
                         else
                         {
                             // The flag is set only around the assignment, so replacing the entry
                             // updates the cache mode without the side effects of a normal set.
-                            newItem.OptionalContentGroups.UpdateContainerModeCache = true;
+                            newItem.OptionalContentGroups.AddToolbar = true;
                             newItem.OptionalContentGroups[i] = ocg;
-                            newItem.OptionalContentGroups.UpdateContainerModeCache = false;
+                            newItem.OptionalContentGroups.AddToolbar = false;
                         }
                     }
                 }

@@ -97,11 +97,26 @@ namespace Android.App
 
         public void RunOnUiThread(Action action) => Looper.MainLooper.Post(action);
 
+        /// <summary>Stopped: in the background (after the home key), until it is started again.</summary>
+        public bool IsStopped { get; private set; }
+
         internal void PerformCreate(Bundle state) => OnCreate(state);
-        internal void PerformStart() => OnStart();
+
+        internal void PerformStart()
+        {
+            IsStopped = false;
+            OnStart();
+        }
+
         internal void PerformResume() => OnResume();
         internal void PerformPause() => OnPause();
-        internal void PerformStop() => OnStop();
+
+        internal void PerformStop()
+        {
+            IsStopped = true;
+            OnStop();
+        }
+
         internal void PerformDestroy() => OnDestroy();
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
     }
@@ -337,6 +352,39 @@ namespace Android.App
         }
     }
 
+    /// <summary>A dialog with a message and buttons; a button press runs its action and closes the dialog.</summary>
+    public class AlertDialog : Dialog
+    {
+        readonly List<(string text, Action onClick)> buttons = new List<(string, Action)>();
+
+        public AlertDialog(string title, string message)
+        {
+            SetTitle(title);
+            Message = message;
+        }
+
+        public string Message { get; }
+
+        /// <summary>What the back key does (cancel); the dialog closes either way.</summary>
+        public Action OnCancel { get; set; }
+
+        public IReadOnlyList<string> Buttons => buttons.Select(b => b.text).ToList();
+
+        public void AddButton(string text, Action onClick) => buttons.Add((text, onClick));
+
+        public void Click(int index)
+        {
+            Dismiss();
+            buttons[index].onClick();
+        }
+
+        public void Cancel()
+        {
+            Dismiss();
+            OnCancel?.Invoke();
+        }
+    }
+
     public class DatePickerDialog : Dialog
     {
         public class DateSetEventArgs : EventArgs
@@ -510,7 +558,10 @@ namespace Android.App
                     lock (gate) above = activities.Skip(activities.IndexOf(existing) + 1).ToList();
                     foreach (var activity in above)
                         Destroy(activity);
-                    existing.PerformPause();
+                    if (existing.IsStopped)
+                        existing.PerformStart();
+                    else
+                        existing.PerformPause();
                     existing.PerformNewIntent(intent);
                     existing.PerformResume();
                     return;
@@ -532,13 +583,34 @@ namespace Android.App
             lock (gate)
                 if (!activities.Remove(activity))
                     return;
-            activity.PerformPause();
-            activity.PerformStop();
+            if (!activity.IsStopped)
+            {
+                activity.PerformPause();
+                activity.PerformStop();
+            }
             activity.PerformDestroy();
         }
 
-        /// <summary>The back key, sent to the top activity.</summary>
-        public static void BackPressed() => Looper.MainLooper.Post(() => TopActivity?.OnBackPressed());
+        /// <summary>The home key: the app goes to the background (its top activity is paused and stopped).</summary>
+        public static void Home() => Looper.MainLooper.Post(() =>
+        {
+            var top = TopActivity;
+            if (top == null || top.IsStopped)
+                return;
+            top.PerformPause();
+            top.PerformStop();
+        });
+
+        /// <summary>The back key: it closes a dialog that is showing, else it goes to the top activity.</summary>
+        public static void BackPressed() => Looper.MainLooper.Post(() =>
+        {
+            if (ShownDialog is AlertDialog alert)
+                alert.Cancel();
+            else if (ShownDialog != null)
+                ShownDialog.Dismiss();
+            else
+                TopActivity?.OnBackPressed();
+        });
 
         internal static ComponentName StartService(Intent intent)
         {

@@ -102,8 +102,11 @@ namespace Android.OS
             queue.Add((action, work));
         }
 
-        /// <summary>Runs the function on the UI thread and waits for it; its exception is thrown here.</summary>
-        public T Send<T>(Func<T> function)
+        /// <summary>
+        /// Runs the function on the UI thread and waits for it; its exception is thrown here. A main thread that stays
+        /// blocked past <paramref name="timeout"/> is an ANR (Application Not Responding): TimeoutException.
+        /// </summary>
+        public T Send<T>(Func<T> function, TimeSpan? timeout = null)
         {
             if (IsCurrentThread)
                 return function();
@@ -126,7 +129,8 @@ namespace Android.OS
                         done.Set();
                     }
                 });
-                done.Wait();
+                if (!done.Wait(timeout ?? Timeout.InfiniteTimeSpan))
+                    throw new TimeoutException("Application Not Responding: the main thread is blocked");
             }
             if (error != null)
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();

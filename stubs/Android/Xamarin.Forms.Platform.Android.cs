@@ -102,8 +102,14 @@ namespace Xamarin.Forms.Platform.Android
 
         public Ticker CreateTicker() => new FrameTicker();
 
-        /// <summary>The assemblies loaded in the app's process (the app's own among them).</summary>
-        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).ToArray();
+        /// <summary>The Xamarin.Forms assemblies loaded in the app's process: Forms itself and those built on it (the app's own among them).</summary>
+        public Assembly[] GetAssemblies()
+        {
+            var forms = typeof(Element).Assembly;
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic && (a == forms || a.GetReferencedAssemblies().Any(r => r.Name == forms.GetName().Name)))
+                .ToArray();
+        }
 
         public string GetHash(string input) => GetMD5Hash(input);
 
@@ -259,6 +265,82 @@ namespace Xamarin.Forms.Platform.Android
                 throw new InvalidOperationException("Call Forms.Init (Activity, Bundle) before LoadApplication");
             FormsApplication = application ?? throw new ArgumentNullException(nameof(application));
             Application.SetCurrentApplication(application);
+            // The platform is there for every page that appears (so a page's alerts are shown).
+            application.PageAppearing += (sender, page) => page.IsPlatformEnabled = true;
+            if (application.MainPage != null)
+                application.MainPage.IsPlatformEnabled = true;
+            application.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage) && application.MainPage != null)
+                    application.MainPage.IsPlatformEnabled = true;
+                if (e.PropertyName == nameof(Application.MainPage))
+                    ShowPage(application.MainPage);
+            };
+            SubscribePopups();
+            ShowPage(application.MainPage);
+        }
+
+        /// <summary>
+        /// As Android's page renderers do: the page shown gets Appearing, and in a NavigationPage the page a push
+        /// covers, or a pop removes, gets Disappearing.
+        /// </summary>
+        static void ShowPage(Page page)
+        {
+            if (page == null)
+                return;
+            page.SendAppearing();
+            if (page is NavigationPage navigation)
+            {
+                navigation.Pushed += (sender, e) =>
+                {
+                    var stack = navigation.Navigation.NavigationStack;
+                    if (stack.Count > 1)
+                        stack[stack.Count - 2].SendDisappearing();
+                    e.Page.SendAppearing();
+                };
+                navigation.Popped += (sender, e) =>
+                {
+                    e.Page.SendDisappearing();
+                    navigation.CurrentPage?.SendAppearing();
+                };
+                navigation.PoppedToRoot += (sender, e) =>
+                {
+                    foreach (var popped in ((PoppedToRootEventArgs)e).PoppedPages)
+                        popped.SendDisappearing();
+                    navigation.CurrentPage?.SendAppearing();
+                };
+            }
+        }
+
+        /// <summary>DisplayAlert, DisplayActionSheet and DisplayPromptAsync of any page show a dialog.</summary>
+        void SubscribePopups()
+        {
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) =>
+            {
+                var dialog = new AlertDialog(args.Title, args.Message) { OnCancel = () => args.SetResult(false) };
+                if (args.Accept != null)
+                    dialog.AddButton(args.Accept, () => args.SetResult(true));
+                dialog.AddButton(args.Cancel, () => args.SetResult(false));
+                dialog.Show();
+            });
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) =>
+            {
+                var dialog = new AlertDialog(args.Title, null) { OnCancel = () => args.SetResult(args.Cancel) };
+                foreach (var button in args.Buttons)
+                    dialog.AddButton(button, () => args.SetResult(button));
+                if (args.Destruction != null)
+                    dialog.AddButton(args.Destruction, () => args.SetResult(args.Destruction));
+                if (args.Cancel != null)
+                    dialog.AddButton(args.Cancel, () => args.SetResult(args.Cancel));
+                dialog.Show();
+            });
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) =>
+            {
+                var dialog = new PromptDialog(args.Title, args.Message, args.Placeholder, args.InitialValue) { OnCancel = () => args.SetResult(null) };
+                dialog.AddButton(args.Accept, () => args.SetResult(dialog.Text));
+                dialog.AddButton(args.Cancel, () => args.SetResult(null));
+                dialog.Show();
+            });
         }
 
         protected override void OnStart()
@@ -291,6 +373,21 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             base.OnBackPressed();
         }
+    }
+
+    /// <summary>The dialog of DisplayPromptAsync: a text field and buttons.</summary>
+    public class PromptDialog : AlertDialog
+    {
+        public PromptDialog(string title, string message, string placeholder, string text)
+            : base(title, message)
+        {
+            Placeholder = placeholder;
+            Text = text;
+        }
+
+        public string Placeholder { get; }
+
+        public string Text { get; set; }
     }
 
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element

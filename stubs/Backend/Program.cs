@@ -34,6 +34,11 @@ namespace ValleTo.Backend
             var store = new Store(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json"),
                 app.Services.GetRequiredService<IHubContext<RepartidorHub>>());
             app.Services.GetRequiredService<StoreHolder>().Store = store;
+            app.Lifetime.ApplicationStopped.Register(() =>
+            {
+                if (Directory.Exists(store.Uploads))
+                    Directory.Delete(store.Uploads, true);
+            });
 
             app.MapHub<RepartidorHub>("/hubs/repartidor");
             app.MapGet("/Archivos/{**ruta}", (string ruta) =>
@@ -80,7 +85,7 @@ namespace ValleTo.Backend
 
         public T Read<T>() => Body == null || Body.Type == JTokenType.Null ? default : Body.ToObject<T>();
 
-        public static async Task<Call> Read(HttpContext http, Store store)
+        public static async Task<Call> Read(HttpContext http)
         {
             var call = new Call { Http = http, Token = http.Request.Cookies[Cookie] };
             if (http.Request.HasFormContentType)
@@ -93,7 +98,6 @@ namespace ValleTo.Backend
                 string text = await new StreamReader(http.Request.Body).ReadToEndAsync();
                 call.Body = string.IsNullOrWhiteSpace(text) ? null : JToken.Parse(text);
             }
-            call.Driver = store.DriverOf(call.Token);
             return call;
         }
     }

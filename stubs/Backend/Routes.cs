@@ -30,10 +30,13 @@ namespace ValleTo.Backend
         {
             app.MapMethods(pattern, new[] { verb }, async (HttpContext http) =>
             {
-                var call = await Call.Read(http, store);
+                var call = await Call.Read(http);
                 JObject answer;
                 lock (store)
+                {
+                    call.Driver = store.DriverOf(call.Token);
                     answer = sesion && call.Driver == null ? Fail(0, "Sesión caducada") : handler(call);
+                }
                 return Results.Content(answer.ToString(Formatting.None), "application/json");
             });
         }
@@ -172,11 +175,9 @@ namespace ValleTo.Backend
                 return driver == null ? Fail(404, "El correo no está registrado") : Ok((string)Store.Usuario(driver)["celular"]);
             }, false);
 
-            On("GET", "/api/Usuarios/ExistsCelular/{correo}/{idSocio}", c =>
-            {
-                var driver = store.DriverByCorreo(c["correo"]);
-                return Ok(driver != null && !string.IsNullOrEmpty((string)Store.Usuario(driver)["celular"]));
-            }, false);
+            // The app asks with a phone number: is it already some driver's?
+            On("GET", "/api/Usuarios/ExistsCelular/{celular}/{idSocio}", c =>
+                Ok(List("repartidores").Any(r => Phone((string)Store.Usuario(r)["celular"]) == Phone(c["celular"]))), false);
 
             On("POST", "/api/Usuarios/Repartidor/SignUp", c =>
             {
@@ -184,17 +185,19 @@ namespace ValleTo.Backend
                 if (store.DriverByCorreo((string)alta["correo"]) != null)
                     return Fail(409, "El correo ya está registrado");
                 int id = List("repartidores").Max(Store.Id) + 1;
+                // The branch of the link code the sign-up page checked (none: Guid.Empty).
+                var sucursal = List("sucursales").FirstOrDefault(s => (string)s["codigoVinculacion"] == (string)alta["codigoVinculacion"]);
                 ((JArray)store.Data["repartidores"]).Add(new JObject
                 {
                     ["celularConfirmado"] = false,
                     ["MiUsuario"] = new JObject
                     {
-                        ["id_sucursal"] = Guid.Empty, ["id_usuario"] = id, ["validado"] = false, ["activo"] = true,
+                        ["id_sucursal"] = sucursal?["id_sucursal"] ?? Guid.Empty, ["id_usuario"] = id, ["validado"] = false, ["activo"] = true,
                         ["usuario"] = new JObject { ["nombre"] = alta["nombre"], ["correo"] = alta["correo"], ["celular"] = alta["celular"], ["contraseña"] = alta["contraseña"] }
                     },
                     ["Vehiculos"] = new JArray()
                 });
-                return Ok(new { idSocio = Guid.Empty.ToString() });
+                return Ok(new { idSocio = (string)sucursal?["id_sucursal"] ?? Guid.Empty.ToString() });
             }, false);
 
             On("GET", "/api/Informacion/Catalogos/PrefijosTelefonicos", c => Ok(store.Data["prefijos"]), false);
@@ -237,14 +240,15 @@ namespace ValleTo.Backend
                 return mensaje == null ? Fail(404, "No hay mensaje de ese tipo") : Ok(mensaje);
             }, false);
 
+            // A driver asks to delete the account: it stays usable (status 2) until diasBaja days
+            // pass or it is reactivated.
             On("POST", "/api/Usuarios/Cliente/DarBajaRepartidor/Informacion/{idRepartidor}/{password}", c =>
             {
                 var driver = store.DriverById(c.Int("idRepartidor"));
                 if (driver == null || (string)Store.Usuario(driver)["contraseña"] != c["password"])
                     return Ok(false, "La contraseña es incorrecta");
                 driver["fechaBaja"] = store.Now();
-                foreach (var token in store.Sesiones.Where(s => s.Value.IdUsuario == Store.Id(driver)).Select(s => s.Key).ToList())
-                    store.Sesiones.Remove(token);
+                driver["MiUsuario"]["status"] = 2;
                 return Ok(true);
             }, false);
 
@@ -253,8 +257,7 @@ namespace ValleTo.Backend
                 var baja = (DateTime?)store.DriverById(c.Int("idCliente"))?["fechaBaja"];
                 if (baja == null)
                     return Fail(404, "La cuenta no está en proceso de baja");
-                int dias = (int)store.Data["diasBaja"] - (int)(store.Now() - baja.Value).TotalDays;
-                return Ok(Math.Max(dias, 0).ToString());
+                return Ok(baja.Value.AddDays((int)store.Data["diasBaja"]).ToString("dd/MM/yyyy"));
             }, false);
 
             On("POST", "/api/Usuarios/Cliente/Reactivar/Informacion/{idRepartidor}", c =>
@@ -263,6 +266,7 @@ namespace ValleTo.Backend
                 if (driver == null)
                     return Fail(404, "El repartidor no existe");
                 driver["fechaBaja"] = null;
+                driver["MiUsuario"]["status"] = 1;
                 return Ok(true);
             }, false);
 
@@ -271,6 +275,15 @@ namespace ValleTo.Backend
                 ((JArray)store.Data["logs"]).Add(c.Body ?? JValue.CreateNull());
                 return Ok(true);
             }, false);
+        }
+
+        /// <summary>
+        /// The last 10 digits of a phone number, without prefix or separators.
+        /// </summary>
+        static string Phone(string number)
+        {
+            string digits = new string((number ?? "").Where(char.IsDigit).ToArray());
+            return digits.Length > 10 ? digits.Substring(digits.Length - 10) : digits;
         }
 
         /// <summary>
@@ -304,7 +317,7 @@ namespace ValleTo.Backend
 
         void Codes()
         {
-            On("PUT", "/api/Usuarios/Repartidor/CodigoVerificacion/Correo/{correo}/{code}/{name}", c =>
+            On("PUT", "/api/Usuarios/Repartidor/CodigoVerificacion/Correo/{correo}/{code}/{name?}", c =>
             {
                 store.Keep(c["correo"], c["code"]);
                 return Ok(true);
@@ -315,7 +328,7 @@ namespace ValleTo.Backend
 
             On("PUT", "/api/Usuarios/CodigoVerificacion/SMS/V3/{email}/{telefono}/{idSocio}", c =>
             {
-                var otro = List("repartidores").FirstOrDefault(r => (string)Store.Usuario(r)["celular"] == c["telefono"]);
+                var otro = List("repartidores").FirstOrDefault(r => Phone((string)Store.Usuario(r)["celular"]) == Phone(c["telefono"]));
                 if (otro != null && otro != store.DriverByCorreo(c["email"]))
                     return Fail(1505, "El número de celular ya está registrado en otra cuenta");
                 return Ok(store.NewCode(c["email"]));
@@ -454,6 +467,7 @@ namespace ValleTo.Backend
                 };
                 if ((int)pedido["id_estatus"] < 4)
                     SetEstatus(pedido, 4);
+                OpenChats(pedido, c.Driver, 1);
                 string log = $"El pedido {id} te fue asignado";
                 store.Raise("RefreshNextOrders", id);
                 store.Raise("RefreshOrdersPreasignacion", id);
@@ -514,8 +528,8 @@ namespace ValleTo.Backend
                 if (pedido == null)
                     return refusal;
                 int calificacion = (int)c.Body["clienteCalificacion"];
-                if (calificacion < 1 || calificacion > 5)
-                    return Ok(false, "La calificación va de 1 a 5");
+                if (calificacion < 1 || calificacion > 10)
+                    return Ok(false, "La calificación va de 1 a 10");
                 if (pedido["CalificacionPedido"] != null)
                     return Ok(false, "El cliente ya fue calificado");
                 pedido["CalificacionPedido"] = new JObject
@@ -592,6 +606,7 @@ namespace ValleTo.Backend
                 var vehiculo = ((JArray)c.Driver["Vehiculos"]).FirstOrDefault(v => (bool)v["activo"]);
                 servicio["Entrega"] = new JObject { ["id_servicio"] = servicio["id_servicio"], ["id_repartidor"] = Store.Id(c.Driver), ["id_vehiculo"] = vehiculo?["ID"] ?? 0 };
                 ServiceStatus(servicio, 3, "Favor aceptado");
+                OpenChats(servicio, c.Driver, 2);
                 return Ok(true, "El servicio te fue asignado");
             });
 
@@ -614,8 +629,8 @@ namespace ValleTo.Backend
                 if (servicio == null)
                     return refusal;
                 int calificacion = (int)c.Body["Calificacion"];
-                if (calificacion < 1 || calificacion > 5)
-                    return Ok(false, "La calificación va de 1 a 5");
+                if (calificacion < 1 || calificacion > 10)
+                    return Ok(false, "La calificación va de 1 a 10");
                 var calificaciones = (JArray)(servicio["Calificaciones"] ?? (servicio["Calificaciones"] = new JArray()));
                 if (calificaciones.Any(r => (string)r["tipoCalificacion"] == "Cliente"))
                     return Ok(false, "El cliente ya fue calificado");
@@ -642,7 +657,13 @@ namespace ValleTo.Backend
             });
 
             On("POST", "/api/Core/Repartidor/Servicio/Historico/{idUsuario}/{inicio}/{fin?}", c =>
-                Ok(new JArray(Delivered("servicios", c, 9).Select(s => s["Entrega"].DeepClone()))));
+                Ok(new JArray(Delivered("servicios", c, 9).Select(s =>
+                {
+                    // The app reads the errand itself from the delivery (Servicio.ServicioEntrega.Servicio).
+                    var entrega = (JObject)s["Entrega"].DeepClone();
+                    entrega["Servicio"] = s.DeepClone();
+                    return entrega;
+                }))));
         }
 
         // ---------------------------------------------------------------- chats
@@ -656,6 +677,32 @@ namespace ValleTo.Backend
             return List("chats").Where(ch =>
                 (ch["id_pedido"]?.Type == JTokenType.Integer && Store.AssignedTo(store.Pedido((int)ch["id_pedido"]) ?? new JObject()) == id)
                 || (ch["id_servicio"]?.Type == JTokenType.Integer && Store.AssignedTo(store.Servicio((long)ch["id_servicio"]) ?? new JObject()) == id));
+        }
+
+        /// <summary>
+        /// On accepting an order or service: its two chats, 1 with the client and 2 with the
+        /// branch's administrator.
+        /// </summary>
+        void OpenChats(JObject item, JObject driver, int tipoServicio)
+        {
+            var chats = (JArray)store.Data["chats"];
+            string key = tipoServicio == 1 ? "id_pedido" : "id_servicio";
+            string id = (string)item[tipoServicio == 1 ? "ID" : "id_servicio"];
+            foreach (int tipo in new[] { 1, 2 })
+            {
+                if (List("chats").Any(ch => (string)ch[key] == id && (int)ch["tipoChat"] == tipo))
+                    continue;
+                chats.Add(new JObject
+                {
+                    ["ID"] = List("chats").Max(ch => (int)ch["ID"]) + 1, ["id_pedido"] = tipoServicio == 1 ? item["ID"] : null,
+                    ["id_tipo_servicio"] = tipoServicio, ["id_servicio"] = tipoServicio == 1 ? null : item["id_servicio"],
+                    ["id_sucursal_negocio"] = item["id_sucursal"], ["id_sucursal_reparto"] = item["id_sucursal_reparto"], ["activo"] = true,
+                    ["tipoChat"] = tipo, ["tipoChatDescripcion"] = tipo == 1 ? "Cliente" : "Administrador", ["fechaCreacion"] = store.Now(),
+                    ["idEstatusPedido"] = item["id_estatus"],
+                    ["Integrantes"] = new JArray(new JObject { ["Id"] = Store.Id(driver) }, new JObject { ["Id"] = tipo == 1 ? item["id_cliente"] : store.Data["idAdministrador"] }),
+                    ["mensajes"] = new JArray()
+                });
+            }
         }
 
         static IEnumerable<JObject> Unread(JObject chat, JObject driver) =>

@@ -30,6 +30,9 @@ namespace ValleTo.Backend
         public readonly JObject Data;
         public readonly Dictionary<string, Sesion> Sesiones = new Dictionary<string, Sesion>();
         public readonly Dictionary<string, Codigo> Codigos = new Dictionary<string, Codigo>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>
+        /// Where uploads are kept (made on the first one); removed when the server stops.
+        /// </summary>
         public readonly string Uploads = Path.Combine(Path.GetTempPath(), "valleto-backend-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
         readonly IHubContext<RepartidorHub> hub;
         readonly Random random = new Random();
@@ -45,7 +48,6 @@ namespace ValleTo.Backend
             foreach (string list in new[] { "posiciones", "logs", "llamadas" })
                 Data[list] = Data[list] ?? new JArray();
             this.hub = hub;
-            Directory.CreateDirectory(Uploads);
         }
 
         public IEnumerable<JObject> List(string name) => ((JArray)Data[name]).Children<JObject>();

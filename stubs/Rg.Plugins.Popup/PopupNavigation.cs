@@ -1,5 +1,5 @@
 // Replaces Rg.Plugins.Popup (NuGet, not served): the popup stack (Rg.Plugins.Popup.Services.PopupNavigation,
-// Contracts.IPopupNavigation) and the INavigation extensions. Pushing gives the page Application.Current as parent and
+// Contracts.IPopupNavigation) and the INavigation extensions. Pushing gives the page the main page as parent and
 // sends it Appearing; removing sends Disappearing and detaches it.
 using System;
 using System.Collections.Generic;
@@ -59,6 +59,7 @@ namespace Rg.Plugins.Popup.Services
     {
         readonly object gate = new object();
         readonly List<PopupPage> stack = new List<PopupPage>();
+        readonly Dictionary<PopupPage, Task> removing = new Dictionary<PopupPage, Task>();
 
         public IReadOnlyList<PopupPage> PopupStack
         {
@@ -75,7 +76,8 @@ namespace Rg.Plugins.Popup.Services
                     throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
                 stack.Add(page);
             }
-            page.Parent = Application.Current;
+            // As the package's Android side does: the main page is the parent, so the popup's Navigation pushes there.
+            page.Parent = (Element)Application.Current.MainPage ?? Application.Current;
             page.SendAppearing();
             return Task.CompletedTask;
         }
@@ -105,18 +107,37 @@ namespace Rg.Plugins.Popup.Services
                 await RemovePageAsync(pages[i], animate);
         }
 
+        /// <summary>
+        /// As in the package, the page stays on the stack until its removal has run (a turn of the main loop, where
+        /// the package animates), and removing it again meanwhile answers the same removal.
+        /// </summary>
         public Task RemovePageAsync(PopupPage page, bool animate = true)
         {
             if (page == null)
                 throw new ArgumentNullException(nameof(page));
             lock (gate)
             {
-                if (!stack.Remove(page))
+                if (removing.TryGetValue(page, out var running))
+                    return running;
+                if (!stack.Contains(page))
                     throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
+                running = Remove(page);
+                if (!running.IsCompleted)
+                    removing[page] = running;
+                return running;
+            }
+        }
+
+        async Task Remove(PopupPage page)
+        {
+            await Task.Yield();
+            lock (gate)
+            {
+                stack.Remove(page);
+                removing.Remove(page);
             }
             page.SendDisappearing();
             page.Parent = null;
-            return Task.CompletedTask;
         }
     }
 }

@@ -25,5 +25,13 @@ namespace Rg.Plugins.Popup.Pages
             get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
             set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
         }
+
+        /// <summary>
+        /// As in the package: the back key closes the popup unless a page overrides this to keep it.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return false;
+        }
     }
 }

@@ -1,6 +1,6 @@
 // Replaces SegmentedBarControl (NuGet, not served): a row of text segments (Children) with a line under the selected
 // one (ItemSelected), above the view's Content. Tapping a segment or setting ItemSelected selects it and raises
-// SelectedItemChanged; when Children are set, the first one is selected unless the selection is among them.
+// SelectedItemChanged (only on a change of the selection).
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -88,10 +88,7 @@ namespace SegmentedBarControl
                 bar.Children.Add(new StackLayout { Spacing = 0, Children = { label, new BoxView { HeightRequest = 2 } } });
             }
 
-            if (items.Count > 0 && !items.Contains(ItemSelected))
-                ItemSelected = items[0];
-            else
-                UpdateSegments();
+            UpdateSegments();
         }
 
         void OnItemSelectedChanged(string item)

@@ -94,7 +94,7 @@ namespace Xamarin.Essentials
         #region App, device and network
         public static string AppName { get; set; } = "ValleTo";
         public static string AppPackageName { get; set; } = "ElreviaRep.Android";
-        public static string AppVersionString { get; set; } = "1.0";
+        public static string AppVersionString { get; set; } = "1.0.0";
         public static string AppBuildString { get; set; } = "1";
 
         public static DevicePlatform DevicePlatform { get; set; } = DevicePlatform.Android;

@@ -1,6 +1,6 @@
 using System;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 
 namespace ValleTo.Clases
 {

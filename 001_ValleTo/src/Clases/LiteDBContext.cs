@@ -8,7 +8,7 @@ namespace ValleTo.Clases
     /// </summary>
     public abstract class LiteDBContext<T>
     {
-        public LiteCollection<T> Collection { get; }
+        public ILiteCollection<T> Collection { get; }
 
         public LiteDBContext()
         {

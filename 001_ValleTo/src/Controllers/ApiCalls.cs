@@ -7,11 +7,11 @@ using ValleTo.Models;
 using ValleTo.Models.Calificaciones;
 using ValleTo.Models.Chat;
 using ValleTo.Models.CodigosValidacion;
-using ValleTo.Models.Documents;
-using ValleTo.Models.Estatus;
-using ValleTo.Models.Pagos;
-using ValleTo.Models.Positions;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Documents;
+using static ValleTo.Models.Estatus;
+using static ValleTo.Models.Pagos;
+using static ValleTo.Models.Positions;
+using static ValleTo.Models.Servicio;
 using ValleTo.Services;
 using Xamarin.Forms;
 
@@ -124,9 +124,9 @@ namespace ValleTo.Controllers
             return await PutBase<bool>(ApiServices.URL + "/api/Core/Repartidor/Servicio/ActualizarCostosFinales", pagosFinalizarServicio);
         }
 
-        public static async Task<Transaction<Transaction<List<ServicioEntrega>>>> GetHistoricServices(string startDate, string endDate = null)
+        public static async Task<Transaction<Transaction<List<Servicio.ServicioEntrega>>>> GetHistoricServices(string startDate, string endDate = null)
         {
-            return await PostBase<List<ServicioEntrega>>($"{ApiServices.URL}/api/Core/Repartidor/Servicio/Historico/{DataApplication.DataUser.MiUsuario.id_usuario}/{startDate}/{endDate}", null);
+            return await PostBase<List<Servicio.ServicioEntrega>>($"{ApiServices.URL}/api/Core/Repartidor/Servicio/Historico/{DataApplication.DataUser.MiUsuario.id_usuario}/{startDate}/{endDate}", null);
         }
 
         public static async Task<Transaction<Transaction<List<ChatInfo>>>> GetChatList()

@@ -26,6 +26,11 @@ namespace ValleTo.Methods
         {
         }
 
+        /// <summary>
+        /// tipoChat of an order's chats: 1 the driver with the client, 2 the driver with the administrator.
+        /// </summary>
+        public enum TypeChatAction { TypeOfRepartidorAndClient = 1, TypeOfRepartidorAndAdmin = 2 }
+
         #region " Functions APP "
 
         /// <summary>
@@ -146,7 +151,7 @@ namespace ValleTo.Methods
                             await PopupNavigation.Instance.RemovePageAsync(popPage, true);
                         }
                         // Deletes every stored session record.
-                        SesionDAO.Instance.Collection.Delete(Query.All());
+                        SesionDAO.Instance.Collection.DeleteAll();
                         var asd = SesionDAO.Instance.Collection.FindAll().ToList();
                         // GPS is stopped only when flagged as running. The flag is then cleared so
                         // the next start sees a stopped service.

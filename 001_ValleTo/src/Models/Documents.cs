@@ -30,6 +30,10 @@ namespace ValleTo.Models
             /// this object needs Application.Current set and that key present, or it throws.
             /// </summary>
             public string icono { get; set; } = (string)Xamarin.Forms.Application.Current.Resources["Camera"];
+            /// <summary>
+            /// Colour of the icon; sign-up turns it green once the document is captured.
+            /// </summary>
+            public Xamarin.Forms.Color iconoColor { get; set; } = (Xamarin.Forms.Color)Xamarin.Forms.Application.Current.Resources["Gray"];
 
             public string descripcion { get; set; }
             public List<TipoDocumentoVehiculo> TipoDocumentoVehiculos { get; set; }

@@ -10,10 +10,11 @@ using Rg.Plugins.Popup.Services;
 using ValleTo.Clases;
 using ValleTo.Controllers;
 using ValleTo.DAO;
+using ValleTo.Enums;
 using ValleTo.Methods;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.OrdersUI;
+using static ValleTo.Models.Servicio;
 using ValleTo.Views.PopUps;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -402,6 +403,12 @@ namespace ValleTo.ViewModels
         /// </summary>
         private List<OrdersUI> orders { get; set; } = new List<OrdersUI>();
 
+        private Color backgroundStack;
+        private Color backgroundStackClient;
+        private Color textColor;
+        private Color textColorClient;
+        private Color backgroundButton;
+
         /// <summary>
         /// This exposes the shared selection, which is null until an item has been loaded, or after
         /// its id drops out of the list.
@@ -457,7 +464,7 @@ namespace ValleTo.ViewModels
                             // so it must be written before a selection is made. If writing fails,
                             // the error is only logged, the list is still built, and picking an
                             // order then ends in the not-found alert.
-                            OrdersDAO.Instance.Collection.Delete(Query.All(Query.Ascending));
+                            OrdersDAO.Instance.Collection.DeleteAll();
                             OrdersDAO.Instance.Collection.Insert(apiOrders.Result.Result);
                         }
                         catch (Exception e)
@@ -542,7 +549,7 @@ namespace ValleTo.ViewModels
                     {
                         try
                         {
-                            ServicesDAO.Instance.Collection.Delete(Query.All(Query.Ascending));
+                            ServicesDAO.Instance.Collection.DeleteAll();
                             ServicesDAO.Instance.Collection.Insert(apiServices.Result.Result);
 
                         }
@@ -1048,6 +1055,7 @@ namespace ValleTo.ViewModels
             /// </summary>
             public TimeSpan  Hour { get; set; }
             public int  idEstatus { get; set; }
+            private Color borderColor;
             public Color BorderColor
             {
                 get => borderColor;

@@ -7,7 +7,7 @@ using Rg.Plugins.Popup.Services;
 using ValleTo.Clases;
 using ValleTo.Controllers;
 using ValleTo.Models;
-using ValleTo.Models.Documents;
+using static ValleTo.Models.Documents;
 using ValleTo.Services;
 using ValleTo.Views.PopUps;
 using Xamarin.Essentials;

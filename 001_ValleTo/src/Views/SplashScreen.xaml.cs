@@ -87,7 +87,8 @@ namespace ValleTo.Views
                 {
                     await Navigation.PushPopupAsync(loader, true);
                     string correo = Barrel.Current.Get<string>(key: "email");
-                    string password = Barrel.Current.Get<string>(key: "pass");
+                    // Login keeps the password in SecureStorage (moving any Barrel copy there).
+                    string password = await LoginAccount.Login.GetStoredPassword();
                     var logout = await ApiCalls.LogOut(new LogOut() { contraseña = password, correo = correo });
                     if (logout.IsSuccess())
                     {

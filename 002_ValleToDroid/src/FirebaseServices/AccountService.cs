@@ -2,7 +2,7 @@ using Firebase.Auth;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;
-using ValleTo.Clases.DataApplication;
+using static ValleTo.Clases.DataApplication;
 using ValleTo.Clases;
 using ValleTo.Controllers;
 using ValleTo.Droid.FirebaseServices;

@@ -3,6 +3,7 @@ using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
+using ValleTo.Droid.Renders;
 using ValleTo.Renders;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -15,7 +15,7 @@ namespace ValleTo.Droid.Renders
         {
         }
 
-        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
             // Only CustomWebView gets the client, settings and URL subscription. A plain WebView

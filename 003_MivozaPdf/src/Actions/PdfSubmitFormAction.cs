@@ -209,8 +209,8 @@ namespace Mivoza.Pdf.Actions
 
                     for (int i = 0; i < this.fields.Count; i++)
                     {
-                        PdfCosString field = new PdfCosString(this.fields[i]);
-                        fields.Add(field);
+                        PdfCosString @field = new PdfCosString(this.fields[i]);
+                        fields.Add(@field);
                     }
                 }
             }

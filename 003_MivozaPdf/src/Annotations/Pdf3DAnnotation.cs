@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DAnnotation()
             : base()
         {
-            this.nativeDictionary[PdfNames.Subtype] = PdfNames._3D;
+            this.cosDictionary[PdfNames.Subtype] = PdfNames._3D;
             this.annotationType = PdfAnnotationType._3D;
         }
 
@@ -36,13 +36,13 @@ namespace Mivoza.Pdf.Annotations
         internal Pdf3DAnnotation(PdfCosDictionary nativeDictionary)
             : base(nativeDictionary)
         {
-            PdfCosDictionary _3DDIct = this.nativeDictionary[PdfNames._3DD] as PdfCosDictionary;
+            PdfCosDictionary _3DDIct = this.cosDictionary[PdfNames._3DD] as PdfCosDictionary;
             if (_3DDIct != null)
             {
                 this.threeDStream = new Pdf3DStream(_3DDIct);
             }
 
-            PdfCosDictionary _3DAIct = this.nativeDictionary[PdfNames._3DA] as PdfCosDictionary;
+            PdfCosDictionary _3DAIct = this.cosDictionary[PdfNames._3DA] as PdfCosDictionary;
             if (_3DAIct != null)
             {
                 this.activation = new Pdf3DActivation(_3DAIct);
@@ -67,9 +67,9 @@ namespace Mivoza.Pdf.Annotations
             {
                 this.threeDStream = value;
                 if (this.threeDStream != null)
-                    this.nativeDictionary[PdfNames._3DD] = this.threeDStream.NativeDictionary;
+                    this.cosDictionary[PdfNames._3DD] = this.threeDStream.GenerateBitmap;
                 else
-                    this.nativeDictionary[PdfNames._3DD] = null;
+                    this.cosDictionary[PdfNames._3DD] = null;
             }
         }
 
@@ -82,9 +82,9 @@ namespace Mivoza.Pdf.Annotations
             {
                 this.activation = value;
                 if (this.activation != null)
-                    this.nativeDictionary[PdfNames._3DA] = this.activation.NativeDictionary;
+                    this.cosDictionary[PdfNames._3DA] = this.activation.AddToolbar;
                 else
-                    this.nativeDictionary[PdfNames._3DA] = null;
+                    this.cosDictionary[PdfNames._3DA] = null;
             }
         }
 

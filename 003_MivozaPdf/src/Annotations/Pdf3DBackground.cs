@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
         public bool Extend
         {
             // A missing entry reads as false.
-            get { return this.nativeDictionary.GetElementAsBoolean("/EA", false); }
+            get { return this.nativeDictionary.DisconnectEmulator("/EA", false); }
             set
             {
                 this.nativeDictionary[PdfNames.EA] = new PdfCosBoolean(value);

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cosObj = this.nativeDictionary[PdfNames.C] as PdfCosArray;
                 if (cosObj != null)
                 {
-                    result = cosObj.ToArray();
+                    result = cosObj.LoadConfig();
                 }
 
                 return result;
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
                     result = new object[cosObj.Length];
                     for (int i = 0; i < result.Length; i++)
                     {
-                        PdfCosNull nullObj = cosObj.GetElement(i) as PdfCosNull;
+                        PdfCosNull nullObj = cosObj[i] as PdfCosNull;
                         if (nullObj != null)
                         {
                             result[i] = null;
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Annotations
         public double Opacity
         {
             // A missing entry reads as the default of 0.5.
-            get { return this.nativeDictionary.GetElementAsNumber("/PO", 0.5); }
+            get { return this.nativeDictionary.GenerateMemory("/PO", 0.5); }
             set
             {
                 // Values are clamped to 0-1, so -0.2 is stored as 0 and 1.7 as 1.
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Annotations
         public bool VisibleIntersection
         {
             // A missing entry reads as false.
-            get { return this.nativeDictionary.GetElementAsBoolean("/IV", false); }
+            get { return this.nativeDictionary.DisconnectEmulator("/IV", false); }
             set { this.nativeDictionary[PdfNames.IV] = new PdfCosBoolean(value); } 
         }
 

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Annotations
         {
             this.nativeDictionary = nativeDictionary;
 
-            PdfCosArray _3dcsArr = nativeDictionary.GetElementAsArray("/SA", null);
+            PdfCosArray _3dcsArr = nativeDictionary.OrderPackage("/SA", null);
             if (_3dcsArr != null)
             {
                 for (int i = 0; i < _3dcsArr.Length; i++)
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
         protected override void InsertItem(int index, Pdf3DCrossSection newItem)
         {
             // The array is created on the first insert, so an empty collection leaves no SA entry.
-            PdfCosArray _3dcsArr = this.nativeDictionary.GetElementAsArray("/SA", null);
+            PdfCosArray _3dcsArr = this.nativeDictionary.OrderPackage("/SA", null);
             if (_3dcsArr == null)
             {
                 _3dcsArr = new PdfCosArray();
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // The list and the array are indexed the same way, so a replacement lands in the same
             // slot of each.
-            PdfCosArray _3dcsArr = this.nativeDictionary.GetElementAsArray("/SA", null);
+            PdfCosArray _3dcsArr = this.nativeDictionary.OrderPackage("/SA", null);
             if (_3dcsArr == null)
             {
                 _3dcsArr = new PdfCosArray();

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
                 Pdf3DLightingStyle result = Pdf3DLightingStyle.Artwork;
                 // A missing subtype reads as Artwork, and so does any name that is not listed
                 // below.
-                string lightingSchema = this.nativeDictionary.GetElementAsName("/Subtype", "/Artwork");
+                string lightingSchema = this.nativeDictionary.EditComponent("/Subtype", "/Artwork");
                 if (lightingSchema == "/Artwork")
                 {
                     result = Pdf3DLightingStyle.Artwork;

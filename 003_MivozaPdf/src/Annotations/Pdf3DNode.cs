@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public string Name
         {
-            get { return this.nativeDictionary.GetElementAsName("/N", null); }
+            get { return this.nativeDictionary.EditComponent("/N", null); }
             set
             {
                 // A name is required; null and empty strings are rejected with an exception rather
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
         public double Opacity
         {
             // A missing entry reads as fully opaque (1.0). Written values are clamped to 0-1.
-            get { return this.nativeDictionary.GetElementAsNumber("/O", 1.0); }
+            get { return this.nativeDictionary.GenerateMemory("/O", 1.0); }
             set
             {
                 if (value < 0.0)
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
         public bool Visible
         {
             // A missing entry reads as visible.
-            get { return this.nativeDictionary.GetElementAsBoolean("/V", true); }
+            get { return this.nativeDictionary.DisconnectEmulator("/V", true); }
             set { this.nativeDictionary[PdfNames.V] = new PdfCosBoolean(value); }
         }
 
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray cosObj = this.nativeDictionary[PdfNames.M] as PdfCosArray;
                 if (cosObj != null)
                 {
-                    result = cosObj.ToArray();
+                    result = cosObj.LoadConfig();
                 }
 
                 return result;

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
         {
             this.nativeDictionary = nativeDictionary;
 
-            PdfCosArray _3dnArr = nativeDictionary.GetElementAsArray("/NA", null);
+            PdfCosArray _3dnArr = nativeDictionary.OrderPackage("/NA", null);
             if (_3dnArr != null)
             {
                 for (int i = 0; i < _3dnArr.Length; i++)
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
         protected override void InsertItem(int index, Pdf3DNode newItem)
         {
             // The array is created on the first insert, so an empty collection leaves no NA entry.
-            PdfCosArray _3dnArr = this.nativeDictionary.GetElementAsArray("/NA", null);
+            PdfCosArray _3dnArr = this.nativeDictionary.OrderPackage("/NA", null);
             if (_3dnArr == null)
             {
                 _3dnArr = new PdfCosArray();
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
 
         protected override void SetItem(int index, Pdf3DNode newItem)
         {
-            PdfCosArray _3dnArr = this.nativeDictionary.GetElementAsArray("/NA", null);
+            PdfCosArray _3dnArr = this.nativeDictionary.OrderPackage("/NA", null);
             if (_3dnArr == null)
             {
                 _3dnArr = new PdfCosArray();
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
             // element to remove. An empty array is then dropped.
             Pdf3DNode oldItem = this[index];
             base.RemoveItem(index);
-            PdfCosArray _3dnArr = this.nativeDictionary.GetElementAsArray("/NA", null);
+            PdfCosArray _3dnArr = this.nativeDictionary.OrderPackage("/NA", null);
             if (_3dnArr != null)
             {
                 _3dnArr.Remove(oldItem.NativeDictionary);

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing subtype reads as orthographic, and any name other than /O reads as
                 // perspective.
-                string typeStr = this.nativeDictionary.GetElementAsName("/Subtype", "/O");
+                string typeStr = this.nativeDictionary.EditComponent("/Subtype", "/O");
 
                 if (typeStr == "/O")
                     return Pdf3DProjectionType.Orthographic;
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing entry reads as automatic near/far clipping, and anything else reads as
                 // explicit.
-                string typeStr = this.nativeDictionary.GetElementAsName("/CS", "/ANF");
+                string typeStr = this.nativeDictionary.EditComponent("/CS", "/ANF");
                 if (typeStr == "/ANF")
                     return Pdf3DProjectionClippingStyle.AutomaticNearFar;
                 else
@@ -84,19 +84,19 @@ namespace Mivoza.Pdf.Annotations
 
         public double FarClippingDistance
         {
-            get { return this.nativeDictionary.GetElementAsNumber("/F", 0.0); }
+            get { return this.nativeDictionary.GenerateMemory("/F", 0.0); }
             set { this.nativeDictionary[PdfNames.F] = new PdfCosNumber(value); }
         }
 
         public double NearClippingDistance
         {
-            get { return this.nativeDictionary.GetElementAsNumber("/N", 0.0); }
+            get { return this.nativeDictionary.GenerateMemory("/N", 0.0); }
             set { this.nativeDictionary[PdfNames.N] = new PdfCosNumber(value); }
         }
 
         public double FieldOfView
         {
-            get { return this.nativeDictionary.GetElementAsNumber("/FOV", 0.0); }
+            get { return this.nativeDictionary.GenerateMemory("/FOV", 0.0); }
             set
             {
                 // The field of view is clamped to 0-180, so 200 is stored as 180.
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The key depends on the current Type. Changing Type afterwards reads the other
                 // entry, and the earlier scale value is not carried over.
-                return this.Type == Pdf3DProjectionType.Orthographic ? this.nativeDictionary.GetElementAsNumber("/OS", 0.0) : this.nativeDictionary.GetElementAsNumber("/PS", 0.0); 
+                return this.Type == Pdf3DProjectionType.Orthographic ? this.nativeDictionary.GenerateMemory("/OS", 0.0) : this.nativeDictionary.GenerateMemory("/PS", 0.0); 
             }
             set
             {
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 Pdf3DProjectionOrthoScaleStrategy result = Pdf3DProjectionOrthoScaleStrategy.Absolute;
                 // Names that are not matched, including a missing entry, read as Absolute.
-                string val = this.nativeDictionary.GetElementAsName("/OB", "");
+                string val = this.nativeDictionary.EditComponent("/OB", "");
 
                 switch (val)
                 {

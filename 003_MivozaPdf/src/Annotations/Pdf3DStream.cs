@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Stores the action's JS entry, not the action dictionary itself. The getter
                     // returns the cached block, not what is in the file.
-                    PdfCosDictionary cosJavaScrptAction = onInstantiate.DisconnectServer[PdfNames.JS] as PdfCosDictionary;
+                    PdfCosDictionary cosJavaScrptAction = onInstantiate.CosDictionary[PdfNames.JS] as PdfCosDictionary;
                     cosDictionary[PdfNames.OnInstantiate] = cosJavaScrptAction;
                 }
                 else

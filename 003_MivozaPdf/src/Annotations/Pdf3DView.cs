@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // Stores the projection's own dictionary, so later changes through that object
                     // show up in this view.
-                    cosDictionary[PdfNames.P] = projection.AddToolbar;
+                    cosDictionary[PdfNames.P] = projection.NativeDictionary;
                 }
                 else
                 {
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Annotations
                 background = value;
                 if (background != null)
                 {
-                    cosDictionary[PdfNames.BG] = background.AddToolbar;
+                    cosDictionary[PdfNames.BG] = background.NativeDictionary;
                 }
                 else
                 {
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Annotations
                 lightingScheme = value;
                 if (lightingScheme != null)
                 {
-                    cosDictionary[PdfNames.LS] = lightingScheme.AddToolbar;
+                    cosDictionary[PdfNames.LS] = lightingScheme.NativeDictionary;
                 }
                 else
                 {

@@ -71,6 +71,7 @@ namespace Mivoza.Pdf.Annotations
             // override both steps.
             this.DisableClient();
             this.LoadConfig();
+            this.PostLoad();
         }
         #endregion
 
@@ -573,7 +574,7 @@ namespace Mivoza.Pdf.Annotations
                     value.URY = temp;
                 }
 
-                this.cosDictionary[PdfNames.Rect] = value.AddToolbar;
+                this.cosDictionary[PdfNames.Rect] = value.COSObject;
             }
         }
 
@@ -720,7 +721,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         /// <param name="cosDictionary">The annotation dictionary.</param>
         /// <returns>The annotation matching the dictionary subtype.</returns>
-        internal static PdfAnnotation CreateAnnotation(PdfCosDictionary cosDictionary)
+        internal static PdfAnnotation EnableNode(PdfCosDictionary cosDictionary)
         {
             PdfAnnotation annotation = null;
 
@@ -869,6 +870,14 @@ namespace Mivoza.Pdf.Annotations
                     n.OrderDisk = false;
                 }
             }
+        }
+
+        /// <summary>
+        /// Runs after the appearance and the actions of a loaded annotation are read; subclasses
+        /// read their own entries here (a field widget reads its default font).
+        /// </summary>
+        internal virtual void PostLoad()
+        {
         }
 
         internal virtual void LoadConfig()

@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// When the rectangle reports CheckView the appearance is left as it was, so setters
 			// still store their values but nothing is redrawn.
-			if (this.SplitConnection.CheckView)
+			if (this.SplitConnection.IsEmpty)
 			{
 				return;
 			}
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Annotations
 					// registered for the exact characters drawn.
 					if (convertible || !ttf.ResolveFunction.FormatClient(apValue))
 					{
-						apFont = ttf.OrderPackage();
+						apFont = ttf.RecreateFont();
 					}
 
 					apFont.DisconnectGroup(apValue);

@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Annotations
 			stream[PdfNames.Resources] = resources;
 
             stream.InternalStream = new PdfBlockStream();
-            stream.InternalStream.AddToolbar(opac);
+            ControlSerializer.AddToolbar(stream.InternalStream, opac);
 
 			PdfStandardRectangle rect = SplitConnection;
 
@@ -393,9 +393,9 @@ namespace Mivoza.Pdf.Annotations
 
                 var w = rect.Width / width;
                 var h = rect.Height / height;
-                stream.InternalStream.DetachAspect(h, 0, 0, w);
+                ControlSerializer.DetachAspect(stream.InternalStream, h, 0, 0, w);
 
-                stream.InternalStream.AddToolbar("0 0 cm\n");
+                ControlSerializer.AddToolbar(stream.InternalStream, "0 0 cm\n");
             }
 
             var bBox = new double[] { 0, 0, width, height };
@@ -414,12 +414,12 @@ namespace Mivoza.Pdf.Annotations
                 // The color operator is written before the width and the paths, so it applies to
                 // every stroke below.
                 var len = InkColor.BuildDatabase(doubleBuffer, 0);
-                stream.InternalStream.CryptInflow(doubleBuffer, 0, len, true);
-                stream.InternalStream.DetachAspect(inkWidth);
-                stream.InternalStream.AddToolbar("w\n");
+                ControlSerializer.DeleteDrive(stream.InternalStream, doubleBuffer, 0, len, true);
+                ControlSerializer.DetachAspect(stream.InternalStream, inkWidth);
+                ControlSerializer.AddToolbar(stream.InternalStream, "w\n");
 
 				// Round joins and caps make freehand segments look continuous.
-				stream.InternalStream.AddToolbar("1 j 1 J\n");
+				ControlSerializer.AddToolbar(stream.InternalStream, "1 j 1 J\n");
 
                 PdfCosArray arrayFull = cosDictionary[PdfNames.InkList] as PdfCosArray;
                 if (arrayFull != null)
@@ -439,22 +439,22 @@ namespace Mivoza.Pdf.Annotations
                                 var x = point[0] - rect.LLX;
                                 var y = point[1] - rect.LLY;
 
-                                stream.InternalStream.DetachAspect(x, y);
-                                stream.InternalStream.AddToolbar("m\n");
+                                ControlSerializer.DetachAspect(stream.InternalStream, x, y);
+                                ControlSerializer.AddToolbar(stream.InternalStream, "m\n");
 
                                 for (int i = 2; i < point.Length; i += 2)
                                 {
                                     x = point[i] - rect.LLX;
                                     y = point[i + 1] - rect.LLY;
-                                    stream.InternalStream.DetachAspect(x, y);
-                                    stream.InternalStream.AddToolbar("l\n");
+                                    ControlSerializer.DetachAspect(stream.InternalStream, x, y);
+                                    ControlSerializer.AddToolbar(stream.InternalStream, "l\n");
                                 }
 
                                 // A stroke with a single point only emits a move, so it is not
                                 // stroked. At least two points (four numbers) are needed for S.
                                 if (point.Length > 3)
                                 {
-                                    stream.InternalStream.AddToolbar("S\n");
+                                    ControlSerializer.AddToolbar(stream.InternalStream, "S\n");
                                 }
                             }
                         }
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The content is copied into a regular stream before the FlateDecode filter entry is
             // set on the stream dictionary.
-            stream.InternalStream = stream.InternalStream.CopyStreamToPdfRegularStream();
+            stream.InternalStream = SymbolInvoker.CopyMenuItem(stream.InternalStream);
 
 			stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -476,5 +476,44 @@ namespace Mivoza.Pdf.Annotations
 			cosDictionary[PdfNames.AP] = apDict;
             this.appearance = new PdfAnnotationAppearance(stream);
 		}
-	}
+
+        /// <summary>
+        /// Converts a point from visual page coordinates (top left origin) to the PDF coordinates
+        /// stored in the annotation; without a page the point is kept.
+        /// </summary>
+        private static PdfPoint NormalizeCoordinates(PdfPoint point, PdfPage page)
+        {
+            return page != null ? page.ConvertVisualPointToStandardPoint(point) : new PdfPoint(point);
+        }
+
+        /// <summary>
+        /// Converts a stored point back to visual page coordinates.
+        /// </summary>
+        private static PdfPoint UndoRenormalization(PdfPoint point, PdfPage page)
+        {
+            return page.ConvertStandardPointToVisualPoint(point);
+        }
+
+        /// <summary>
+        /// The appearance matrix that turns the bounding box by the annotation rotation and moves
+        /// it back into the annotation rectangle (the quarter turns use a box with swapped sides).
+        /// </summary>
+        private static double[] GenerateDefaultRotationMatrix(double[] bBox, int degree)
+        {
+            switch (degree)
+            {
+                case 90:
+                case -270:
+                    return new double[] { 0, 1, -1, 0, bBox[3], 0 };
+                case 180:
+                case -180:
+                    return new double[] { -1, 0, 0, -1, bBox[2], bBox[3] };
+                case 270:
+                case -90:
+                    return new double[] { 0, -1, 1, 0, 0, bBox[2] };
+                default:
+                    return new double[] { 1, 0, 0, 1, 0, 0 };
+            }
+        }
+    }
 }

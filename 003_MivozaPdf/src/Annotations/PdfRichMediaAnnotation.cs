@@ -119,9 +119,9 @@ namespace Mivoza.Pdf.Annotations
 				// The payload comes from the first asset only; empty or missing assets give null.
 				if (content != null && content.Assets != null && content.Assets.Count > 0)
 				{
-					if (content.Assets[0].AddToolbar.GenerateBitmap != null)
+					if (content.Assets[0].AddToolbar.EmbeddedFiles != null)
 					{
-						flashData = content.Assets[0].AddToolbar.GenerateBitmap.CheckView.DisconnectServer;
+						flashData = content.Assets[0].AddToolbar.EmbeddedFiles.EmbeddedFile.FileData;
 					}
 				}
 
@@ -317,9 +317,9 @@ namespace Mivoza.Pdf.Annotations
                 // Returns an empty string rather than null when there is no first asset.
                 if (content != null && content.Assets != null && content.Assets.Count > 0 && content.Assets[0].AddToolbar != null)
                 {
-                    if (content.Assets[0].AddToolbar.GenerateBitmap != null)
+                    if (content.Assets[0].AddToolbar.EmbeddedFiles != null)
                     {
-                        flashFile = content.Assets[0].AddToolbar.CheckView;
+                        flashFile = content.Assets[0].AddToolbar.FileName;
                     }
                 }
 
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 // Setting requires a first asset to exist, for example by assigning FlashPayload
                 // first.
-                content.Assets[0].AddToolbar.CheckView = value;
+                content.Assets[0].AddToolbar.FileName = value;
                 content.Assets[0].AssetName = value;
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.DataTypes;
 using Mivoza.Pdf.Graphics;
 using System.Collections.ObjectModel;
 
@@ -72,10 +71,10 @@ namespace Mivoza.Pdf.Annotations
 
 			// An asset whose dictionary is already in the array is silently not added, so
 			// duplicates never enter the list or the array.
-			if( Tags.IndexOf(newItem.AddToolbar.DisconnectServer) == -1)
+			if( Tags.IndexOf(newItem.AddToolbar.CosDictionary) == -1)
             {
 				Tags.Insert(2 * index, new PdfCosString(newItem.AssetName));
-				Tags.Insert(2 * index + 1, newItem.AddToolbar.DisconnectServer);
+				Tags.Insert(2 * index + 1, newItem.AddToolbar.CosDictionary);
 
                 base.InsertItem(index, newItem);
             }
@@ -87,10 +86,10 @@ namespace Mivoza.Pdf.Annotations
 
 			// Replacing with an asset whose dictionary is already present does nothing, including
 			// re-setting the same asset at its own index.
-			if (Tags.IndexOf(newItem.AddToolbar.DisconnectServer) == -1)
+			if (Tags.IndexOf(newItem.AddToolbar.CosDictionary) == -1)
             {
 				Tags[2 * index] = new PdfCosString(newItem.AssetName);
-				Tags[2 * index + 1] = newItem.AddToolbar.DisconnectServer;
+				Tags[2 * index + 1] = newItem.AddToolbar.CosDictionary;
 
                 base.SetItem(index, newItem);
             }

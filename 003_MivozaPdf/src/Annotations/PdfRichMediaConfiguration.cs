@@ -1,7 +1,6 @@
 using System;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.DataTypes;
 using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Annotations

@@ -1,9 +1,7 @@
 using System;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.DataTypes;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.Annotations.Action;
 
 namespace Mivoza.Pdf.Annotations
 {
@@ -45,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
 			// match, the last one wins.
 			for (int i = 0; i < assets.Count; i++)
 			{
-				if (assets[i].AddToolbar.DisconnectServer == assetDictionary)
+				if (assets[i].AddToolbar.CosDictionary == assetDictionary)
 				{
 					asset = assets[i];
 				}
@@ -165,7 +163,7 @@ namespace Mivoza.Pdf.Annotations
                 // than copied.
                 if (asset != null)
                 {
-					cosDictionary[PdfNames.Asset] = asset.AddToolbar.DisconnectServer;
+					cosDictionary[PdfNames.Asset] = asset.AddToolbar.CosDictionary;
                 }
                 else
                 {

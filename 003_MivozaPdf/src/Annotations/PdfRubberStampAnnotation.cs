@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Annotations
 
             ControlSerializer.AddToolbar(stream.InternalStream, stringOperators);
 
-            double[] localsRect = SplitConnection.DisconnectServer();
+            double[] localsRect = SplitConnection.ToArray();
             // Only the size of the annotation rectangle is used, so the box always starts at the
             // origin. Taking absolute values keeps the width and height positive even when the
             // stored corners are reversed.

@@ -74,11 +74,11 @@ namespace Mivoza.Pdf.Annotations
         {
             var mediaRendition = new PathQueue();
             mediaRendition.QuoteIcon = this;
-            mediaRendition.ListAspect = new TextFileLayout();
-            mediaRendition.ListAspect.DetachAspect = new DeviceResolver();
-            mediaRendition.ListAspect.DetachAspect.GenerateBitmap = new ConditionSet();
-            mediaRendition.ListAspect.DetachAspect.GenerateBitmap.GenerateBitmap = new ResourceAttribute();
-            mediaRendition.ListAspect.DetachAspect.GenerateBitmap.GenerateBitmap.CheckView = new DeploymentQueue();
+            mediaRendition.ListAspect = new MediaRendition();
+            mediaRendition.ListAspect.MediaClip = new MediaClipData();
+            mediaRendition.ListAspect.MediaClip.Data = new ConditionSet();
+            mediaRendition.ListAspect.MediaClip.Data.EmbeddedFiles = new ResourceAttribute();
+            mediaRendition.ListAspect.MediaClip.Data.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
 
             return mediaRendition;
         }
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Annotations
                 byte[] data = null;
                 if (renditionAction != null)
                 {
-                    data = renditionAction.ListAspect.DetachAspect.GenerateBitmap.GenerateBitmap.CheckView.DisconnectServer;
+                    data = renditionAction.ListAspect.MediaClip.Data.EmbeddedFiles.EmbeddedFile.FileData;
                 }
                 return data;
             }
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 if (renditionAction != null)
                 {
-                    renditionAction.ListAspect.DetachAspect.GenerateBitmap.GenerateBitmap.CheckView.DisconnectServer = value;
+                    renditionAction.ListAspect.MediaClip.Data.EmbeddedFiles.EmbeddedFile.FileData = value;
                 }
             }
         }
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Annotations
                 string mimeType = null;
                 if (renditionAction != null)
                 {
-                    mimeType = renditionAction.ListAspect.DetachAspect.GenerateBitmap.GenerateBitmap.CheckView.CheckView;
+                    mimeType = renditionAction.ListAspect.MediaClip.Data.EmbeddedFiles.EmbeddedFile.FileType;
                 }
                 return mimeType;
             }
@@ -212,8 +212,8 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The MIME type is written to two places in the chain so that both copies stay
                     // the same.
-                    renditionAction.ListAspect.DetachAspect.DetachAspect = value;
-                    renditionAction.ListAspect.DetachAspect.GenerateBitmap.GenerateBitmap.CheckView.CheckView = value;
+                    renditionAction.ListAspect.MediaClip.ContentType = value;
+                    renditionAction.ListAspect.MediaClip.Data.EmbeddedFiles.EmbeddedFile.FileType = value;
                 }
             }
         }
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (renditionAction != null)
                 {
-                    value = renditionAction.ListAspect.GenerateBitmap;
+                    value = renditionAction.ListAspect.Repeat;
                 }
 
                 return value;
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (renditionAction != null)
                 {
-                    renditionAction.ListAspect.GenerateBitmap = value;
+                    renditionAction.ListAspect.Repeat = value;
                 }
             }
         }
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (renditionAction != null)
                 {
-                    duration = renditionAction.ListAspect.AllocateDrive;
+                    duration = renditionAction.ListAspect.Duration;
                 }
                 return duration;
             }
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (renditionAction != null)
                 {
-                    renditionAction.ListAspect.AllocateDrive = value;
+                    renditionAction.ListAspect.Duration = value;
                 }
             }
         }
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
                 string control = "";
                 if (renditionAction != null)
                 {
-                    control = renditionAction.ListAspect.DetachAspect.GenerateBitmap.CheckView;
+                    control = renditionAction.ListAspect.MediaClip.Data.FileName;
                 }
                 return control;
             }
@@ -351,9 +351,9 @@ namespace Mivoza.Pdf.Annotations
                     string file = value;
                     // The file name is copied to three places in the rendition chain, and all of
                     // them must be set together so they stay the same.
-                    renditionAction.ListAspect.DetachAspect.GenerateBitmap.CheckView = file;
-                    renditionAction.ListAspect.CheckView = file;
-                    renditionAction.ListAspect.DetachAspect.CheckView = file;
+                    renditionAction.ListAspect.MediaClip.Data.FileName = file;
+                    renditionAction.ListAspect.Name = file;
+                    renditionAction.ListAspect.MediaClip.Name = file;
                 }
             }
         }

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Annotations
 				// The stored name keeps its leading slash; Substring(1) drops it before the value
 				// is returned.
 				string name = OpenBookmark.EditComponent("/Name", "/").Substring(1);
-				return name.GenerateBitmap();
+				return AspectContext.GenerateBitmap(name);
 			}
 			set
 			{
@@ -75,11 +75,11 @@ namespace Mivoza.Pdf.Annotations
 				// Setting the current name again changes nothing and skips the appearance rebuild.
 				if (value != IconName)
 				{
-					var isStandardName = PdfTextAnnotationName.DeleteDrive(value);
+					var isStandardName = PdfSoundAnnotationName.IsStandardName(value);
 
 					if (isStandardName == false)
 					{
-						value = value.DetachAspect();
+						value = AspectContext.DetachAspect(value);
 					}
 
 					OpenBookmark[PdfNames.Name] = new PdfCosName(@"/" + value);
@@ -241,8 +241,8 @@ namespace Mivoza.Pdf.Annotations
 
 							if (page != null)
 							{
-								var temp = visualRectangle.CheckView(page);
-								OpenBookmark[PdfNames.Rect] = temp.AddToolbar;
+								var temp = page.ConvertVisualRectangleToStandardRectangle(visualRectangle);
+								OpenBookmark[PdfNames.Rect] = temp.COSObject;
 							}
 						}
 					}
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Annotations
 				MemoryStream mem = new MemoryStream(value);
 				// The bytes are copied into the stream before the memory stream is disposed, and
 				// the Flate filter is declared for the stored data.
-				soundStream.InternalStream = mem.CopyMenuItem(); 
+				soundStream.InternalStream = SymbolInvoker.CopyMenuItem(mem); 
 				soundStream[PdfNames.Filter] = PdfNames.FlateDecode; // compress to save space.
 				mem.Dispose(); 
 				mem = null; 

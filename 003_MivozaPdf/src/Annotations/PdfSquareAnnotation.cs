@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Annotations
 			contentStreamContainer[PdfNames.Matrix] = new PdfCosArray(annotationMatrix);
 
 			contentStreamContainer.InternalStream = new PdfBlockStream();
-			contentStreamContainer.InternalStream.AddToolbar(extGState);
+			ControlSerializer.AddToolbar(contentStreamContainer.InternalStream, extGState);
 
 			double borderWidth = BorderWidth;
 			var operators = new[] {"", "f", "S", "B"}; // no op, fill op, stroke op, fill and stroke op
@@ -269,14 +269,14 @@ namespace Mivoza.Pdf.Annotations
 			if (BorderColor != null && borderWidth > 0)
 			{
 				int colorLength = BorderColor.BuildDatabase(doubleBuffer, 0);
-				contentStreamContainer.InternalStream.DeleteDrive(doubleBuffer, 0, colorLength, true);
+				ControlSerializer.DeleteDrive(contentStreamContainer.InternalStream, doubleBuffer, 0, colorLength, true);
 				operatorIndex = 2; // stroke
 			}
 
 			if (InteriorColor != null)
 			{
 				int colorLength = InteriorColor.BuildDatabase(doubleBuffer, 0);
-				contentStreamContainer.InternalStream.DeleteDrive(doubleBuffer, 0, colorLength, false);
+				ControlSerializer.DeleteDrive(contentStreamContainer.InternalStream, doubleBuffer, 0, colorLength, false);
 				// Adding 1 picks f alone (0+1) or B with a border (2+1); with neither colour the
 				// index stays 0 and no paint operator is written.
 				operatorIndex = operatorIndex + 1;
@@ -284,19 +284,19 @@ namespace Mivoza.Pdf.Annotations
 
 			if (borderWidth > 0)
 			{
-				contentStreamContainer.InternalStream.DetachAspect(borderWidth);
-				contentStreamContainer.InternalStream.AddToolbar("w\n");
+				ControlSerializer.DetachAspect(contentStreamContainer.InternalStream, borderWidth);
+				ControlSerializer.AddToolbar(contentStreamContainer.InternalStream, "w\n");
 			}
 
 			// The path is inset by half the width so the stroke stays inside the box; for width 2
 			// on 100 by 40 the path is 1,1,98,38.
-			contentStreamContainer.InternalStream.DetachAspect(borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth);
-			contentStreamContainer.InternalStream.AddToolbar("re\n");
+			ControlSerializer.DetachAspect(contentStreamContainer.InternalStream, borderWidth / 2, borderWidth / 2, width - borderWidth, height - borderWidth);
+			ControlSerializer.AddToolbar(contentStreamContainer.InternalStream, "re\n");
 
-			contentStreamContainer.InternalStream.AddToolbar(operators[operatorIndex] + "\n");
+			ControlSerializer.AddToolbar(contentStreamContainer.InternalStream, operators[operatorIndex] + "\n");
 
 			// Compression replaces the stream with its copy before the Flate filter entry is set.
-			contentStreamContainer.InternalStream = contentStreamContainer.InternalStream.CopyMenuItem();
+			contentStreamContainer.InternalStream = SymbolInvoker.CopyMenuItem(contentStreamContainer.InternalStream);
 			contentStreamContainer[PdfNames.Filter] = PdfNames.FlateDecode; // compress to save space.
 
 			// Normal appearance dictionary

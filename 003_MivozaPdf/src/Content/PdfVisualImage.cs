@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Content
 
                 if (imageFormat == PdfVisualImageFormat.Jpeg || imageFormat == PdfVisualImageFormat.Jpeg2000)
                 {
-                    decodedImage = PdfImageDecoder.DeleteDrive(imageDictionary, true);
+                    decodedImage = PdfImageDecoder.Decode(imageDictionary, true);
                     imageStream = decodedImage.ImageStream;
                 }
 
@@ -598,7 +598,7 @@ namespace Mivoza.Pdf.Content
                         if (colorSpace.Type == PdfColorSpaceType.Indexed)
                         {
                             (colorSpace as PdfIndexedColorSpace).Init();
-                            pngEncoder.ListAspect = (colorSpace as PdfIndexedColorSpace).RgbColorTable;
+                            pngEncoder.ColorTable = (colorSpace as PdfIndexedColorSpace).RgbColorTable;
                         }
                     }
 

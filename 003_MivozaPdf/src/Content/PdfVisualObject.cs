@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Content {
                         // The stream id comes from the immediate owner, not the page, so objects
                         // inside a form XObject resolve against the form's own stream entry.
                         int contentStreamId = owner.DisposeDatabase;
-                        Pcl.VectorInvoker contentStreamStore = structureTree.OpenStream;
+                        Pcl.VectorInvoker contentStreamStore = structureTree.ParentTree;
                         if (((contentStreamStore != null) && (contentStreamId != -1))) {
                             Mivoza.Pdf.Core.Cos.PdfCosObject item = contentStreamStore.DetachAspect(contentStreamId);
                             Core.Cos.PdfCosDictionary contentStreamElement = item as Core.Cos.PdfCosDictionary;

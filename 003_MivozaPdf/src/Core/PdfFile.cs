@@ -310,9 +310,9 @@ namespace Mivoza.Pdf.Core
 
                 if (loc != null)
                 {
-                    if (loc.CopyMenuItem != null)
+                    if (loc.Target != null)
                     {
-                        cosObject = loc.CopyMenuItem;
+                        cosObject = loc.Target;
                     }
                     else
                     {
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Core
 
                         cosObject = m_parser.NavigateOptions(rfn, m_securityHandler);
 
-                        loc.CopyMenuItem = cosObject;
+                        loc.Target = cosObject;
                     }
                 }
             }
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Core
 
                 PdfStandardRectangle cropBox = new PdfStandardRectangle(p1.X, p1.Y, p2.X, p2.Y);
 
-                page[PdfNames.CropBox] = cropBox.AddToolbar;
+                page[PdfNames.CropBox] = cropBox.COSObject;
 
             }
 

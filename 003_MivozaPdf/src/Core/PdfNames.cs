@@ -47,6 +47,8 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName Activation = Add("/Activation");
         internal static readonly PdfCosName ActualText = Add("/ActualText");
         internal static readonly PdfCosName ADBE = Add("/ADBE");
+        internal static readonly PdfCosName AESV2 = Add("/AESV2");
+        internal static readonly PdfCosName AESV3 = Add("/AESV3");
         internal static readonly PdfCosName AIS = Add("/AIS");
         internal static readonly PdfCosName All = Add("/All");
         internal static readonly PdfCosName ALT = Add("/ALT");
@@ -64,6 +66,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName Ascent = Add("/Ascent");
         internal static readonly PdfCosName Asset = Add("/Asset");
         internal static readonly PdfCosName Assets = Add("/Assets");
+        internal static readonly PdfCosName AuthEvent = Add("/AuthEvent");
         internal static readonly PdfCosName Author = Add("/Author");
         internal static readonly PdfCosName AvgWidth = Add("/AvgWidth");
         internal static readonly PdfCosName B = Add("/B");
@@ -109,6 +112,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName CenterWindow = Add("/CenterWindow");
         internal static readonly PdfCosName Certs = Add("/Certs");
         internal static readonly PdfCosName CF = Add("/CF");
+        internal static readonly PdfCosName CFM = Add("/CFM");
         internal static readonly PdfCosName Ch = Add("/Ch");
         internal static readonly PdfCosName CharProcs = Add("/CharProcs");
         internal static readonly PdfCosName Checked = Add("/Checked");
@@ -146,6 +150,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName Creator = Add("/Creator");
         internal static readonly PdfCosName CRLs = Add("/CRLs");
         internal static readonly PdfCosName CropBox = Add("/CropBox");
+        internal static readonly PdfCosName CryptFilter = Add("/CryptFilter");
         internal static readonly PdfCosName CS = Add("/CS");
         internal static readonly PdfCosName CT = Add("/CT");
         internal static readonly PdfCosName CV = Add("/CV");
@@ -172,6 +177,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName DIS = Add("/DIS");
         internal static readonly PdfCosName DisplayDocTitle = Add("/DisplayDocTitle");
         internal static readonly PdfCosName DL = Add("/DL");
+        internal static readonly PdfCosName DocOpen = Add("/DocOpen");
         internal static readonly PdfCosName Domain = Add("/Domain");
         internal static readonly PdfCosName DP = Add("/DP");
         internal static readonly PdfCosName DR = Add("/DR");
@@ -188,6 +194,7 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName Encode = Add("/Encode");
         internal static readonly PdfCosName Encoding = Add("/Encoding");
         internal static readonly PdfCosName Encrypt = Add("/Encrypt");
+        internal static readonly PdfCosName EncryptMetadata = Add("/EncryptMetadata");
         internal static readonly PdfCosName EndIndent = Add("/EndIndent");
         internal static readonly PdfCosName EPSG = Add("/EPSG");
         internal static readonly PdfCosName Event = Add("/Event");
@@ -474,9 +481,12 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName Stamp = Add("/Stamp");
         internal static readonly PdfCosName Standard = Add("/Standard");
         internal static readonly PdfCosName StartIndent = Add("/StartIndent");
+        internal static readonly PdfCosName StdCF = Add("/StdCF");
         internal static readonly PdfCosName StemH = Add("/StemH");
         internal static readonly PdfCosName StemV = Add("/StemV");
         internal static readonly PdfCosName Stm = Add("/Stm");
+        internal static readonly PdfCosName StmF = Add("/StmF");
+        internal static readonly PdfCosName StrF = Add("/StrF");
         internal static readonly PdfCosName StructElem = Add("/StructElem");
         internal static readonly PdfCosName StructParent = Add("/StructParent");
         internal static readonly PdfCosName StructParents = Add("/StructParents");

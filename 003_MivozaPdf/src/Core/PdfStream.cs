@@ -18,6 +18,18 @@ namespace Mivoza.Pdf.Core
 		{
 		}
 
+		/// <summary>
+		/// A copy of the whole content in a new block stream; the position of this stream is kept.
+		/// </summary>
+		public virtual PdfStream Clone()
+		{
+			long position = this.Position;
+			this.Position = 0;
+			PdfBlockStream copy = new PdfBlockStream(this);
+			this.Position = position;
+			return copy;
+		}
+
 		public virtual int Peek()
 		{
 			// Returns -1 unless a derived stream overrides it.

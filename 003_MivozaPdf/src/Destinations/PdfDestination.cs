@@ -9,16 +9,12 @@ namespace Mivoza.Pdf.Destinations
     /// </summary>
     public abstract class PdfDestination
     {
-        #region Private members
+        #region Protected members
 
         /// <summary>
         /// The array.
         /// </summary>
-        private PdfCosArray array;
-
-        #endregion
-
-        #region Protected members
+        protected PdfCosArray data;
 
         /// <summary>
         /// The type of the destionation.
@@ -34,12 +30,12 @@ namespace Mivoza.Pdf.Destinations
         {
             // Default view array of the form [page /XYZ left top zoom] with no page, left 0, top
             // 792 and zoom 1.
-            this.array = new PdfCosArray();
-            this.array.Add(PdfCosNull.EnableComponent);
-            this.array.Add(PdfNames.XYZ);
-            this.array.Add(new PdfCosNumber(0d));
-            this.array.Add(new PdfCosNumber(792d));
-            this.array.Add(new PdfCosNumber(1d));
+            this.data = new PdfCosArray();
+            this.data.Add(PdfCosNull.EnableComponent);
+            this.data.Add(PdfNames.XYZ);
+            this.data.Add(new PdfCosNumber(0d));
+            this.data.Add(new PdfCosNumber(792d));
+            this.data.Add(new PdfCosNumber(1d));
         }
 
         /// <summary>
@@ -49,11 +45,11 @@ namespace Mivoza.Pdf.Destinations
         {
             get
             {
-                return this.array;
+                return this.data;
             }
             set
             {
-                this.array = value;
+                this.data = value;
             }
         }
 

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.DigitalSignatures
 			dictionary.InternalStream.Write(data, 0, data.Length);
 			// The raw bytes are Flate-compressed and the Filter entry is set to match, so Data
 			// decodes them back.
-			dictionary.InternalStream = StreamCompressor.Compress(dictionary.InternalStream);
+			dictionary.InternalStream = Pcl.SymbolInvoker.CopyMenuItem(dictionary.InternalStream);
 			dictionary[PdfNames.Filter] = PdfNames.FlateDecode;
 		}
 

@@ -455,7 +455,8 @@ namespace Mivoza.Pdf.Graphics
 	{
 		Top,
 		Middle,
-		Bottom
+		Bottom,
+		Ascent
 	}
 }
 namespace Mivoza.Pdf.Graphics.FormattedContent

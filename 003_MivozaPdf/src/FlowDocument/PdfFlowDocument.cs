@@ -1014,10 +1014,10 @@ namespace Mivoza.Pdf.FlowDocument
                             pageNumber = tocSettings.ContentsPageNumbers[headingsList[i].HeadingPage];
                         }
 
-                        TabExpanderTextBlock pageNumberText =
-                            new TabExpanderTextBlock(pageNumber, tocSettings.ContentsTextFont);
+                        MenuEditor pageNumberText =
+                            new MenuEditor(pageNumber, tocSettings.ContentsTextFont);
                         pageNumberText.TextColor = tocSettings.ContentsTextColor;
-                        pageNumberText.TabExpanderText = tocSettings.ContentsEntryFiller;
+                        pageNumberText.ExitAssembly = tocSettings.ContentsEntryFiller;
 
                         PdfFormattedParagraph p = new PdfFormattedParagraph();
                         p.Blocks.Add(heading);
@@ -1162,10 +1162,10 @@ namespace Mivoza.Pdf.FlowDocument
                             pageNumberString = tocSettings.ContentsPageNumbers[headingsList[i].HeadingPage];
                         }
 
-                        TabExpanderTextBlock pageNumber = new TabExpanderTextBlock(pageNumberString,
+                        MenuEditor pageNumber = new MenuEditor(pageNumberString,
                             tocSettings.ContentsTextFont);
                         pageNumber.TextColor = tocSettings.ContentsTextColor;
-                        pageNumber.TabExpanderText = tocSettings.ContentsEntryFiller;
+                        pageNumber.ExitAssembly = tocSettings.ContentsEntryFiller;
                         pageNumber.Action = goToAction;
 
                         pageNumber.StructureElement = headingStructureElement;

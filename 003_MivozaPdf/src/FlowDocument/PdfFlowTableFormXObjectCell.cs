@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.FlowDocument
 							new PdfVisualRectangle(useX, useY, this._formXObjectDimensionsCache.Width,
 								this._formXObjectDimensionsCache.Height));
 						var structureElementAttributes = new PdfStructureElementAttribute();
-						structureElementAttributes.CosDictionary[PdfNames.BBox] = xObjBBox.AddToolbar;
+						structureElementAttributes.CosDictionary[PdfNames.BBox] = xObjBBox.COSObject;
 						if (xObjfStructureElement.Attributes == null)
 						{
 							xObjfStructureElement.Attributes = new PdfStructureElementAttributeCollection();

@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.FlowDocument
 						PdfStandardRectangle imageBBox = page.ConvertVisualRectangleToStandardRectangle(
 							new PdfVisualRectangle(useX, useY, this._imageDimensionsCache.Width, this._imageDimensionsCache.Height));
 						var structureElementAttributes = new PdfStructureElementAttribute();
-						structureElementAttributes.CosDictionary[PdfNames.BBox] = imageBBox.AddToolbar;
+						structureElementAttributes.CosDictionary[PdfNames.BBox] = imageBBox.COSObject;
 						if (imageStructureElement.Attributes == null)
 						{
 							imageStructureElement.Attributes = new PdfStructureElementAttributeCollection();

@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Forms
 		internal override void NavigateOptions()
 		{
 			// Nothing is drawn when the widget rectangle reports CheckView.
-			if (this.SplitConnection.CheckView)
+			if (this.SplitConnection.IsEmpty)
 			{
 				return;
 			}

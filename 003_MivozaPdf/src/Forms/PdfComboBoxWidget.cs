@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
         {
             // Nothing is drawn when the rectangle property reports CheckView, and the existing
             // appearance stays in place.
-            if (SplitConnection.CheckView)
+            if (SplitConnection.IsEmpty)
             {
                 return;
             }

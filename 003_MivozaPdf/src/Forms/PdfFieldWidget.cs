@@ -6,7 +6,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Annotations;
-using Mivoza.Pdf.Functions;
 using Mivoza.Pdf.LogicalStructure;
 using Mivoza.Pdf.Pcl;
 
@@ -57,7 +56,7 @@ namespace Mivoza.Pdf.Forms
                 handleFormEvent = value;
 
                 // The action is stored under /Fo in the additional-actions dictionary.
-                SetAdditionalAction("/Fo", handleFormEvent);
+                RegisterAction("/Fo", handleFormEvent);
             }
         }
 
@@ -70,7 +69,7 @@ namespace Mivoza.Pdf.Forms
                 unblurHandler = value;
 
                 // The action is stored under /Bl in the additional-actions dictionary.
-                SetAdditionalAction("/Bl", unblurHandler);
+                RegisterAction("/Bl", unblurHandler);
             }
         }
 
@@ -84,10 +83,10 @@ namespace Mivoza.Pdf.Forms
                 var appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
-                    var fontNameArray = appearanceCharacteristicsDictionary.TryGetArray("/BC", null);
+                    var fontNameArray = appearanceCharacteristicsDictionary.OrderPackage("/BC", null);
                     if (fontNameArray != null)
                     {
-                        var components = fontNameArray.GetValue();
+                        var components = fontNameArray.LoadConfig();
                         switch (components.Length)
                         {
                             case 1:
@@ -132,7 +131,7 @@ namespace Mivoza.Pdf.Forms
                         cosDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
                     }
 
-                    double[] components = value.PrimaryColors;
+                    double[] components = value.ResolveReference;
                     PdfCosArray fontNameArray = new PdfCosArray(components);
 
                     appearanceCharacteristicsDictionary[PdfNames.BC] = fontNameArray;
@@ -171,7 +170,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary borderStyleDictionary = cosDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (borderStyleDictionary != null)
                 {
-                    result = borderStyleDictionary.FetchReal("/W", 1);
+                    result = borderStyleDictionary.GenerateMemory("/W", 1);
                 }
 
                 return result;
@@ -214,10 +213,10 @@ namespace Mivoza.Pdf.Forms
                 var appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
-                    var fontNameArray = appearanceCharacteristicsDictionary.TryGetArray("/BG", null);
+                    var fontNameArray = appearanceCharacteristicsDictionary.OrderPackage("/BG", null);
                     if (fontNameArray != null)
                     {
-                        double[] components = fontNameArray.GetValue();
+                        double[] components = fontNameArray.LoadConfig();
                         switch (components.Length)
                         {
                             case 1:
@@ -259,7 +258,7 @@ namespace Mivoza.Pdf.Forms
                         cosDictionary[PdfNames.MK] = appearanceCharacteristicsDictionary;
                     }
 
-                    double[] components = value.PrimaryColors;
+                    double[] components = value.ResolveReference;
                     PdfCosArray fontNameArray = new PdfCosArray(components);
 
                     appearanceCharacteristicsDictionary[PdfNames.BG] = fontNameArray;
@@ -289,7 +288,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 PdfColor result = null;
-                string defaultAppearance = FormFieldHelper.GetDefaultAppearance(cosDictionary);
+                string defaultAppearance = Pcl.FunctionDictionary.DisconnectServer(cosDictionary);
                 if (defaultAppearance != "")
                 {
                     string[] appearanceArguments = defaultAppearance.Split(new char[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
@@ -393,7 +392,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary appearanceCharacteristicsDictionary = cosDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (appearanceCharacteristicsDictionary != null)
                 {
-                    result = appearanceCharacteristicsDictionary.FetchInteger("/R", 0);
+                    result = appearanceCharacteristicsDictionary.RegisterMemory("/R", 0);
                 }
 
                 return result;
@@ -439,7 +438,7 @@ namespace Mivoza.Pdf.Forms
                 PdfTrueTypeFont pdfTTF = defaultFont as PdfTrueTypeFont;
                 if (pdfTTF != null)
                 {
-                    pdfTTF.PrintVector = false;
+                    pdfTTF.AllowSubsetting = false;
                 }
 
                 // The default appearance is rebuilt with the colour read from the current one, so
@@ -635,7 +634,7 @@ namespace Mivoza.Pdf.Forms
             string defaultAppearance = "";
             double fontSize = 0;
 
-            string sDA = FormFieldHelper.GetDefaultAppearance(cosDictionary);
+            string sDA = Pcl.FunctionDictionary.DisconnectServer(cosDictionary);
             if (sDA != "")
             {
                 string[] sDAparts = sDA.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -659,11 +658,11 @@ namespace Mivoza.Pdf.Forms
             // dictionary under that name. Otherwise the default font stays unset.
             if (defaultAppearance != "")
             {
-                PdfCosDictionary defaultResourceFontDictionary = FormFieldHelper.GetDefaultResourceFont(cosDictionary, defaultAppearance);
+                PdfCosDictionary defaultResourceFontDictionary = Pcl.FunctionDictionary.CheckView(cosDictionary, defaultAppearance);
 
                 if (defaultResourceFontDictionary != null)
                 {
-                    defaultFont = PdfFont.Create(defaultResourceFontDictionary);
+                    defaultFont = PdfFont.RebuildContext(defaultResourceFontDictionary);
                     if (defaultFont != null)
                     {
                         defaultFont.Size = fontSize;
@@ -685,7 +684,19 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal virtual string formatDefaultAppearance(PdfFont font, PdfColor textColor)
+        /// <summary>
+        /// A changed widget property leaves the stored appearance out of date, so viewers are asked
+        /// to rebuild the appearances of the form.
+        /// </summary>
+        private void SetFormNeedAppearanceState()
+        {
+            if (field != null && field.Form != null)
+            {
+                field.Form.NeedAppearances = true;
+            }
+        }
+
+        internal virtual string AllocateServer(PdfFont font, PdfColor textColor)
         {
             string result = "";
 
@@ -695,13 +706,13 @@ namespace Mivoza.Pdf.Forms
                 // e.g. "name 12 Tf 1 0 0 rg ". Numbers keep up to six decimals with trailing zeros
                 // dropped, so 0.5 is written as "0.5". With no font and no colour the result is
                 // empty.
-                result = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.InternalName, font.Size);
+                result = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ResolveAssembly, font.Size);
             }
 
             string sColor = "";
             if (textColor != null)
             {
-                int components = textColor.GetComponents(doubleBuffer, 0);
+                int components = textColor.BuildDatabase(doubleBuffer, 0);
                 switch (components)
                 {
                     case 1:
@@ -723,7 +734,7 @@ namespace Mivoza.Pdf.Forms
 
         internal void buildDefaultAppearance(PdfFont font, PdfColor textColor)
         {
-            string result = formatDefaultAppearance(font, textColor);
+            string result = AllocateServer(font, textColor);
             cosDictionary[PdfNames.DA] = new PdfCosString(result);
 
             if (font != null)
@@ -738,14 +749,14 @@ namespace Mivoza.Pdf.Forms
                 // A new Font subdictionary replaces any existing one, so the default resources
                 // keep only the current font.
                 PdfCosDictionary defaultResourceFonts = new PdfCosDictionary();
-                defaultResourceFonts[font.InternalName] = font.FontDictionary;
+                defaultResourceFonts[font.ResolveAssembly] = font.ChangeResource;
 
                 defaultResources[PdfNames.Font] = defaultResourceFonts;
             }
         }
 
         
-        internal virtual void buildWidgetBackground(PdfAnnotationAppearance appearance)
+        internal virtual void ResolveAction(PdfAnnotationAppearance appearance)
         {
             PdfColor background = BackgroundColor;
             // With no background colour nothing is drawn. Otherwise the whole appearance box is
@@ -755,20 +766,20 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
 
-                ContentStreamOperators.MoveTo(appearance.Graphics.ContentStream.InternalStream, 0, 0);
-                ContentStreamOperators.LineTo(appearance.Graphics.ContentStream.InternalStream, width, 0);
-                ContentStreamOperators.LineTo(appearance.Graphics.ContentStream.InternalStream, width, height);
-                ContentStreamOperators.LineTo(appearance.Graphics.ContentStream.InternalStream, 0, height);
-                ContentStreamOperators.ClosePath(appearance.Graphics.ContentStream.InternalStream);
+                FormConverter.OrderPackage(appearance.Graphics.AllocateDrive.InternalStream, 0, 0);
+                FormConverter.TestPciture(appearance.Graphics.AllocateDrive.InternalStream, width, 0);
+                FormConverter.TestPciture(appearance.Graphics.AllocateDrive.InternalStream, width, height);
+                FormConverter.TestPciture(appearance.Graphics.AllocateDrive.InternalStream, 0, height);
+                FormConverter.DeleteMethod(appearance.Graphics.AllocateDrive.InternalStream);
 
-                ContentStreamOperators.SetNonStrokingColorSpace(appearance.Graphics.ContentStream.InternalStream, background.ColorSpace.InternalName);
-                int components = background.GetComponents(doubleBuffer, 0);
-                ContentStreamOperators.SetNonStrokingColor(appearance.Graphics.ContentStream.InternalStream, background.ColorSpace, doubleBuffer, 0, components);
-                ContentStreamOperators.FillNonZero(appearance.Graphics.ContentStream.InternalStream);
+                FormConverter.ResolveFunction(appearance.Graphics.AllocateDrive.InternalStream, background.ColorSpace.NavigateQueue);
+                int components = background.BuildDatabase(doubleBuffer, 0);
+                FormConverter.ChangeToolbox(appearance.Graphics.AllocateDrive.InternalStream, background.ColorSpace, doubleBuffer, 0, components);
+                FormConverter.ReplaceActivity(appearance.Graphics.AllocateDrive.InternalStream);
             }
         }
 
-        internal virtual double[] buildWidgetBorder(PdfAnnotationAppearance nonPrintableAppearance, bool rebuildAppearancePath)
+        internal virtual double[] SortOutline(PdfAnnotationAppearance nonPrintableAppearance, bool rebuildAppearancePath)
         {
             PdfColor borderColor = BorderColor;
             double borderWidth = BorderWidth;
@@ -786,17 +797,17 @@ namespace Mivoza.Pdf.Forms
                 // (1,1) to (9,19).
                 double height = nonPrintableAppearance.Height;
 
-                ContentStreamOperators.MoveTo(nonPrintableAppearance.Graphics.ContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
-                ContentStreamOperators.LineTo(nonPrintableAppearance.Graphics.ContentStream.InternalStream, width - (borderWidth / 2), borderWidth / 2);
-                ContentStreamOperators.LineTo(nonPrintableAppearance.Graphics.ContentStream.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
-                ContentStreamOperators.LineTo(nonPrintableAppearance.Graphics.ContentStream.InternalStream, borderWidth / 2, height - (borderWidth / 2));
-                ContentStreamOperators.ClosePath(nonPrintableAppearance.Graphics.ContentStream.InternalStream);
+                FormConverter.OrderPackage(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream, borderWidth / 2, borderWidth / 2);
+                FormConverter.TestPciture(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream, width - (borderWidth / 2), borderWidth / 2);
+                FormConverter.TestPciture(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
+                FormConverter.TestPciture(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream, borderWidth / 2, height - (borderWidth / 2));
+                FormConverter.DeleteMethod(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream);
 
-                ContentStreamOperators.SetStrokingColorSpace(nonPrintableAppearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace.InternalName);
-                int components = borderColor.GetComponents(doubleBuffer, 0);
-                ContentStreamOperators.SetStrokingColor(nonPrintableAppearance.Graphics.ContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, components);
-                ContentStreamOperators.SetLineWidth(nonPrintableAppearance.Graphics.ContentStream.InternalStream, borderWidth);
-                ContentStreamOperators.Stroke(nonPrintableAppearance.Graphics.ContentStream.InternalStream);
+                FormConverter.TestSymbol(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream, borderColor.ColorSpace.NavigateQueue);
+                int components = borderColor.BuildDatabase(doubleBuffer, 0);
+                FormConverter.ChangeResource(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, components);
+                FormConverter.ToggleSelection(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream, borderWidth);
+                FormConverter.AllocateDeployment(nonPrintableAppearance.Graphics.AllocateDrive.InternalStream);
 
                 top = borderWidth;
                 right = borderWidth;

@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Forms
             this.formFields.Clear();
             this.formDictionary = new PdfCosDictionaryContainer();
             this.formDictionary[PdfNames.Fields] = new PdfCosArray();
-            this.fixedDocument.GenerateMemory.FormatClient[PdfNames.AcroForm] = this.formDictionary;
+            this.fixedDocument.InternalPdfFile.FormatClient[PdfNames.AcroForm] = this.formDictionary;
         }
 
         internal void IncreaseDeployment(PdfCosArray fields, bool orderDisk, System.Collections.Generic.Dictionary<PdfCosDictionary, bool> serializedObjects, int seed)

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Forms
 
 		internal override void NavigateOptions()
 		{
-			if (SplitConnection.CheckView)
+			if (SplitConnection.IsEmpty)
 			{
 				return;
 			}

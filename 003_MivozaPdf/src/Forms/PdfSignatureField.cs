@@ -4,7 +4,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.DigitalSignatures;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.Security;
 
 namespace Mivoza.Pdf.Forms
 {

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Forms
         internal override void NavigateOptions()
         {
             // Rectangles for which CheckView holds get no appearance stream at all.
-            if (SplitConnection.CheckView)
+            if (SplitConnection.IsEmpty)
             {
                 return;
             }
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Forms
                     // 0–255.
                     if (charOutOfTrueTypeRange || !font.ResolveFunction.FormatClient(text))
                     {
-                        appearanceFont = font.OrderPackage();
+                        appearanceFont = font.RecreateFont();
                         appearanceFont.DisconnectGroup(text);
                     }
                 }

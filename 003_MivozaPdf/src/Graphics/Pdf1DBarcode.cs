@@ -355,20 +355,20 @@ namespace Mivoza.Pdf.Graphics
 			double totalHeight = this.Height;
 			double totalWidth = this.Width;
 
-			double barTop = this.top + this.QuietZones.Top * this.xDimension;
+			double barTop = this.nameID + this.QuietZones.Top * this.xDimension;
 
 			string barcodeText = GetBarcodeText();
 
-			if (this.barcodeTextPosition != PdfBarcodeTextPosition.NoText)
+			if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
-				textWidth = this.font.GetWidth(barcodeText);
+				textWidth = this.font.ExitAssembly(barcodeText);
 				textHeight = this.font.Size;
 			}
 
 			//paint background
 			if (this.backgroundColor != null)
 			{
-				canvas.DrawRectangle(left, top, totalWidth, totalHeight, backgroundColor);
+				currentUserData.FillRectangle(left, nameID, totalWidth, totalHeight, backgroundColor);
 			}
 
 			// From here totalHeight excludes the top and bottom quiet zones; the text is laid out
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Graphics
 			totalHeight -= (this.QuietZones.Top + this.QuietZones.Bottom) * this.xDimension;
 			double barsHeight = totalHeight;
 
-			if (this.barcodeTextPosition != PdfBarcodeTextPosition.NoText)
+			if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
 				if (this.barcodeTextPosition == PdfBarcodeTextPosition.Top
 					|| this.barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
@@ -405,12 +405,12 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			// render text
-			if (this.barcodeTextPosition != PdfBarcodeTextPosition.NoText)
+			if (this.barcodeTextPosition != PdfBarcodeTextPosition.None)
 			{
 				PdfStringVerticalAlign textVerticalAlignment = (this.barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) || (this.barcodeTextPosition == PdfBarcodeTextPosition.Top) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 				// The text box spans barcodeWidth, which includes the quiet zones, and the area
 				// between the quiet zones.
-				canvas.DrawString(barcodeText, this.font, left, top + this.QuietZones.Top * xDimension, barcodeWidth, totalHeight, textWidth, textVerticalAlignment, textColor, backgroundColor);
+				currentUserData.DrawText(barcodeText, this.font, left, nameID + this.QuietZones.Top * xDimension, barcodeWidth, totalHeight, textWidth, textVerticalAlignment, textColor, backgroundColor);
 			}
 		}
 
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						// The reduction is split evenly between both sides, so the bar stays
 						// centred on its nominal slot.
-						canvas.DrawRectangle(left + barWidthReduction / 2, top, (barcodeSymbol.Bars[i] * unitOfMeasure) - barWidthReduction, barsHeight, this.barColor);
+						currentUserData.FillRectangle(left + barWidthReduction / 2, top, (barcodeSymbol.Bars[i] * unitOfMeasure) - barWidthReduction, barsHeight, this.barColor);
 					}
 					left += barcodeSymbol.Bars[i] * unitOfMeasure;
 				}

@@ -63,8 +63,8 @@ namespace Mivoza.Pdf.Graphics
 
 				if (function != null)
 				{
-					m_StartColor = this.ColorSpace.CreateColor(function.C0);
-					m_EndColor = this.ColorSpace.CreateColor(function.C1);
+					m_StartColor = this.ColorSpace.BatchBuildView(function.C0);
+					m_EndColor = this.ColorSpace.BatchBuildView(function.C1);
 				}
 			}
 		}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				m_Function = value;
-				m_Dictionary[PdfNames.Function] = m_Function.PdfDictionary;
+				m_Dictionary[PdfNames.Function] = m_Function.GenerateBitmap;
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (coords != null)
 				{
-					double[] values = coords.ToArray();
+					double[] values = coords.LoadConfig();
 
 					// This assumes that Coords holds at least four numbers. A shorter array throws
 					// IndexOutOfRangeException.
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (coords != null)
 				{
-					double[] values = coords.ToArray();
+					double[] values = coords.LoadConfig();
 
 					point = new PdfPoint(values[2], values[3]);
 				}
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (domain != null)
 				{
-					result = domain.ToArray();
+					result = domain.LoadConfig();
 				}
 
 				return result;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
 
-				function.C0 = m_StartColor.GetValue();
+				function.C0 = m_StartColor.ResolveReference;
 			}
 		}
 
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
 				}
 
-				function.C1 = m_EndColor.GetValue();
+				function.C1 = m_EndColor.ResolveReference;
 			}
 		}
 
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				bool result = false;
 
-				PdfCosArray extendArray = m_Dictionary.GetKeyValueAsArray(PdfNames.Extend, null);
+				PdfCosArray extendArray = m_Dictionary.OrderPackage("/Extend", null);
 
 				// An Extend array with fewer than two items reads as false for both ends.
 				if ((extendArray != null) && (extendArray.Length >= 2))

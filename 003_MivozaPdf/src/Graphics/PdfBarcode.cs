@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Graphics
 {
 	public abstract class PdfBarcode
 	{
-		internal FileToken currentUserData;
+		internal BarcodeDrawing currentUserData;
 		protected double left;
 		internal double nameID;
 		protected PdfColor backgroundColor;
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
 			this.backgroundColor = new PdfRgbColor(255, 255, 255);
 			this.barColor = new PdfRgbColor(0, 0, 0);
 			this.textColor = new PdfRgbColor(0, 0, 0);
-			this.currentUserData = new FileToken();
+			this.currentUserData = new BarcodeDrawing();
 			//default X and Y dimensions
 			this.xDimension = 0.864d;
 			this.yDimension = 50d;
@@ -38,11 +38,11 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return this.currentUserData.AddToolbar;
+				return this.currentUserData.Canvas;
 			}
 			set
 			{
-				this.currentUserData.AddToolbar = value;
+				this.currentUserData.Canvas = value;
 			}
 		}
 		//--
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Graphics
 				// Elements alternate between bar and space; evenIsBar decides whether element 0 is
 				// drawn.
 				if (flag)
-					this.currentUserData.CheckView(left, top, bars[i] * barWidth, barHeight, barColor);
+					this.currentUserData.FillRectangle(left, top, bars[i] * barWidth, barHeight, barColor);
 				// Spaces also advance the position even though nothing is drawn for them.
 				left += bars[i] * barWidth;
 				flag = !flag; //bar, space, bar,....

@@ -121,11 +121,11 @@ namespace Mivoza.Pdf.Graphics
             // barcode can be drawn with no data symbols.
             if (string.IsNullOrEmpty(originalData))
             {
-                this.startSymbol = codeA.parentCategory;
-                this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
-                this.stopSymbol = codeA.outputHeader;
-                this.barcodeSymbolsMap[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
-                this.barcodeSymbolsMap['\0'] = codeA.CloneAction['\0'];
+                this.startSymbol = codeA.StartSymbol;
+                this.barcodeSymbolsMap[codeA.StartSymbol] = codeA.BarcodeSymbolsMap[codeA.StartSymbol];
+                this.stopSymbol = codeA.StopSymbol;
+                this.barcodeSymbolsMap[codeA.StopSymbol] = codeA.BarcodeSymbolsMap[codeA.StopSymbol];
+                this.barcodeSymbolsMap['\0'] = codeA.BarcodeSymbolsMap['\0'];
                 return "";
             }
 
@@ -134,33 +134,33 @@ namespace Mivoza.Pdf.Graphics
             // 104) plus one weight-1 term.
             if (originalData.Length == 1)
             {
-                if (codeA.DisposeAssistant.IndexOf(originalData[0]) != -1)
+                if (codeA.AllowedSymbols.IndexOf(originalData[0]) != -1)
                 {
                     checkSum = 103;
-                    this.startSymbol = codeA.parentCategory;
-                    this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
-                    this.stopSymbol = codeA.outputHeader;
-                    this.barcodeSymbolsMap[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
-                    this.barcodeSymbolsMap[originalData[0]] = codeA.CloneAction[originalData[0]];
-                    BarcodeSymbol symbolA = codeA.CloneAction[originalData[0]];
+                    this.startSymbol = codeA.StartSymbol;
+                    this.barcodeSymbolsMap[codeA.StartSymbol] = codeA.BarcodeSymbolsMap[codeA.StartSymbol];
+                    this.stopSymbol = codeA.StopSymbol;
+                    this.barcodeSymbolsMap[codeA.StopSymbol] = codeA.BarcodeSymbolsMap[codeA.StopSymbol];
+                    this.barcodeSymbolsMap[originalData[0]] = codeA.BarcodeSymbolsMap[originalData[0]];
+                    BarcodeSymbol symbolA = codeA.BarcodeSymbolsMap[originalData[0]];
                     checkSum = (checkSum + symbolA.CheckValue) % 103;
                     // The check symbol's pattern is registered here so the renderer can find it.
                     // GetCheckSumSymbols repeats the sum on its own.
                     char tempRecordA = codeA.GetSymbolByValue(checkSum);
-                    this.barcodeSymbolsMap[tempRecordA] = codeA.CloneAction[tempRecordA];
+                    this.barcodeSymbolsMap[tempRecordA] = codeA.BarcodeSymbolsMap[tempRecordA];
                 }
                 else
                 {
                     checkSum = 104;
-                    this.startSymbol = codeB.parentCategory;
-                    this.barcodeSymbolsMap[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
-                    this.stopSymbol = codeB.outputHeader;
-                    this.barcodeSymbolsMap[codeB.outputHeader] = codeB.CloneAction[codeB.outputHeader];
-                    this.barcodeSymbolsMap[originalData[0]] = codeB.CloneAction[originalData[0]];
-                    BarcodeSymbol symbolB = codeB.CloneAction[originalData[0]];
+                    this.startSymbol = codeB.StartSymbol;
+                    this.barcodeSymbolsMap[codeB.StartSymbol] = codeB.BarcodeSymbolsMap[codeB.StartSymbol];
+                    this.stopSymbol = codeB.StopSymbol;
+                    this.barcodeSymbolsMap[codeB.StopSymbol] = codeB.BarcodeSymbolsMap[codeB.StopSymbol];
+                    this.barcodeSymbolsMap[originalData[0]] = codeB.BarcodeSymbolsMap[originalData[0]];
+                    BarcodeSymbol symbolB = codeB.BarcodeSymbolsMap[originalData[0]];
                     checkSum = (checkSum + symbolB.CheckValue) % 103;
                     char tempRecordB = codeB.GetSymbolByValue(checkSum);
-                    this.barcodeSymbolsMap[tempRecordB] = codeB.CloneAction[tempRecordB];
+                    this.barcodeSymbolsMap[tempRecordB] = codeB.BarcodeSymbolsMap[tempRecordB];
                 }
 
                 return originalData;
@@ -181,70 +181,70 @@ namespace Mivoza.Pdf.Graphics
             {
                 currentCode = "C";
                 checkSum = 105;
-                this.startSymbol = codeC.parentCategory;
-                this.barcodeSymbolsMap[codeC.parentCategory] = codeC.CloneAction[codeC.parentCategory];
+                this.startSymbol = codeC.StartSymbol;
+                this.barcodeSymbolsMap[codeC.StartSymbol] = codeC.BarcodeSymbolsMap[codeC.StartSymbol];
                 // Two ASCII digits become one value from 0 to 99. For "42" this is (52-48)*10 +
                 // (50-48) = 42.
                 char codeChar = (char)((originalData[0] - 48) * 10 + (originalData[1] - 48));
                 char registerValue = this.DetachTemplate(codeChar);
-                this.barcodeSymbolsMap[registerValue] = codeC.CloneAction[codeChar];
+                this.barcodeSymbolsMap[registerValue] = codeC.BarcodeSymbolsMap[codeChar];
                 encodedString.Append(registerValue);
                 chIndex += 2;
-                symbol = codeC.CloneAction[codeChar];
+                symbol = codeC.BarcodeSymbolsMap[codeChar];
                 checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
-            else if (codeB.DisposeAssistant.IndexOf(originalData[0]) != -1 && codeB.DisposeAssistant.IndexOf(originalData[1]) != -1)
+            else if (codeB.AllowedSymbols.IndexOf(originalData[0]) != -1 && codeB.AllowedSymbols.IndexOf(originalData[1]) != -1)
             {
                 currentCode = "B";
                 checkSum = 104;
-                this.startSymbol = codeB.parentCategory;
-                this.barcodeSymbolsMap[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
+                this.startSymbol = codeB.StartSymbol;
+                this.barcodeSymbolsMap[codeB.StartSymbol] = codeB.BarcodeSymbolsMap[codeB.StartSymbol];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeB.BarcodeSymbolsMap[originalData[0]];
                 encodedString.Append(registerValue);
                 registerValue = this.DetachTemplate(originalData[1]);
-                this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[1]];
+                this.barcodeSymbolsMap[registerValue] = codeB.BarcodeSymbolsMap[originalData[1]];
                 encodedString.Append(registerValue);
                 chIndex += 2;
-                symbol = codeB.CloneAction[originalData[0]];
+                symbol = codeB.BarcodeSymbolsMap[originalData[0]];
                 checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
-                symbol = codeB.CloneAction[originalData[1]];
+                symbol = codeB.BarcodeSymbolsMap[originalData[1]];
                 checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
-            else if (codeA.DisposeAssistant.IndexOf(originalData[0]) != -1 && codeA.DisposeAssistant.IndexOf(originalData[1]) != -1)
+            else if (codeA.AllowedSymbols.IndexOf(originalData[0]) != -1 && codeA.AllowedSymbols.IndexOf(originalData[1]) != -1)
             {
                 currentCode = "A";
                 checkSum = 103;
-                this.startSymbol = codeA.parentCategory;
-                this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
+                this.startSymbol = codeA.StartSymbol;
+                this.barcodeSymbolsMap[codeA.StartSymbol] = codeA.BarcodeSymbolsMap[codeA.StartSymbol];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeA.BarcodeSymbolsMap[originalData[0]];
                 encodedString.Append(registerValue);
                 registerValue = this.DetachTemplate(originalData[1]);
-                this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[1]];
+                this.barcodeSymbolsMap[registerValue] = codeA.BarcodeSymbolsMap[originalData[1]];
                 encodedString.Append(registerValue);
                 chIndex += 2;
-                symbol = codeA.CloneAction[originalData[0]];
+                symbol = codeA.BarcodeSymbolsMap[originalData[0]];
                 checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
-                symbol = codeA.CloneAction[originalData[1]];
+                symbol = codeA.BarcodeSymbolsMap[originalData[1]];
                 checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
-            else if (codeB.DisposeAssistant.IndexOf(originalData[0]) != -1)
+            else if (codeB.AllowedSymbols.IndexOf(originalData[0]) != -1)
             {
                 currentCode = "B";
                 checkSum = 104;
-                this.startSymbol = codeB.parentCategory;
-                this.barcodeSymbolsMap[codeB.parentCategory] = codeB.CloneAction[codeB.parentCategory];
+                this.startSymbol = codeB.StartSymbol;
+                this.barcodeSymbolsMap[codeB.StartSymbol] = codeB.BarcodeSymbolsMap[codeB.StartSymbol];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeB.BarcodeSymbolsMap[originalData[0]];
                 encodedString.Append(registerValue);
                 chIndex += 1;
-                symbol = codeB.CloneAction[originalData[0]];
+                symbol = codeB.BarcodeSymbolsMap[originalData[0]];
                 checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
@@ -252,13 +252,13 @@ namespace Mivoza.Pdf.Graphics
             {
                 currentCode = "A";
                 checkSum = 103;
-                this.startSymbol = codeA.parentCategory;
-                this.barcodeSymbolsMap[codeA.parentCategory] = codeA.CloneAction[codeA.parentCategory];
+                this.startSymbol = codeA.StartSymbol;
+                this.barcodeSymbolsMap[codeA.StartSymbol] = codeA.BarcodeSymbolsMap[codeA.StartSymbol];
                 char registerValue = this.DetachTemplate(originalData[0]);
-                this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[0]];
+                this.barcodeSymbolsMap[registerValue] = codeA.BarcodeSymbolsMap[originalData[0]];
                 encodedString.Append(registerValue);
                 chIndex += 1;
-                symbol = codeA.CloneAction[originalData[0]];
+                symbol = codeA.BarcodeSymbolsMap[originalData[0]];
                 checkSum = checkSum + (symbol.CheckValue * multiple);
                 multiple++;
             }
@@ -283,8 +283,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         currentCode = "C";
                         encodedString.Append('ü');
-                        this.barcodeSymbolsMap['ü'] = codeA.CloneAction['ü'];
-                        symbol = codeA.CloneAction['ü'];
+                        this.barcodeSymbolsMap['ü'] = codeA.BarcodeSymbolsMap['ü'];
+                        symbol = codeA.BarcodeSymbolsMap['ü'];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         // No input is consumed on this pass, so the next pass of the loop encodes
@@ -292,27 +292,27 @@ namespace Mivoza.Pdf.Graphics
                         continue;
                     }
 
-                    if (codeA.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
+                    if (codeA.AllowedSymbols.IndexOf(originalData[chIndex]) != -1)
                     {
                         char registerValue = this.DetachTemplate(originalData[chIndex]);
                         encodedString.Append(registerValue);
-                        this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[chIndex]];
-                        symbol = codeA.CloneAction[originalData[chIndex]];
+                        this.barcodeSymbolsMap[registerValue] = codeA.BarcodeSymbolsMap[originalData[chIndex]];
+                        symbol = codeA.BarcodeSymbolsMap[originalData[chIndex]];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         chIndex += 1;
                     }
-                    else if (codeB.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
+                    else if (codeB.AllowedSymbols.IndexOf(originalData[chIndex]) != -1)
                     {
                         // Switch for good when at least two characters in a row need set B. A
                         // single one is sent with a shift ('ô'), which applies to the next symbol
                         // only and leaves set A in place.
-                        if (chIndex + 1 < originalData.Length && codeB.DisposeAssistant.IndexOf(originalData[chIndex + 1]) != -1)
+                        if (chIndex + 1 < originalData.Length && codeB.AllowedSymbols.IndexOf(originalData[chIndex + 1]) != -1)
                         {
                             currentCode = "B";
                             encodedString.Append('û');
-                            this.barcodeSymbolsMap['û'] = codeA.CloneAction['û'];
-                            symbol = codeA.CloneAction['û'];
+                            this.barcodeSymbolsMap['û'] = codeA.BarcodeSymbolsMap['û'];
+                            symbol = codeA.BarcodeSymbolsMap['û'];
                             checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             continue;
@@ -320,16 +320,16 @@ namespace Mivoza.Pdf.Graphics
                         else
                         {
                             encodedString.Append('ô');
-                            this.barcodeSymbolsMap['ô'] = codeA.CloneAction['ô'];
+                            this.barcodeSymbolsMap['ô'] = codeA.BarcodeSymbolsMap['ô'];
                             char registerValue = this.DetachTemplate(originalData[chIndex]);
                             encodedString.Append(registerValue);
-                            this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[chIndex]];
+                            this.barcodeSymbolsMap[registerValue] = codeB.BarcodeSymbolsMap[originalData[chIndex]];
                             // The shift symbol counts in the checksum as a symbol of its own, so
                             // both it and the shifted character take a weight.
-                            symbol = codeA.CloneAction['ô'];
+                            symbol = codeA.BarcodeSymbolsMap['ô'];
                             checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
-                            symbol = codeB.CloneAction[originalData[chIndex]];
+                            symbol = codeB.BarcodeSymbolsMap[originalData[chIndex]];
                             checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             chIndex += 1;
@@ -353,31 +353,31 @@ namespace Mivoza.Pdf.Graphics
                     {
                         currentCode = "C";
                         encodedString.Append('ü');
-                        this.barcodeSymbolsMap['ü'] = codeB.CloneAction['ü'];
-                        symbol = codeB.CloneAction['ü'];
+                        this.barcodeSymbolsMap['ü'] = codeB.BarcodeSymbolsMap['ü'];
+                        symbol = codeB.BarcodeSymbolsMap['ü'];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         continue;
                     }
 
-                    if (codeB.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
+                    if (codeB.AllowedSymbols.IndexOf(originalData[chIndex]) != -1)
                     {
                         char registerValue = this.DetachTemplate(originalData[chIndex]);
                         encodedString.Append(registerValue);
-                        this.barcodeSymbolsMap[registerValue] = codeB.CloneAction[originalData[chIndex]];
-                        symbol = codeB.CloneAction[originalData[chIndex]];
+                        this.barcodeSymbolsMap[registerValue] = codeB.BarcodeSymbolsMap[originalData[chIndex]];
+                        symbol = codeB.BarcodeSymbolsMap[originalData[chIndex]];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                         chIndex += 1;
                     }
-                    else if (codeA.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
+                    else if (codeA.AllowedSymbols.IndexOf(originalData[chIndex]) != -1)
                     {
-                        if (chIndex + 1 < originalData.Length && codeA.DisposeAssistant.IndexOf(originalData[chIndex + 1]) != -1)
+                        if (chIndex + 1 < originalData.Length && codeA.AllowedSymbols.IndexOf(originalData[chIndex + 1]) != -1)
                         {
                             currentCode = "A";
                             encodedString.Append('ú');
-                            this.barcodeSymbolsMap['ú'] = codeB.CloneAction['ú'];
-                            symbol = codeB.CloneAction['ú'];
+                            this.barcodeSymbolsMap['ú'] = codeB.BarcodeSymbolsMap['ú'];
+                            symbol = codeB.BarcodeSymbolsMap['ú'];
                             checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             continue;
@@ -385,14 +385,14 @@ namespace Mivoza.Pdf.Graphics
                         else
                         {
                             encodedString.Append('ô');
-                            this.barcodeSymbolsMap['ô'] = codeB.CloneAction['ô'];
+                            this.barcodeSymbolsMap['ô'] = codeB.BarcodeSymbolsMap['ô'];
                             char registerValue = this.DetachTemplate(originalData[chIndex]);
                             encodedString.Append(registerValue);
-                            this.barcodeSymbolsMap[registerValue] = codeA.CloneAction[originalData[chIndex]];
-                            symbol = codeB.CloneAction['ô'];
+                            this.barcodeSymbolsMap[registerValue] = codeA.BarcodeSymbolsMap[originalData[chIndex]];
+                            symbol = codeB.BarcodeSymbolsMap['ô'];
                             checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
-                            symbol = codeA.CloneAction[originalData[chIndex]];
+                            symbol = codeA.BarcodeSymbolsMap[originalData[chIndex]];
                             checkSum = checkSum + (symbol.CheckValue * multiple);
                             multiple++;
                             chIndex += 1;
@@ -411,37 +411,37 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char encodeValue = (char)((originalData[chIndex] - 48) * 10 + (originalData[chIndex + 1] - 48));
                         char registerValue = this.DetachTemplate(encodeValue);
-                        this.barcodeSymbolsMap[registerValue] = codeC.CloneAction[encodeValue];
+                        this.barcodeSymbolsMap[registerValue] = codeC.BarcodeSymbolsMap[encodeValue];
                         encodedString.Append(registerValue);
                         chIndex += 2;
-                        symbol = codeC.CloneAction[encodeValue];
+                        symbol = codeC.BarcodeSymbolsMap[encodeValue];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
-                    else if (chIndex + 1 < originalData.Length && codeB.DisposeAssistant.IndexOf(originalData[chIndex]) != -1 && codeB.DisposeAssistant.IndexOf(originalData[chIndex + 1]) != -1)
+                    else if (chIndex + 1 < originalData.Length && codeB.AllowedSymbols.IndexOf(originalData[chIndex]) != -1 && codeB.AllowedSymbols.IndexOf(originalData[chIndex + 1]) != -1)
                     {
                         currentCode = "B";
                         encodedString.Append('û');
-                        this.barcodeSymbolsMap['û'] = codeC.CloneAction['û'];
-                        symbol = codeC.CloneAction['û'];
+                        this.barcodeSymbolsMap['û'] = codeC.BarcodeSymbolsMap['û'];
+                        symbol = codeC.BarcodeSymbolsMap['û'];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
-                    else if (chIndex + 1 < originalData.Length && codeA.DisposeAssistant.IndexOf(originalData[chIndex]) != -1 && codeA.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
+                    else if (chIndex + 1 < originalData.Length && codeA.AllowedSymbols.IndexOf(originalData[chIndex]) != -1 && codeA.AllowedSymbols.IndexOf(originalData[chIndex]) != -1)
                     {
                         currentCode = "A";
                         encodedString.Append('ú');
-                        this.barcodeSymbolsMap['ú'] = codeC.CloneAction['ú'];
-                        symbol = codeC.CloneAction['ú'];
+                        this.barcodeSymbolsMap['ú'] = codeC.BarcodeSymbolsMap['ú'];
+                        symbol = codeC.BarcodeSymbolsMap['ú'];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
-                    else if (codeB.DisposeAssistant.IndexOf(originalData[chIndex]) != -1)
+                    else if (codeB.AllowedSymbols.IndexOf(originalData[chIndex]) != -1)
                     {
                         currentCode = "B";
                         encodedString.Append('û');
-                        this.barcodeSymbolsMap['û'] = codeC.CloneAction['û'];
-                        symbol = codeC.CloneAction['û'];
+                        this.barcodeSymbolsMap['û'] = codeC.BarcodeSymbolsMap['û'];
+                        symbol = codeC.BarcodeSymbolsMap['û'];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
@@ -449,8 +449,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         currentCode = "A";
                         encodedString.Append('ú');
-                        this.barcodeSymbolsMap['ú'] = codeC.CloneAction['ú'];
-                        symbol = codeC.CloneAction['ú'];
+                        this.barcodeSymbolsMap['ú'] = codeC.BarcodeSymbolsMap['ú'];
+                        symbol = codeC.BarcodeSymbolsMap['ú'];
                         checkSum = checkSum + (symbol.CheckValue * multiple);
                         multiple++;
                     }
@@ -468,9 +468,9 @@ namespace Mivoza.Pdf.Graphics
             // that was already taken, so the entry became 5 + 256 = 261, windowSet is 256, and
             // GetCheckSumSymbols adds it back.
             this.windowSet = registryChecksum - checkSum;
-            this.barcodeSymbolsMap[registryChecksum] = codeA.CloneAction[checkSumChar];
-            this.stopSymbol = codeA.outputHeader;
-            this.barcodeSymbolsMap[codeA.outputHeader] = codeA.CloneAction[codeA.outputHeader];
+            this.barcodeSymbolsMap[registryChecksum] = codeA.BarcodeSymbolsMap[checkSumChar];
+            this.stopSymbol = codeA.StopSymbol;
+            this.barcodeSymbolsMap[codeA.StopSymbol] = codeA.BarcodeSymbolsMap[codeA.StopSymbol];
             return encodedString.ToString();
         }
 

@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="currentUserData">The current barcode's char.</param>
         /// <returns></returns>
-        internal override double ShowActivator(char currentUserData)
+        internal override double GetSymbolWidth(char currentUserData)
         {
             BarcodeSymbol symbol = barcodeSymbolsMap[currentUserData];
 
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics
                             // The bar is inset by half of barWidthReduction on each side, so the
                             // drawn rectangle is narrower while the advance keeps the full wide
                             // width.
-                            this.currentUserData.CheckView
+                            this.currentUserData.FillRectangle
                                 (
                                     nameID + barWidthReduction / 2, keywordsCount,
                                     uriLength * wideToNarrowRatio - barWidthReduction, timerCount, barColor
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                         else
                         {
-                            this.currentUserData.CheckView(nameID + barWidthReduction / 2, keywordsCount, uriLength - barWidthReduction, timerCount, barColor);
+                            this.currentUserData.FillRectangle(nameID + barWidthReduction / 2, keywordsCount, uriLength - barWidthReduction, timerCount, barColor);
 
                             nameID += uriLength;
                         }

@@ -1,4 +1,3 @@
-using Mivoza.Pdf.Internal;
 using System;
 #if WINDOWS_PHONE
 #endif

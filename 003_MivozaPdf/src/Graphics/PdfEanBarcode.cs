@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Graphics
             double leftBrTop = nameID + SplitConnection * xdim;
 
             if (backgroundColor != null)
-                currentUserData.CheckView(left, nameID, width, height, backgroundColor);
+                currentUserData.FillRectangle(left, nameID, width, height, backgroundColor);
 
             height = height - (SplitConnection + UpdateComponent) * xdim;
 
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Graphics
                 // than the rest, as the FirstDigitOnSameBaseline summary describes.
                 double yDisplayOut = variablePosition ? leftBrTop : leftBrTop + fontHeight / 2;
                 double heightDisplayOut = variablePosition ? height : height - fontHeight;
-                currentUserData.DetachAspect(GetFirstDigit(), font, left + ClonePciture * xdim, yDisplayOut, firstDigitWidth, heightDisplayOut, firstDigitWidth, PdfStringHorizontalAlign.Left, aVAlign, textColor, null);
+                currentUserData.DrawText(GetFirstDigit(), font, left + ClonePciture * xdim, yDisplayOut, firstDigitWidth, heightDisplayOut, firstDigitWidth, PdfStringHorizontalAlign.Left, aVAlign, textColor, null);
             }
 
             double sw = 3 * xdim;
@@ -494,13 +494,13 @@ namespace Mivoza.Pdf.Graphics
                 // one extra module, to allow for the centre guard.
                 string text = data.Substring(offset, groupDisplayCount);
                 currentWidth = font.ExitAssembly(text);
-                currentUserData.DetachAspect(text, font, left + ClonePciture * xdim + firstDigitWidth + sw, leftBrTop, S, height, currentWidth, aVAlign, textColor, null);
+                currentUserData.DrawText(text, font, left + ClonePciture * xdim + firstDigitWidth + sw, leftBrTop, S, height, currentWidth, aVAlign, textColor, null);
 
                 text = data.Substring(groupDisplayCount + offset);
                 if (separateCheckDigit)
                     text = text.Substring(0, text.Length - 1);
                 currentWidth = font.ExitAssembly(text);
-                currentUserData.DetachAspect(text, font, left + ClonePciture * xdim + firstDigitWidth + sw + S + sw + xdim, leftBrTop, S, height, currentWidth, aVAlign, textColor, null);
+                currentUserData.DrawText(text, font, left + ClonePciture * xdim + firstDigitWidth + sw + S + sw + xdim, leftBrTop, S, height, currentWidth, aVAlign, textColor, null);
 
             }
             else
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Graphics
                     text = text.Substring(1);
                 if (separateCheckDigit)
                     text = text.Substring(0, text.Length - 1);
-                currentUserData.DetachAspect(text, font, left + ClonePciture * xdim + firstDigitWidth + 1 + sw, leftBrTop, currentWidth, height, currentWidth, aVAlign, textColor, null);
+                currentUserData.DrawText(text, font, left + ClonePciture * xdim + firstDigitWidth + 1 + sw, leftBrTop, currentWidth, height, currentWidth, aVAlign, textColor, null);
 
             }
 
@@ -524,7 +524,7 @@ namespace Mivoza.Pdf.Graphics
 
                 //draw last digit
                 string text = data.Substring(data.Length - 1);
-                currentUserData.DetachAspect(text, font, left + ClonePciture * xdim + firstDigitWidth + BarcodeWidth, leftBrTop + fontHeight / 2, lastDigitWidth, height - fontHeight, lastDigitWidth, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
+                currentUserData.DrawText(text, font, left + ClonePciture * xdim + firstDigitWidth + BarcodeWidth, leftBrTop + fontHeight / 2, lastDigitWidth, height - fontHeight, lastDigitWidth, PdfStringHorizontalAlign.Right, verticalAlign, textColor, null);
             }
 
             DrawSupplement(height - (SplitConnection + UpdateComponent) * xdim, fontHeight);
@@ -571,7 +571,7 @@ namespace Mivoza.Pdf.Graphics
                     // Only even-index entries are bars. If barWidthReduction would make a bar
                     // zero-width or negative, that bar is skipped.
                     if (j % 2 == 0 && (pattern.Bars[j] * uwidth - barWidthReduction) > 0)
-                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr, (pattern.Bars[j] * uwidth - barWidthReduction - startHorz2), v2, barColor);
+                        currentUserData.FillRectangle(startHorz + barWidthReduction / 2, startBr, (pattern.Bars[j] * uwidth - barWidthReduction - startHorz2), v2, barColor);
 
                     // Zero-width entries do not advance the position or flip the correction sign.
                     // This keeps the alternation in step for patterns that begin with a space.
@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     PdfStringVerticalAlign verticalAlign = supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || supplementTextPosition == PdfBarcodeTextPosition.Top ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
                     double displayWidth = font.ExitAssembly(supplement);
-                    currentUserData.DetachAspect(supplement, font, this.left + Width - supplementWidth, top, supplementWidth, fontHeight, displayWidth, verticalAlign, textColor, null);
+                    currentUserData.DrawText(supplement, font, this.left + Width - supplementWidth, top, supplementWidth, fontHeight, displayWidth, verticalAlign, textColor, null);
                 }
             }
         }

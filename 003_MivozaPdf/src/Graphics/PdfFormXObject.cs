@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (groupDict != null)
             {
-                this.transparencyGroup = PdfGroupXObject.DisconnectServer(groupDict);
+                this.transparencyGroup = PdfGroupXObject.CreateFromCosDictionary(groupDict);
             }
         }
 
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.measure != null)
                 {
-                    this.contentStreamContainer[PdfNames.Measure] = this.measure.ListAspect;
+                    this.contentStreamContainer[PdfNames.Measure] = this.measure.CosDictionary;
                 }
                 else
                 {
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.pointData != null)
                 {
-                    this.contentStreamContainer[PdfNames.PtData] = this.pointData.AddToolbar;
+                    this.contentStreamContainer[PdfNames.PtData] = this.pointData.CosDictionary;
                 }
                 else
                 {
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (this.transparencyGroup != null)
                 {
-                    this.contentStreamContainer[PdfNames.Group] = this.transparencyGroup.AddToolbar;
+                    this.contentStreamContainer[PdfNames.Group] = this.transparencyGroup.CosDictionary;
                 }
                 else
                 {

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				m_Function = value;
-				m_Dictionary[PdfNames.Function] = m_Function.PdfDictionary;
+				m_Dictionary[PdfNames.Function] = m_Function.GenerateBitmap;
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (domain != null)
 				{
-					result = domain.ToArray();
+					result = domain.LoadConfig();
 				}
 
 				return result;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
 
 				if (matrix != null)
 				{
-					result = matrix.ToArray();
+					result = matrix.LoadConfig();
 				}
 
 				return result;

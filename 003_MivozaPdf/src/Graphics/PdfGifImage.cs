@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 			mGifDecoder = new GifDecoder();
 			mGifDecoder.Decode(stream);
 
-			mFrameCount = mGifDecoder.CopyMenuItem.Count;
+			mFrameCount = mGifDecoder.Descriptors.Count;
 			// Starting at -1 forces the first assignment to differ from the current value, so
 			// frame 0 still loads.
 			mActiveFrame = -1;
@@ -68,9 +68,9 @@ namespace Mivoza.Pdf.Graphics
 					mActiveFrame = value;
 					// Out-of-range indices are clamped rather than rejected. For example, with 3
 					// frames, 7 becomes 2 and -4 becomes 0.
-					if(mActiveFrame > mGifDecoder.CopyMenuItem.Count - 1)
+					if(mActiveFrame > mGifDecoder.Descriptors.Count - 1)
 					{
-						mActiveFrame = mGifDecoder.CopyMenuItem.Count - 1;
+						mActiveFrame = mGifDecoder.Descriptors.Count - 1;
 					}
 
 					if(mActiveFrame < 0)
@@ -78,9 +78,9 @@ namespace Mivoza.Pdf.Graphics
 						mActiveFrame = 0;
 					}
 	
-					ComponentContext gifFrame = mGifDecoder.CopyMenuItem[mActiveFrame];
-					int previewWidth = gifFrame.OpenStream;
-					int previewHeight = gifFrame.FormatClient;
+					GifImageDescriptor gifFrame = mGifDecoder.Descriptors[mActiveFrame];
+					int previewWidth = gifFrame.ImageWidth;
+					int previewHeight = gifFrame.ImageHeight;
 					if(previewWidth * previewHeight == 0)
 					{
 						throw new GifDecodeException("Invalid GIF image, width or height is zero.");
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
 					// The whole image stream is replaced by the frame's stream, and the typed
 					// color space is then rebuilt from it. Width and Height read from the new
 					// stream.
-					FormatClient = gifFrame.SplitMenu(false);
+					FormatClient = gifFrame.BuildImage(false);
 	
 					colorSpace = PdfColorSpace.CreateFromCosColorSpace(FormatClient[PdfNames.ColorSpace]);
 				}

@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Graphics
             CopyMenuItem.EditComponent(contentStream.InternalStream, brush, graphicsContainer);
             // The path's operators are copied into the stream unchanged, so any transform in
             // effect applies to them.
-            path.ListAspect.WriteTo(contentStream.InternalStream);
+            path.PathData.WriteTo(contentStream.InternalStream);
             
             if (pen != null && brush != null)
             {
@@ -1143,8 +1143,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         void DrawFormattedContentCore(PdfFormattedContent formattedContent, double x, double y, double width, double height, double rotation)
         {
-            FormattedRowCollection convertedBlocks = formattedContent.OpenStream(width);
-            double totalHeight = convertedBlocks.DeleteDrive;
+            FormattedRowCollection convertedBlocks = formattedContent.WrapRows(width);
+            double totalHeight = convertedBlocks.Height;
             // Nothing was laid out (zero or negative total height), so no operators, resources or
             // annotations are written at all.
             if (totalHeight <= 0)
@@ -1154,7 +1154,7 @@ namespace Mivoza.Pdf.Graphics
             // The first block's offset moves the origin down to the first baseline; the same
             // offset is added to y for the link annotations so their rectangles line up with the
             // drawn text.
-            double startOffsetY = convertedBlocks[0].QuoteIcon;
+            double startOffsetY = convertedBlocks[0].BaselineOffset;
 
             PdfCosDictionary contentStreamResources = graphicsContainer.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (contentStreamResources == null)
@@ -1188,7 +1188,7 @@ namespace Mivoza.Pdf.Graphics
             // The return value is used as the number of laid-out lines that fit within height;
             // every later pass loops only over that many lines, so text beyond the height is
             // dropped, not clipped.
-            int formattedContentLayoutMode = formattedContent.FormatClient(height);
+            int formattedContentLayoutMode = formattedContent.GetFittingRowCount(height);
 
             //artifact - backgrounds
             BeginArtifactMarkedContent();
@@ -1204,7 +1204,7 @@ namespace Mivoza.Pdf.Graphics
             }
             
             //text
-            DrawFormattedText(convertedBlocks, formattedContentLayoutMode, formattedContent.AllocateDrive);
+            DrawFormattedText(convertedBlocks, formattedContentLayoutMode, formattedContent.WrapWidth);
             
             if (formattedContent.StructureElement != null)
             {
@@ -1227,7 +1227,7 @@ namespace Mivoza.Pdf.Graphics
             // The annotation pass repeats the same per-line advance arithmetic as the drawing
             // passes; if one of the passes changes its spacing rules, the link rectangles drift
             // from the text unless all are changed together.
-            CreateLinkAnnotations(convertedBlocks, x, y + startOffsetY, formattedContentLayoutMode, formattedContent.AllocateDrive, formattedContent.StructureElement);
+            CreateLinkAnnotations(convertedBlocks, x, y + startOffsetY, formattedContentLayoutMode, formattedContent.WrapWidth, formattedContent.StructureElement);
         }
 
         /// <summary>
@@ -1243,27 +1243,27 @@ namespace Mivoza.Pdf.Graphics
             
             for (int i = 0; i < lineCount; i++)
             {
-                if (lines[i].NavigateQueue)
+                if (lines[i].IsParagraphStart)
                 {
-                    layoutBlockHeight += lines[i].IncreaseDeployment.SpacingBefore;
+                    layoutBlockHeight += lines[i].Paragraph.SpacingBefore;
                     // Only a paragraph starting on the very first line records its first line's
                     // height, since the origin already sits on that line's baseline and the
                     // rectangle must reach up to the line's top; later paragraphs use 0.
-                    firstParagraphSpacingBefore = i == 0 ? lines[i].ListAspect : 0;
+                    firstParagraphSpacingBefore = i == 0 ? lines[i].Ascent : 0;
                 }
 
-                if (lines[i].SplitMenu)
+                if (lines[i].IsParagraphEnd)
                 {
-                    layoutBlockHeight += lines[i].IncreaseDeployment.SpacingAfter;
+                    layoutBlockHeight += lines[i].Paragraph.SpacingAfter;
                     
-                    if (lines[i].IncreaseDeployment.BackgroundColor != null && lines[i].IncreaseDeployment.BackgroundColor.Color != null)
+                    if (lines[i].Paragraph.BackgroundColor != null && lines[i].Paragraph.BackgroundColor.Color != null)
                     {
-                        CopyMenuItem.EditComponent(this.contentStream.InternalStream, lines[i].IncreaseDeployment.BackgroundColor, graphicsContainer);
+                        CopyMenuItem.EditComponent(this.contentStream.InternalStream, lines[i].Paragraph.BackgroundColor, graphicsContainer);
                         // The rectangle starts at the paragraph's running bottom (adjusted by the
                         // baseline offset) and has a negative height that spans back up to where
                         // the previous paragraph ended. Example: previous end 20, current end 50,
                         // first spacing 0 gives a height of -(50 - 20 + 0) = -30.
-                        FormConverter.ReduceDirectory(this.contentStream.InternalStream, 0, layoutBlockHeight - lines[i].IncreaseDeployment.BackgroundBaselineOffset, width, -(layoutBlockHeight - paragraphBackgroundBlockHeightOffset + firstParagraphSpacingBefore), 0);
+                        FormConverter.ReduceDirectory(this.contentStream.InternalStream, 0, layoutBlockHeight - lines[i].Paragraph.BackgroundBaselineOffset, width, -(layoutBlockHeight - paragraphBackgroundBlockHeightOffset + firstParagraphSpacingBefore), 0);
                         FormConverter.ReplaceActivity(this.contentStream.InternalStream);
                     }
                     // The next paragraph's rectangle starts where this one ends, so adjacent
@@ -1273,21 +1273,21 @@ namespace Mivoza.Pdf.Graphics
 
                 // A paragraph's last line always adds its plain line height, whatever the spacing
                 // mode; the spacing mode below applies only to the other lines.
-                if (lines[i].SplitMenu)
+                if (lines[i].IsParagraphEnd)
                 {
-                    layoutBlockHeight += lines[i].ListAspect;
+                    layoutBlockHeight += lines[i].Ascent;
                     continue;
                 }
-                switch (lines[i].IncreaseDeployment.LineSpacingMode)
+                switch (lines[i].Paragraph.LineSpacingMode)
                 {
                     case PdfFormattedParagraphLineSpacing.Single:
-                        layoutBlockHeight += lines[i].ListAspect;
+                        layoutBlockHeight += lines[i].Ascent;
                         break;
                     case PdfFormattedParagraphLineSpacing.Exact:
-                        layoutBlockHeight += lines[i].IncreaseDeployment.LineSpacing;
+                        layoutBlockHeight += lines[i].Paragraph.LineSpacing;
                         break;
                     case PdfFormattedParagraphLineSpacing.Multiple:
-                        layoutBlockHeight += lines[i].ListAspect * lines[i].IncreaseDeployment.LineSpacing;
+                        layoutBlockHeight += lines[i].Ascent * lines[i].Paragraph.LineSpacing;
                         break;
                 }
             }
@@ -1308,14 +1308,14 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < lineCount; i++)
             {
-                currentLineCollection = lines[i].CopyMenuItem;
+                currentLineCollection = lines[i].Blocks;
                 // Each line starts at its own left offset rather than at 0, so alignment offsets
                 // computed by the layout are respected.
-                layoutBlockHeight = lines[i].ToggleSelection;
+                layoutBlockHeight = lines[i].OffsetX;
 
-                if (lines[i].NavigateQueue)
+                if (lines[i].IsParagraphStart)
                 {
-                    layoutLineHeight += lines[i].IncreaseDeployment.SpacingBefore;
+                    layoutLineHeight += lines[i].Paragraph.SpacingBefore;
                 }
 
                 for (lastParagraphBlockEnd = 0; lastParagraphBlockEnd < currentLineCollection.Count; lastParagraphBlockEnd++)
@@ -1325,11 +1325,11 @@ namespace Mivoza.Pdf.Graphics
                     // lines flagged by FormatClient, which keep their natural width; the same
                     // condition appears in the text, decoration and link passes and has to stay
                     // identical.
-                    double tempWidth = lines[i].IncreaseDeployment.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].SplitMenu && !lines[i].FormatClient ? currentBlock.SplitMenu : currentBlock.NavigateQueue;
+                    double tempWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].IsParagraphEnd && !lines[i].EndsWithLineBreak ? currentBlock.SplitMenu : currentBlock.NavigateQueue;
                     // The larger of the two extra offsets is kept apart from the block width and
                     // added back after the script runs, so superscripts and subscripts are
                     // positioned right after the base text and before that trailing space.
-                    double additionalLayoutBlockHeightOffset = Math.Max(currentBlock.IncreaseClient, currentBlock.CleanEditor);
+                    double additionalLayoutBlockHeightOffset = Math.Max(currentBlock.SuperscriptWidth, currentBlock.SubscriptWidth);
                     tempWidth -= additionalLayoutBlockHeightOffset;
 
                     if (currentBlock.BackgroundColor != null && currentBlock.BackgroundColor.Color != null)
@@ -1338,7 +1338,7 @@ namespace Mivoza.Pdf.Graphics
                         // The rectangle starts at the baseline minus the background baseline
                         // offset and has a negative height of one line, so it extends upward over
                         // the glyphs.
-                        FormConverter.ReduceDirectory(this.contentStream.InternalStream, layoutBlockHeight, layoutLineHeight - currentBlock.BackgroundBaselineOffset, tempWidth, -lines[i].ListAspect, 0);
+                        FormConverter.ReduceDirectory(this.contentStream.InternalStream, layoutBlockHeight, layoutLineHeight - currentBlock.BackgroundBaselineOffset, tempWidth, -lines[i].Ascent, 0);
                         FormConverter.ReplaceActivity(this.contentStream.InternalStream);
                     }
                     
@@ -1353,12 +1353,12 @@ namespace Mivoza.Pdf.Graphics
                         if (scriptType == 0)
                         {
                             scriptBlocks = currentBlock.Superscript;
-                            heightOffset = currentBlock.ConnectRegistry;
+                            heightOffset = currentBlock.SuperscriptBaselineOffset;
                         }
                         else
                         {
                             scriptBlocks = currentBlock.Subscript;
-                            heightOffset = currentBlock.RemoveFunction;
+                            heightOffset = currentBlock.SubscriptBaselineOffset;
                         }
 
                         // Script runs start where the base block ended and advance separately, so
@@ -1394,23 +1394,23 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // At a paragraph end the spacing-after is added plus the next line's plain
                     // height, with no spacing mode applied.
-                    if(lines[i].SplitMenu)
+                    if(lines[i].IsParagraphEnd)
                     {
-                        layoutLineHeight += lines[i].IncreaseDeployment.SpacingAfter;
-                        layoutLineHeight += lines[i + 1].ListAspect;
+                        layoutLineHeight += lines[i].Paragraph.SpacingAfter;
+                        layoutLineHeight += lines[i + 1].Ascent;
                         continue;
                     }
 
-                    switch (lines[i + 1].IncreaseDeployment.LineSpacingMode)
+                    switch (lines[i + 1].Paragraph.LineSpacingMode)
                     {
                         case PdfFormattedParagraphLineSpacing.Single:
-                            layoutLineHeight += lines[i + 1].ListAspect;
+                            layoutLineHeight += lines[i + 1].Ascent;
                             break;
                         case PdfFormattedParagraphLineSpacing.Exact:
-                            layoutLineHeight += lines[i + 1].IncreaseDeployment.LineSpacing;
+                            layoutLineHeight += lines[i + 1].Paragraph.LineSpacing;
                             break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
-                            layoutLineHeight += lines[i + 1].ListAspect * lines[i + 1].IncreaseDeployment.LineSpacing;
+                            layoutLineHeight += lines[i + 1].Ascent * lines[i + 1].Paragraph.LineSpacing;
                             break;
                     }
                 }
@@ -1438,24 +1438,24 @@ namespace Mivoza.Pdf.Graphics
             
             for (int i = 0; i < lineCount; i++)
             {
-                if (lines[i].NavigateQueue)
+                if (lines[i].IsParagraphStart)
                 {
                     // A paragraph's structure element is opened here only when its first block
                     // does not itself open it after drawing (DeployFile); otherwise the element is
                     // started in the block loop below.
-                    if (lines[i].CopyMenuItem.Count <= 0 || !lines[i].CopyMenuItem[0].DeployFile)
+                    if (lines[i].Blocks.Count <= 0 || !lines[i].Blocks[0].DeployFile)
                     {
-                        if (lines[i].IncreaseDeployment.StructureElement != null && lines[i].IncreaseDeployment.StructureElement.GenerateMarkedContentSequence)
+                        if (lines[i].Paragraph.StructureElement != null && lines[i].Paragraph.StructureElement.GenerateMarkedContentSequence)
                         {
-                            BeginStructureElement(lines[i].IncreaseDeployment.StructureElement);
+                            BeginStructureElement(lines[i].Paragraph.StructureElement);
                         }
                     }
                     // The spacing-before is a downward move in text space, so its sign is negated.
-                    FormConverter.NavigateOptions(this.contentStream.InternalStream, 0f, -lines[i].IncreaseDeployment.SpacingBefore);
+                    FormConverter.NavigateOptions(this.contentStream.InternalStream, 0f, -lines[i].Paragraph.SpacingBefore);
                 }
 
-                currentLineCollection = lines[i].CopyMenuItem;
-                layoutLineHeight = lines[i].ToggleSelection;
+                currentLineCollection = lines[i].Blocks;
+                layoutLineHeight = lines[i].OffsetX;
                 // The move is skipped when the offset is zero, which avoids writing an empty
                 // operator for left-aligned lines.
                 if(layoutLineHeight != 0)
@@ -1511,13 +1511,13 @@ namespace Mivoza.Pdf.Graphics
                     
                     double widthOffset = 0;
                     
-                    double additionalLayoutLineHeightOffset = Math.Max(currentBlock.CleanEditor, currentBlock.IncreaseClient);
+                    double additionalLayoutLineHeightOffset = Math.Max(currentBlock.SubscriptWidth, currentBlock.SuperscriptWidth);
 
                     // Justified text is encoded so that it stretches to the block's justified
                     // width, except on a paragraph's last line or FormatClient lines, which fall
                     // back to natural encoding; the pass that fills backgrounds, the one that
                     // draws decorations and the one that places links use the same test.
-                    if (lines[i].IncreaseDeployment.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].SplitMenu && !lines[i].FormatClient)
+                    if (lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].IsParagraphEnd && !lines[i].EndsWithLineBreak)
                     {
                         widthOffset = currentBlock.SplitMenu;
                         currentBlockEncodedCurrentBlockEncodedText = currentBlock.Font.CleanEditor(currentBlockEncodedText, widthOffset, currentBlock.Font.BuildDatabase);
@@ -1600,23 +1600,23 @@ namespace Mivoza.Pdf.Graphics
                     
                     // Opens the paragraph element after a block flagged DeployFile, matching the
                     // case skipped at the start of the paragraph.
-                    if (currentBlock.DeployFile && lines[i].IncreaseDeployment.StructureElement != null && lines[i].IncreaseDeployment.StructureElement.GenerateMarkedContentSequence)
+                    if (currentBlock.DeployFile && lines[i].Paragraph.StructureElement != null && lines[i].Paragraph.StructureElement.GenerateMarkedContentSequence)
                     {
-                        BeginStructureElement(lines[i].IncreaseDeployment.StructureElement);
+                        BeginStructureElement(lines[i].Paragraph.StructureElement);
                     }
                 }
 
                 if (i < lines.Count - 1)
                 {
-                    if (lines[i].SplitMenu)
+                    if (lines[i].IsParagraphEnd)
                     {
                         // At a paragraph end, first move down by the spacing after, then return to
                         // the left edge and down by the next line's height; the paragraph element
                         // is closed after these moves.
-                        FormConverter.NavigateOptions(this.contentStream.InternalStream, 0f, -lines[i].IncreaseDeployment.SpacingAfter);
-                        FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].ListAspect);
+                        FormConverter.NavigateOptions(this.contentStream.InternalStream, 0f, -lines[i].Paragraph.SpacingAfter);
+                        FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].Ascent);
                         
-                        if (lines[i].IncreaseDeployment.StructureElement != null && lines[i].IncreaseDeployment.StructureElement.GenerateMarkedContentSequence)
+                        if (lines[i].Paragraph.StructureElement != null && lines[i].Paragraph.StructureElement.GenerateMarkedContentSequence)
                         {
                             EndStructureElement();
                         }
@@ -1626,16 +1626,16 @@ namespace Mivoza.Pdf.Graphics
 
                     // The vertical gap comes from the next line's spacing mode. Example: Multiple
                     // with a line height of 12 and spacing 1.5 moves down 18.
-                    switch (lines[i + 1].IncreaseDeployment.LineSpacingMode)
+                    switch (lines[i + 1].Paragraph.LineSpacingMode)
                     {
                         case PdfFormattedParagraphLineSpacing.Single:
-                            FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].ListAspect);
+                            FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].Ascent);
                             break;
                         case PdfFormattedParagraphLineSpacing.Exact:
-                            FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].IncreaseDeployment.LineSpacing);
+                            FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].Paragraph.LineSpacing);
                             break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
-                            FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].ListAspect * lines[i + 1].IncreaseDeployment.LineSpacing);
+                            FormConverter.NavigateOptions(this.contentStream.InternalStream, -layoutLineHeight, -lines[i + 1].Ascent * lines[i + 1].Paragraph.LineSpacing);
                             break;
                     }
                 }
@@ -1643,7 +1643,7 @@ namespace Mivoza.Pdf.Graphics
                 // The last line of the whole content skips the advance branch, so its paragraph
                 // element is closed here instead; for other lines the continue above has already
                 // closed it.
-                if (lines[i].SplitMenu && lines[i].IncreaseDeployment.StructureElement != null && lines[i].IncreaseDeployment.StructureElement.GenerateMarkedContentSequence)
+                if (lines[i].IsParagraphEnd && lines[i].Paragraph.StructureElement != null && lines[i].Paragraph.StructureElement.GenerateMarkedContentSequence)
                 {
                     EndStructureElement();
                 }
@@ -1677,12 +1677,12 @@ namespace Mivoza.Pdf.Graphics
                 if (scriptType == 0)
                 {
                     scriptBlocks = block.Superscript;
-                    scriptHeightOffset = block.ConnectRegistry;
+                    scriptHeightOffset = block.SuperscriptBaselineOffset;
                 }
                 else
                 {
                     scriptBlocks = block.Subscript;
-                    scriptHeightOffset = block.RemoveFunction;
+                    scriptHeightOffset = block.SubscriptBaselineOffset;
                 }
 
                 totalWidth = 0;
@@ -1725,7 +1725,7 @@ namespace Mivoza.Pdf.Graphics
 
                     double textWidth = 0;
 
-                    double additionalTotalWidthOffset = Math.Max(currentBlock.CleanEditor, currentBlock.IncreaseClient);
+                    double additionalTotalWidthOffset = Math.Max(currentBlock.SubscriptWidth, currentBlock.SuperscriptWidth);
 
                     textWidth = currentBlock.NavigateQueue;
                     encodedBlockText = currentBlock.Font.ConnectRegistry(currentBlock.Text, currentBlock.Font.BuildDatabase);
@@ -1782,19 +1782,19 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < lineCount; i++)
             {
-                currentLineCollection = lines[i].CopyMenuItem;
-                layoutBlockHeight = lines[i].ToggleSelection;
+                currentLineCollection = lines[i].Blocks;
+                layoutBlockHeight = lines[i].OffsetX;
 
-                if (lines[i].NavigateQueue)
+                if (lines[i].IsParagraphStart)
                 {
-                    layoutLineHeight += lines[i].IncreaseDeployment.SpacingBefore;
+                    layoutLineHeight += lines[i].Paragraph.SpacingBefore;
                 }
 
                 for (lastParagraphBlockEnd = 0; lastParagraphBlockEnd < currentLineCollection.Count; lastParagraphBlockEnd++)
                 {
                     currentBlock = (PdfFormattedTextBlock)currentLineCollection[lastParagraphBlockEnd];
-                    double tempWidth = lines[i].IncreaseDeployment.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].SplitMenu && !lines[i].FormatClient ? currentBlock.SplitMenu : currentBlock.NavigateQueue;
-                    double additionalLayoutBlockHeightOffset = Math.Max(currentBlock.IncreaseClient, currentBlock.CleanEditor);
+                    double tempWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].IsParagraphEnd && !lines[i].EndsWithLineBreak ? currentBlock.SplitMenu : currentBlock.NavigateQueue;
+                    double additionalLayoutBlockHeightOffset = Math.Max(currentBlock.SuperscriptWidth, currentBlock.SubscriptWidth);
                     tempWidth -= additionalLayoutBlockHeightOffset;
 
                     // Decorations are drawn only for blocks that have a text colour, since the
@@ -1847,12 +1847,12 @@ namespace Mivoza.Pdf.Graphics
                         if (scriptType == 0)
                         {
                             scriptBlocks = currentBlock.Superscript;
-                            heightOffset = currentBlock.ConnectRegistry;
+                            heightOffset = currentBlock.SuperscriptBaselineOffset;
                         }
                         else
                         {
                             scriptBlocks = currentBlock.Subscript;
-                            heightOffset = currentBlock.RemoveFunction;
+                            heightOffset = currentBlock.SubscriptBaselineOffset;
                         }
 
                         double scriptLayoutBlockHeight = layoutBlockHeight;
@@ -1898,23 +1898,23 @@ namespace Mivoza.Pdf.Graphics
 
                 if (i < lines.Count - 1)
                 {
-                    if (lines[i].SplitMenu)
+                    if (lines[i].IsParagraphEnd)
                     {
-                        layoutLineHeight += lines[i].IncreaseDeployment.SpacingAfter;
-                        layoutLineHeight += lines[i + 1].ListAspect;
+                        layoutLineHeight += lines[i].Paragraph.SpacingAfter;
+                        layoutLineHeight += lines[i + 1].Ascent;
                         continue;
                     }
 
-                    switch (lines[i + 1].IncreaseDeployment.LineSpacingMode)
+                    switch (lines[i + 1].Paragraph.LineSpacingMode)
                     {
                         case PdfFormattedParagraphLineSpacing.Single:
-                            layoutLineHeight += lines[i + 1].ListAspect;
+                            layoutLineHeight += lines[i + 1].Ascent;
                             break;
                         case PdfFormattedParagraphLineSpacing.Exact:
-                            layoutLineHeight += lines[i + 1].IncreaseDeployment.LineSpacing;
+                            layoutLineHeight += lines[i + 1].Paragraph.LineSpacing;
                             break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
-                            layoutLineHeight += lines[i + 1].ListAspect * lines[i + 1].IncreaseDeployment.LineSpacing;
+                            layoutLineHeight += lines[i + 1].Ascent * lines[i + 1].Paragraph.LineSpacing;
                             break;
                     }
                 }
@@ -1936,19 +1936,19 @@ namespace Mivoza.Pdf.Graphics
             
             for (int i = 0; i < lineCount; i++)
             {
-                currentLineCollection = lines[i].CopyMenuItem;
-                layoutBlockHeight = lines[i].ToggleSelection;
+                currentLineCollection = lines[i].Blocks;
+                layoutBlockHeight = lines[i].OffsetX;
                 
-                if (lines[i].NavigateQueue)
+                if (lines[i].IsParagraphStart)
                 {
-                    layoutLineHeight += lines[i].IncreaseDeployment.SpacingBefore;
+                    layoutLineHeight += lines[i].Paragraph.SpacingBefore;
                 }
 
                 for (lastParagraphBlockEnd = 0; lastParagraphBlockEnd < currentLineCollection.Count; lastParagraphBlockEnd++)
                 {
                     currentBlock = (PdfFormattedTextBlock)currentLineCollection[lastParagraphBlockEnd];
-                    double tempWidth = lines[i].IncreaseDeployment.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].SplitMenu && !lines[i].FormatClient ? currentBlock.SplitMenu : currentBlock.NavigateQueue;
-                    double additionalLayoutBlockHeightOffset = Math.Max(currentBlock.IncreaseClient, currentBlock.CleanEditor);
+                    double tempWidth = lines[i].Paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !lines[i].IsParagraphEnd && !lines[i].EndsWithLineBreak ? currentBlock.SplitMenu : currentBlock.NavigateQueue;
+                    double additionalLayoutBlockHeightOffset = Math.Max(currentBlock.SuperscriptWidth, currentBlock.SubscriptWidth);
                     tempWidth -= additionalLayoutBlockHeightOffset;
                     PdfStructureElement annotationParentStructureElement;
 
@@ -1977,7 +1977,7 @@ namespace Mivoza.Pdf.Graphics
                             linkAnnotation.HighlightStyle = PdfLinkAnnotationHighlightStyle.None;
                             // The rectangle's bottom is one line height below the baseline
                             // position in this downward space, and it is one line tall.
-                            linkAnnotation.VisualRectangle = new PdfVisualRectangle(x + layoutBlockHeight, y + layoutLineHeight - lines[i].ListAspect, tempWidth, lines[i].ListAspect);
+                            linkAnnotation.VisualRectangle = new PdfVisualRectangle(x + layoutBlockHeight, y + layoutLineHeight - lines[i].Ascent, tempWidth, lines[i].Ascent);
                             linkAnnotation.Contents = currentBlock.Text;
 
                             annotationParentStructureElement = currentBlock.StructureElement;
@@ -1987,7 +1987,7 @@ namespace Mivoza.Pdf.Graphics
                             // stays untagged.
                             if (annotationParentStructureElement == null)
                             {
-                                annotationParentStructureElement = lines[i].IncreaseDeployment.StructureElement;
+                                annotationParentStructureElement = lines[i].Paragraph.StructureElement;
                                 if (annotationParentStructureElement == null)
                                 {
                                     annotationParentStructureElement = parentStructureElement;
@@ -2022,12 +2022,12 @@ namespace Mivoza.Pdf.Graphics
                         if (scriptType == 0)
                         {
                             scriptBlocks = currentBlock.Superscript;
-                            heightOffset = currentBlock.ConnectRegistry;
+                            heightOffset = currentBlock.SuperscriptBaselineOffset;
                         }
                         else
                         {
                             scriptBlocks = currentBlock.Subscript;
-                            heightOffset = currentBlock.RemoveFunction;
+                            heightOffset = currentBlock.SubscriptBaselineOffset;
                         }
 
                         double scriptLayoutBlockHeight = layoutBlockHeight;
@@ -2061,7 +2061,7 @@ namespace Mivoza.Pdf.Graphics
                                         annotationParentStructureElement = currentBlock.StructureElement;
                                         if (annotationParentStructureElement == null)
                                         {
-                                            annotationParentStructureElement = lines[i].IncreaseDeployment.StructureElement;
+                                            annotationParentStructureElement = lines[i].Paragraph.StructureElement;
                                             if (annotationParentStructureElement == null)
                                             {
                                                 annotationParentStructureElement = parentStructureElement;
@@ -2092,23 +2092,23 @@ namespace Mivoza.Pdf.Graphics
 
                 if (i < lines.Count - 1)
                 {
-                    if (lines[i].SplitMenu)
+                    if (lines[i].IsParagraphEnd)
                     {
-                        layoutLineHeight += lines[i].IncreaseDeployment.SpacingAfter;
-                        layoutLineHeight += lines[i + 1].ListAspect;
+                        layoutLineHeight += lines[i].Paragraph.SpacingAfter;
+                        layoutLineHeight += lines[i + 1].Ascent;
                         continue;
                     }
 
-                    switch (lines[i + 1].IncreaseDeployment.LineSpacingMode)
+                    switch (lines[i + 1].Paragraph.LineSpacingMode)
                     {
                         case PdfFormattedParagraphLineSpacing.Single:
-                            layoutLineHeight += lines[i + 1].ListAspect;
+                            layoutLineHeight += lines[i + 1].Ascent;
                             break;
                         case PdfFormattedParagraphLineSpacing.Exact:
-                            layoutLineHeight += lines[i + 1].IncreaseDeployment.LineSpacing;
+                            layoutLineHeight += lines[i + 1].Paragraph.LineSpacing;
                             break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
-                            layoutLineHeight += lines[i + 1].ListAspect * lines[i + 1].IncreaseDeployment.LineSpacing;
+                            layoutLineHeight += lines[i + 1].Ascent * lines[i + 1].Paragraph.LineSpacing;
                             break;
                     }
                 }
@@ -2146,7 +2146,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("path", "path cannot be null.");
             }
 
-            path.ListAspect.WriteTo(contentStream.InternalStream);
+            path.PathData.WriteTo(contentStream.InternalStream);
 
             if (fillMode == PdfFillMode.NonZeroWinding)
             {
@@ -2268,7 +2268,7 @@ namespace Mivoza.Pdf.Graphics
 
             PdfSvgDrawing pdfSvgDrawing = formXObject as PdfSvgDrawing;
             // An SVG drawing is rendered into its content the first time it is placed.
-            if (pdfSvgDrawing != null && !pdfSvgDrawing.ReduceDirectory)
+            if (pdfSvgDrawing != null && !pdfSvgDrawing.NestedDrawing)
             {
                 pdfSvgDrawing.RenderSvgDrawing();
             }

@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// Null removes the entry, so setting null is how measurement data gets
 					// detached.
-					mStream[PdfNames.Measure] = mMeasure.ListAspect;
+					mStream[PdfNames.Measure] = mMeasure.CosDictionary;
 				}
 				else
 				{
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Graphics
 				mPointData = value;
 				if(mPointData != null)
 				{
-					mStream[PdfNames.PtData] = mPointData.AddToolbar;
+					mStream[PdfNames.PtData] = mPointData.CosDictionary;
 				}
 				else
 				{

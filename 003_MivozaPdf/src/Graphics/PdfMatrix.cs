@@ -172,6 +172,22 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 
+		/// <summary>
+		/// The uniform scale of the matrix (GeometricScale).
+		/// </summary>
+		internal double ListAspect()
+		{
+			return GeometricScale;
+		}
+
+		/// <summary>
+		/// The point (1, 1) transformed by the matrix, translation included.
+		/// </summary>
+		internal PdfPoint OpenStream()
+		{
+			return TransformPoint(1, 1);
+		}
+
 		internal bool IsSignular
 		{
 			get

@@ -58,12 +58,12 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The bar is shrunk by barWidthReduction and centred by moving it half of that to
                 // the right.
-                currentUserData.CheckView(x + barWidthReduction / 2, y, width * wideToNarrowRatio - barWidthReduction, height, barColor);
+                currentUserData.FillRectangle(x + barWidthReduction / 2, y, width * wideToNarrowRatio - barWidthReduction, height, barColor);
                 x += width * wideToNarrowRatio;
             }
             else
             {
-                currentUserData.CheckView(x + barWidthReduction / 2, y, width - barWidthReduction, height, barColor);
+                currentUserData.FillRectangle(x + barWidthReduction / 2, y, width - barWidthReduction, height, barColor);
                 x += width;
             }
 

@@ -25,11 +25,11 @@ namespace Mivoza.Pdf.Graphics
         private void Initialize(System.IO.Stream stream)
         {
             // The reader parses the whole PNG stream and then yields a ready image dictionary.
-            ServerStack reader = new ServerStack();
-            reader.CopyMenuItem(stream);
+            PngImageDecoder reader = new PngImageDecoder();
+            reader.Decode(stream);
 
             // Width, Height and ColorSpace are all read from the dictionary the reader produced.
-            this.FormatClient = reader.ListAspect();
+            this.FormatClient = reader.BuildImage();
 
             // The color space comes from the dictionary entry rather than being set separately.
             this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(FormatClient[Core.PdfNames.ColorSpace]);

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             if (backgroundColor != null)
-                currentUserData.CheckView(left, nameID, width, Height, backgroundColor);
+                currentUserData.FillRectangle(left, nameID, width, Height, backgroundColor);
 
             double startHorz = ClonePciture * xDimension;
             for (int i = 0; i < symbols.Length; i++)
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
                 PdfStringVerticalAlign verticalAlign = barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
-                currentUserData.DetachAspect(data, font, left, nameID + SplitConnection * xDimension, width, Height - (SplitConnection + UpdateComponent) * xDimension, currentWidth, verticalAlign, textColor, backgroundColor);
+                currentUserData.DrawText(data, font, left, nameID + SplitConnection * xDimension, width, Height - (SplitConnection + UpdateComponent) * xDimension, currentWidth, verticalAlign, textColor, backgroundColor);
             }
         }
 
@@ -80,19 +80,19 @@ namespace Mivoza.Pdf.Graphics
                     // central 2/8 band and 6 is the lower 5/8. Any other value draws nothing but
                     // still takes a slot.
                     if (dimmer.Bars[i] == 1)
-                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr + v2 / 2, uwidth - barWidthReduction, v2 / 2, barColor);
+                        currentUserData.FillRectangle(startHorz + barWidthReduction / 2, startBr + v2 / 2, uwidth - barWidthReduction, v2 / 2, barColor);
 
                     if (dimmer.Bars[i] == 2)
-                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr, uwidth - barWidthReduction, v2, barColor);
+                        currentUserData.FillRectangle(startHorz + barWidthReduction / 2, startBr, uwidth - barWidthReduction, v2, barColor);
 
                     if (dimmer.Bars[i] == 3)
-                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr, uwidth - barWidthReduction, 5 * v2 / 8, barColor);
+                        currentUserData.FillRectangle(startHorz + barWidthReduction / 2, startBr, uwidth - barWidthReduction, 5 * v2 / 8, barColor);
 
                     if (dimmer.Bars[i] == 0)
-                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr + 3 * v2 / 8, uwidth - barWidthReduction, 2 * v2 / 8, barColor);
+                        currentUserData.FillRectangle(startHorz + barWidthReduction / 2, startBr + 3 * v2 / 8, uwidth - barWidthReduction, 2 * v2 / 8, barColor);
 
                     if (dimmer.Bars[i] == 6)
-                        currentUserData.CheckView(startHorz + barWidthReduction / 2, startBr + 3 * v2 / 8, uwidth - barWidthReduction, 5 * v2 / 8, barColor);
+                        currentUserData.FillRectangle(startHorz + barWidthReduction / 2, startBr + 3 * v2 / 8, uwidth - barWidthReduction, 5 * v2 / 8, barColor);
 
                     startHorz += uwidth;
                     // Bars are one module wide with one-module spaces between them. No trailing

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
             for (var i = 0; i < encodedData.Length; i++)
             {
                 var symbol = barcodeSymbolsMap[encodedData[i]];
-                checkSum += symbol.GenerateBitmap * factor;
+                checkSum += symbol.CheckValue * factor;
                 factor++;
             }
 

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Shading type 3 marks this dictionary as radial; the coordinate layout used by every
 			// property below depends on it.
-			GenerateBitmap[PdfNames.ShadingType] = new PdfCosNumber(3);
+			m_Dictionary[PdfNames.ShadingType] = new PdfCosNumber(3);
 
 			PdfExponentialFunction function = new PdfExponentialFunction();
 			function.Domain = new double[] { 0, 1 };
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// Six zeros give both circles a zero radius at the origin until the caller sets the
 			// coordinates.
-			GenerateBitmap[PdfNames.Coords] = new PdfCosArray(new double[6]);
+			m_Dictionary[PdfNames.Coords] = new PdfCosArray(new double[6]);
 		}
 
 		internal PdfRadialShading(PdfCosDictionaryContainer currentUserData)
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 				this.function = value;
 				// The function's dictionary is stored under Function, so later changes to C0 and
 				// C1 reach the written shading.
-				this.GenerateBitmap[PdfNames.Function] = this.function.GenerateBitmap;
+				this.Dictionary[PdfNames.Function] = this.function.GenerateBitmap;
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfPoint point = null;
 
-				PdfCosArray coordsArray = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coordsArray = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
                 if (coordsArray != null)
 				{
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Graphics
 				
 				// The Coords array is assumed to exist with six entries; the default constructor
 				// creates one, but a wrapped shading without Coords fails here.
-				PdfCosArray coords = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coords = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
 				coords[0] = new PdfCosNumber(value.X);
 				coords[1] = new PdfCosNumber(value.Y);
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double radius = 0;
 
-				PdfCosArray coordsArray = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coordsArray = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
 				if (coordsArray != null)
 				{
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 					value = 0;
 				}
 
-				PdfCosArray coords = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coords = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
 				coords[2] = new PdfCosNumber(value);
 			}
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				PdfPoint point = null;
 
-				PdfCosArray coordsArray = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coordsArray = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
                 if (coordsArray != null)
 				{
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Graphics
 					throw new ArgumentNullException("EndCircleCenter cannot be null.");
 				}
 
-				PdfCosArray coords = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coords = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
 				coords[3] = new PdfCosNumber(value.X);
 				coords[4] = new PdfCosNumber(value.Y);
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double radius = 0;
 
-				PdfCosArray coordsArray = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coordsArray = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
                 if (coordsArray != null)
                 {
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Graphics
 					value = 0;
 				}
 
-				PdfCosArray coords = GenerateBitmap[PdfNames.Coords] as PdfCosArray;
+				PdfCosArray coords = m_Dictionary[PdfNames.Coords] as PdfCosArray;
 
 				coords[5] = new PdfCosNumber(value);
 			}
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				double[] domain = null;
 
-				PdfCosArray domainArray = GenerateBitmap[PdfNames.Domain] as PdfCosArray;
+				PdfCosArray domainArray = m_Dictionary[PdfNames.Domain] as PdfCosArray;
 
                 if (domainArray != null)
 				{
@@ -304,12 +304,12 @@ namespace Mivoza.Pdf.Graphics
 						value[1] = 1;
 					}
 
-					GenerateBitmap[PdfNames.Domain] = new PdfCosArray(value);
+					m_Dictionary[PdfNames.Domain] = new PdfCosArray(value);
 				}
 				else
 				{
 					// Assigning null clears the Domain entry; the getter then returns null.
-					GenerateBitmap[PdfNames.Domain] = null;
+					m_Dictionary[PdfNames.Domain] = null;
 				}
 			}
 		}
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				bool extendStart = false;
 
-				PdfCosArray extendArray = GenerateBitmap[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray extendArray = m_Dictionary[PdfNames.Extend] as PdfCosArray;
 
                 // A missing or short Extend array reads as false for both ends.
                 if (extendArray != null && extendArray.Length >= 2)
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Graphics
 
 			set
 			{
-				PdfCosArray extendArray = GenerateBitmap[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray extendArray = m_Dictionary[PdfNames.Extend] as PdfCosArray;
 
 				// When Extend is absent it is created with both ends false, so setting one end
 				// leaves the other unextended.
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Graphics
 					extendArray.Add(new PdfCosBoolean(false));
 					extendArray.Add(new PdfCosBoolean(false));
 
-					GenerateBitmap[PdfNames.Extend] = extendArray;
+					m_Dictionary[PdfNames.Extend] = extendArray;
 				}
 
                 // A one-element array is padded so that index 1 exists for ExtendEnd.
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				bool extendEnd = false;
 
-				PdfCosArray extendArray = GenerateBitmap[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray extendArray = m_Dictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (extendArray != null && extendArray.Length >= 2)
 				{
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Graphics
 
 			set
 			{
-				PdfCosArray extendArray = GenerateBitmap[PdfNames.Extend] as PdfCosArray;
+				PdfCosArray extendArray = m_Dictionary[PdfNames.Extend] as PdfCosArray;
 
 				if (extendArray == null)
 				{
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Graphics
 					extendArray.Add(new PdfCosBoolean(false));
 					extendArray.Add(new PdfCosBoolean(false));
 
-					GenerateBitmap[PdfNames.Extend] = extendArray;
+					m_Dictionary[PdfNames.Extend] = extendArray;
 				}
 
 				// Same padding as ExtendStart, so index 1 is valid before it is written.

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
 
 				// The field and the dictionary entry are updated together, so that the written
 				// object matches the property.
-				m_Dictionary["/ColorSpace"] = m_ColorSpace.CosObj;
+				m_Dictionary["/ColorSpace"] = m_ColorSpace.CosObject;
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics
 			get
 			{
 				// A missing /AntiAlias entry reads as false.
-				return m_Dictionary.GetKeyValueAsBoolean(PdfNames.AntiAlias, false);
+				return m_Dictionary.GetKeyValueAsBool(PdfNames.AntiAlias, false);
 			}
 
 			set

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
                 // Setting null removes the Shading entry from the dictionary.
                 if (shading != null)
                 {
-                    patternDictionary[PdfNames.Shading] = shading.GenerateBitmap;
+                    patternDictionary[PdfNames.Shading] = shading.Dictionary;
                 }
                 else
                 {

@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal PdfTrueTypeFont(PdfCosDictionary fontResource, bool subset)
         {
-            this.Resource = fontResource;
+            this.ChangeResource = fontResource;
 
-			var descriptor = this.Resource[PdfNames.FontDescriptor] as PdfCosDictionary;
+			var descriptor = this.ChangeResource[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (descriptor != null)
             {
                 var fontFile = descriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The leading slash of the name is dropped, and with no BaseFont the default
                     // "/" leaves an empty name.
-                    this.trueTypeFontName = fontResource.GetName("/BaseFont", "/").Substring(1);
+                    this.trueTypeFontName = fontResource.EditComponent("/BaseFont", "/").Substring(1);
                    
                     // A subset tag before '+' is stripped so "ABCDEF+Arial" becomes "Arial".
                     int n = this.trueTypeFontName.IndexOf('+');
@@ -47,10 +47,10 @@ namespace Mivoza.Pdf.Graphics
 
             // Encoding may be a name or a dictionary whose BaseEncoding names the base; an empty
             // value is passed when neither is present.
-            PdfCosName encodingName = this.Resource[PdfNames.Encoding] as PdfCosName;
+            PdfCosName encodingName = this.ChangeResource[PdfNames.Encoding] as PdfCosName;
 			if (encodingName == null)
 			{
-                var encodingDictionary = this.Resource[PdfNames.Encoding] as PdfCosDictionary;
+                var encodingDictionary = this.ChangeResource[PdfNames.Encoding] as PdfCosDictionary;
 				if (encodingDictionary != null)
 				{
 					encodingName = encodingDictionary[PdfNames.BaseEncoding] as PdfCosName;
@@ -60,11 +60,11 @@ namespace Mivoza.Pdf.Graphics
 			string encodingValue = encodingName != null ? encodingName.Value : "";
 			this.encoding = PdfEncoding.GetBaseEncoding(encodingValue);
 
-            // Text copy is on for every loaded font, so Subset(string) also records the characters
+            // Text copy is on for every loaded font, so DisconnectGroup(string) also records the characters
             // used.
             this.enableTextCopy = true;
 
-            // Must run after Resource is set, because widths and the descriptor are read from it.
+            // Must run after ChangeResource is set, because widths and the descriptor are read from it.
             this.ReadFontMetrics();
         }
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
         {
             this.Size = font.Size;
             this.trueTypeFont = font.TrueTypeFontLowLevel;
-            this.Resource = font.Resource;
+            this.ChangeResource = font.ChangeResource;
             this.fontMetrics = font.fontMetrics;
             this.encoding = font.encoding;
         }
@@ -118,10 +118,10 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// Kerning is off unless a subclass turns it on, so by default MeasureString falls back to
+        /// Kerning is off unless a subclass turns it on, so by default ExitAssembly falls back to
         /// the base measurement.
         /// </summary>
-        internal override bool CanSubset
+        internal override bool BuildDatabase
         {
             get
             {
@@ -149,21 +149,21 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // Removes the subset tag so "/ABCDEF+Arial" becomes "/Arial" once the font
                         // is embedded whole.
-                        string s = this.Resource.GetName("/BaseFont", "");
+                        string s = this.ChangeResource.EditComponent("/BaseFont", "");
                         int n = s.IndexOf("+");
                         if (n >= 0)
                         {
                             s = "/" + s.Substring(n + 1);
                         }
 							
-                        this.Resource[PdfNames.BaseFont] = new PdfCosName(s);
-                        this.Resource[PdfNames.Name] = new PdfCosName(s);
+                        this.ChangeResource[PdfNames.BaseFont] = new PdfCosName(s);
+                        this.ChangeResource[PdfNames.Name] = new PdfCosName(s);
                     }
 				}
 			}
 		}
 
-		internal override double DefaultAscender
+		internal override double ResolveReference
 		{
 			get
 			{
@@ -171,23 +171,23 @@ namespace Mivoza.Pdf.Graphics
                 // non-negative; size 12 gives 12 * 750 / 1000 = 9.
                 double ascent = 750;
                 PdfCosDictionary descriptor = null;
-                if (this.OldFormate == true)
+                if (this.IncreaseClient == true)
                 {
-                    descriptor = this.Resource[PdfNames.FontDescriptor] as PdfCosDictionary;
+                    descriptor = this.ChangeResource[PdfNames.FontDescriptor] as PdfCosDictionary;
                 }
                 else
                 {
-                    var descendants = this.Resource[PdfNames.DescendantFonts] as PdfCosArray;
+                    var descendants = this.ChangeResource[PdfNames.DescendantFonts] as PdfCosArray;
                     // Type0 fonts keep the descriptor on the first descendant font; this path
                     // expects that array and entry to exist.
                     PdfCosDictionary descendantFont = (PdfCosDictionary)descendants[0];
                     descriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
                 }
 
-                ascent = descriptor.GetNumber("/Ascent", -1);
+                ascent = descriptor.GenerateMemory("/Ascent", -1);
 				if (ascent < 0)
 				{
-                    ascent = descriptor.GetNumber("/CapHeight", -1);
+                    ascent = descriptor.GenerateMemory("/CapHeight", -1);
 					if (ascent < 0)
 					{
 						ascent = 750;
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double FontHeight
+		internal override double DeployFile
 		{
 			get
 			{
@@ -215,13 +215,13 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override bool OldFormate
+		internal override bool IncreaseClient
 		{
 			get
 			{
                 // Simple TrueType fonts use one-byte WinAnsi codes; any other subtype is handled
                 // as a two-byte glyph-id font.
-                return this.Resource.GetName("/Subtype", "") == "/TrueType";
+                return this.ChangeResource.EditComponent("/Subtype", "") == "/TrueType";
 			}
 		}
 
@@ -237,11 +237,11 @@ namespace Mivoza.Pdf.Graphics
         {
             this.ReadWidths();
 
-			var descriptor = this.Resource[PdfNames.FontDescriptor] as PdfCosDictionary;
+			var descriptor = this.ChangeResource[PdfNames.FontDescriptor] as PdfCosDictionary;
 			// Composite fonts keep the descriptor on the first descendant font.
 			if (descriptor == null)
 			{
-			    var descendants = this.Resource[PdfNames.DescendantFonts] as PdfCosArray;
+			    var descendants = this.ChangeResource[PdfNames.DescendantFonts] as PdfCosArray;
 				if (descendants != null)
 				{
 					PdfCosDictionary descendantFont = descendants[0] as PdfCosDictionary;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (descriptor != null)
 			{
-				string FontFamily = StandardFontNames.Normalize(descriptor.GetName("/FontName", "/").Substring(1));
+				string FontFamily = StandardFontNames.Normalize(descriptor.EditComponent("/FontName", "/").Substring(1));
 
 				var o = descriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (o == null)
@@ -263,17 +263,17 @@ namespace Mivoza.Pdf.Graphics
 					o = new PdfCosArray(new double[4]);
 				}
 
-                double Ascent = descriptor.GetNumber("/Ascent", 0);
-                double Descent = descriptor.GetNumber("/Descent", 0);
-                double Leading = descriptor.GetNumber("/Leading", 0);
-                double CapHeight = descriptor.GetNumber("/CapHeight", 0);
-                double XHeight = descriptor.GetNumber("/XHeight", 0);
-                double StemV = descriptor.GetNumber("/StemV", 0);
-                double StemH = descriptor.GetNumber("/StemH", 0);
-                double AvgWidth = descriptor.GetNumber("/AvgWidth", 0);
-                double MaxWidth = descriptor.GetNumber("/MaxWidth", 0);
+                double Ascent = descriptor.GenerateMemory("/Ascent", 0);
+                double Descent = descriptor.GenerateMemory("/Descent", 0);
+                double Leading = descriptor.GenerateMemory("/Leading", 0);
+                double CapHeight = descriptor.GenerateMemory("/CapHeight", 0);
+                double XHeight = descriptor.GenerateMemory("/XHeight", 0);
+                double StemV = descriptor.GenerateMemory("/StemV", 0);
+                double StemH = descriptor.GenerateMemory("/StemH", 0);
+                double AvgWidth = descriptor.GenerateMemory("/AvgWidth", 0);
+                double MaxWidth = descriptor.GenerateMemory("/MaxWidth", 0);
 
-				fontMetrics = new PdfFontMetrics(FontFamily, Ascent, Descent, Leading, CapHeight, XHeight, StemV, StemH, AvgWidth, MaxWidth, o.ToRectangle());
+				fontMetrics = new PdfFontMetrics(FontFamily, Ascent, Descent, Leading, CapHeight, XHeight, StemV, StemH, AvgWidth, MaxWidth, o.LoadConfig());
 			}
         }
 
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Graphics
             this.encoding = StandardEncodings.WinAnsi;
             this.trueTypeFont.AddTable();
 			this.trueTypeFontName = this.trueTypeFont.FontName;
-			this.Resource = this.trueTypeFont.CreateFontResource(subset, strikeout);
+			this.ChangeResource = this.trueTypeFont.CreateFontResource(subset, strikeout);
             this.ReadFontMetrics();
         }
 
@@ -300,12 +300,12 @@ namespace Mivoza.Pdf.Graphics
         {
             List<ushort> widths = new List<ushort>();
 
-            var widthsArray = this.Resource[PdfNames.Widths] as PdfCosArray;
+            var widthsArray = this.ChangeResource[PdfNames.Widths] as PdfCosArray;
 			PdfCosArray j = null;
 			PdfCosNumber dw = null;
             if (widthsArray == null)
             {
-                var desc = this.Resource[PdfNames.DescendantFonts] as PdfCosArray;
+                var desc = this.ChangeResource[PdfNames.DescendantFonts] as PdfCosArray;
                 if (desc != null)
                 {
                     PdfCosDictionary d = desc[0] as PdfCosDictionary;
@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (widthsArray != null)
             {
-                int j2 = this.Resource.GetInteger("/FirstChar", 0);
+                int j2 = this.ChangeResource.RegisterMemory("/FirstChar", 0);
                 for (int i2 = 0; i2 < widthsArray.Length; ++i2)
                 {
                     double width = widthsArray.GetElementAsNumber(i2);
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Graphics
             PdfTrueTypeFont font = this;
             if (this.trueTypeFont == null)
             {
-                PdfCosDictionary desc = this.Resource[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary desc = this.ChangeResource[PdfNames.FontDescriptor] as PdfCosDictionary;
                 if (desc != null)
                 {
                     PdfCosStream fontFile = desc[PdfNames.FontFile2] as PdfCosStream;
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                     else
                     {
-                        Stream p = FontFileBase.OpenSystemFont(this.baseFontName, 0);
+                        Stream p = FontFileBase.OpenSystemFont(this.trueTypeFontName, 0);
                         if (p != null)
                         {
                             this.trueTypeFont = new TrueTypeFontFile(p);
@@ -416,9 +416,9 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The new font re-reads names from the old resource, then gets a freshly created
                 // resource and metrics from it.
-                font = new PdfTrueTypeFont(this.Resource, false);
+                font = new PdfTrueTypeFont(this.ChangeResource, false);
                 font.TrueTypeFontLowLevel = this.trueTypeFont;
-                font.Resource = this.trueTypeFont.CreateFontResource(true, true);
+                font.ChangeResource = this.trueTypeFont.CreateFontResource(true, true);
                 font.Size = this.Size;
                 font.ReadFontMetrics();
             }
@@ -426,16 +426,16 @@ namespace Mivoza.Pdf.Graphics
             return font;
         }
 
-        internal override double MeasureString(string text)
+        internal override double ExitAssembly(string text)
         {
             double w = 0;
-            if (this.CanSubset == true)
+            if (this.BuildDatabase == true)
             {
                 if (text != null && text.Length > 0)
                 {
 					if (text.Length == 1)
 					{
-						w = this.MeasureChar(text[0]);
+						w = this.TestSymbol(text[0]);
 					}
 					else
 					{
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics
                 return w * this.Size / 1000 + bold;
             }
 
-            return base.MeasureString(text);
+            return base.ExitAssembly(text);
         }
 
         public override byte[] EncodeString(string text)
@@ -477,9 +477,9 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("text");
             
             byte[] code = null;
-            if (this.OldFormate == true)
+            if (this.IncreaseClient == true)
             {
-                text = this.SubString(text);
+                text = this.RemoveFunction(text);
                 code = StandardEncodings.WinAnsi.GetBytes(text);
             }
             else
@@ -509,13 +509,13 @@ namespace Mivoza.Pdf.Graphics
             return code;
         }
 
-        internal override byte[] EncodeString(string s, bool kerning)
+        internal override byte[] ConnectRegistry(string s, bool kerning)
         {
             byte[] code = null;
-            if (this.OldFormate == true)
+            if (this.IncreaseClient == true)
             {
                 // Simple fonts are written as a literal string "(...)" in the font's encoding.
-                s = "(" + this.SubString(s) + ")";
+                s = "(" + this.RemoveFunction(s) + ")";
                 code = this.encoding.GetBytes(s);
             }
             else
@@ -596,12 +596,12 @@ namespace Mivoza.Pdf.Graphics
             return code;
         }
 
-        internal override byte[] CalculateSpace(string s, double newWidth, bool kerning)
+        internal override byte[] CleanEditor(string s, double newWidth, bool kerning)
         {
             byte[] result = null;
-            if (this.OldFormate == true)
+            if (this.IncreaseClient == true)
             {
-                result = base.CalculateSpace(s, newWidth, false);
+                result = base.CleanEditor(s, newWidth, false);
             }
             else
             {
@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Graphics
                     // Spreads the missing width evenly over spaces in text-space units: width gap
                     // 6 at size 12 over 2 spaces gives 1000 * 6 / 2 / 12 = 250, written as
                     // ">-250<".
-                    double kb = 1000 * (newWidth - this.MeasureString(s)) / spaces / this.Size;
+                    double kb = 1000 * (newWidth - this.ExitAssembly(s)) / spaces / this.Size;
                     space = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", kb);
                 }
 
@@ -686,9 +686,9 @@ namespace Mivoza.Pdf.Graphics
         {
             this.trueTypeFont.Subset(ids);
 
-            if (this.OldFormate == false)
+            if (this.IncreaseClient == false)
             {
-                var desc = this.Resource[PdfNames.DescendantFonts] as PdfCosArray;
+                var desc = this.ChangeResource[PdfNames.DescendantFonts] as PdfCosArray;
                 PdfCosDictionary ft2 = desc[0] as PdfCosDictionary;
                 PdfCosArray W = ft2[PdfNames.W] as PdfCosArray;
                 for (int i = 0; i < ids.Length; ++i)
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.Graphics
                         for (int j = 0; j < W.Length; ++j)
                         {
                             double c = W.GetElementAsNumber(j);
-                            var cNext = W.GetAtIndex(j + 1) as PdfCosNumber;
+                            var cNext = W.SplitConnection(j + 1) as PdfCosNumber;
                             if (cNext != null)
                             {
                                 double c2 = cNext.Value;
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void Subset(string s)
+        internal override void DisconnectGroup(string s)
         {
             if (trueTypeFont != null)
             {
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Graphics
         public void UpdateCharsSubset(char[] chars)
         {
             var s = new string(chars);
-            Subset(s);
+            DisconnectGroup(s);
         }
 
         public void UpdateGlyphsSubset(int[] glyphs)
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Graphics
             Subset(glyphs);
         }
 
-        internal override double MeasureChar(char c)
+        internal override double TestSymbol(char c)
         {
             double w = 0;
             if (this.trueTypeFont != null)
@@ -847,6 +847,11 @@ namespace Mivoza.Pdf.Graphics
         }
 
         private FontFileBase trueTypeFont;
+
+        /// <summary>
+        /// The font resource server that writes this font's subset, set when the font is drawn.
+        /// </summary>
+        internal EditorSerializer DisposeDatabase { get; set; }
         private ushort[] _widths;
         protected bool enableTextCopy = false;
         protected bool enableKerning = false;

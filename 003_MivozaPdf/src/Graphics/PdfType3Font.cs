@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("FontBBox");
                 }
                 
-                this.ChangeResource[PdfNames.FontBBox] = value.AddToolbar;
+                this.ChangeResource[PdfNames.FontBBox] = value.COSObject;
             }
         }
 

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             if (backgroundColor != null)
-                currentUserData.CheckView(left, nameID, fullWidth, height, backgroundColor);
+                currentUserData.FillRectangle(left, nameID, fullWidth, height, backgroundColor);
 
             // The usable height is reduced by both margins before text is placed.
             height = height - (((SplitConnection + UpdateComponent)) * xDimension);
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
             double barLeft = left + (ClonePciture * xDimension);
             for (int i = 0; i < barcodeSymbols.Length; i++)
             {
-                currentUserData.CheckView(barLeft, barTop, yDimension, xDimension, barColor);
+                currentUserData.FillRectangle(barLeft, barTop, yDimension, xDimension, barColor);
                 // Each symbol moves down one bar plus one gap, which is two xDimension units.
                 barTop = barTop + (2 * xDimension);
             }
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfStringVerticalAlign verticalAlign = (barcodeTextPosition == PdfBarcodeTextPosition.Top ||
                     barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom;
 
-                currentUserData.DetachAspect(barcodeText, font, left, nameID + (SplitConnection * xDimension), width, height, textWidth, verticalAlign,
+                currentUserData.DrawText(barcodeText, font, left, nameID + (SplitConnection * xDimension), width, height, textWidth, verticalAlign,
                     textColor, backgroundColor);
             }
         }

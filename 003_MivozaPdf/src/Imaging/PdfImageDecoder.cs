@@ -68,9 +68,9 @@ namespace Mivoza.Pdf.Imaging
       public static PdfVisualImage Decode(PdfCosStream imageObject, bool forceJpegDecoding, bool decodeMask,
                                           PdfImageDecoderContext context)
       {
-         var width = imageObject.GetKeyValueAsInteger(PdfNames.Width, 0);
-         var height = imageObject.GetKeyValueAsInteger(PdfNames.Height, 0);
-         var bpc = imageObject.GetKeyValueAsInteger(PdfNames.BitsPerComponent, 8);
+         var width = imageObject.RegisterMemory(PdfNames.Width, 0);
+         var height = imageObject.RegisterMemory(PdfNames.Height, 0);
+         var bpc = imageObject.RegisterMemory(PdfNames.BitsPerComponent, 8);
          var numComps = 1;
          bool isMask = imageObject.GetKeyValueAsBool(PdfNames.ImageMask, false);
          if (isMask)
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Imaging
                {
                   imageData = null;
                }
-               if (((null != imageData) && (imageObject.GetKeyValueAsText("/Filter", "").IndexOf("/JPX") != -1)))
+               if (((null != imageData) && (imageObject.EditComponent("/Filter", "").IndexOf("/JPX") != -1)))
                {
                   if (null == cs)
                   {
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Imaging
                            rgbData.Position = 0L;
                            imageData = rgbData;
 
-                           var useSMaskInData = imageObject.GetKeyValueAsInteger("/SMaskInData", 0);
+                           var useSMaskInData = imageObject.RegisterMemory("/SMaskInData", 0);
                            if (useSMaskInData != 1)
                            {
                               alphaImageData = null;
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Imaging
                }
             }
          }
-         var image = new PdfVisualImage {CosObject = imageObject, ImageFormat = format};
+         var image = new PdfVisualImage {BatchBuildView = imageObject, ImageFormat = format};
          if (null != imageData)
          {
             if (imageData.Length < int.MaxValue)
@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Imaging
          {
             var alpha = new PdfVisualImage
                            {
-                              CosObject = imageObject,
+                              BatchBuildView = imageObject,
                               ImageStream = alphaImageData,
                               BitsPerComponent = 8,
                               ColorSpace = new PdfGrayColorSpace(),
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Imaging
       {
          PdfStream imgStream = imageObject.InternalStream.Clone();
          
-         if (!imageObject.IsInline)
+         if (!imageObject.ToggleForm)
          {
             imgStream.Position = 0;
          }
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Imaging
 
          for (int i = 0; i < filters.Length; i++)
          {
-            decodes.Add(PdfCosNull.Null);
+            decodes.Add(PdfCosNull.EnableComponent);
          }
 
          for (int i = 0; i < filters.Length; ++i)
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Imaging
             }
          }
 
-         if (imageObject.IsInline)
+         if (imageObject.ToggleForm)
          {
             imgStream.Position = imageObject.InternalStream.Position;
          }
@@ -377,9 +377,9 @@ namespace Mivoza.Pdf.Imaging
          PdfBlockStream imageData = new PdfBlockStream();
 
          PdfFilterDecoder.DecodeStream(imgStream, filters, decodes, forceJpegDecoding,
-                                       imageObject.IsInline, ref imageData, ref actualWidth, ref actualHeight);
+                                       imageObject.ToggleForm, ref imageData, ref actualWidth, ref actualHeight);
 
-         if (imageObject.IsInline)
+         if (imageObject.ToggleForm)
          {
             imageObject.InternalStream.Position = imgStream.Position;
          }
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Imaging
          PdfCosArray decodeCos = imageObject[PdfNames.Decode] as PdfCosArray;
          if (null != decodeCos)
          {
-            double[] userDecodeArray = decodeCos.ToDoubleArray();
+            double[] userDecodeArray = decodeCos.LoadConfig();
             int length = Math.Min(numComps * 2, userDecodeArray.Length);
 
             for (int i = 0; i < length; ++i)
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Imaging
          PdfCosArray /*of numbers*/ maskCos = imageObject[PdfNames.Mask] as PdfCosArray;
          if (null != maskCos)
          {
-            int[] userMaskArray = maskCos.ToIntegerArray();
+            int[] userMaskArray = maskCos.DisableClient();
             int length = Math.Min(userMaskArray.Length, numComps * 2);
             maskArray = new int[numComps * 2];
             for (int i = 0; i < length; ++i)
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Imaging
 
       private static bool CanUseArgbData(PdfCosStream imageObject)
       {
-         int bpc = imageObject.GetKeyValueAsInteger(PdfNames.BitsPerComponent, 0);
+         int bpc = imageObject.RegisterMemory(PdfNames.BitsPerComponent, 0);
          string cs = imageObject.GetKeyValueAsString(PdfNames.ColorSpace, "");
          PdfCosArray filters = imageObject[PdfNames.Filter] as PdfCosArray;
          PdfCosArray decodes = imageObject[PdfNames.Decode] as PdfCosArray;

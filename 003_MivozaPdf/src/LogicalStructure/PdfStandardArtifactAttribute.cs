@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				return rectangle;
 			}
 			// Assigning null clears the BBox entry.
-			set { CosDictionary[PdfNames.BBox] = value != null ? value.AddToolbar : null; }
+			set { CosDictionary[PdfNames.BBox] = value != null ? value.COSObject : null; }
 		}
 	}
 }

@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
             set
             {
-                this.CosDictionary[PdfNames.BBox] = value != null ? value.AddToolbar : null;
+                this.CosDictionary[PdfNames.BBox] = value != null ? value.COSObject : null;
             }
         }
 

@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.LogicalStructure
             PdfCosDictionary pageRef = dictionary[PdfNames.Pg] as PdfCosDictionary;
             // A result of -1 means /Pg is missing or does not match any page of the document. In
             // that case Page stays null.
-            int pageIndex = document.Pages.DisconnectServer(pageRef);
+            int pageIndex = document.Pages.IndexOfPageDictionary(pageRef);
             if (pageIndex != -1)
             {
                 page = document.Pages[pageIndex];

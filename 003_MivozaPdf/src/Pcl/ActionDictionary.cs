@@ -48,8 +48,8 @@ namespace Mivoza.Pdf.Pcl
 
                 if (xobject != null)
                 {
-                    string subtype = xobject.EditComponent(PdfNames.Subtype, "");
-                    if (subtype == PdfNames.Form)
+                    string subtype = xobject.EditComponent("/Subtype", "");
+                    if (subtype == "/Form")
                     {
                         // for XObject forms parse content stream
                         // Call this function recursively to check for colorspace and color operators

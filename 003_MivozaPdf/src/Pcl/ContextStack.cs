@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Pcl
 
         public ContextStack()
         {
-            this.currentUserData = PdfCosObjectType.IndirectReference;
+            this.type = PdfCosObjectType.IndirectReference;
         }
 
         public ContextStack(int currentUserData, int nameID)

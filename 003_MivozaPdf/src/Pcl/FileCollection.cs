@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl
             }
 
             // Works on a copy, so the caller's point is not changed.
-            PdfPoint point = new PdfPoint(source.currentUserData, source.nameID);
+            PdfPoint point = new PdfPoint(source.x, source.y);
             DeleteDrive(point, box.LLX, box.LLY, box.URX, box.URY, page.Rotation);
             return point;
         }
@@ -46,45 +46,45 @@ namespace Mivoza.Pdf.Pcl
             switch (rotation)
             {
                 case -270:
-                    x = point.nameID - lly;
-                    y = point.currentUserData - llx;
+                    x = point.y - lly;
+                    y = point.x - llx;
                     break;
 
                 case -180:
-                    x = urx - point.currentUserData;
-                    y = point.nameID - lly;
+                    x = urx - point.x;
+                    y = point.y - lly;
                     break;
 
                 case -90:
-                    x = ury - point.nameID;
-                    y = urx - point.currentUserData;
+                    x = ury - point.y;
+                    y = urx - point.x;
                     break;
 
                 case 0:
-                    x = point.currentUserData - llx;
+                    x = point.x - llx;
                     // At rotation 0 the y axis is flipped so the origin is the top-left of the
                     // box: y = ury - y.
-                    y = ury - point.nameID;
+                    y = ury - point.y;
                     break;
 
                 case 90:
-                    x = point.nameID - lly;
-                    y = point.currentUserData - llx;
+                    x = point.y - lly;
+                    y = point.x - llx;
                     break;
 
                 case 180:
-                    x = urx - point.currentUserData;
-                    y = point.nameID - lly;
+                    x = urx - point.x;
+                    y = point.y - lly;
                     break;
 
                 case 270:
-                    x = ury - point.nameID;
-                    y = urx - point.currentUserData;
+                    x = ury - point.y;
+                    y = urx - point.x;
                     break;
             };
 
-            point.currentUserData = x;
-            point.nameID = y;
+            point.x = x;
+            point.y = y;
         }
 
         /// <summary>

@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Pcl {
 
 		internal static bool DetachAspect(PdfStandardRectangle rc, PdfPoint[] pts) {
 
-			PdfPoint[] pps = rc.DetachAspect(pts);
+			PdfPoint[] pps = rc.ConvertRectangleToPoly(pts);
 			return (pps.Length > 0);
 		}
 

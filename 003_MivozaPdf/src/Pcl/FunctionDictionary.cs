@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Pcl
                                 break;
                             }
 
-                            result = trueTypeFont.OrderPackage();
+                            result = trueTypeFont.RecreateFont();
                             fontCache["Font:" + trueTypeFont.ResolveAssembly] = result;
                         }
                         break;

@@ -19,6 +19,17 @@ namespace Mivoza.Pdf.Pcl
             subCosDictionary[PdfNames.TF] = new PdfCosString("TEMPACCESS");
             this.cosDictionary[PdfNames.P] = subCosDictionary;
         }
+        internal MediaClipData(PdfCosDictionaryContainer cosDictionary)
+        {
+            this.cosDictionary = cosDictionary;
+
+            PdfCosDictionary fileDictionary = cosDictionary[PdfNames.D] as PdfCosDictionary;
+            if (fileDictionary != null)
+            {
+                this.data = new ConditionSet(fileDictionary);
+            }
+        }
+
         //===================================
         // properties
 
@@ -77,7 +88,7 @@ namespace Mivoza.Pdf.Pcl
                 // Null removes D from the dictionary.
                 if (data != null)
                 {
-                    this.cosDictionary[PdfNames.D] = this.data.DisconnectServer;
+                    this.cosDictionary[PdfNames.D] = this.data.CosDictionary;
                 }
                 else
                 {

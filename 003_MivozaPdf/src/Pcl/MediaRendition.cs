@@ -27,6 +27,13 @@ namespace Mivoza.Pdf.Pcl
         internal MediaRendition(PdfCosDictionaryContainer cosDictionary)
         {
             this.cosDictionary = cosDictionary;
+
+            // A loaded rendition wraps its media clip too, so the clip properties can be read.
+            PdfCosDictionaryContainer clipDictionary = cosDictionary[PdfNames.C] as PdfCosDictionaryContainer;
+            if (clipDictionary != null)
+            {
+                this.mediaClip = new MediaClipData(clipDictionary);
+            }
         }
 
         #endregion constructors

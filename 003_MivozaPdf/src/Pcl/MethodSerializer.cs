@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Pcl
 
                     if (!ddata.NavigateQueue.ContainsKey(gstate.FontDictionary))
                     {
-                        PdfFontMetrics pdfFontMetrics = PdfFontMetrics.IncreaseDeployment(gstate.FontDictionary, ddata.FormatClient[gstate.FontDictionary].AddToolbar);
+                        PdfFontMetrics pdfFontMetrics = PdfFontMetrics.FromFontDictionary(gstate.FontDictionary, ddata.FormatClient[gstate.FontDictionary].AddToolbar);
                         if (pdfFontMetrics != null)
                         {
                             ddata.NavigateQueue[gstate.FontDictionary] = pdfFontMetrics;
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Pcl
             for (int i = 0; i < glyphs.Count; i++)
             {
                 corners = glyphs[i].GlyphCorners;
-                sp = metrics.SplitMenu(glyphs[i].DetachAspect);
+                sp = metrics.GetGlyphWidth(glyphs[i].DetachAspect);
 
                 // Word spacing applies only to a single-byte code 32 that decodes to a space. It
                 // is stored in text space, so it is converted to glyph units: Tw 2 at size 10 adds

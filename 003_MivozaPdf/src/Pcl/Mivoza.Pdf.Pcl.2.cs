@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Pcl
                         imageElement.GraphicsState.FillAlpha = state.FillAlpha;
                         imageElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
                         imageElement.GraphicsState.DetachAspect = state.RegisterMemory;
-                        imageElement.ChangeResource = this.previousSyncObject;
+                        imageElement.MarkedContentIndex = this.previousSyncObject;
                         this.nodeInstance.Add(imageElement);
                         return;
                     }
@@ -454,10 +454,10 @@ namespace Mivoza.Pdf.Pcl
                             {
                                 // A transparency group dictionary is kept on the form item, so
                                 // group behaviour survives inspection and editing.
-                                formXObjectElement.TransparencyGroup = PdfGroupXObject.DisconnectServer(groupValue);
+                                formXObjectElement.TransparencyGroup = PdfGroupXObject.CreateFromCosDictionary(groupValue);
                             }
 
-                            formXObjectElement.ChangeResource = this.previousSyncObject;
+                            formXObjectElement.MarkedContentIndex = this.previousSyncObject;
                             this.nodeInstance.Add(formXObjectElement);
                         }
                         else
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Pcl
 
                 // Inline image data is decoded against the currently open stream, and only when
                 // ToggleSelection is set.
-                PdfImage inlineImage = this.HandleInlineImage(new PdfContentStreamContainer(ctx.OpenStream as PdfCosDictionaryContainer), imageDictionary, ctx.ToggleSelection);
+                PdfVisualImage inlineImage = this.HandleInlineImage(new PdfContentStreamContainer(ctx.OpenStream as PdfCosDictionaryContainer), imageDictionary, ctx.ToggleSelection);
 
                 if (inlineImage != null)
                 {
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Pcl
                 imageElement.GraphicsState.FillAlpha = state.FillAlpha;
                 imageElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
                 imageElement.GraphicsState.DetachAspect = state.RegisterMemory;
-                imageElement.ChangeResource = this.previousSyncObject;
+                imageElement.MarkedContentIndex = this.previousSyncObject;
                 this.nodeInstance.Add(imageElement);
                 return;
             }
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.Pcl
 
                     if (shadingDictionary != null)
                     {
-                        PdfShading shading = PdfShading.AllocateDrive(shadingDictionary);
+                        PdfShading shading = PdfShading.CreateShading(shadingDictionary);
 
                         PdfShadingVisualObject shadingElement = new PdfShadingVisualObject(caption);
                         shadingElement.Shading = shading;
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.Pcl
                         shadingElement.GraphicsState.FillAlpha = state.FillAlpha;
                         shadingElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
                         shadingElement.GraphicsState.DetachAspect = state.RegisterMemory;
-                        shadingElement.ChangeResource = this.previousSyncObject;
+                        shadingElement.MarkedContentIndex = this.previousSyncObject;
                         this.nodeInstance.Add(shadingElement);
                         return;
                     }
@@ -728,9 +728,9 @@ namespace Mivoza.Pdf.Pcl
                     textElement.HorizontalScaling = state.HorizontalScaling;
                     textElement.TextLeading = state.TextLeading;
                     textElement.TextRise = state.TextRise;
-                    textElement.RebuildContext = state.FontDictionary;
-                    textElement.ChangeToolbox = state.FontDictionaryID;
-                    textElement.ChangeResource = this.previousSyncObject;
+                    textElement.FontDictionary = state.FontDictionary;
+                    textElement.FontID = state.FontDictionaryID;
+                    textElement.MarkedContentIndex = this.previousSyncObject;
                     this.nodeInstance.Add(textElement);
                 }
 
@@ -803,7 +803,7 @@ namespace Mivoza.Pdf.Pcl
             pathElement.GraphicsState.FillAlpha = state.FillAlpha;
             pathElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
             pathElement.GraphicsState.DetachAspect = state.RegisterMemory;
-            pathElement.ChangeResource = this.previousSyncObject;
+            pathElement.MarkedContentIndex = this.previousSyncObject;
             this.nodeInstance.Add(pathElement);
             this.pathHeader = new List<PdfPathItem>();
         }
@@ -817,7 +817,7 @@ namespace Mivoza.Pdf.Pcl
             List<PdfPathItem> pathItems = this.CloneOutline(state);
             PdfPathVisualObject pathElement = new PdfPathVisualObject(caption);
             pathElement.PathItems = new PdfPathItemCollection(pathItems);
-            pathElement.FillMode = op == PdfContentStreamOperatorType.FillOddEven ? PdfFillMode.EvenOdd : PdfFillMode.NonZero;
+            pathElement.FillMode = op == PdfContentStreamOperatorType.FillOddEven ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
 
             if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
             {
@@ -834,7 +834,7 @@ namespace Mivoza.Pdf.Pcl
             pathElement.GraphicsState.FillAlpha = state.FillAlpha;
             pathElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
             pathElement.GraphicsState.DetachAspect = state.RegisterMemory;
-            pathElement.ChangeResource = this.previousSyncObject;
+            pathElement.MarkedContentIndex = this.previousSyncObject;
             this.nodeInstance.Add(pathElement);
             this.pathHeader = new List<PdfPathItem>();
         }
@@ -848,7 +848,7 @@ namespace Mivoza.Pdf.Pcl
             List<PdfPathItem> pathItems = this.CloneOutline(state);
             PdfPathVisualObject pathElement = new PdfPathVisualObject(caption);
             pathElement.PathItems = new PdfPathItemCollection(pathItems);
-            pathElement.FillMode = op == PdfContentStreamOperatorType.FillEvenOddStroke ? PdfFillMode.EvenOdd : PdfFillMode.NonZero;
+            pathElement.FillMode = op == PdfContentStreamOperatorType.FillEvenOddStroke ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
             this.ExtractQueue(state, pathElement);
 
             if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
@@ -866,7 +866,7 @@ namespace Mivoza.Pdf.Pcl
             pathElement.GraphicsState.FillAlpha = state.FillAlpha;
             pathElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
             pathElement.GraphicsState.DetachAspect = state.RegisterMemory;
-            pathElement.ChangeResource = this.previousSyncObject;
+            pathElement.MarkedContentIndex = this.previousSyncObject;
             this.nodeInstance.Add(pathElement);
             this.pathHeader = new List<PdfPathItem>();
         }
@@ -881,7 +881,7 @@ namespace Mivoza.Pdf.Pcl
             List<PdfPathItem> pathItems = this.CloneOutline(state);
             PdfPathVisualObject pathElement = new PdfPathVisualObject(caption);
             pathElement.PathItems = new PdfPathItemCollection(pathItems);
-            pathElement.FillMode = op == PdfContentStreamOperatorType.SetClipEvenOdd ? PdfFillMode.EvenOdd : PdfFillMode.NonZero;
+            pathElement.FillMode = op == PdfContentStreamOperatorType.SetClipEvenOdd ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
             pathElement.IsClippingPath = true;
             pathElement.CTM = new PdfMatrix(state.CTM);
             pathElement.GraphicsState = new PdfVisualObjectGraphicsState();
@@ -889,7 +889,7 @@ namespace Mivoza.Pdf.Pcl
             pathElement.GraphicsState.FillAlpha = state.FillAlpha;
             pathElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
             pathElement.GraphicsState.DetachAspect = state.RegisterMemory;
-            pathElement.ChangeResource = this.previousSyncObject;
+            pathElement.MarkedContentIndex = this.previousSyncObject;
             this.nodeInstance.Add(pathElement);
             state.GenerateMemory = pathElement;
         }
@@ -929,7 +929,7 @@ namespace Mivoza.Pdf.Pcl
             pathElement.GraphicsState.FillAlpha = state.FillAlpha;
             pathElement.GraphicsState.StrokeAlpha = state.StrokeAlpha;
             pathElement.GraphicsState.DetachAspect = state.RegisterMemory;
-            pathElement.ChangeResource = this.previousSyncObject;
+            pathElement.MarkedContentIndex = this.previousSyncObject;
             this.nodeInstance.Add(pathElement);
             this.pathHeader = new List<PdfPathItem>();
         }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Pcl
         {
             CosAction[PdfNames.Type] = PdfNames.Action;
             CosAction[PdfNames.S] = PdfNames.Rendition;
-            ListAspect = new TextFileLayout();
+            ListAspect = new MediaRendition();
 
             // /OP starts at 0, and /Next is cleared so the new rendition action has no follow-up
             // actions.
@@ -30,13 +30,13 @@ namespace Mivoza.Pdf.Pcl
             var r = cosAction[PdfNames.R] as PdfCosDictionaryContainer;
             if (r != null)
             {
-                this.cancelInstance = new TextFileLayout(r);
+                this.cancelInstance = new MediaRendition(r);
             }
         }
 
-        protected TextFileLayout cancelInstance;
+        protected MediaRendition cancelInstance;
 
-        internal TextFileLayout ListAspect
+        internal MediaRendition ListAspect
         {
             get
             {
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Pcl
                 this.cancelInstance = value;
                 if (this.cancelInstance != null)
                 {
-                    CosAction[PdfNames.R] = this.cancelInstance.DisconnectServer;
+                    CosAction[PdfNames.R] = this.cancelInstance.CosDictionary;
                 }
                 else
                 {

@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 if ((table.ResolveReference[rectIndex] & PdfContentRedactType.Image) != 0)
                 {
-                    PdfPoint[] area = table.BuildDatabase[rectIndex].DetachAspect(corners);
+                    PdfPoint[] area = table.BuildDatabase[rectIndex].ConvertRectangleToPoly(corners);
 
                     if (area != null && area.Length > 0)
                     {
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Pcl
                         {
                             // The image is decoded lazily, only once at least one rectangle
                             // overlaps it; JPEG 2000 images are left untouched.
-                            image = PdfImageDecoder.DeleteDrive(imageStream, true);
+                            image = PdfImageDecoder.Decode(imageStream, true);
 
                             if (image.ImageFormat == PdfVisualImageFormat.Jpeg2000)
                             {

@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Pcl
                 PdfPortfolioDisplayMode displayMode = PdfPortfolioDisplayMode.Details;
                 // A missing /View is read as "/D", and names that are not recognised also fall
                 // back to Details.
-                string displayModeName = this.m_streamData.GetValueAsText("/View", "/D");
+                string displayModeName = this.m_streamData.EditComponent("/View", "/D");
                 switch (displayModeName)
                 {
                     case "/D":
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Pcl
                     {
                         // The sort dictionary is linked by reference under /Sort. Setting null
                         // removes the entry.
-                        this.m_streamData[PdfNames.Sort] = this.m_sort.ContainerElement;
+                        this.m_streamData[PdfNames.Sort] = this.m_sort.AddToolbar;
                     }
                     else
                     {
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Pcl
                     this.m_schema = value;
                     if (m_schema != null)
                     {
-                        this.m_streamData[PdfNames.Schema] = this.m_schema.ContainerElement;
+                        this.m_streamData[PdfNames.Schema] = this.m_schema.CosDictionary;
                     }
                     else
                     {

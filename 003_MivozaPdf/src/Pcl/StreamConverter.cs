@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Pcl
 			catalog = new StubResolver(rootDict);
 			catalog.UpdateSymbol = rootDict.UpdateSymbol;
 			catalog.OriginalObjectNumber = rootDict.UpdateSymbol;
-			xrefEntries[(int)rootDict.UpdateSymbol].CopyMenuItem = catalog;
+			xrefEntries[(int)rootDict.UpdateSymbol].Target = catalog;
 		}
 
 		internal void DeployFile()
@@ -507,16 +507,16 @@ namespace Mivoza.Pdf.Pcl
 		{
 			for (int i = 0; i < xrefEntries.Length; i++)
 			{
-				if (xrefEntries[i] != null && xrefEntries[i].CopyMenuItem == null)
+				if (xrefEntries[i] != null && xrefEntries[i].Target == null)
 				{
-					switch (xrefEntries[i].AllocateDrive)
+					switch (xrefEntries[i].Aspect)
 					{
 						case 'n':
-							input.Seek(xrefEntries[i].DetachAspect, System.IO.SeekOrigin.Begin);
+							input.Seek(xrefEntries[i].RegisteredTime, System.IO.SeekOrigin.Begin);
 
-							xrefEntries[i].CopyMenuItem = parser.OpenStream(readBuffer);
+							xrefEntries[i].Target = parser.OpenStream(readBuffer);
 
-							PdfCosStream currentStream = xrefEntries[i].CopyMenuItem as PdfCosStream;
+							PdfCosStream currentStream = xrefEntries[i].Target as PdfCosStream;
 
 							if (currentStream != null && currentStream.ClonePciture > 0 && currentStream.InternalStream == null)
 							{
@@ -548,12 +548,12 @@ namespace Mivoza.Pdf.Pcl
 							}
 							break;
 						case 'o':
-							ContextStack currentStreamRef = new ContextStack((int)xrefEntries[i].DetachAspect, 0);
+							ContextStack currentStreamRef = new ContextStack((int)xrefEntries[i].RegisteredTime, 0);
 							PdfCosStream streamObj = NavigateOptions(currentStreamRef as ContextStack, securityHandler) as PdfCosStream;
 							LoadObjectStream(streamObj, i);
 							break;
 						case 'f':
-							xrefEntries[i].CopyMenuItem = PdfCosNull.EnableComponent;
+							xrefEntries[i].Target = PdfCosNull.EnableComponent;
 							break;
 					}
 				}
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf.Pcl
 							continue;
 						}
 
-						xrefEntries[rd].CopyMenuItem = null;
+						xrefEntries[rd].Target = null;
 
 						PdfCosArray arr = new PdfCosArray();
 						arr.Add(refer);
@@ -895,7 +895,7 @@ namespace Mivoza.Pdf.Pcl
 			if (removeAnnots)
 			{
 				long originalObjNumber = (thePageDict as PdfCosDictionaryContainer).OriginalObjectNumber;
-				thePageDict = DiskAttribute.DeleteDrive(thePageDict);
+				thePageDict = PageDictionaryCloner.ClonePageDictionary(thePageDict);
 				(thePageDict as PdfCosDictionaryContainer).OriginalObjectNumber = originalObjNumber;
 				ResolveTree(thePageDict, true);
 
@@ -938,7 +938,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							break;
 						}
-						PdfCosDictionary parentDict = referent.CopyMenuItem as PdfCosDictionary;
+						PdfCosDictionary parentDict = referent.Target as PdfCosDictionary;
 						if (parentDict == null)
 						{
 							break;
@@ -969,12 +969,12 @@ namespace Mivoza.Pdf.Pcl
 									break;
 								}
 
-								if (referent.CopyMenuItem == null)
+								if (referent.Target == null)
 								{
-									referent.CopyMenuItem = NavigateOptions(referObj, securityHandler) as PdfCosArray;
+									referent.Target = NavigateOptions(referObj, securityHandler) as PdfCosArray;
 								}
 
-								val = referent.CopyMenuItem as PdfCosArray;
+								val = referent.Target as PdfCosArray;
 							}
 						}
 
@@ -1010,7 +1010,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							break;
 						}
-						PdfCosDictionary parentDict = referent.CopyMenuItem as PdfCosDictionary;
+						PdfCosDictionary parentDict = referent.Target as PdfCosDictionary;
 						if (parentDict == null)
 						{
 							break;
@@ -1043,11 +1043,11 @@ namespace Mivoza.Pdf.Pcl
 								{
 									break;
 								}
-								if (referent.CopyMenuItem == null)
+								if (referent.Target == null)
 								{
-									referent.CopyMenuItem = NavigateOptions(referObj, securityHandler) as PdfCosArray;
+									referent.Target = NavigateOptions(referObj, securityHandler) as PdfCosArray;
 								}
-								rotation = referent.CopyMenuItem as PdfCosNumber;
+								rotation = referent.Target as PdfCosNumber;
 							}
 						}
 						if (rotation != null)
@@ -1081,7 +1081,7 @@ namespace Mivoza.Pdf.Pcl
 						{
 							break;
 						}
-						PdfCosDictionary parentDict = referent.CopyMenuItem as PdfCosDictionary;
+						PdfCosDictionary parentDict = referent.Target as PdfCosDictionary;
 						if (parentDict == null)
 						{
 							break;
@@ -1239,9 +1239,9 @@ namespace Mivoza.Pdf.Pcl
 
 					for (int i = 0; i < xrefEntries.Length; i++)
 					{
-						if (xrefEntries[i] != null && xrefEntries[i].AllocateDrive == 'n')
+						if (xrefEntries[i] != null && xrefEntries[i].Aspect == 'n')
 						{
-							if (xrefEntries[i].DetachAspect < 0 || xrefEntries[i].DetachAspect >= input.Length)
+							if (xrefEntries[i].RegisteredTime < 0 || xrefEntries[i].RegisteredTime >= input.Length)
 							{
 								validPDF = false;
 								break;
@@ -1607,14 +1607,14 @@ namespace Mivoza.Pdf.Pcl
 
 				if (xrTableEntry != null)
 				{
-					dictEntity = xrTableEntry.CopyMenuItem;
+					dictEntity = xrTableEntry.Target;
 
 					if (dictEntity == null)
 					{
-						switch (xrTableEntry.AllocateDrive)
+						switch (xrTableEntry.Aspect)
 						{
 							case 'n':
-								input.Seek(xrTableEntry.DetachAspect, System.IO.SeekOrigin.Begin);
+								input.Seek(xrTableEntry.RegisteredTime, System.IO.SeekOrigin.Begin);
 								dictEntity = parser.OpenStream(readBuffer);
 								PdfCosStream streamEntity = dictEntity as PdfCosStream;
 
@@ -1642,12 +1642,12 @@ namespace Mivoza.Pdf.Pcl
 								}
 								break;
 							case 'o':
-								ContextStack smRef = new ContextStack((int)xrTableEntry.DetachAspect, 0);
+								ContextStack smRef = new ContextStack((int)xrTableEntry.RegisteredTime, 0);
 								PdfCosStream osStm = NavigateOptions(smRef as ContextStack, pdfEncrypt) as PdfCosStream;
 
 								LoadObjectStream(osStm, (int)objectIndex);
 
-								dictEntity = xrefEntries[objectIndex].CopyMenuItem;
+								dictEntity = xrefEntries[objectIndex].Target;
 								PdfCosDictionary dictEntityDict = dictEntity as PdfCosDictionary;
 
 								if (dictEntityDict != null)
@@ -1655,7 +1655,7 @@ namespace Mivoza.Pdf.Pcl
 									PdfCosDictionaryContainer osObject = new PdfCosDictionaryContainer(dictEntityDict);
 									osObject.UpdateSymbol = objectIndex;
 									osObject.OriginalObjectNumber = objectIndex;
-									xrefEntries[objectIndex].CopyMenuItem = osObject;
+									xrefEntries[objectIndex].Target = osObject;
 
 									dictEntity = osObject;
 								}
@@ -1665,7 +1665,7 @@ namespace Mivoza.Pdf.Pcl
 								dictEntity = PdfCosNull.EnableComponent;
 								break;
 						}
-						xrTableEntry.CopyMenuItem = dictEntity;
+						xrTableEntry.Target = dictEntity;
 					}
 				}
 			}
@@ -1708,9 +1708,9 @@ namespace Mivoza.Pdf.Pcl
 				PdfCosObject enCompressedObj = decodedParser.QuoteIcon(readBuffer, objNumbers[i]);
 
 
-				if (xrefEntries[objNumbers[i]].AllocateDrive == 'o' && xrefEntries[objNumbers[i]].DetachAspect == currentStream.UpdateSymbol)
+				if (xrefEntries[objNumbers[i]].Aspect == 'o' && xrefEntries[objNumbers[i]].RegisteredTime == currentStream.UpdateSymbol)
 				{
-					xrefEntries[objNumbers[i]].CopyMenuItem = enCompressedObj;
+					xrefEntries[objNumbers[i]].Target = enCompressedObj;
 				}
 			}
 		}
@@ -1721,16 +1721,16 @@ namespace Mivoza.Pdf.Pcl
 			{
 				if (xrefEntries[i] != null)
 				{
-					if (xrefEntries[i].CopyMenuItem != null)
+					if (xrefEntries[i].Target != null)
 					{
-						switch (xrefEntries[i].CopyMenuItem.Type)
+						switch (xrefEntries[i].Target.Type)
 						{
 							case PdfCosObjectType.Cos:
 							case PdfCosObjectType.Dictionary:
-								ResolveDictionary(xrefEntries[i].CopyMenuItem as PdfCosDictionary);
+								ResolveDictionary(xrefEntries[i].Target as PdfCosDictionary);
 								break;
 							case PdfCosObjectType.Array:
-								ResolveArray(xrefEntries[i].CopyMenuItem as PdfCosArray);
+								ResolveArray(xrefEntries[i].Target as PdfCosArray);
 								break;
 						}
 					}
@@ -2219,7 +2219,7 @@ namespace Mivoza.Pdf.Pcl
 			if (rootDict != null)
 			{
 				ActionToken rootDictEntry = ProcessActivator[(int)rootDict.DisposeDatabase];
-				catalog = new StubResolver(rootDictEntry.CopyMenuItem as PdfCosDictionary);
+				catalog = new StubResolver(rootDictEntry.Target as PdfCosDictionary);
 			}
 		}
 	}

@@ -1,5 +1,4 @@
 using Mivoza.Pdf;
-using Mivoza.Pdf.IO;
 namespace Mivoza.Pdf.PdfFunctions {
 ///<summary>
 ///Specifies interpolation mode for PDF functions.

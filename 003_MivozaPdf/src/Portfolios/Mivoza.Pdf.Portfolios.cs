@@ -1,5 +1,4 @@
 using System;
-using Mivoza.Pdf.IO;
 
 namespace Mivoza.Pdf.Portfolios
 {

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolio : PdfDocument
     {
-        private PortfolioCollection portfolioArchive;
+        private StreamContext portfolioArchive;
         private PdfVersionExtension versionExtension;
         private PdfPortfolioItemCollection portfolioItems;
 
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // The catalog's /Version is stored as a name, so the compared strings keep the
                 // leading slash. Missing or unrecognised values report Unknown.
-                string versionValue = this.PdfCache.DocumentFormat.GetString("/Version", "");
+                string versionValue = this.pdfFile.FormatClient.EditComponent("/Version", "");
 
                 switch (versionValue)
                 {
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Portfolios
                         break;
                 }
 
-                this.PdfCache.DocumentFormat[PdfNames.Version] = new PdfCosName(versionString);
+                this.pdfFile.FormatClient[PdfNames.Version] = new PdfCosName(versionString);
             }
         }
 
@@ -158,12 +158,12 @@ namespace Mivoza.Pdf.Portfolios
 
                     if (this.versionExtension != null)
                     {
-                        extensionsRoot = this.PdfCache.DocumentFormat[PdfNames.Extensions] as PdfCosDictionary;
+                        extensionsRoot = this.pdfFile.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
 
                         if (extensionsRoot == null)
                         {
                             extensionsRoot = new PdfCosDictionary();
-                            this.PdfCache.DocumentFormat[PdfNames.Extensions] = extensionsRoot;
+                            this.pdfFile.FormatClient[PdfNames.Extensions] = extensionsRoot;
                         }
 
                         rootExtension = extensionsRoot[PdfNames.ADBE] as PdfCosDictionary;
@@ -173,17 +173,17 @@ namespace Mivoza.Pdf.Portfolios
                             // When no ADBE entry exists, the extension's own dictionary is stored,
                             // so later changes to that object appear in the file. An existing
                             // entry instead gets copies of the two values.
-                            extensionsRoot[PdfNames.ADBE] = this.versionExtension.CosDictionary;
+                            extensionsRoot[PdfNames.ADBE] = this.versionExtension.DisconnectServer;
                         }
                         else
                         {
-                            rootExtension[PdfNames.ExtensionLevel] = this.versionExtension.CosDictionary[PdfNames.ExtensionLevel];
-                            rootExtension[PdfNames.BaseVersion] = this.versionExtension.CosDictionary[PdfNames.BaseVersion];
+                            rootExtension[PdfNames.ExtensionLevel] = this.versionExtension.DisconnectServer[PdfNames.ExtensionLevel];
+                            rootExtension[PdfNames.BaseVersion] = this.versionExtension.DisconnectServer[PdfNames.BaseVersion];
                         }
                     }
                     else
                     {
-                        extensionsRoot = this.PdfCache.DocumentFormat[PdfNames.Extensions] as PdfCosDictionary;
+                        extensionsRoot = this.pdfFile.FormatClient[PdfNames.Extensions] as PdfCosDictionary;
                         if (extensionsRoot != null)
                         {
                             rootExtension = extensionsRoot[PdfNames.ADBE] as PdfCosDictionary;
@@ -218,12 +218,12 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.portfolioArchive.DisplayMode;
+                return this.portfolioArchive.ComponentDisplayMode;
             }
 
             set
             {
-                this.portfolioArchive.DisplayMode = value;
+                this.portfolioArchive.ComponentDisplayMode = value;
             }
         }
 
@@ -234,12 +234,12 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.portfolioArchive.StartupDocument;
+                return this.portfolioArchive.DefaultDocument;
             }
 
             set
             {
-                this.portfolioArchive.StartupDocument = value;
+                this.portfolioArchive.DefaultDocument = value;
             }
         }
 
@@ -250,12 +250,12 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.portfolioArchive.SortInformation;
+                return this.portfolioArchive.Sort;
             }
 
             set
             {
-                this.portfolioArchive.SortInformation = value;
+                this.portfolioArchive.Sort = value;
             }
         }
 
@@ -266,12 +266,12 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.portfolioArchive.AttributeDefinitions;
+                return this.portfolioArchive.Schema;
             }
 
             set
             {
-                this.portfolioArchive.AttributeDefinitions = value;
+                this.portfolioArchive.Schema = value;
             }
         }
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.portfolioArchive.RootFolder.Folders;
+                return this.portfolioArchive.Folders.Folders;
             }
         }
 
@@ -293,20 +293,20 @@ namespace Mivoza.Pdf.Portfolios
         {
             // Folder numbering runs first because the folder Id values are embedded in the file
             // names built below.
-            if (this.portfolioArchive.RootFolder != null)
+            if (this.portfolioArchive.Folders != null)
             {
                 int fileIndex = 0;
-                this.portfolioArchive.RootFolder.UpdateFolderCache(ref fileIndex);
+                this.portfolioArchive.Folders.AssignNewID(ref fileIndex);
             }
 
             if (this.portfolioItems != null && this.portfolioItems.Count > 0)
             {
-                PdfCosDictionary namesRoot = this.PdfCache.DocumentFormat[PdfNames.Names] as PdfCosDictionary;
+                PdfCosDictionary namesRoot = this.pdfFile.FormatClient[PdfNames.Names] as PdfCosDictionary;
 
                 if (namesRoot == null)
                 {
                     namesRoot = new PdfCosDictionary();
-                    this.PdfCache.DocumentFormat[PdfNames.Names] = namesRoot;
+                    this.pdfFile.FormatClient[PdfNames.Names] = namesRoot;
                 }
 
                 PdfCosDictionary createFilesRoot = namesRoot[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Portfolios
                 // NamesArray holds key/value pairs, so entry i is the name and i + 1 the file
                 // specification for item i / 2. For example, i = 4 refers to item 2. Names are
                 // rebuilt on every save.
-                for (int i = 0; i < this.portfolioItems.NamesArray.Length; i = i + 2)
+                for (int i = 0; i < this.portfolioItems.AddToolbar.Length; i = i + 2)
                 {
                     string folderName = "";
                     if (this.portfolioItems[i / 2].Folder != null)
@@ -328,25 +328,25 @@ namespace Mivoza.Pdf.Portfolios
                         // The angle-bracket folder prefix is what InitCollection parses back into
                         // a folder when the file is loaded. For example, folder Id 3 and file
                         // "a.txt" give "<3>a.txt".
-                        folderName = "<" + this.portfolioItems[i / 2].Folder.Id + ">";
+                        folderName = "<" + this.portfolioItems[i / 2].Folder.GlobalID + ">";
                     }
 
                     PdfCosString fileName = new PdfCosString(folderName + this.portfolioItems[i / 2].FileName);
-                    this.portfolioItems[i / 2].EmbeddedFileName = fileName;
+                    this.portfolioItems[i / 2].GenerateBitmap = fileName;
 
-                    this.portfolioItems.NamesArray[i] = fileName;
+                    this.portfolioItems.AddToolbar[i] = fileName;
 
                     // The startup entry /D must store the final embedded name, so it is refreshed
                     // whenever names change. It is matched by file specification identity, not by
                     // name.
-                    if (this.portfolioArchive != null && this.portfolioArchive.StartupDocument != null && this.portfolioItems.NamesArray[i + 1] == this.portfolioArchive.StartupDocument.AttachedFile.CosDictionary)
+                    if (this.portfolioArchive != null && this.portfolioArchive.DefaultDocument != null && this.portfolioItems.AddToolbar[i + 1] == this.portfolioArchive.DefaultDocument.DetachAspect.CosDictionary)
                     {
-                        this.portfolioArchive.PdfCacheRoot[PdfNames.D] = fileName;
+                        this.portfolioArchive.ContainerElement[PdfNames.D] = fileName;
                     }
                 }
 
-                this.portfolioItems.DetachRelated();
-                createFilesRoot[PdfNames.Names] = this.portfolioItems.NamesArray;
+                this.portfolioItems.DetachAspect();
+                createFilesRoot[PdfNames.Names] = this.portfolioItems.AddToolbar;
             }
         }
 
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Portfolios
             // Attachment names and /D must be written into the cache before serialisation, or the
             // saved file keeps stale names.
             this.UpdateFileAttachments();
-            this.pdfFile.SaveFile(stream, this.id, securityHandler, enableObjectCompression);
+            this.pdfFile.DeployFile(stream, this.id, securityHandler, enableObjectCompression);
         }
 
         /// <summary>
@@ -392,10 +392,10 @@ namespace Mivoza.Pdf.Portfolios
             this.VersionExtension = extension;
 
             //Initial document page mode.
-            file.DocumentFormat[PdfNames.PageMode] = PdfNames.UseAttachments;
+            file.FormatClient[PdfNames.PageMode] = PdfNames.UseAttachments;
 
             //Initial document permissions.
-            file.DocumentFormat[PdfNames.Perms] = null;
+            file.FormatClient[PdfNames.Perms] = null;
 
             this.InitPageTree();
 
@@ -404,20 +404,20 @@ namespace Mivoza.Pdf.Portfolios
             // This must happen after InitPageTree, which needs a page tree of its own. Clearing
             // ReferenceOf makes a later PdfPageCollection keep the Pages /Count instead of using a
             // directory.
-            this.pdfFile.ReferenceOf = null;
+            this.pdfFile.IncreaseDeployment = null;
         }
 
         private void InitPageTree()
         {
-            PdfCosDictionary pagesRoot = this.pdfFile.DocumentFormat[PdfNames.Pages] as PdfCosDictionary;
+            PdfCosDictionary pagesRoot = this.pdfFile.FormatClient[PdfNames.Pages] as PdfCosDictionary;
             if (pagesRoot == null)
             {
                 pagesRoot = new PdfCosDictionaryContainer();
                 pagesRoot[PdfNames.Type] = PdfNames.Pages;
-                this.pdfFile.DocumentFormat[PdfNames.Pages] = pagesRoot;
+                this.pdfFile.FormatClient[PdfNames.Pages] = pagesRoot;
             }
 
-            int pageCount = pagesRoot.GetInteger("/Count", 0);
+            int pageCount = pagesRoot.RegisterMemory("/Count", 0);
 
             // A portfolio with no pages gets one blank 612 × 792 page, because the catalog must
             // still have a page to show. That is US Letter in points.
@@ -437,33 +437,33 @@ namespace Mivoza.Pdf.Portfolios
 
         private void InitCollection()
         {
-            this.portfolioItems = new PdfPortfolioItemCollection(this.pdfFile.DocumentFormat);
-            PdfCosDictionary collectionItems = this.pdfFile.DocumentFormat[PdfNames.Collection] as PdfCosDictionary;
+            this.portfolioItems = new PdfPortfolioItemCollection(this.pdfFile.FormatClient);
+            PdfCosDictionary collectionItems = this.pdfFile.FormatClient[PdfNames.Collection] as PdfCosDictionary;
             if (collectionItems != null)
             {
-                this.portfolioArchive = new PortfolioCollection(collectionItems);
+                this.portfolioArchive = new StreamContext(collectionItems);
 
                 // The startup document is looked up by its stored embedded name. If several names
                 // match, the last match wins.
-                var defaultFile = this.portfolioArchive.PdfCacheRoot.GetString("/D", "");
+                var defaultFile = this.portfolioArchive.ContainerElement.EditComponent("/D", "");
                 if (defaultFile != "")
                 {
-                    for (int i = 0; i < this.portfolioItems.NamesArray.Length; i = i + 2)
+                    for (int i = 0; i < this.portfolioItems.AddToolbar.Length; i = i + 2)
                     {
-                        if (this.portfolioItems.NamesArray[i] is PdfCosString && ((PdfCosString)this.portfolioItems.NamesArray[i]).Value == defaultFile)
+                        if (this.portfolioItems.AddToolbar[i] is PdfCosString && ((PdfCosString)this.portfolioItems.AddToolbar[i]).Value == defaultFile)
                         {
-                            this.portfolioArchive.StartupDocument = this.portfolioItems[i / 2];
+                            this.portfolioArchive.DefaultDocument = this.portfolioItems[i / 2];
                         }
                     }
                 }
 
-                if (this.portfolioArchive.RootFolder != null)
+                if (this.portfolioArchive.Folders != null)
                 {
-                    for (int i = 0; i < this.portfolioItems.NamesArray.Length; i = i + 2)
+                    for (int i = 0; i < this.portfolioItems.AddToolbar.Length; i = i + 2)
                     {
-                        if (this.portfolioItems.NamesArray[i] is PdfCosString)
+                        if (this.portfolioItems.AddToolbar[i] is PdfCosString)
                         {
-                            string fileName = ((PdfCosString)this.portfolioItems.NamesArray[i]).Value;
+                            string fileName = ((PdfCosString)this.portfolioItems.AddToolbar[i]).Value;
                             int folderTagStart = fileName.IndexOf("<");
                             int folderTagEnd = fileName.IndexOf(">");
 
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Portfolios
 
                                 if (parseResult)
                                 {
-                                    this.portfolioItems[i / 2].Folder = this.portfolioArchive.RootFolder.FindFolder(folderIndex);
+                                    this.portfolioItems[i / 2].Folder = this.portfolioArchive.Folders.GetFolderById(folderIndex);
                                 } 
                             }
                         }
@@ -490,9 +490,9 @@ namespace Mivoza.Pdf.Portfolios
             {
                 // A document without /Collection becomes a new portfolio in Details mode, linked
                 // into the catalog at once.
-                this.portfolioArchive = new PortfolioCollection();
-                this.portfolioArchive.DisplayMode = PdfPortfolioDisplayMode.Details;
-                this.pdfFile.DocumentFormat[PdfNames.Collection] = this.portfolioArchive.PdfCacheRoot;
+                this.portfolioArchive = new StreamContext();
+                this.portfolioArchive.ComponentDisplayMode = PdfPortfolioDisplayMode.Details;
+                this.pdfFile.FormatClient[PdfNames.Collection] = this.portfolioArchive.ContainerElement;
             }
         }
     }

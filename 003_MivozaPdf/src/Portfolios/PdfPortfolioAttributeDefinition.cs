@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 PdfPortfolioAttributeDefinitionType definitionType = PdfPortfolioAttributeDefinitionType.NoType;
-                string typeValue = this.fieldRoot.GetString("/Subtype", null);
+                string typeValue = this.fieldRoot.EditComponent("/Subtype", null);
 
                 if (typeValue != null)
                 {
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.fieldRoot.GetString("/N", null);
+                return this.fieldRoot.EditComponent("/N", null);
             }
 
             set
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.fieldRoot.GetInteger("/O", 0);
+                return this.fieldRoot.RegisterMemory("/O", 0);
             }
 
             set
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 // Visible and Editable both default to true when the key is absent.
-                return this.fieldRoot.GetBoolean("/V", true);
+                return this.fieldRoot.DisconnectEmulator("/V", true);
             }
 
             set
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.fieldRoot.GetBoolean("/E", true);
+                return this.fieldRoot.DisconnectEmulator("/E", true);
             }
 
             set

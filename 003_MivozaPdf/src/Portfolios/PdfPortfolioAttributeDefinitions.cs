@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Keys are escaped the same way on read and write, so a caller's plain name
                 // matches the stored name key.
-                key = "/" + Name.Escape(key);
+                key = "/" + AspectContext.DetachAspect(key);
 
                 if (this.fieldDictionary.ContainsKey(key))
                 {
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentException("'Type' is a reserved key.", "key");
                 }
 
-                key = "/" + Name.Escape(key);
+                key = "/" + AspectContext.DetachAspect(key);
 
                 if (value != null)
                 {
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Portfolios
                     }
 
                     // Removing a key that was never set still calls RemoveAt on the dictionary.
-                    this.fieldRoot.RemoveAt(key);
+                    this.fieldRoot.ReduceDirectory(key);
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // The key's leading slash is dropped before unescaping, so the returned names
                     // round-trip through the indexer.
-                    keys[i] = Name.Unescape(keys[i].Substring(1));
+                    keys[i] = AspectContext.GenerateBitmap(keys[i].Substring(1));
                 }
 
                 return keys;

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.m_folderData.GetValueAsInteger("/ID", -1);
+                return this.m_folderData.RegisterMemory("/ID", -1);
             }
             set
             {
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.m_folderData.GetValueAsText("/Name", "");
+                return this.m_folderData.EditComponent("/Name", "");
             }
 
             set
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.m_folderData.GetValueAsText("/Desc", "");
+                return this.m_folderData.EditComponent("/Desc", "");
             }
 
             set
@@ -138,10 +138,10 @@ namespace Mivoza.Pdf.Portfolios
                 DateTime modifyDate = DateTime.MinValue;
                 // An empty /CreationDate text means the date is unset, and the getter returns
                 // DateTime.MinValue.
-                string date = this.m_folderData.GetValueAsText("/CreationDate", "");
+                string date = this.m_folderData.EditComponent("/CreationDate", "");
                 if (date != "")
                 {
-                    modifyDate = date.ConvertPdfDateTimeStringToLocalDateTime();
+                    modifyDate = Component.AllocateDrive(date);
                 }
                 return modifyDate;
             }
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 // Stored as a PDF date string converted from local time; the getter converts it
                 // back to local time.
-                this.m_folderData[PdfNames.CreationDate] = new PdfCosString(value.ConvertLocalDateTimeToPdfDateTimeString());
+                this.m_folderData[PdfNames.CreationDate] = new PdfCosString(Component.GenerateBitmap(value));
             }
         }
 
@@ -163,17 +163,17 @@ namespace Mivoza.Pdf.Portfolios
             {
                 DateTime modifyDate = DateTime.MinValue;
                 // As with CreationDate, a missing /ModDate gives DateTime.MinValue.
-                string date = this.m_folderData.GetValueAsText("/ModDate", "");
+                string date = this.m_folderData.EditComponent("/ModDate", "");
                 if (date != "")
                 {
-                    modifyDate = date.ConvertPdfDateTimeStringToLocalDateTime();
+                    modifyDate = Component.AllocateDrive(date);
                 }
                 return modifyDate;
             }
 
             set
             {
-                this.m_folderData[PdfNames.ModDate] = new PdfCosString(value.ConvertLocalDateTimeToPdfDateTimeString());
+                this.m_folderData[PdfNames.ModDate] = new PdfCosString(Component.GenerateBitmap(value));
             }
         }
         /// <summary>
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Portfolios
                     if (m_thumbnail != null)
                     {
                         // Stores the image's resource element under /Thumb, not a copy.
-                        this.m_folderData[PdfNames.Thumb] = this.m_thumbnail.ResourceElement;
+                        this.m_folderData[PdfNames.Thumb] = this.m_thumbnail.FormatClient;
                     }
                     else
                     {

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolioItem
     {
-        private PdfFileSpecification m_embeddedFile;
+        private ConditionSet m_embeddedFile;
         private PdfCosString m_fileName;
         private PdfPortfolioItemAttributes m_attributes;
         private PdfPortfolioFolder m_folder;
@@ -19,13 +19,13 @@ namespace Mivoza.Pdf.Portfolios
         /// </summary>
         public PdfPortfolioItem()
         {
-            PdfEmbeddedFileParameters parameters = new PdfEmbeddedFileParameters();
-            PdfEmbeddedFileData fileData = new PdfEmbeddedFileData();
-            fileData.Parameters = parameters;
+            DeploymentQueue parameters = new DeploymentQueue();
+            ResourceAttribute fileData = new ResourceAttribute();
+            fileData.EmbeddedFile = parameters;
             // A new item always starts with the full chain of specification, embedded file and
             // parameters, so the getters below have something to read.
-            this.m_embeddedFile = new PdfFileSpecification();
-            this.m_embeddedFile.EmbeddedFile = fileData;
+            this.m_embeddedFile = new ConditionSet();
+            this.m_embeddedFile.EmbeddedFiles = fileData;
 
             this.m_fileName = new PdfCosString();
             DateTime now = DateTime.Now;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Portfolios
         internal PdfPortfolioItem(PdfCosDictionary itemData)
         {
             this.m_fileName = new PdfCosString();
-            this.m_embeddedFile = new PdfFileSpecification(itemData);
+            this.m_embeddedFile = new ConditionSet(itemData);
 
             // Attributes are read only from the /CI entry of the specification dictionary that is
             // passed in.
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Portfolios
             this.Payload = data;
         }
 
-        internal PdfFileSpecification FileSpecification
+        internal ConditionSet DetachAspect
         {
             get
             {
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Portfolios
             }
         }
 
-        internal PdfCosString FileNamePdfCosString
+        internal PdfCosString GenerateBitmap
         {
             get
             {
@@ -98,9 +98,9 @@ namespace Mivoza.Pdf.Portfolios
             {
                 byte[] data = null;
                 // Returns null when any link in the chain is missing, instead of throwing.
-                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFile != null && this.m_embeddedFile.EmbeddedFile.Parameters != null)
+                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFiles != null && this.m_embeddedFile.EmbeddedFiles.EmbeddedFile != null)
                 {
-                    data = this.m_embeddedFile.EmbeddedFile.Parameters.Data;
+                    data = this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.FileData;
                 }
                 return data;
             }
@@ -116,23 +116,23 @@ namespace Mivoza.Pdf.Portfolios
                 // step has a parent object to attach to.
                 if (this.m_embeddedFile == null)
                 {
-                    this.m_embeddedFile = new PdfFileSpecification();
+                    this.m_embeddedFile = new ConditionSet();
                 }
-                if (this.m_embeddedFile.EmbeddedFile == null)
+                if (this.m_embeddedFile.EmbeddedFiles == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile = new PdfEmbeddedFileData();
+                    this.m_embeddedFile.EmbeddedFiles = new ResourceAttribute();
                 }
-                if (this.m_embeddedFile.EmbeddedFile.Parameters == null)
+                if (this.m_embeddedFile.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile.Parameters = new PdfEmbeddedFileParameters();
+                    this.m_embeddedFile.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
                 }
 
-                this.m_embeddedFile.EmbeddedFile.Parameters.Data = value;
+                this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.FileData = value;
 
                 // Setting the data also resets both embedded dates to now, replacing any
                 // CreationDate set earlier.
-                this.m_embeddedFile.EmbeddedFile.Parameters.CreationDate = DateTime.Now;
-                this.m_embeddedFile.EmbeddedFile.Parameters.ModifyDate = DateTime.Now;
+                this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.CreationDate = DateTime.Now;
+                this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.ModifyDate = DateTime.Now;
             }
         }
 
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return this.m_embeddedFile.Filename;
+                return this.m_embeddedFile.FileName;
             }
 
             set
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Portfolios
                 // string, so the two stay equal.
                 if (value != this.FileName)
                 {
-                    this.m_embeddedFile.Filename = value;
+                    this.m_embeddedFile.FileName = value;
                     this.m_fileName.Value = value;
                 }
             }
@@ -166,9 +166,9 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 string mimeType = null;
-                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFile != null && this.m_embeddedFile.EmbeddedFile.Parameters != null)
+                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFiles != null && this.m_embeddedFile.EmbeddedFiles.EmbeddedFile != null)
                 {
-                    mimeType = this.m_embeddedFile.EmbeddedFile.Parameters.MimeType;
+                    mimeType = this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.FileType;
                 }
                 return mimeType;
             }
@@ -177,19 +177,19 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (this.m_embeddedFile == null)
                 {
-                    this.m_embeddedFile = new PdfFileSpecification();
+                    this.m_embeddedFile = new ConditionSet();
                 }
-                if (this.m_embeddedFile.EmbeddedFile == null)
+                if (this.m_embeddedFile.EmbeddedFiles == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile = new PdfEmbeddedFileData();
+                    this.m_embeddedFile.EmbeddedFiles = new ResourceAttribute();
                 }
-                if (this.m_embeddedFile.EmbeddedFile.Parameters == null)
+                if (this.m_embeddedFile.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile.Parameters = new PdfEmbeddedFileParameters();
+                    this.m_embeddedFile.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
                 }
                 // A null MIME type is passed through unchanged; the modify date still updates.
-                this.m_embeddedFile.EmbeddedFile.Parameters.MimeType = value;
-                this.m_embeddedFile.EmbeddedFile.Parameters.ModifyDate = DateTime.Now;
+                this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.FileType = value;
+                this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.ModifyDate = DateTime.Now;
             }
         }
         /// <summary>
@@ -222,9 +222,9 @@ namespace Mivoza.Pdf.Portfolios
                 // DateTime.MinValue means no embedded parameters exist, not that the date is
                 // known.
                 DateTime creationDate = DateTime.MinValue;
-                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFile != null && this.m_embeddedFile.EmbeddedFile.Parameters != null)
+                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFiles != null && this.m_embeddedFile.EmbeddedFiles.EmbeddedFile != null)
                 {
-                    creationDate = this.m_embeddedFile.EmbeddedFile.Parameters.CreationDate;
+                    creationDate = this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.CreationDate;
                 }
                 return creationDate;
             }
@@ -233,17 +233,17 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (this.m_embeddedFile == null)
                 {
-                    this.m_embeddedFile = new PdfFileSpecification();
+                    this.m_embeddedFile = new ConditionSet();
                 }
-                if (this.m_embeddedFile.EmbeddedFile == null)
+                if (this.m_embeddedFile.EmbeddedFiles == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile = new PdfEmbeddedFileData();
+                    this.m_embeddedFile.EmbeddedFiles = new ResourceAttribute();
                 }
-                if (this.m_embeddedFile.EmbeddedFile.Parameters == null)
+                if (this.m_embeddedFile.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile.Parameters = new PdfEmbeddedFileParameters();
+                    this.m_embeddedFile.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
                 }
-                this.m_embeddedFile.EmbeddedFile.Parameters.CreationDate = value;
+                this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.CreationDate = value;
             }
         }
 
@@ -255,9 +255,9 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 DateTime modifyDate = DateTime.MinValue;
-                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFile != null && this.m_embeddedFile.EmbeddedFile.Parameters != null)
+                if (this.m_embeddedFile != null && this.m_embeddedFile.EmbeddedFiles != null && this.m_embeddedFile.EmbeddedFiles.EmbeddedFile != null)
                 {
-                    modifyDate = this.m_embeddedFile.EmbeddedFile.Parameters.ModifyDate;
+                    modifyDate = this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.ModifyDate;
                 }
                 return modifyDate;
             }
@@ -266,17 +266,17 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (this.m_embeddedFile == null)
                 {
-                    this.m_embeddedFile = new PdfFileSpecification();
+                    this.m_embeddedFile = new ConditionSet();
                 }
-                if (this.m_embeddedFile.EmbeddedFile == null)
+                if (this.m_embeddedFile.EmbeddedFiles == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile = new PdfEmbeddedFileData();
+                    this.m_embeddedFile.EmbeddedFiles = new ResourceAttribute();
                 }
-                if (this.m_embeddedFile.EmbeddedFile.Parameters == null)
+                if (this.m_embeddedFile.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    this.m_embeddedFile.EmbeddedFile.Parameters = new PdfEmbeddedFileParameters();
+                    this.m_embeddedFile.EmbeddedFiles.EmbeddedFile = new DeploymentQueue();
                 }
-                this.m_embeddedFile.EmbeddedFile.Parameters.ModifyDate = value;
+                this.m_embeddedFile.EmbeddedFiles.EmbeddedFile.ModifyDate = value;
             }
         }
         /// <summary>
@@ -297,11 +297,11 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         // The attribute dictionary is placed under /CI of the specification
                         // dictionary, the same key the loading constructor reads.
-                        this.m_embeddedFile.ContainerElement[PdfNames.CI] = this.m_attributes.ContainerElement;
+                        this.m_embeddedFile.CosDictionary[PdfNames.CI] = this.m_attributes.ContainerElement;
                     }
                     else
                     {
-                        this.m_embeddedFile.ContainerElement[PdfNames.CI] = null;
+                        this.m_embeddedFile.CosDictionary[PdfNames.CI] = null;
                     }
                 }
             }

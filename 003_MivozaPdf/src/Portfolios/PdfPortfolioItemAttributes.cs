@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 // The key is converted to a valid PDF name and given a leading "/", so "Author"
                 // and "/Author" may refer to different entries.
-                attributeKey = "/" + attributeKey.ConvertToValidPdfName();
+                attributeKey = "/" + AspectContext.DetachAspect(attributeKey);
                 return this.m_attributesData[attributeKey];
             }
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     throw new System.ArgumentException("'Type' is a reserved key, it cannot be used as an attribute key.", "attributeKey");
                 }
-                attributeKey = "/" + attributeKey.ConvertToValidPdfName();
+                attributeKey = "/" + AspectContext.DetachAspect(attributeKey);
                 if (value != null)
                 {
                     this.m_attributesData[attributeKey] = value;
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Portfolios
                 else
                 {
                     // Setting null removes the key instead of storing a null value.
-                    this.m_attributesData.Remove(attributeKey);
+                    this.m_attributesData.ReduceDirectory(attributeKey);
                 }
             }
         }
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         // Removes the leading "/" and reverses the name conversion, so the
                         // returned keys can be passed back to the indexer.
-                        string key = dataKeys[i].Substring(1).ConvertFromPdfNameToString();
+                        string key = AspectContext.GenerateBitmap(dataKeys[i].Substring(1));
                         keys.Add(key);
                     }
                 }

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Portfolios
 					newItem.GenerateBitmap.Value = DateTime.Now.Ticks + base.Count.ToString();
 				}
 				namesArray.Insert(index * 2, newItem.GenerateBitmap);
-				namesArray.Insert(index * 2 + 1, newItem.DetachAspect.DisconnectServer);
+				namesArray.Insert(index * 2 + 1, newItem.DetachAspect.CosDictionary);
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Portfolios
 		{
 			base.SetItem(index, newItem);
 			namesArray[index * 2] = newItem.GenerateBitmap;
-			namesArray[index * 2 + 1] = newItem.DetachAspect.DisconnectServer;
+			namesArray[index * 2 + 1] = newItem.DetachAspect.CosDictionary;
 		}
 
 		protected override void RemoveItem(int index)

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.GetStringOrDefault("/U", null);
+				return cosNumberFormat.EditComponent("/U", null);
 			}
 			set
 			{
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Spatial
 			{
 				// A missing /C reads as 0, which cannot be told apart from an explicit factor of
 				// 0.
-				return cosNumberFormat.GetDoubleOrDefault("/C", 0);
+				return cosNumberFormat.GenerateMemory("/C", 0);
 			}
 			set
 			{
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Spatial
 			{
 				PdfFractionDisplay display = PdfFractionDisplay.Decimal;
 				// A missing /F, or any name not listed, reads as Decimal.
-				string fractionDisplayName = cosNumberFormat.GetStringOrDefault("/F", "/D");
+				string fractionDisplayName = cosNumberFormat.EditComponent("/F", "/D");
 				switch (fractionDisplayName)
 				{
 					case "/F":
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Spatial
 			{
 				// Precision and Denominator share the /D key, so setting one overwrites the other;
 				// a missing /D reads as -1 for both.
-				return cosNumberFormat.GetIntegerOrDefault("/D", -1);
+				return cosNumberFormat.RegisterMemory("/D", -1);
 			}
 			set
 			{
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-			    return cosNumberFormat.GetIntegerOrDefault("/D", -1);
+			    return cosNumberFormat.RegisterMemory("/D", -1);
 			}
 			set
 			{
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.GetBooleanOrDefault("/FD", false);
+				return cosNumberFormat.DisconnectEmulator("/FD", false);
 			}
 			set
 			{
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.GetStringOrDefault("/RT", null);
+				return cosNumberFormat.EditComponent("/RT", null);
 			}
 			set
 			{
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.GetStringOrDefault("/RD", null);
+				return cosNumberFormat.EditComponent("/RD", null);
 			}
 			set
 			{
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.GetStringOrDefault("/PS", null);
+				return cosNumberFormat.EditComponent("/PS", null);
 			}
 			set
 			{
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.GetStringOrDefault("/SS", null);
+				return cosNumberFormat.EditComponent("/SS", null);
 			}
 			set
 			{
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Spatial
 			get
 			{
 				// Any /O value other than /P, including a missing one, reads as suffix placement.
-				return cosNumberFormat.GetStringOrDefault("/O", "/S") == "/P";
+				return cosNumberFormat.EditComponent("/O", "/S") == "/P";
 			}
 			set
 			{

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Spatial
                         PdfCosArray point = extendedPointsArray[i] as PdfCosArray;
                         if (point != null)
                         {
-                            points[i] = point.ToDoubleArray();
+                            points[i] = point.LoadConfig();
                         }
                     }
                 }

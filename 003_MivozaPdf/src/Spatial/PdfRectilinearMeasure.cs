@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Spatial
         public String ScaleRatio
         {
             // Returns null when the scale ratio entry is absent.
-            get { return cosMeasure.EditComponent(PdfNames.R, null); }
+            get { return cosMeasure.GetKeyValueAsString(PdfNames.R, null); }
             set
             {
                 if (value == null)
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Spatial
 
                 // The collection's COS form is stored directly, so later changes to the collection
                 // show in the dictionary.
-                cosMeasure[PdfNames.X] = x.AddToolbar;
+                cosMeasure[PdfNames.X] = x.CosArray;
             }
         }
 
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Spatial
                 // Unlike X, Y accepts null and then removes the Y entry from the dictionary.
                 if (y != null)
                 {
-                    cosMeasure[PdfNames.Y] = y.AddToolbar;
+                    cosMeasure[PdfNames.Y] = y.CosArray;
                 }
                 else
                 {
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Spatial
                 distance = value;
 
                 // Stored under the D key; a null value is rejected before any state changes.
-                cosMeasure[PdfNames.D] = distance.AddToolbar;
+                cosMeasure[PdfNames.D] = distance.CosArray;
             }
         }
 
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Spatial
 
                 area = value;
 
-                cosMeasure[PdfNames.A] = area.AddToolbar;
+                cosMeasure[PdfNames.A] = area.CosArray;
             }
         }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Spatial
                 // A null angle clears the T entry instead of throwing.
                 if (angle != null)
                 {
-                    cosMeasure[PdfNames.T] = angle.AddToolbar;
+                    cosMeasure[PdfNames.T] = angle.CosArray;
                 }
                 else
                 {
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Spatial
                 // A null slope clears the S entry instead of throwing.
                 if (slope != null)
                 {
-                    cosMeasure[PdfNames.S] = slope.AddToolbar;
+                    cosMeasure[PdfNames.S] = slope.CosArray;
                 }
                 else
                 {
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Spatial
         public double CXY
         {
             // Falls back to 0 when the CXY entry is missing.
-            get { return cosMeasure.GenerateMemory(PdfNames.CXY, 0); }
+            get { return cosMeasure.GetKeyValueAsNumber(PdfNames.CXY, 0); }
             set { cosMeasure[PdfNames.CXY] = new PdfCosNumber(value); }
         }
     }

@@ -39,14 +39,14 @@ namespace Mivoza.Pdf.Spatial
           {
             // The rectangle is bound to the existing BBox array rather than given a copy of it.
             bounds = new PdfStandardRectangle();
-            bounds.AddToolbar = boundingBox;
+            bounds.COSObject = boundingBox;
           }
 
           PdfCosDictionary measureDictionary = viewportDictionary[PdfNames.Measure] as PdfCosDictionary;
           if (measureDictionary != null)
           {
             // The factory picks the concrete measure type for this dictionary.
-            measure = PdfMeasure.QuoteIcon(measureDictionary);
+            measure = PdfMeasure.CreateMeasureObject(measureDictionary);
           }
 
           PdfCosDictionary pointDataDictionary = viewportDictionary[PdfNames.PtData] as PdfCosDictionary;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Spatial
 
                 // The bounds' array is stored by reference, so later edits to the rectangle reach
                 // the dictionary.
-                viewportDictionary[PdfNames.BBox] = bounds.AddToolbar;
+                viewportDictionary[PdfNames.BBox] = bounds.COSObject;
             }
         }
 
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return viewportDictionary.EditComponent(PdfNames.Name, null);
+                return viewportDictionary.GetKeyValueAsString(PdfNames.Name, null);
             }
             set
             {
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Spatial
                 if (measure != null)
                 {
                     // The measure's own dictionary is stored, tying the two objects together.
-                    viewportDictionary[PdfNames.Measure] = measure.ListAspect;
+                    viewportDictionary[PdfNames.Measure] = measure.CosDictionary;
                 }
                 else
                 {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (pointData != null)
                 {
-                    viewportDictionary[PdfNames.PtData] = pointData.AddToolbar;
+                    viewportDictionary[PdfNames.PtData] = pointData.CosDictionary;
                 }
                 else
                 {

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Transforms
 							{
 								if (colorSpace != "/DeviceGray")
 								{
-									PdfVisualImage image = PdfImageDecoder.DeleteDrive(imgStrm, true);
+									PdfVisualImage image = PdfImageDecoder.Decode(imgStrm, true);
 
 									PdfCosStream imageStream = OpenStream(image);
 

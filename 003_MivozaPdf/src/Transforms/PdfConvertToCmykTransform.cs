@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Transforms
                 strokeColorSpaces[strokeColorSpaces.Count - 1].ToggleSelection(strokeColorOperator.ColorComponents, 0, colorBuffer, 0);
                 if (strokeColorSpaces[strokeColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Rgb)
                 {
-                    PdfColorUtility.DeleteDrive(colorBuffer[0], colorBuffer[1], colorBuffer[2], out strokeCmyk[0], out strokeCmyk[1], out strokeCmyk[2], out strokeCmyk[3]);
+                    PdfColorUtility.ConvertRgbToCmyk(colorBuffer[0], colorBuffer[1], colorBuffer[2], out strokeCmyk[0], out strokeCmyk[1], out strokeCmyk[2], out strokeCmyk[3]);
                 }
                 else if (strokeColorSpaces[strokeColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Cmyk)
                 {
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Transforms
                 fillColorSpaces[fillColorSpaces.Count - 1].ToggleSelection(fillColorOperator.ColorComponents, 0, colorBuffer, 0);
                 if (fillColorSpaces[fillColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Rgb)
                 {
-                    PdfColorUtility.DeleteDrive(colorBuffer[0], colorBuffer[1], colorBuffer[2], out fillCmyk[0], out fillCmyk[1], out fillCmyk[2], out fillCmyk[3]);
+                    PdfColorUtility.ConvertRgbToCmyk(colorBuffer[0], colorBuffer[1], colorBuffer[2], out fillCmyk[0], out fillCmyk[1], out fillCmyk[2], out fillCmyk[3]);
                 }
                 else if (fillColorSpaces[fillColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Cmyk)
                 {
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Transforms
                     strokeColorSpaces[strokeColorSpaces.Count - 1].ToggleSelection(strokeColorNOperator.ColorComponents, 0, colorBuffer, 0);
                     if (strokeColorSpaces[strokeColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Rgb)
                     {
-                        PdfColorUtility.DeleteDrive(colorBuffer[0], colorBuffer[1], colorBuffer[2], out strokeNCmyk[0], out strokeNCmyk[1], out strokeNCmyk[2], out strokeNCmyk[3]);
+                        PdfColorUtility.ConvertRgbToCmyk(colorBuffer[0], colorBuffer[1], colorBuffer[2], out strokeNCmyk[0], out strokeNCmyk[1], out strokeNCmyk[2], out strokeNCmyk[3]);
                     }
                     else if (strokeColorSpaces[strokeColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Cmyk)
                     {
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Transforms
                     fillColorSpaces[fillColorSpaces.Count - 1].ToggleSelection(fillColorNOperator.ColorComponents, 0, colorBuffer, 0);
                     if (fillColorSpaces[fillColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Rgb)
                     {
-                        PdfColorUtility.DeleteDrive(colorBuffer[0], colorBuffer[1], colorBuffer[2], out fillNCmyk[0], out fillNCmyk[1], out fillNCmyk[2], out fillNCmyk[3]);
+                        PdfColorUtility.ConvertRgbToCmyk(colorBuffer[0], colorBuffer[1], colorBuffer[2], out fillNCmyk[0], out fillNCmyk[1], out fillNCmyk[2], out fillNCmyk[3]);
                     }
                     else if (fillColorSpaces[fillColorSpaces.Count - 1].SplitMenu == PdfColorSpaceType.Cmyk)
                     {
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.Transforms
                 cmykStrokeValues = new double[4];
                 // Three RGB values go into DeviceDrive's four CMYK outputs, and those are emitted
                 // as a k or K operator.
-                PdfColorUtility.DeleteDrive(rgbStrokeValues[0], rgbStrokeValues[1], rgbStrokeValues[2], out cmykStrokeValues[0], out cmykStrokeValues[1], out cmykStrokeValues[2], out cmykStrokeValues[3]);
+                PdfColorUtility.ConvertRgbToCmyk(rgbStrokeValues[0], rgbStrokeValues[1], rgbStrokeValues[2], out cmykStrokeValues[0], out cmykStrokeValues[1], out cmykStrokeValues[2], out cmykStrokeValues[3]);
                 input = new PdfSetCmykStrokeOperator(cmykStrokeValues[0], cmykStrokeValues[1], cmykStrokeValues[2], cmykStrokeValues[3]);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetRgbFill)
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Transforms
                 rgbFill = input as PdfSetRgbFillOperator;
                 rgbFillValues = new double[] { rgbFill.R, rgbFill.G, rgbFill.B };
                 cmykFillValues = new double[4];
-                PdfColorUtility.DeleteDrive(rgbFillValues[0], rgbFillValues[1], rgbFillValues[2], out cmykFillValues[0], out cmykFillValues[1], out cmykFillValues[2], out cmykFillValues[3]);
+                PdfColorUtility.ConvertRgbToCmyk(rgbFillValues[0], rgbFillValues[1], rgbFillValues[2], out cmykFillValues[0], out cmykFillValues[1], out cmykFillValues[2], out cmykFillValues[3]);
                 input = new PdfSetCmykFillOperator(cmykFillValues[0], cmykFillValues[1], cmykFillValues[2], cmykFillValues[3]);
             }
             else if (input.Type == PdfContentStreamOperatorType.BeginImageData)
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Transforms
                 if (indexedSpace.BaseColorSpace.SplitMenu != PdfColorSpaceType.Gray && indexedSpace.BaseColorSpace.SplitMenu != PdfColorSpaceType.Cmyk)
                 {
                     indexedSpace.Init();
-                    double[] palette = indexedSpace.ExitAssembly;
+                    double[] palette = indexedSpace.IndexedColorTable;
                     // The palette is read as RGB triples. For example, 768 values give 256 entries
                     // and a 1024-byte CMYK table.
                     int paletteSize = palette.Length / 3;
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Transforms
                     byte[] colorTable = new byte[paletteSize * 4];
                     for (int index = 0; index < paletteSize; index++)
                     {
-                        PdfColorUtility.DeleteDrive(palette[3 * index], palette[3 * index + 1], palette[3 * index + 2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                        PdfColorUtility.ConvertRgbToCmyk(palette[3 * index], palette[3 * index + 1], palette[3 * index + 2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                         // Each 0 to 1 value is scaled to a byte with rounding. For example, 0.5
                         // gives 128.
                         colorTable[4 * index] = (byte)(cmyk[0] * 255.0d + 0.5d);
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                PdfVisualImage visualImage = PdfImageDecoder.DeleteDrive(image, true);
+                PdfVisualImage visualImage = PdfImageDecoder.Decode(image, true);
                 image = CreateCmykImageStream(visualImage, compress);
                 // The original soft mask reference is carried over to the new stream. If there was
                 // none, null is assigned.
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Transforms
                     image.ColorSpace.ToggleSelection(components, 0, colorBuffer, 0);
                     if (image.ColorSpace.SplitMenu == PdfColorSpaceType.Rgb)
                     {
-                        PdfColorUtility.DeleteDrive(colorBuffer[0], colorBuffer[1], colorBuffer[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                        PdfColorUtility.ConvertRgbToCmyk(colorBuffer[0], colorBuffer[1], colorBuffer[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                     }
                     else if (image.ColorSpace.SplitMenu == PdfColorSpaceType.Cmyk)
                     {
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Transforms
             colorSpace.ToggleSelection(matteColor, 0, colorBuffer, 0);
             if (colorSpace.SplitMenu == PdfColorSpaceType.Rgb)
             {
-                PdfColorUtility.DeleteDrive(colorBuffer[0], colorBuffer[1], colorBuffer[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                PdfColorUtility.ConvertRgbToCmyk(colorBuffer[0], colorBuffer[1], colorBuffer[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
             }
             else if (colorSpace.SplitMenu == PdfColorSpaceType.Cmyk)
             {

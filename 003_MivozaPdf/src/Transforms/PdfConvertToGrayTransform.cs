@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                PdfVisualImage image = PdfImageDecoder.DeleteDrive(sourceImage, true);
+                PdfVisualImage image = PdfImageDecoder.Decode(sourceImage, true);
                 sourceImage = CreateGrayImage(image, flateDecode);
             }
 

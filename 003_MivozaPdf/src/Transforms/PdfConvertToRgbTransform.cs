@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Transforms
 			}
 			else
 			{
-				PdfVisualImage image = PdfImageDecoder.DeleteDrive(imageStream, true);
+				PdfVisualImage image = PdfImageDecoder.Decode(imageStream, true);
 				imageStream = BuildRgbImage(image, compress);
 			}
 

@@ -3,7 +3,6 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Operators;
-using Mivoza.Pdf.Parsing;
 using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Transforms

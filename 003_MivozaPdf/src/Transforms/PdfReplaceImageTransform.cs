@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Transforms
 						}
 						// The old image is decoded only on request, since decoding every image is
 						// costly; otherwise handlers get null.
-						PdfVisualImage image = imageObject != null ? (decodeOldImage ? PdfImageDecoder.DeleteDrive(imageObject, true) : null) : null;
+						PdfVisualImage image = imageObject != null ? (decodeOldImage ? PdfImageDecoder.Decode(imageObject, true) : null) : null;
 
 						if (ReplaceImage != null)
 						{

@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Utilities
             if (field == null) return;
 
             string newName;
-            string fieldName = field.GetKeyValueAsString(PdfNames.T);
+            string fieldName = field.GetKeyValueAsString(PdfNames.T, null);
 
             // An empty name means no partial name, so the field cannot match another and is just
             // added.
@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.Utilities
             {
                 PdfCosDictionary dict = fields[index2] as PdfCosDictionary;
 
-                newName = dict.GetKeyValueAsString(PdfNames.T);
+                newName = dict.GetKeyValueAsString(PdfNames.T, null);
                 if (newName == fieldName)
                 {
                     //Merge kids

@@ -5,8 +5,21 @@ using Xamarin.Forms;
 
 namespace ValleTo.Views.Chats
 {
+    // The package's class has its namespace's name; inside this namespace the name is the class.
+    using SegmentedBarControl = global::SegmentedBarControl.SegmentedBarControl;
+
     public partial class Chat : PopupPage
     {
+        // Named elements of the screen built below (a XAML page would generate these).
+        Chat chat;
+        StackLayout containerCall;
+        Label stackCallCliente;
+        SegmentedBarControl segment;
+        Label ItemSelectedText;
+        ListView Msjs;
+        StackLayout stackMsjsPred;
+        CustomEditor entryMsj;
+
         /// <summary>
         /// Builds the chat popup in code; sets chat first because later bindings use it as Source.
         /// </summary>

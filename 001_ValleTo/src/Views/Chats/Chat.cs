@@ -8,7 +8,7 @@ namespace ValleTo.Views.Chats
         /// Async void, so callers cannot await it and the catch must absorb every failure, or it
         /// would escape unobserved.
         /// </summary>
-        async void CallClientAsyncVoid()
+        async void CallClient()
         {
             try
             {

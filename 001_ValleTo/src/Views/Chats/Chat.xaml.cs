@@ -15,9 +15,7 @@ using ValleTo.Models;
 using ValleTo.Models.Chat;
 using ValleTo.Controllers;
 using ValleTo.Clases;
-using ValleTo.Models.Sockets;
-using ValleTo.Methods.Socket;
-using ValleTo.Clases.DataApplication;
+using static ValleTo.Clases.DataApplication;
 using ValleTo.Views.PopUps;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
@@ -110,7 +108,7 @@ namespace ValleTo.Views.Chats
             }
         }
 
-        async void CallClientLocal()
+        async System.Threading.Tasks.Task CallClientLocal()
         {
             try
             {

@@ -12,6 +12,7 @@ using System.IO;
 using Rg.Plugins.Popup.Services;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 using Xamarin.Essentials;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
@@ -560,8 +561,9 @@ namespace ValleTo.Views.Chats
             // visible and never stacks across visits.
             MessagingCenter.Subscribe<string>(this, "UpdateChat", async sender =>
             {
-                ObservableCollection<Message> msjs = await _ViewModel.DownloadMsjs(IdChatActive, 0);
-                Msjs.ScrollTo(msjs.Last(), ScrollToPosition.End, false);
+                await _ViewModel.DownloadMsjs(IdChatActive, 0);
+                // ScrollToLast skips an empty chat (Last would throw).
+                ScrollToLast();
             });
         }
 

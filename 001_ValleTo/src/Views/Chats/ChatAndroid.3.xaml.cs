@@ -13,8 +13,21 @@ using Xamarin.Forms.Xaml;
 
 namespace ValleTo.Views.Chats
 {
+    // The package's class has its namespace's name; inside this namespace the name is the class.
+    using SegmentedBarControl = global::SegmentedBarControl.SegmentedBarControl;
+
     public partial class ChatAndroid : ContentPage
     {
+        // Named elements of the screen built below (a XAML page would generate these).
+        ChatAndroid chat;
+        StackLayout containerCall;
+        Label stackCallCliente;
+        SegmentedBarControl segment;
+        Label ItemSelectedText;
+        ListView Msjs;
+        StackLayout stackMsjsPred;
+        CustomEditor entryMsj;
+
         /// <summary>
         /// Builds the whole page in code. Resources is replaced with a fresh dictionary holding
         /// only the template selector, so every other key passed to FindResource falls through to
@@ -84,8 +97,7 @@ namespace ValleTo.Views.Chats
             {
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 Margin = new Thickness(0, 3, 15, 0),
-                Padding = new Thickness(10, 0, 10, 10),
-                IsVisible = false
+                Padding = new Thickness(10, 0, 10, 10)
             };
             Grid.SetColumn(containerCall, 3);
             containerCall.SetBinding(Commands.TapProperty, new Binding("CallClientCommand", source: chat));
@@ -316,7 +328,11 @@ namespace ValleTo.Views.Chats
             {
                 return value;
             }
-            return Application.Current.Resources[key];
+            value = Application.Current.Resources[key];
+            // The fonts are OnPlatform resources: they give the running platform's value.
+            if (value is OnPlatform<string> onPlatform)
+                return (string)onPlatform;
+            return value;
         }
     }
 }

@@ -15,7 +15,7 @@ using Rg.Plugins.Popup.Services;
 using System.Diagnostics;
 using ValleTo.Interfaces;
 using ValleTo.Controllers;
-using ValleTo.Clases.DataApplication;
+using static ValleTo.Clases.DataApplication;
 using Rg.Plugins.Popup.Pages;
 using ValleTo.Clases;
 using ValleTo.Models;
@@ -363,7 +363,7 @@ namespace ValleTo.Views.Chats
                         // reset and the flow ends, so the user must tap again after granting.
                         if (await Application.Current.MainPage.DisplayAlert("Esta función requiere acceso a la cámara.", "En la configuración del dispositivo activa la cámara.", "Ir a configuración", "Ahora no"))
                         {
-                            var trTemp = DependencyService.Get<IAppSettings>().OpenAppSettings();
+                            DependencyService.Get<IAppSettings>().OpenAppSettings();
                             CameraOptionsAction = false;
                         }
                         CameraOptionsAction = false;

@@ -100,12 +100,12 @@ namespace ValleTo.Views.Chats
                         return;
                     }
 
-                    // Android pushes the chat onto the regular navigation stack; other platforms
-                    // show it as another popup.
+                    // Android pushes the chat onto the app's navigation stack (this popup is not on
+                    // it); other platforms show it as another popup.
                     if (Device.RuntimePlatform == Device.Android)
                     {
                         var ChatPage = new ChatAndroid(item);
-                        await Navigation.PushAsync(ChatPage);
+                        await Application.Current.MainPage.Navigation.PushAsync(ChatPage);
                         // The handler is attached after the push, so OpenChatAction stays set
                         // until the chat page closes, not this list.
                         ChatPage.Disappearing += ChatPage_Disappearing;

@@ -11,13 +11,13 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Xaml;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 using Rg.Plugins.Popup.Services;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Servicio;
 using ValleTo.Views.Orders;
 using static Xamarin.Forms.DependencyService;
 using ValleTo.Interfaces;
-using ValleTo.Models.Estatus;
+using static ValleTo.Models.Estatus;
 using Xamarin.CommunityToolkit.Extensions;
 
 namespace ValleTo.Views.Home

@@ -5,7 +5,7 @@ using ValleTo.Clases;
 using ValleTo.Controllers;
 using ValleTo.Methods;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 using ValleTo.Services;
 using ValleTo.ViewModels;
 using ValleTo.Views.Orders;
@@ -73,25 +73,24 @@ namespace ValleTo.Views.Home
                     {
                         if (_evento == PopUpConfirm.Evento.Acepto)
                         {
-                            var responseOrder = await ApiCalls.AceptOrder(idOrder);
+                            var responseOrder = await ApiCalls.AceptOrder(new AceptarPedidoRepartidor { IdPedido = idOrder });
 
                             // Both the transport result and the API result must succeed. Any other
                             // outcome is shown as the order already being taken, and the list is
                             // downloaded again so the stale item disappears.
                             if (responseOrder.IsSuccess() && responseOrder.Result.IsSuccess())
                             {
-                                DataApplication.OrderStatus = DataApplication.ShowOrder;
                                 // When the courier service is not running yet, it is started
                                 // instead of showing the success alert.
                                 if (!DataApplication.ServiceRunning)
                                     StartServiceRepartidor();
                                 else
-                                    await App.Navigation.PushPopupAsync(new PopUpAlert("Pedido aceptado con éxito!", PopUpAlert.TypeAlert.SUCCESS, "Aceptar"));
+                                    await Navigation.PushPopupAsync(new PopUpAlert("Pedido aceptado con éxito!", PopUpAlert.TypeAlert.SUCCESS, "Aceptar"));
                             
                             }
                             else
                             {
-                                await App.Navigation.PushPopupAsync(new PopUpAlert("Lo sentimos, el pedido ya está siendo repartido.",PopUpAlert.TypeAlert.WARNING,"Aceptar"));
+                                await Navigation.PushPopupAsync(new PopUpAlert("Lo sentimos, el pedido ya está siendo repartido.",PopUpAlert.TypeAlert.WARNING,"Aceptar"));
                                 await DownloadOrders();
                             }
                         }
@@ -116,6 +115,15 @@ namespace ValleTo.Views.Home
         /// Same flow as AceptOrder for errands. On failure, both the preassigned list and the order
         /// list are refreshed.
         /// </summary>
+        /// <summary>
+        /// Starts the courier's location service (GPSService) when it is not running yet.
+        /// </summary>
+        void StartServiceRepartidor()
+        {
+            GPSService.Start();
+            DataApplication.ServiceRunning = true;
+        }
+
         async void AceptServicio()
         {
             var loader = Methods.Methods.Loader();
@@ -129,20 +137,20 @@ namespace ValleTo.Views.Home
                 {
                     if (_evento == PopUpConfirm.Evento.Acepto)
                     {
-                        var responseOrder = await ApiCalls.AceptOrderService();
+                        var cliente = Servicios.Find(x => x.id_servicio == OrderHelperHome.idOrder);
+                        var responseOrder = await ApiCalls.AceptService((int)OrderHelperHome.idOrder, DataApplication.DataUser.MiUsuario.id_usuario, cliente.id_cliente, OrderHelperHome.idTipoServicio);
 
                         if (responseOrder.IsSuccess() && responseOrder.Result.IsSuccess())
                         {
-                            DataApplication.OrderStatus = DataApplication.ShowOrder;
                             if (!DataApplication.ServiceRunning)
                                 StartServiceRepartidor();
                             else
-                                await App.Navigation.PushAsync(new Alertas("Aceptado con éxito!", Alertas.TipoAlert.OnlyOk, "OK", Alertas.Status.Success));
+                                await Navigation.PushPopupAsync(new PopUpAlert("Aceptado con éxito!", PopUpAlert.TypeAlert.SUCCESS, "OK"));
                             
                         }
                         else
                         {
-                            await App.Navigation.PushAsync(new Alertas("No pudimos asginarte el favor.", Alertas.TipoAlert.LowCharacters, "OK", Alertas.Status.Warning));
+                            await Navigation.PushPopupAsync(new PopUpAlert("No pudimos asginarte el favor.", PopUpAlert.TypeAlert.WARNING, "OK"));
                             await DownloadPreasigned(); await DownloadOrders();
                         }
                     }

@@ -10,7 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using ValleTo.Clases;
-using ValleTo.Clases.DataApplication;
+using static ValleTo.Clases.DataApplication;
 using ValleTo.Clases.MessageUpdateOrder;
 using ValleTo.Controllers;
 using ValleTo.DataAccess.LocalDB;
@@ -18,7 +18,7 @@ using ValleTo.Models;
 using ValleTo.Models.LoginModels;
 using ValleTo.Models.MessageInformation;
 using ValleTo.Models.Navegacion;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Servicio;
 using ValleTo.Tools;
 using ValleTo.Views.LoginAccount;
 using ValleTo.Views.PopUps;
@@ -32,16 +32,24 @@ namespace ValleTo.Views.Home
 {
     public partial class Home : ContentPage
     {
-        public static readonly BindableProperty CalculateCommandProperty = BindableProperty.Create(propertyName: "CalculateCommand", returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(MainPage), defaultValue: null, defaultBindingMode: BindingMode.OneWay);
+        public static readonly BindableProperty CalculateCommandProperty = BindableProperty.Create(propertyName: "CalculateCommand", returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(MainPage), defaultValue: null, defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty UpdateCommandProperty = BindableProperty.Create(propertyName: "UpdateCommand", returnType: typeof(System.Windows.Input.ICommand), declaringType: typeof(MainPage), defaultValue: null, defaultBindingMode: BindingMode.OneWay);
+
+        /// <summary>
+        /// After a logout from the menu the app goes back to the login page.
+        /// </summary>
+        private void Menu_ExitAppEvent()
+        {
+            NavigateToLogin();
+        }
 
         private async void NavigateToLogin()
         {
 
             // Verificar que no exista la página antes de agregar un nuevo
-            if (Navigation.NavigationStack.ToList().Find(x => x.GetType() == typeof(Login)) == null)
+            if (Navigation.NavigationStack.ToList().Find(x => x.GetType() == typeof(LoginAccount.Login)) == null)
             {
-                await Navigation.PushAsync(new Login());
+                await Navigation.PushAsync(new LoginAccount.Login());
             }
 
             Navigation.RemovePage(this);
@@ -55,7 +63,7 @@ namespace ValleTo.Views.Home
                 var popUpConfirm = new PopUpConfirm($"¿Estás seguro?{Environment.NewLine}¿quieres finalizar este servicio?");
                 await PopupNavigation.Instance.PushAsync(popUpConfirm);
 
-                popUpConfirm.EventActionDone = async (ev) =>
+                popUpConfirm.Confirm += async (ev) =>
                 {
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(popUpConfirm);
                     if (ev == PopUpConfirm.Evento.PositiveClicked)

@@ -12,8 +12,8 @@ using ValleTo.Controllers;
 using ValleTo.DAO;
 using ValleTo.Methods;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.OrdersUI;
+using static ValleTo.Models.Servicio;
 using ValleTo.Services;
 using ValleTo.ViewModels;
 using ValleTo.Views.MapClasses;
@@ -105,12 +105,12 @@ namespace ValleTo.Views.Home
                 MessagingCenter.Subscribe<Transaction<bool>>(this, "RefreshOrdersAcepted", async (res) =>
                 {
                     await PopupNavigation.Instance.PopAllAsync(true);
-                    var PopUpAlert = new PopUpAlert(res.Log, res.Result ? PopUpAlert.TypeAlert.SUCCESS : PopUpAlert.TypeAlert.ERROR, "Cerrar");
+                    var popUpAlert = new PopUpAlert(res.Log, res.Result ? PopUpAlert.TypeAlert.SUCCESS : PopUpAlert.TypeAlert.ERROR, "Cerrar");
                     var listPupup = PopupNavigation.Instance.PopupStack.ToList().Find(x =>
                         x.GetType().Equals(typeof(PopUpAlert)));
                     if (listPupup == null)
                     {
-                        await PopupNavigation.Instance.PushAsync(PopUpAlert);
+                        await PopupNavigation.Instance.PushAsync(popUpAlert);
                     }
                     DownloadOrders();
                 });
@@ -369,9 +369,9 @@ namespace ValleTo.Views.Home
                 // results are read without checking success, so a failed call throws and is
                 // swallowed by the catch, leaving the stored data unchanged only if the throw
                 // happens before these deletes.
-                OrdersDAO.Instance.Collection.Delete(LiteDB.Query.All());
+                OrdersDAO.Instance.Collection.DeleteAll();
                 OrdersDAO.Instance.Collection.Insert(Pedidos);
-                ServicesDAO.Instance.Collection.Delete(LiteDB.Query.All());
+                ServicesDAO.Instance.Collection.DeleteAll();
                 ServicesDAO.Instance.Collection.Insert(GetServices(Servicios));
                 this.Pedidos = OrdersDAO.Instance.Collection.FindAll().ToList();
                 this.Servicios = ServicesDAO.Instance.Collection.FindAll().ToList();
@@ -425,7 +425,7 @@ namespace ValleTo.Views.Home
                 if (transPedidos.IsSuccess())
                 {
                     Pedidos = transPedidos.Result.Result;
-                    OrdersDAO.Instance.Collection.Delete(LiteDB.Query.All());
+                    OrdersDAO.Instance.Collection.DeleteAll();
                     OrdersDAO.Instance.Collection.Insert(Pedidos);
                     this.Pedidos = Pedidos;
                 }
@@ -443,7 +443,7 @@ namespace ValleTo.Views.Home
                 if (transServicios.IsSuccess())
                 {
                     Servicios = transServicios.Result.Result;
-                    ServicesDAO.Instance.Collection.Delete(LiteDB.Query.All());
+                    ServicesDAO.Instance.Collection.DeleteAll();
                     // Services use Upsert here but Insert in DownloadPreasigned; after the Delete
                     // above both leave the same contents.
                     ServicesDAO.Instance.Collection.Upsert(Servicios);

@@ -6,11 +6,12 @@ using System.Threading.Tasks;
 using ValleTo.Clases;
 using ValleTo.Controllers;
 using ValleTo.DAO;
+using ValleTo.Enums;
 using ValleTo.Methods;
 using ValleTo.Models;
-using ValleTo.Models.Estatus;
-using ValleTo.Models.OrdersUI;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Estatus;
+using static ValleTo.Models.OrdersUI;
+using static ValleTo.Models.Servicio;
 using ValleTo.ViewModels;
 using ValleTo.Views;
 using ValleTo.Views.Chats;
@@ -413,7 +414,9 @@ namespace ValleTo.Views.Home
 										if (transChangeEstatus.Result.Result)
 										{
 											LoadOrders();
-											await PopupNavigation.Instance.RemovePageAsync(loader, true);
+											// LoadOrders closes every popup, the loader too.
+											if (PopupNavigation.Instance.PopupStack.Contains(loader))
+												await PopupNavigation.Instance.RemovePageAsync(loader, true);
 											ChangeEstatusAction = false;
 										}
 										else
@@ -565,7 +568,9 @@ namespace ValleTo.Views.Home
 
 								}
 
-								await PopupNavigation.Instance.RemovePageAsync(loader, true);
+								// LoadOrders closes every popup, the loader too.
+								if (PopupNavigation.Instance.PopupStack.Contains(loader))
+									await PopupNavigation.Instance.RemovePageAsync(loader, true);
 								confirmationAction = false;
 								ChangeEstatusAction = false;
 							}

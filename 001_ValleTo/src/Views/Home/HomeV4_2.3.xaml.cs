@@ -8,7 +8,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Geolocator = Plugin.Geolocator.CrossGeolocator;
 using MonkeyCache.FileStore;
-using ValleTo.Views.Location;
 using ValleTo.Views.Chats;
 using ValleTo.Views.Register;
 using ValleTo.Controllers;
@@ -46,7 +45,7 @@ namespace ValleTo.Views.Home
         /// Builds a new template on every read, so each access yields a distinct DataTemplate
         /// instance.
         /// </summary>
-        private DataTemplate OrderTemplate => new DataTemplate(() =>
+        public DataTemplate OrderTemplate => new DataTemplate(() =>
         {
             var button = new Button
             {
@@ -95,7 +94,7 @@ namespace ValleTo.Views.Home
         private object FindResource(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value)) return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value)) return value;
+            if (Xamarin.Forms.Application.Current?.Resources != null && Xamarin.Forms.Application.Current.Resources.TryGetValue(key, out value)) return value;
             return null;
         }
 

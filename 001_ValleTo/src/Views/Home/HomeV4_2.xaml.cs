@@ -10,8 +10,8 @@ using ValleTo.Controllers;
 using ValleTo.DAO;
 using ValleTo.Methods;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.OrdersUI;
+using static ValleTo.Models.Servicio;
 using ValleTo.Services;
 using ValleTo.ViewModels;
 using ValleTo.ViewModels.Login;
@@ -204,10 +204,10 @@ namespace ValleTo.Views.Home
 
                 // The local cache is cleared and refilled before the null check below, so a failed
                 // download still wipes the stored orders and services.
-                OrdersDAO.Instance.Collection.Delete(LiteDB.Query.All());
+                OrdersDAO.Instance.Collection.DeleteAll();
                 OrdersDAO.Instance.Collection.Insert(resPedidos);
 
-                ServicesDAO.Instance.Collection.Delete(LiteDB.Query.All());
+                ServicesDAO.Instance.Collection.DeleteAll();
                 ServicesDAO.Instance.Collection.Insert(resServicios);
 
                 if (resPedidos == null && resServicios == null)
@@ -550,6 +550,7 @@ namespace ValleTo.Views.Home
                     App.Page = "Menu";
                     menu.Disappearing += Menu_Disappearing;
                     menu.ExitAppEvent += Menu_ExitAppEvent;
+                    menu.acept += Menu_acept;
                 }
             }
             catch (Exception ex)
@@ -560,8 +561,20 @@ namespace ValleTo.Views.Home
 
         }
 
+        /// <summary>
+        /// An order followed or accepted from the menu's lists becomes the one shown; LoadOrders
+        /// selects it once it is listed.
+        /// </summary>
+        private void Menu_acept(OrderHelperHome orderHelperHome)
+        {
+            DataApplication.orderHelper = orderHelperHome;
+            LoadOrders();
+        }
+
         private async void Menu_ExitAppEvent()
         {
+            // After the menu's logout the app goes back to Login.
+            Methods.Methods.CloseSesion();
         }
 
         private void Menu_Disappearing(object sender, EventArgs e)

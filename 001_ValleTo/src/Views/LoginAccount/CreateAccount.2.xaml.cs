@@ -7,7 +7,7 @@ using Xamarin.Forms;
 using Rg.Plugins.Popup.Pages;
 using ValleTo.Controllers;
 using ValleTo.Models;
-using ValleTo.Models.Documents;
+using static ValleTo.Models.Documents;
 using System.Threading.Tasks;
 using ValleTo.Interfaces;
 using Rg.Plugins.Popup.Services;
@@ -17,6 +17,38 @@ namespace ValleTo.Views.LoginAccount
 {
     public partial class CreateAccount
     {
+        Color colorPrincipal = (Color)Xamarin.Forms.Application.Current.Resources["Gray"];
+        /// <summary>
+        /// Colour of the sign-up button: green once the notice is accepted, gray before.
+        /// </summary>
+        public Color ColorPrincipal
+        {
+            get => colorPrincipal;
+            set { colorPrincipal = value; OnPropertyChanged(); }
+        }
+
+        /// <summary>
+        /// Turns a cropped document photo into the PDF of its type (CreateAccount.3.xaml.cs, which
+        /// needs Mivoza.Pdf; while that piece is out of the build the photo is not kept).
+        /// </summary>
+        partial void OnEditDocument(int IDtipoDocumento, byte[] imageFile);
+
+        /// <summary>
+        /// Accepting the notice enables the sign-up button.
+        /// </summary>
+        void RadioButton_CheckedChanged(object sender, CheckedChangedEventArgs e)
+        {
+            btnCreateAccount.IsEnabled = e.Value;
+            ColorPrincipal = (Color)Xamarin.Forms.Application.Current.Resources[e.Value ? "Green" : "Gray"];
+        }
+
+        /// <summary>
+        /// Nothing happens while the password is typed; Validations checks its length.
+        /// </summary>
+        void EnhancedEntry_TextChanged(object sender, TextChangedEventArgs e)
+        {
+        }
+
         private async Task apk()
         {
             var loader = global::ValleTo.Methods.Methods.Loader();

@@ -8,7 +8,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using ValleTo.Methods;
 using ValleTo.Models;
-using ValleTo.Models.Documents;
+using static ValleTo.Models.Documents;
 using ValleTo.Views.PopUps;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -16,9 +16,8 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 
 namespace ValleTo.Views.LoginAccount {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreateAccount : ContentPage {
-        async void OnEditDocument(int IDtipoDocumento, byte[] imageFile) {
+        async partial void OnEditDocument(int IDtipoDocumento, byte[] imageFile) {
             var loader = Methods.Methods.Loader();
             try {
                 await PopupNavigation.Instance.PushAsync(loader);
@@ -40,7 +39,7 @@ namespace ValleTo.Views.LoginAccount {
                 documentoHelpers.Remove(documentoHelpers.Find(x => x.id == IDtipoDocumento));
                 listDocumentsEdit = ViewModel.Docs;
                 documentoHelpers.Add(new DocumentoHelper { id = IDtipoDocumento, nombreDocumento = documentName, arrayByteDocumento = imgBytes });
-                var index = listDocumentsEdit.Find(x => x.documento.iD == IDtipoDocumento);
+                var index = listDocumentsEdit.Find(x => x.id == IDtipoDocumento);
                 index.icono = (string)Application.Current.Resources["Succes"];
                 index.iconoColor = (Color)Application.Current.Resources["Green"];
                 // Assigning null first, then the same list again, makes the binding see a change
@@ -55,6 +54,10 @@ namespace ValleTo.Views.LoginAccount {
                     await PopupNavigation.Instance.RemovePageAsync(loader);
             }
         }
+        // OnCheckAndContinuar was written for another layout of this page (first and last name,
+        // cell and password entries, a validate object and MultiDataUpload, none of which this
+        // page has) and nothing calls it; btnCreateAccount_Clicked is the sign-up this page runs.
+#if CREATE_ACCOUNT_OTHER_LAYOUT
         async void OnCheckAndContinuar(object sender, EventArgs args) {
             var loader = Methods.Methods.Loader();
             ValleTo.Views.PopUps.PopUpConfirm pageConfirm = null;
@@ -88,5 +91,6 @@ namespace ValleTo.Views.LoginAccount {
                 });
             }
         }
+#endif
     }
 }

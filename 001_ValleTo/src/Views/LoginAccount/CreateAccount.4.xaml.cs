@@ -4,7 +4,6 @@ using Xamarin.CommunityToolkit.Converters;
 
 namespace ValleTo.Views.LoginAccount
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreateAccount : ContentPage
     {
         private DataTemplate CreateDocumentTypeTemplate()

@@ -12,17 +12,15 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ValleTo.Clases;
-using ValleTo.Clases.Account;
 using ValleTo.Controllers;
 using ValleTo.Helpers;
-using ValleTo.Helpers.SwitchControl;
 using ValleTo.Methods;
-using ValleTo.Models.Documents;
+using ValleTo.Services;
+using static ValleTo.Models.Documents;
 using ValleTo.ViewModels;
 using ValleTo.Views.Documents;
 using ValleTo.Views.Home;
 using ValleTo.Views.PopUps;
-using ValleTo.Views.SplashViews;
 using Xamarin.Forms.Internals;
 
 namespace ValleTo.Views.LoginAccount
@@ -116,6 +114,7 @@ namespace ValleTo.Views.LoginAccount
                 }
                 
             });
+            BindableLayout.SetItemTemplate(stackDocumentos, CreateDocumentTypeTemplate());
             KeyboardActions();
         }
 
@@ -298,7 +297,7 @@ namespace ValleTo.Views.LoginAccount
                             // not fire before the push completes.
                             cropDocument.generatePDF += (arrayDoc) =>
                             {
-                                SavePDF(tipoDocumentoSelected.id, tipoDocumentoSelected.tipoDocumento, arrayDoc);
+                                OnEditDocument(tipoDocumentoSelected.id, arrayDoc);
                             };
                            
                         }
@@ -312,7 +311,7 @@ namespace ValleTo.Views.LoginAccount
                                 await Navigation.PushAsync(cropDocument);
                                 cropDocument.generatePDF += (arrayDoc) =>
                                 {
-                                    SavePDF(tipoDocumentoSelected.id, tipoDocumentoSelected.tipoDocumento, arrayDoc);
+                                    OnEditDocument(tipoDocumentoSelected.id, arrayDoc);
                                 };                                
                             }
                         }

@@ -20,10 +20,8 @@ namespace ValleTo.Views.LoginAccount
 		private Label lblCreateAccount;
 		private Label lblVersion;
 
-		public Login ()
-		{
-			InitializeComponent ();
-		}
+		// The parameterless constructor is the fuller one in Login.xaml.cs; this piece's own copy
+		// (only InitializeComponent) is left out.
 
 		/// <summary>
 		/// Casts the application resource stored under key to T. A missing key or a value of

@@ -12,8 +12,6 @@ using ValleTo.Controllers;
 using ValleTo.Clases;
 using ValleTo.Methods;
 using ValleTo.Interfaces;
-using ValleTo.Controllers.Models;
-using ValleTo.Clases.ViewsModels;
 
 namespace ValleTo.Views.LoginAccount
 {
@@ -630,7 +628,7 @@ namespace ValleTo.Views.LoginAccount
                 DAO.SesionActive sesion = new DAO.SesionActive() { HasSesion = true, id = (int)new Random().NextDouble() };
                 // Every stored session is deleted before the insert, so the collection holds at
                 // most one active session record.
-                DAO.SesionDAO.Instance.Collection.Delete(LiteDB.Query.All(1));
+                DAO.SesionDAO.Instance.Collection.DeleteAll();
                 DAO.SesionDAO.Instance.Collection.Insert(sesion);
 
 
@@ -646,7 +644,7 @@ namespace ValleTo.Views.LoginAccount
 
         }
 
-        private static async Task<string> GetStoredPassword()
+        internal static async Task<string> GetStoredPassword()
         {
             var barrel = MonkeyCache.FileStore.Barrel.Current;
             if (barrel.Exists("pass"))

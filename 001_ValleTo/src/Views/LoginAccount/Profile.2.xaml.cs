@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ValleTo.Clases;
-using ValleTo.Clases.DataApplication;
+using static ValleTo.Clases.DataApplication;
 using ValleTo.Controllers;
 using ValleTo.Methods;
 using ValleTo.Models;

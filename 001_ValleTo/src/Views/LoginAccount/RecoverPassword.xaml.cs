@@ -8,6 +8,7 @@ using ValleTo.DAO;
 using ValleTo.Interfaces;
 using ValleTo.Methods;
 using ValleTo.Models;
+using ValleTo.Models.CodigosValidacion;
 using ValleTo.Views.Home;
 using ValleTo.Views.PopUps;
 using Xamarin.Essentials;
@@ -197,7 +198,7 @@ namespace ValleTo.Views.LoginAccount
                                 HasSesion = true,
                                 id = (int)(new Random().NextDouble())
                             };
-                            SesionDAO.Instance.Collection.Delete(LiteDB.Query.All());
+                            SesionDAO.Instance.Collection.DeleteAll();
                             SesionDAO.Instance.Collection.Insert(sesionActive);
                             await Navigation.PushAsync(new HomeV4_2());
                             Navigation.RemovePage(this);

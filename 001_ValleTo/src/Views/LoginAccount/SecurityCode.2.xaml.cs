@@ -7,13 +7,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ValleTo.Clases;
 using ValleTo.Controllers;
-using ValleTo.LocalStorage;
 using ValleTo.Models.CodigosValidacion;
-using ValleTo.Models.Usuarios;
-using ValleTo.NoSQLClass;
 using ValleTo.Interfaces;
 using ValleTo.Methods;
-using ValleTo.Styles;
 using ValleTo.Views.Menu;
 using ValleTo.Views.PopUps;
 

@@ -5,6 +5,11 @@ namespace ValleTo.Views.LoginAccount
 {
     public partial class SecurityCode : ContentPage
     {
+        private CustomEntryCode entryDigit1, entryDigit2, entryDigit3, entryDigit4, entryDigit5, entryDigit6;
+        private Button btnNewCode, btnSendMail;
+        private StackLayout stackMsjEmail;
+        private Label lblCancel;
+
         /// <summary>
         /// Builds the page in code; every handler wired here must exist elsewhere in the class.
         /// </summary>
@@ -70,7 +75,7 @@ namespace ValleTo.Views.LoginAccount
                     HorizontalOptions = LayoutOptions.CenterAndExpand
                 };
                 label.SetValue(Label.TextColorProperty, resources["NavyBlue"]);
-                label.SetValue(VisualElement.StyleProperty, resources["FontPalanquin"]);
+                label.SetValue(Label.FontFamilyProperty, resources["FontPalanquin"]);
                 return label;
             }
 

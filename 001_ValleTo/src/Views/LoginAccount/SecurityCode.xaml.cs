@@ -309,7 +309,7 @@ namespace ValleTo.Views.LoginAccount
                                 HasSesion = true,
                                 id = (int)new Random().NextDouble()
                             };
-                            DAO.SesionDAO.Instance.Collection.Delete(LiteDB.Query.All(LiteDB.Query.Ascending));
+                            DAO.SesionDAO.Instance.Collection.DeleteAll();
                             DAO.SesionDAO.Instance.Collection.Insert(sesion);
                             await Navigation.PushAsync(new HomeV4_2());
                             Navigation.RemovePage(this);

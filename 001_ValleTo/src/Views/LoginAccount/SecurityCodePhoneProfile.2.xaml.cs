@@ -7,7 +7,6 @@ using ValleTo.Controllers;
 using ValleTo.Methods;
 using ValleTo.Models;
 using ValleTo.Models.CodigosValidacion;
-using ValleTo.Models.CuentaRepartidor;
 using ValleTo.Renders;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

@@ -14,7 +14,6 @@ using ValleTo.Methods;
 using ValleTo.Controllers;
 using Newtonsoft.Json;
 using System.Net.Http;
-using Mivoza.Pdf;
 using SkiaSharp;
 using System.IO;
 using Microsoft.AspNetCore.SignalR.Client;

@@ -12,17 +12,18 @@ using Rg.Plugins.Popup.Extensions;
 using Newtonsoft.Json;
 using System.Net.Http;
 using ValleTo.Renders;
-using static ValleTo.ClassDataStore.DataJsonConvert;
 using ValleTo.Models;
-using static ValleTo.Helpers.MethodsNoStatic;
-using static ValleTo.ClassDb.ClassDataLogIn;
-using ValleTo.Views.Popup;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 
 namespace ValleTo.Views.LoginAccount
 {
     public partial class SecurityCodePhoneProfile : ContentPage
     {
+        private CustomEntryCode entryDigit1, entryDigit2, entryDigit3, entryDigit4, entryDigit5, entryDigit6;
+        private Button btnNewCode, btnSendMail;
+        private StackLayout stackMsjEmail;
+        private Label lblCancel;
+
         /// <summary>
         /// Builds the screen in code: six single-digit boxes, resend and e-mail buttons, a hidden
         /// e-mail notice and a cancel link. Fields assigned here must exist before handlers run.
@@ -279,7 +280,7 @@ namespace ValleTo.Views.LoginAccount
             LabCaptionMail.Text = "Enviamos el código de verificación a ";
             LabCaptionMail.TextColor = (Color)Application.Current.Resources["NavyBlue"];
             LabCaptionMail.HorizontalOptions = LayoutOptions.CenterAndExpand;
-            LabCaptionMail.Style = (Style)Application.Current.Resources["FontPalanquin"];
+            LabCaptionMail.FontFamily = (string)Application.Current.Resources["FontPalanquin"];
             stackMsjEmail.Children.Add(LabCaptionMail);
 
             var LabCaption2Mail = new Label();
@@ -287,14 +288,14 @@ namespace ValleTo.Views.LoginAccount
             LabCaption2Mail.TextColor = (Color)Application.Current.Resources["NavyBlue"];
             LabCaption2Mail.Margin = new Thickness(0, -12, 0, 0);
             LabCaption2Mail.HorizontalOptions = LayoutOptions.CenterAndExpand;
-            LabCaption2Mail.Style = (Style)Application.Current.Resources["FontPalanquin"];
+            LabCaption2Mail.FontFamily = (string)Application.Current.Resources["FontPalanquin"];
             stackMsjEmail.Children.Add(LabCaption2Mail);
 
             var LabCaption3Mail = new Label();
             LabCaption3Mail.Text = "Por favor revisa tu bandeja de entrada";
             LabCaption3Mail.TextColor = (Color)Application.Current.Resources["NavyBlue"];
             LabCaption3Mail.HorizontalOptions = LayoutOptions.CenterAndExpand;
-            LabCaption3Mail.Style = (Style)Application.Current.Resources["FontPalanquin"];
+            LabCaption3Mail.FontFamily = (string)Application.Current.Resources["FontPalanquin"];
             stackMsjEmail.Children.Add(LabCaption3Mail);
             stackDie.Children.Add(stackMsjEmail);
 

@@ -3,7 +3,6 @@ using System.Linq;
 using LeoJHarris.FormsPlugin.Abstractions;
 using Newtonsoft.Json;
 using ValleTo.Methods;
-using ValleTo.Modelos;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using ValleTo.Clases;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -46,126 +47,37 @@ namespace ValleTo.Views.LoginAccount
                     // not caught by the catch below.
                     pageConfirm.Confirm += async (result) =>
                     {
+                        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(pageConfirm, true);
                         switch (result)
                         {
                             case Views.PopUps.PopUpConfirm.Evento.Si:
-                                // Agregar imagen
+                                // Alta del repartidor
                                 loader = Methods.Methods.Loader();
-                                // The profile photo is compressed once and the same bytes fill
-                                // both Firebase_token and Foto_perfil.
-                                var imageKBytes = Methods.Methods.CompressImage(ImageTakeProfile, 100);
+                                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(loader, true);
 
-                                var dataRepartidor = new Controllers.Models.DataRepartidor
+                                var signUpRepartidor = new Models.SignUpRepartidor
                                 {
-                                    Activo = true,
-                                    Avisoantepenultimo = false,
-                                    Aviso_penultimo = false,
-                                    Aviso_ultimo = false,
-                                    Calificaciontotal = 0,
-                                    Codigovalidacion = 0,
-                                    Codigocedis = entryCodeSucursal.Text,
-                                    Codigonip = 0,
-                                    Codigoreferidohin = 0,
-                                    Created_at = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"),
-                                    Curp = "",
-                                    Descripcion = "",
-                                    Direccion = "",
-                                    Email = entryMail.Text.Trim(),
-                                    Estado = false,
-                                    Fantasma = false,
-                                    Fcmtoken = Methods.Methods.GetKeyValuePreferences("TOKEN_MOBILE_DEVICE"),
-                                    Fechacierre = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"),
-                                    Fechalimitedescanso = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"),
-                                    Fechaultimpago = "1990-01-01",
-                                    Fechavalidacion = DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss"),
-                                    Foto = "",
-                                    Foto_s3 = "",
-                                    Id_banco = 0,
-                                    Id_sucursal = 0,
-                                    Idcedis = 0,
-                                    Ife_a = "",
-                                    Ife_a2 = "",
-                                    Ife_r = "",
-                                    Ife_r2 = "",
-                                    Ife_tipo = "ife",
-                                    Latitud = Methods.Methods.GetLatitud(),
-                                    Longitud = Methods.Methods.GetLongitud(),
-                                    Mail = entryMail.Text.Trim(),
-                                    Metodo = "efectivo",
-                                    Metododepago = "efectivo",
-                                    Motivodesuspension = "",
-                                    Motivotemporal = "",
-                                    Nip = 0,
-                                    Nombre = entryName.Text,
-                                    Nombrebanco = "",
-                                    Notificado = false,
-                                    Numseguidoryhin = 0,
-                                    Password = entryPass.Text,
-                                    Porsentaje_cuotas = 0,
-                                    Primercobro = false,
-                                    Primerpedido = false,
-                                    Promedio_cancelaciones = 0,
-                                    Promedio_calificaciones = 0,
-                                    Promedio_entregas = 0,
-                                    Puntos = 0,
-                                    Status = 0,
-                                    Suspendido = false,
-                                    Telefono = phone.PhoneData.PhoneNumber,
-                                    Temporal = false,
-                                    Ubicacion = "",
-                                    Vehiculoid = idVehiculoSelected,
-                                    Vehiculosid = idVehiculoSelected,
-                                    Cuent_clabe = "",
-                                    Cuenta_auxiliar = "",
-                                    Cuenta_bancaria = "",
-                                    Cuenta_identificadora = "",
-                                    Estado_cuenta = "",
-                                    Id_banco_propio = 0,
-                                    Id_sucursal_banco = 0,
-                                    Id_sucursal_banco_propio = 0,
-                                    Id_tipo_cuenta = 0,
-                                    Id_tipo_pago = "",
-                                    Num_tarjeta = "",
-                                    Id_generado = 1,
-                                    Aplica_velnobex = 0,
-                                    Aplica_stripe = 0,
-                                    Entrega = "",
-                                    Placas_repartidor = "",
-                                    Modelo_repartidor = "",
-                                    Color_repartidor = "",
-                                    Firebase_token = imageKBytes,
-                                    Firebase_imei = "",
-                                    Firebase_imsi = "",
-                                    Foto_perfil = imageKBytes,
-                                    Aviso1 = false,
-                                    Aviso2 = false,
-                                    Aviso3 = false,
-                                    Aviso4 = false,
-                                    Codigopais = "",
-                                    Esquema = "",
-                                    Firebase_sistema = "",
-                                    Hin = "",
-                                    Id_frontal = "",
-                                    Id_frontal_s3 = "",
-                                    Id_trasero = "",
-                                    Id_trasero_s3 = "",
-                                    Id_segundo_documento = "",
-                                    Ife_r_a = "",
-                                    Ife_r_a2 = ""
+                                    nombre = entryName.Text.Trim(),
+                                    correo = entryMail.Text.Trim(),
+                                    celular = phone.PhoneData.PhoneNumber,
+                                    contraseña = entryPass.Text,
+                                    codigoVinculacion = entryCodeSucursal.Text.Trim()
                                 };
 
-                                var response = await Controllers.ApiCalls.RegisterRepartidor(dataRepartidor);
+                                var response = await Controllers.ApiCalls.SignUp(signUpRepartidor);
 
-                                // The loader is dismissed before the result is checked, so it
-                                // closes on both the success and the failure popup.
-                                await loader.DismissAsync();
-
-                                if (response != null && response.Result)
+                                if (response.IsSuccess() && response.Result.IsSuccess())
                                 {
-                                    // The stored profile is the one the server returns, not the
-                                    // one built here, so any server-assigned fields are kept.
-                                    dataRepartidor = response.Info;
-                                    Controllers.Klass.SfManager.SaveRepartidor(dataRepartidor);
+                                    // The profile photo and the document PDFs go up under the
+                                    // driver's e-mail once the account exists.
+                                    await Controllers.ApiCalls.SendProfilePhoto($"{signUpRepartidor.correo}.jpg", photoPerfil);
+                                    foreach (var documento in documentoHelpers)
+                                    {
+                                        await Controllers.ApiCalls.SendDocPdf(documento.nombreDocumento, documento.arrayByteDocumento);
+                                    }
+
+                                    // The loader is dismissed before the result is shown.
+                                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(loader, true);
 
                                     var pageTYPG = new Views.PopUps.PopUpAlert("Puedes consultar la información de tu cuenta en cualquier momento, Prisaren. Ah, y un dato importante, NUNCA compartas tu NIP de acceso por tu seguridad.", Views.PopUps.PopUpAlert.TypeAlert.CORRECT, "Cerrar");
                                     // The sign-up page is removed only after the success alert
@@ -179,8 +91,16 @@ namespace ValleTo.Views.LoginAccount
                                 }
                                 else
                                 {
-                                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Views.PopUps.PopUpAlert("Tu registro no pudo completarse por favor." +
-                                                                                                                                  "Revisa la conexión a internet e intenta de nuevo.", Views.PopUps.PopUpAlert.TypeAlert.WARNING, "Cerrar"), true);
+                                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(loader, true);
+                                    if (response.IsSuccess() && !string.IsNullOrEmpty(response.Result.Log))
+                                    {
+                                        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Views.PopUps.PopUpAlert(response.Result.Log, Views.PopUps.PopUpAlert.TypeAlert.WARNING, "Cerrar"), true);
+                                    }
+                                    else
+                                    {
+                                        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Views.PopUps.PopUpAlert("Tu registro no pudo completarse por favor." +
+                                                                                                                                      "Revisa la conexión a internet e intenta de nuevo.", Views.PopUps.PopUpAlert.TypeAlert.WARNING, "Cerrar"), true);
+                                    }
                                 }
 
                                 break;

@@ -12,7 +12,7 @@ using ValleTo.Controllers;
 using ValleTo.DAO;
 using ValleTo.Interfaces;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 using ValleTo.Services;
 using ValleTo.ViewModels;
 using ValleTo.ViewModels.CommonObservables.Popup;
@@ -206,7 +206,7 @@ namespace ValleTo.Views.Menu
                     // failure the stored session stays and the user can try again.
                     if (Transaction.IsSuccess())
                     {
-                        SesionDAO.Instance.Collection.Delete(Query.All());
+                        SesionDAO.Instance.Collection.DeleteAll();
                         var Sesion = SesionDAO.Instance.Collection.FindAll().ToList();
                         await Navigation.RemovePopupPageAsync(loader, true);
                         // Subscribers are told about the exit before GPS tracking stops.

@@ -6,6 +6,14 @@ namespace ValleTo.Views.Orders
 {
     public partial class EndOrder : PopupPage
     {
+        // The controls the code-built UI below creates and the page's handlers use.
+        private Label lblTitle;
+        private Button btnClose, btnContinue;
+        private EnhancedEntry entryEfectivo, entryPropina, entryQuienRecibe;
+        private Grid TitleProductos;
+        private ScrollView ScrollProducts;
+        private Frame ContentInfoPopup;
+
         /// <summary>
         /// Builds the popup in code. Bindings expect the BindingContext to expose Complements,
         /// Total, Cash, Propina, Cambio and QuienRecibe.
@@ -234,6 +242,7 @@ namespace ValleTo.Views.Orders
             };
 
             Content = frame;
+            ContentInfoPopup = frame;
         }
 
         /// <summary>

@@ -33,8 +33,38 @@ namespace ValleTo.Views.Orders
             await Navigation.PopPopupAsync();
         }
 
+        /// <summary>
+        /// One row of the products list (EndOrder.3).
+        /// </summary>
+        private object LoadProductTemplate()
+        {
+            return new OrderItemTemplate { root = this }.LoadDataTemplate();
+        }
+
+        /// <summary>
+        /// One extra of a product row: its title and its choices.
+        /// </summary>
+        private sealed class ComplementTemplate
+        {
+            internal EndOrder root;
+
+            internal object LoadDataTemplate()
+            {
+                var layout = new StackLayout();
+                var titleLabel = new Label { FontSize = 13, TextColor = (Color)Application.Current.Resources["Gray"] };
+                titleLabel.SetBinding(Label.TextProperty, "Title");
+                layout.Children.Add(titleLabel);
+                var complementsLabel = new Label { FontSize = 12, TextColor = (Color)Application.Current.Resources["Gray"] };
+                complementsLabel.SetBinding(Label.TextProperty, "Complements");
+                layout.Children.Add(complementsLabel);
+                return layout;
+            }
+        }
+
         private sealed partial class OrderItemTemplate
         {
+            internal EndOrder root;
+
             /// <summary>
             /// Builds one order row: quantity, name and price across three equal columns, with the
             /// extras spanning the row below.

@@ -10,9 +10,9 @@ using ValleTo.Controllers;
 using ValleTo.Methods;
 using ValleTo.Models;
 using ValleTo.Models.Calificaciones;
-using ValleTo.Models.Estatus;
-using ValleTo.Models.Pagos;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Estatus;
+using static ValleTo.Models.Pagos;
+using static ValleTo.Models.Servicio;
 using ValleTo.ViewModels;
 using ValleTo.Views.PopUps;
 using Xamarin.Essentials;
@@ -259,7 +259,7 @@ namespace ValleTo.Views.Orders
                         if (comentario == null) return;
                         var calificacion = new Calificacion
                         {
-                            clienteCalificacion = noCalificacion,
+                            clienteCalificacion = (int)noCalificacion,
                             comentario = comentario,
                             id_pedido = Pedido.ID,
                             id_sucursal = Pedido.id_sucursal

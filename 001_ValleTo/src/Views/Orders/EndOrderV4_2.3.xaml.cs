@@ -1,8 +1,10 @@
+using System;
+using Rg.Plugins.Popup.Services;
 using ValleTo.Clases;
 using ValleTo.Controllers;
 using ValleTo.Models;
 using ValleTo.Models.Calificaciones;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Servicio;
 using ValleTo.Views.PopUps;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -28,6 +30,88 @@ namespace ValleTo.Views.Orders
 		private void OnOrderChatNotification(string sender)
 		{
 			DownloadChatInformation(Pedido.ID, 1);
+		}
+
+		/// <summary>
+		/// Runs once the order is paid: the driver rates the client (a comment is asked for ratings
+		/// of 4 or below; a dismissed rating counts as 0, a dismissed comment sends no rating), then
+		/// the page closes.
+		/// </summary>
+		private async void GoToOrderFinish(int idOrder)
+		{
+			try
+			{
+				int? calificacion = await new PopUpCustomerRating().ShowDialog();
+				if (!calificacion.HasValue)
+					calificacion = 0;
+				string coment = "";
+				if (calificacion <= 4)
+					coment = await new PopUpCustomerComent().ShowDialog();
+				if (coment != null)
+				{
+					var result = await ApiCalls.SendRateOrder(new Calificacion()
+					{
+						clienteCalificacion = calificacion.Value,
+						comentario = coment,
+						id_pedido = idOrder,
+						id_sucursal = Pedido.id_sucursal
+					});
+					await ShowRateError(result);
+				}
+				CloseFinished(idOrder, "Pedido finalizado correctamente");
+			}
+			catch (Exception ex)
+			{
+				ApiCalls.SendLogError(Methods.Methods.GetInfoDevice(ex.Message + ex.StackTrace, "EndOrderV4_2", "GoToOrderFinish"));
+			}
+		}
+
+		/// <summary>
+		/// The favor's counterpart of GoToOrderFinish.
+		/// </summary>
+		private async void GoToServiceFinish(int idService)
+		{
+			try
+			{
+				int? calificacion = await new PopUpCustomerRating().ShowDialog();
+				if (!calificacion.HasValue)
+					calificacion = 0;
+				string coment = "";
+				if (calificacion <= 4)
+					coment = await new PopUpCustomerComent().ShowDialog();
+				if (coment != null)
+				{
+					var result = await ApiCalls.SendRateService(new CalificacionRepartidorACliente()
+					{
+						Calificacion = calificacion.Value,
+						comentario = coment,
+						idServicio = idService,
+						tipoServicio = IdTipoServicio
+					});
+					await ShowRateError(result);
+				}
+				CloseFinished(idService, "Favor finalizado correctamente");
+			}
+			catch (Exception ex)
+			{
+				ApiCalls.SendLogError(Methods.Methods.GetInfoDevice(ex.Message + ex.StackTrace, "EndOrderV4_2", "GoToServiceFinish"));
+			}
+		}
+
+		private async System.Threading.Tasks.Task ShowRateError(Transaction<Transaction<bool>> result)
+		{
+			if (!result.IsSuccess())
+				await PopupNavigation.Instance.PushAsync(new PopUpAlert(string.IsNullOrEmpty(result.Log) ? "Verifique su conexión de internet y vuelva a intentarlo." : result.Log, PopUpAlert.TypeAlert.ERROR, "Cerrar"), true);
+			else if (!result.Result.IsSuccess())
+				await PopupNavigation.Instance.PushAsync(new PopUpAlert(string.IsNullOrEmpty(result.Result.Log) ? "Verifique su conexión de internet y vuelva a intentarlo." : result.Result.Log, PopUpAlert.TypeAlert.ERROR, "Cerrar"), true);
+		}
+
+		private async void CloseFinished(int id, string message)
+		{
+			ContinueAction = false;
+			MessagingCenter.Send(id.ToString(), "RemoveRouteByID");
+			Navigation.RemovePage(this);
+			await PopupNavigation.Instance.PushAsync(new PopUpAlert(message, PopUpAlert.TypeAlert.SUCCESS, "Cerrar"), true);
 		}
 	}
 }

@@ -10,14 +10,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using ValleTo.ViewModels;
 using ValleTo.Methods;
-using ValleTo.Models.Pagos;
+using static ValleTo.Models.Pagos;
 using ValleTo.Clases;
 using ValleTo.Services;
 using System.Collections.Generic;
 using ValleTo.Models.Chat;
 using Newtonsoft.Json;
-using ValleTo.Views.Chat;
-using ValleTo.Models.Estatus;
+using static ValleTo.Models.Estatus;
 using ValleTo.Views.PopUps;
 
 namespace ValleTo.Views.Orders
@@ -311,6 +310,7 @@ namespace ValleTo.Views.Orders
                 // proceeds; any other choice relies on Disappearing to release ContinueAction.
                 popUpConfirm.Confirm += async (evento) =>
                 {
+                    await PopupNavigation.Instance.RemovePageAsync(popUpConfirm, true);
                     if (evento == PopUpConfirm.Evento.Aceptar)
                     {
                         await PopupNavigation.Instance.PushAsync(loader, true);
@@ -355,6 +355,7 @@ namespace ValleTo.Views.Orders
                 // Disappearing handler is the path that releases it.
                 popUpConfirm.Confirm += async (evento) =>
                 {
+                    await PopupNavigation.Instance.RemovePageAsync(popUpConfirm, true);
                     if (evento == PopUpConfirm.Evento.Aceptar)
                     {
                         await PopupNavigation.Instance.PushAsync(loader, true);

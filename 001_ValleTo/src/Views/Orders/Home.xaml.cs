@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 using ValleTo.Controllers;
 using ValleTo.Views.PopUps;
 using Xamarin.Forms;

@@ -3,7 +3,7 @@ using System.Windows.Input;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using ValleTo.ViewModels;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 using Xamarin.Forms;
 
 namespace ValleTo.Views.Orders

@@ -8,9 +8,12 @@ using Xamarin.Forms.Xaml;
 
 namespace ValleTo.Views.Orders
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InfoOrder : PopupPage
     {
+        // The code-built UI's own fields; its handlers are those of InfoOrder.xaml.cs.
+        private InfoOrder infoOrder;
+        private Button btnClose;
+
         public InfoOrder()
         {
             InitializeComponent();
@@ -278,35 +281,6 @@ namespace ValleTo.Views.Orders
                 default:
                     return default(T);
             }
-        }
-
-        private async void btnClose_Clicked(object sender, System.EventArgs e)
-        {
-            await PopupNavigation.Instance.PopAsync();
-        }
-
-        private void SwipeGestureRecognizer_Swiped(object sender, SwipedEventArgs e)
-        {
-            if(e.Direction == SwipeDirection.Down)
-                PopupNavigation.Instance.PopAsync();
-        }
-
-        private async void ReferenciasNegocio_Tapped(object sender, System.EventArgs e)
-        {
-            // Reads App.lastOrder at tap time, so it must still be set when the link is tapped.
-            Device.OpenUri(new System.Uri(DependencyService.Get<IMapLauncher>().GetHttpsMapsUrl(2, App.lastOrder.Business.Addresses, null)));
-        }
-
-        
-        private void ReferenciasClient_Tapped(object sender, System.EventArgs e)
-        {
-            Device.OpenUri(new System.Uri(DependencyService.Get<IMapLauncher>().GetHttpsMapsUrl(1, App.lastOrder.Client.Addresses, null)));
-            
-        }
-
-        private void TapGestureRecognizer_Tapped(object sender, System.EventArgs e)
-        {
-            PopupNavigation.Instance.PopAsync();
         }
     }
 }

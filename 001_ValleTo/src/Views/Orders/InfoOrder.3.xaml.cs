@@ -8,14 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ValleTo.Views.Orders
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InfoOrder : PopupPage
     {
-        public InfoOrder()
-        {
-            InitializeComponent();
-        }
-
         public InfoOrder(int idOrder, string action)
         {
             InitializeComponent();

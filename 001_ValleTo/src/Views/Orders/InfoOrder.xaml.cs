@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ValleTo.Models;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Servicio;
 using ValleTo.Methods;
 using ValleTo.ViewModels;
 using ValleTo.Views.PopUps;

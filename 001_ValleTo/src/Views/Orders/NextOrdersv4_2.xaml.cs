@@ -3,11 +3,11 @@ using System.Linq;
 using System.Windows.Input;
 using Rg.Plugins.Popup.Services;
 using ValleTo.Clases;
-using ValleTo.Clases.DataApplication;
+using static ValleTo.Clases.DataApplication;
 using ValleTo.Controllers;
 using ValleTo.Methods;
 using ValleTo.Models;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 using ValleTo.ViewModels;
 using ValleTo.Views.LoginAccount;
 using ValleTo.Views.PopUps;
@@ -143,7 +143,8 @@ namespace ValleTo.Views.Orders
 
                                     // This list closes before the acept event is raised, so
                                     // subscribers get the accepted order after the list is gone.
-                                    await PopupNavigation.Instance.RemovePageAsync(this);
+                                    // A refresh from the server (RefreshOrders) may already have closed every popup.
+                                    if (PopupNavigation.Instance.PopupStack.Contains(this)) await PopupNavigation.Instance.RemovePageAsync(this);
                                     acept?.Invoke(new OrderHelperHome { idOrder = idOrder, idTipoServicio = idType });
                                 }
                                 else
@@ -153,7 +154,7 @@ namespace ValleTo.Views.Orders
                             {
                                 await PopupNavigation.Instance.PushAsync(new PopUpAlert("Ocurrió un error inesperado, reintenta más tarde", PopUpAlert.TypeAlert.ERROR, "Cerrar"));
                             }
-                            await PopupNavigation.Instance.RemovePageAsync(loader);
+                            if (PopupNavigation.Instance.PopupStack.Contains(loader)) await PopupNavigation.Instance.RemovePageAsync(loader);
                         }
                     }
                 };
@@ -206,9 +207,10 @@ namespace ValleTo.Views.Orders
                             return;
                         }
 
-                        await PopupNavigation.Instance.RemovePageAsync(loader);
+                        // A refresh from the server (RefreshOrdersAcepted, RefreshOrders) may already have closed every popup.
+                        if (PopupNavigation.Instance.PopupStack.Contains(loader)) await PopupNavigation.Instance.RemovePageAsync(loader);
                         await PopupNavigation.Instance.PushAsync(new PopUpAlert(transAceptOrder.Result.Log, PopUpAlert.TypeAlert.SUCCESS, "Cerrar"));
-                        await PopupNavigation.Instance.RemovePageAsync(this);
+                        if (PopupNavigation.Instance.PopupStack.Contains(this)) await PopupNavigation.Instance.RemovePageAsync(this);
                         acept?.Invoke(new OrderHelperHome { idOrder = idOrder, idTipoServicio = 1 });
                     }
                 };

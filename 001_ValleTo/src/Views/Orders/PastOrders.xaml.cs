@@ -2,7 +2,7 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Windows.Input;
-using ValleTo.Models.OrdersUI;
+using static ValleTo.Models.OrdersUI;
 using ValleTo.ViewModels;
 using ValleTo.Views.PopUps;
 using Xamarin.Forms;
@@ -191,6 +191,23 @@ namespace ValleTo.Views.Orders
                 btnWeekPast.Style = (Style)Application.Current.Resources["buttonDisabled2"];
                 btnMonthPast.Style = (Style)Application.Current.Resources["buttonEnabled"];
 
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Picking a date starts a custom range, so none of the quick filters stays marked; the
+        /// search button runs it.
+        /// </summary>
+        private void calendarDate_DateSelected(object sender, DateChangedEventArgs e)
+        {
+            try
+            {
+                btnTodayPast.Style = (Style)Application.Current.Resources["buttonDisabled2"];
+                btnWeekPast.Style = (Style)Application.Current.Resources["buttonDisabled2"];
+                btnMonthPast.Style = (Style)Application.Current.Resources["buttonDisabled2"];
             }
             catch (Exception ex)
             {

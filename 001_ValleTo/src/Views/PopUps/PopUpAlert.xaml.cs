@@ -24,6 +24,11 @@ namespace ValleTo.Views.PopUps
             SUCCESS,
             ERROR,
             WARNING,
+            // Other names the callers use for the same kinds.
+            Success = SUCCESS,
+            CORRECT = SUCCESS,
+            Error = ERROR,
+            ResultErrorSimple = ERROR,
         }
 
         public PopUpAlert(string msj, TypeAlert typeAlert, string closeButtonText = "Cerrar") 

@@ -13,7 +13,7 @@ namespace ValleTo.Views.PopUps
         /// Passed to every Confirm listener to say which row was tapped: Camara for the camera row,
         /// Galeria for the gallery row.
         /// </summary>
-        public enum Evento { Camara, Galeria };
+        public enum Evento { Camara, Galeria, Camera = Camara, OpenCamera = Camara };
         private ICommand gallery;
         private ICommand camera;
         /// <summary>

@@ -16,10 +16,23 @@ namespace ValleTo.Views.PopUps
         bool YesAction;
         bool NoAction;
 
+        /// <summary>
+        /// The callers read the "yes" answer under several names; all of them stand for Si.
+        /// </summary>
         public enum Evento
         {
             Si,
-            No
+            No,
+            SI = Si,
+            Aceptar = Si,
+            ACEPTAR = Si,
+            Acepto = Si,
+            AFIRMATIVO = Si,
+            Confirm = Si,
+            Confirmar = Si,
+            CONFIRM_YES = Si,
+            CONTINUAR = Si,
+            PositiveClicked = Si
         }
 
         /// <summary>

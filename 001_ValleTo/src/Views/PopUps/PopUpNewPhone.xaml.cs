@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ValleTo.Views.PopUps
 {
-    [XamlFilePath("Views/PopUps/PopUpNewPhone.xaml")]
     public partial class PopUpNewPhone :PopUpRender
     {
         String Celular;

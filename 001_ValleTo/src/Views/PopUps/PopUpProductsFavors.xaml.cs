@@ -7,7 +7,7 @@ using Xamarin.CommunityToolkit.ValueConverters.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Servicio;
 
 namespace ValleTo.Views.PopUps
 {

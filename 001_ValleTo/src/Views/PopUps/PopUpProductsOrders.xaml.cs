@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using ValleTo.Models;
-using ValleTo.Models.Servicio;
+using static ValleTo.Models.Servicio;
 using ValleTo.ViewModels;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;

@@ -52,13 +52,13 @@ namespace Mivoza.Pdf.Core.Cos
             this.rootWrapper = currentUserData;
             // A newly built array always counts as changed.
             this.childLock = true;
-            this.currentUserData = PdfCosObjectType.Array;
+            this.type = PdfCosObjectType.Array;
         }
 
         /// <summary>
         /// Each double becomes its own PdfCosNumber element, in the same order.
         /// </summary>
-        internal PdfCosArray(double[] currentUserData)
+        internal PdfCosArray(params double[] currentUserData)
             : this()
         {
             if (currentUserData == null)
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosBinaryString()
         {
-            this.currentUserData = PdfCosObjectType.String;
+            this.type = PdfCosObjectType.String;
         }
 
         public PdfCosBinaryString(byte[] value)

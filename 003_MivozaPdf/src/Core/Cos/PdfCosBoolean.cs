@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosBoolean()
         {
-            this.currentUserData = PdfCosObjectType.Bool;
+            this.type = PdfCosObjectType.Bool;
         }
 
         public PdfCosBoolean(bool value)

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosName()
         {
-            this.currentUserData = PdfCosObjectType.Name;
+            this.type = PdfCosObjectType.Name;
         }
 
         public PdfCosName(string value)

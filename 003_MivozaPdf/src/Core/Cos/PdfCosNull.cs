@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         public PdfCosNull()
         {
-            this.currentUserData = PdfCosObjectType.Null;
+            this.type = PdfCosObjectType.Null;
         }
 
         internal static PdfCosNull EnableComponent

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Core.Cos {
                 private double numberValue;
 
                 public PdfCosNumber() {
-                        this.currentUserData = PdfCosObjectType.Number;
+                        this.type = PdfCosObjectType.Number;
                 }
 
                 public PdfCosNumber(double value)

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Cos {
                 private byte[] binaryValue;
 
                 public PdfCosString() {
-                        this.currentUserData = PdfCosObjectType.String;
+                        this.type = PdfCosObjectType.String;
                 }
 
                 public PdfCosString(string value)

@@ -11,5 +11,13 @@ namespace Mivoza.Pdf.Core.Encodings
 	    /// </summary>
 	    private static Dictionary<string, char> currentUserData;
 
+	    /// <summary>
+	    /// The glyph name to Unicode table.
+	    /// </summary>
+	    internal static Dictionary<string, char> AddToolbar
+	    {
+	        get { return currentUserData; }
+	    }
+
         }
 }

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal virtual double ItemWidth
+        internal virtual double NavigateQueue
         {
             get
             {
@@ -72,15 +72,15 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal virtual double ItemHeight
+        internal virtual double OpenStream
         {
             get
             {
-                return this.ItemWidth;
+                return this.NavigateQueue;
             }
         }
 
-        internal virtual double ItemAscender
+        internal virtual double FormatClient
         {
             get
             {
@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal virtual double ItemDescender
+        internal virtual double SplitMenu
         {
             get
             {
-                return this.ItemAscender;
+                return this.FormatClient;
             }
 
             set
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal bool FlippedX
+        internal bool DeployFile
         {
             get
             {
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal virtual bool IsPlaceholder
+        internal virtual bool IncreaseDeployment
         {
             get
             {
@@ -122,12 +122,12 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         }
         #endregion
 
-        internal virtual bool CompareForJustification(PdfFormattedBlock previousItem)
+        internal virtual bool ToggleSelection(PdfFormattedBlock previousItem)
         {
             return false;
         }
 
-        internal virtual void AppendText(PdfFormattedBlock newItem)
+        internal virtual void BatchBuildView(PdfFormattedBlock newItem)
         {
         }
 

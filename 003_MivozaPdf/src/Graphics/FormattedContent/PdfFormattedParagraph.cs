@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					for (i = 0; i < mBlocks.Count; i++)
 					{
 						block = mBlocks[i] as PdfFormattedTextBlock;
-						spilitTextBlockList = block.DisconnectGroup();
+						spilitTextBlockList = block.SplitIntoWords();
 						if (spilitTextBlockList.Count > 0)
 						{
 							int j = 0;

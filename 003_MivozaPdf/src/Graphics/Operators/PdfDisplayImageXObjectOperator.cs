@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				if (image == null
 					&& imageStream != null)
 				{
-					image = PdfImageDecoder.DeleteDrive(imageStream, false);
+					image = PdfImageDecoder.Decode(imageStream, false);
 				}
 
 				return image;

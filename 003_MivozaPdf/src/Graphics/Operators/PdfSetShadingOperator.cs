@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 				// Built once and cached, so later reads return the same instance.
 				if (m_Shading == null && m_ShadingContainer != null)
 				{
-					m_Shading = PdfShading.AllocateDrive(m_ShadingContainer);
+					m_Shading = PdfShading.CreateShading(m_ShadingContainer);
 				}
 				return m_Shading;
 			}

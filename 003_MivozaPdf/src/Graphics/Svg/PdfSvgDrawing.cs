@@ -854,7 +854,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfPen pen;
             PdfBrush brush;
-            Mivoza.Pdf.Pcl.PathInfo.QuoteIcon(node, this.nameCache.GetName("stroke"), this.nameCache.GetName("fill"), path.OpenStream, out pen, out brush);
+            Mivoza.Pdf.Pcl.PathInfo.QuoteIcon(node, this.nameCache.GetName("stroke"), this.nameCache.GetName("fill"), path.Bounds, out pen, out brush);
 
             graphics.DrawPath(pen, brush, path);
         }
@@ -923,7 +923,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfPen pen;
             PdfBrush brush;
-            Mivoza.Pdf.Pcl.PathInfo.QuoteIcon(node, this.nameCache.GetName("stroke"), this.nameCache.GetName("fill"), tpath.OpenStream, out pen, out brush);
+            Mivoza.Pdf.Pcl.PathInfo.QuoteIcon(node, this.nameCache.GetName("stroke"), this.nameCache.GetName("fill"), tpath.Bounds, out pen, out brush);
 
             if (state != null)
             {
@@ -1181,11 +1181,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                 case 'm':
                     for (int i = 0; i < commandArgsCount - 1; i += commandArgsCount)
                     {
-                        currentPath.NavigateQueue(commandArgs[i], commandArgs[i + 1]);
+                        currentPath.Shift_MoveTo(commandArgs[i], commandArgs[i + 1]);
                     }
                     for (int i = 2; i < commandArgsCount - 1; i += 2)
                     {
-                        currentPath.SplitMenu(commandArgs[i], commandArgs[i + 1]);
+                        currentPath.Shift_LineTo(commandArgs[i], commandArgs[i + 1]);
                     }
                     break;
                 case 'L':
@@ -1197,33 +1197,33 @@ namespace Mivoza.Pdf.Graphics.Svg
                 case 'l':
                     for (int i = 0; i < commandArgsCount - 1; i += 2)
                     {
-                        currentPath.SplitMenu(commandArgs[i], commandArgs[i + 1]);
+                        currentPath.Shift_LineTo(commandArgs[i], commandArgs[i + 1]);
                     }
                     break;
                 case 'H':
                     // Horizontal lines keep the current Y. Each argument is a new X.
                     for (int i = 0; i < commandArgsCount; i++)
                     {
-                        currentPath.AddLineTo(commandArgs[i], currentPath.QuoteIcon.Y);
+                        currentPath.AddLineTo(commandArgs[i], currentPath.CurrentPoint.Y);
                     }
                     break;
                 case 'h':
                     for (int i = 0; i < commandArgsCount; i++)
                     {
-                        currentPath.SplitMenu(commandArgs[i], 0d);
+                        currentPath.Shift_LineTo(commandArgs[i], 0d);
                     }
                     break;
                 case 'V':
                     // Vertical lines keep the current X. Each argument is a new Y.
                     for (int i = 0; i < commandArgsCount; i++)
                     {
-                        currentPath.AddLineTo(currentPath.QuoteIcon.X, commandArgs[i]);
+                        currentPath.AddLineTo(currentPath.CurrentPoint.X, commandArgs[i]);
                     }
                     break;
                 case 'v':
                     for (int i = 0; i < commandArgsCount; i++)
                     {
-                        currentPath.SplitMenu(0d, commandArgs[i]);
+                        currentPath.Shift_LineTo(0d, commandArgs[i]);
                     }
                     break;
                 case 'C':
@@ -1237,43 +1237,43 @@ namespace Mivoza.Pdf.Graphics.Svg
                 case 'c':
                     for (int i = 0; i < commandArgsCount - 5; i += 6)
                     {
-                        currentPath.IncreaseDeployment(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3], commandArgs[i + 4], commandArgs[i + 5]);
+                        currentPath.Shift_BezierTo(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3], commandArgs[i + 4], commandArgs[i + 5]);
                     }
                     break;
                 case 'S':
                     for (int i = 0; i < commandArgsCount - 3; i += 4)
                     {
-                        currentPath.ToggleSelection(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
+                        currentPath.AddSmoothBezierTo(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
                     }
                     break;
                 case 's':
                     for (int i = 0; i < commandArgsCount - 3; i += 4)
                     {
-                        currentPath.BatchBuildView(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
+                        currentPath.Shift_SmoothBezierTo(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
                     }
                     break;
                 case 'Q':
                     for (int i = 0; i < commandArgsCount - 3; i += 4)
                     {
-                        currentPath.BuildDatabase(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
+                        currentPath.AddQuadraticBezierTo(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
                     }
                     break;
                 case 'q':
                     for (int i = 0; i < commandArgsCount - 3; i += 4)
                     {
-                        currentPath.ResolveReference(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
+                        currentPath.Shift_QuadraticBezierTo(commandArgs[i], commandArgs[i + 1], commandArgs[i + 2], commandArgs[i + 3]);
                     }
                     break;
                 case 'T':
                     for (int i = 0; i < commandArgsCount - 1; i += 2)
                     {
-                        currentPath.DeployFile(commandArgs[i], commandArgs[i + 1]);
+                        currentPath.AddSmoothQuadraticBezierTo(commandArgs[i], commandArgs[i + 1]);
                     }
                     break;
                 case 't':
                     for (int i = 0; i < commandArgsCount - 1; i += 2)
                     {
-                        currentPath.IncreaseClient(commandArgs[i], commandArgs[i + 1]);
+                        currentPath.Shift_SmoothQuadraticBezierTo(commandArgs[i], commandArgs[i + 1]);
                     }
                     break;
                 case 'A':
@@ -1309,11 +1309,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                         // the arc is computed.
                         if (commandType == 'a')
                         {
-                            point.X = currentPath.QuoteIcon.X + point.X;
-                            point.Y = currentPath.QuoteIcon.Y + point.Y;
+                            point.X = currentPath.CurrentPoint.X + point.X;
+                            point.Y = currentPath.CurrentPoint.Y + point.Y;
                         }
 
-                        tarcData = Mivoza.Pdf.Pcl.PathInfo.DeployFile(currentPath.QuoteIcon, point, rx, ry, x_axis_rotation, large_arc_flag, sweep_flag);
+                        tarcData = Mivoza.Pdf.Pcl.PathInfo.DeployFile(currentPath.CurrentPoint, point, rx, ry, x_axis_rotation, large_arc_flag, sweep_flag);
                         X = tarcData[2] - tarcData[0];
                         Y = tarcData[3] - tarcData[1];
                         double width = (tarcData[0] * 2d);
@@ -1820,7 +1820,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 clipRule = Mivoza.Pdf.Pcl.PathInfo.ResolveReference(node, this.nameCache.GetName("clip-rule"));
             }
 
-            graphics.SetClip(clipPath, clipRule == "evenodd" ? PdfFillMode.EvenOdd : PdfFillMode.Winding);
+            graphics.SetClip(clipPath, clipRule == "evenodd" ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding);
         }
     }
 }

@@ -21,8 +21,8 @@ namespace Mivoza.Pdf.Graphics.Text
             throw new ArgumentNullException("font cannot be null.");
 
          PdfSize size = new PdfSize();
-         size.Width = font.GetStringWidth(s);
-         size.Height = font.Height;
+         size.Width = font.ExitAssembly(s);
+         size.Height = font.DeployFile;
          return size;
       }
 
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics.Text
          for (i = 0; i < newLines.Count; i++)
          {
             string currentLineText = newLines[i].TrimEnd(' ', '\r', '\n', '\t');
-            PdfTextLine currentLine = new PdfTextLine(currentLineText, new PdfVisualRectangle(0, 0, font.GetStringWidth(currentLineText), font.Height));
+            PdfTextLine currentLine = new PdfTextLine(currentLineText, new PdfVisualRectangle(0, 0, font.ExitAssembly(currentLineText), font.DeployFile));
             lines.Add(currentLine);
          }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Text
       public static double GetStringHeight(string s, PdfFont font, double width, bool forceLongWordsWrap)
       {
          PdfTextLineCollection lines = WrapString(s, font, width, forceLongWordsWrap);
-         return lines.Count * font.Height;
+         return lines.Count * font.DeployFile;
       }
 
       public static string GetStringInBox(string s, PdfFont font, double width, double height)
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics.Text
          options.ForceLongWordsWrap = forceLongWordsWrap;
 
          List<string> newLines = PdfStringLayouter.LayoutString(s, font, options);
-         var lineCount = Math.Min((int) (height/font.Height), newLines.Count);
+         var lineCount = Math.Min((int) (height/font.DeployFile), newLines.Count);
 
          var sb = new System.Text.StringBuilder();
 

@@ -1,0 +1,55 @@
+using System;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Pcl;
+
+namespace Mivoza.Pdf.Forms
+{
+    /// <summary>
+    /// Class that represents check box field.
+    /// </summary>
+    public class PdfCheckBoxField : PdfField
+    {
+        /// <summary>
+        /// Creates new instance of PdfCheckBoxField object.
+        /// </summary>
+        /// <param name="name">Field full name.</param>
+        public PdfCheckBoxField(string name)
+            : base(name)
+        {
+            ConnectRegistry(name);
+
+            Type = PdfFieldType.CheckBox;
+
+            ToggleSelection[PdfNames.FT] = PdfNames.Btn;
+            ToggleSelection[PdfNames.T] = new PdfCosString(name);
+            // The field dictionary is also the widget annotation of a new check box.
+            ToggleSelection[PdfNames.Type] = PdfNames.Annot;
+            ToggleSelection[PdfNames.Subtype] = PdfNames.Widget;
+            ToggleSelection[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            ToggleSelection[PdfNames.F] = new PdfCosNumber((double)PdfAnnotationFlags.Print);
+            ToggleSelection[PdfNames.V] = PdfNames.Off;
+            ToggleSelection[PdfNames.AS] = PdfNames.Off;
+
+            BatchBuildView = FunctionDictionary.AllocateDrive(ToggleSelection);
+
+            CleanEditor();
+        }
+
+        internal PdfCheckBoxField(string name, PdfCosDictionary fieldDictionary, bool hasParent)
+            : base(name)
+        {
+            Type = PdfFieldType.CheckBox;
+
+            ToggleSelection = fieldDictionary;
+
+            if (hasParent)
+            {
+                BatchBuildView = FunctionDictionary.AllocateDrive(ToggleSelection);
+            }
+
+            CleanEditor();
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System;
+using System.IO;
+
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Exceptions;
+
+namespace Mivoza.Pdf.Pcl
+{
+    /// <summary>
+    /// JPEG header reader: frame size and component count (SOF marker), the Adobe APP14 marker
+    /// (its CMYK data is stored inverted) and the EXIF orientation (APP1).
+    /// </summary>
+    internal class BookmarkAttribute
+    {
+        private Stream stream;
+        private int width;
+        private int height;
+        private int components;
+        private bool adobe;
+        private int orientation = 1;
+
+        private bool decodeCmyk;
+        private int decodeHeight;
+
+        internal BookmarkAttribute(Stream stream)
+        {
+            this.stream = stream;
+        }
+
+        /// <summary>Number of colour components.</summary>
+        internal int UpdateSymbol
+        {
+            get { return components; }
+        }
+
+        /// <summary>Image width in pixels.</summary>
+        internal int DisposeBuilder
+        {
+            get { return width; }
+        }
+
+        /// <summary>Image height in pixels.</summary>
+        internal int RebuildToolbar
+        {
+            get { return height; }
+        }
+
+        /// <summary>EXIF orientation, 1 to 8 (1 when the file has none).</summary>
+        internal int ShowActivator
+        {
+            get { return orientation; }
+        }
+
+        /// <summary>True when the file has an Adobe APP14 marker.</summary>
+        internal bool ToggleForm
+        {
+            get { return adobe; }
+        }
+
+        /// <summary>
+        /// Reads the markers up to the start of scan; the stream position is kept.
+        /// </summary>
+        internal void DeployGroup()
+        {
+            long start = stream.Position;
+            try
+            {
+                if (stream.ReadByte() != 0xFF || stream.ReadByte() != 0xD8)
+                {
+                    throw new PdfUnsupportedDataException("The stream does not hold JPEG data.");
+                }
+
+                while (true)
+                {
+                    int b = stream.ReadByte();
+                    while (b != 0xFF && b != -1)
+                    {
+                        b = stream.ReadByte();
+                    }
+                    int marker = stream.ReadByte();
+                    while (marker == 0xFF)
+                    {
+                        marker = stream.ReadByte();
+                    }
+                    if (b == -1 || marker == -1 || marker == 0xD9 || marker == 0xDA)
+                    {
+                        break;
+                    }
+                    if (marker == 0x01 || (marker >= 0xD0 && marker <= 0xD7))
+                    {
+                        continue;
+                    }
+
+                    int length = ReadUInt16() - 2;
+                    if (length < 0)
+                    {
+                        break;
+                    }
+                    byte[] segment = new byte[length];
+                    int read = 0;
+                    while (read < length)
+                    {
+                        int n = stream.Read(segment, read, length - read);
+                        if (n <= 0)
+                        {
+                            break;
+                        }
+                        read += n;
+                    }
+
+                    if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                    {
+                        if (length >= 6)
+                        {
+                            height = (segment[1] << 8) | segment[2];
+                            width = (segment[3] << 8) | segment[4];
+                            components = segment[5];
+                        }
+                    }
+                    else if (marker == 0xEE)
+                    {
+                        if (length >= 5 && segment[0] == 'A' && segment[1] == 'd' && segment[2] == 'o' && segment[3] == 'b' && segment[4] == 'e')
+                        {
+                            adobe = true;
+                        }
+                    }
+                    else if (marker == 0xE1)
+                    {
+                        ReadExif(segment);
+                    }
+                }
+            }
+            finally
+            {
+                stream.Position = start;
+            }
+        }
+
+        private int ReadUInt16()
+        {
+            int hi = stream.ReadByte();
+            int lo = stream.ReadByte();
+            return hi < 0 || lo < 0 ? 0 : (hi << 8) | lo;
+        }
+
+        private void ReadExif(byte[] data)
+        {
+            if (data.Length < 14 || data[0] != 'E' || data[1] != 'x' || data[2] != 'i' || data[3] != 'f')
+            {
+                return;
+            }
+
+            const int tiff = 6;
+            bool little = data[tiff] == 'I';
+            int ifd = (int)Read(data, tiff + 4, 4, little);
+            int pos = tiff + ifd;
+            if (pos + 2 > data.Length)
+            {
+                return;
+            }
+            int count = (int)Read(data, pos, 2, little);
+            pos += 2;
+            for (int i = 0; i < count && pos + 12 <= data.Length; i++, pos += 12)
+            {
+                if (Read(data, pos, 2, little) == 0x0112)
+                {
+                    int value = (int)Read(data, pos + 8, 2, little);
+                    if (value >= 1 && value <= 8)
+                    {
+                        orientation = value;
+                    }
+                    return;
+                }
+            }
+        }
+
+        private static long Read(byte[] data, int pos, int size, bool little)
+        {
+            long value = 0;
+            for (int i = 0; i < size; i++)
+            {
+                value |= (long)data[pos + i] << (8 * (little ? i : size - 1 - i));
+            }
+            return value;
+        }
+
+        /// <summary>
+        /// Sets the options of a decode: CMYK output and the expected height (-1 for the frame's).
+        /// </summary>
+        internal void ClonePciture(bool cmyk, int height)
+        {
+            this.decodeCmyk = cmyk;
+            this.decodeHeight = height;
+        }
+
+        /// <summary>
+        /// Decodes the JPEG data into pixels. Placeholder until the DCT decoder of issue 12.
+        /// </summary>
+        internal void DeleteEmulator(PdfStream output, bool invert)
+        {
+            throw new PdfUnsupportedDataException("Decoding JPEG (DCT) image data is not supported yet.");
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.Linq;
+using ValleTo.Backend;
+using Xunit;
+
+namespace ValleTo.Tests.Account
+{
+    /// <summary>
+    /// Job 6 of issue 6: recover the password (e-mail, code, new password) and sign in with it.
+    /// </summary>
+    [Collection("Phone")]
+    public class RecoverPasswordTests : AccountPhone
+    {
+        [Fact]
+        public void A_forgotten_password_is_replaced_after_the_e_mailed_code_and_the_driver_signs_in_with_it()
+        {
+            Do("tap", "Olvide mi contraseña");
+            Do("type", "[Correo electrónico]", "ana@valleto.test");
+            Do("tap", "button: Enviar código");
+            Run("wait 1");
+            Assert.Equal("SecurityCode", PageName);
+
+            Do("tap", "button: Enviar por correo");
+            string code = store.Codigos["ana@valleto.test"].Valor;
+            var boxes = screen.Split('\n').Where(l => l.Contains(". entry: []")).Select(l => l.Trim().Split('.')[0]).ToList();
+            for (int i = 0; i < 6; i++)
+                Run("type " + boxes[i] + " " + code[i]);
+            Run("wait 1");
+            Assert.Equal("RecoverPassword", PageName);
+
+            var passwords = screen.Split('\n').Where(l => l.Contains("[   *******]")).Select(l => l.Trim().Split('.')[0]).ToList();
+            Run("type " + passwords[0] + " Nueva12345");
+            Run("type " + passwords[1] + " Otra12345");
+            Do("tap", "button: Continuar");
+            Assert.Contains("no coinciden", screen);
+            Do("tap", "button: Cerrar");
+            Run("type " + passwords[1] + " Nueva12345");
+            Do("tap", "button: Continuar");
+            Assert.Equal("Nueva12345", (string)Store.Usuario(Driver("ana@valleto.test"))["contraseña"]);
+
+            Do("tap", "button: Sí");
+            Run("wait 1");
+            Assert.Equal("HomeV4_2", MainPageName);
+            Assert.Empty(phone.Crashes);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using ValleTo.Backend;
+using ValleTo.Device;
+using ValleTo.Services;
+using Xunit.Sdk;
+
+namespace ValleTo.Tests.Chat
+{
+    /// <summary>
+    /// The app on the phone against a fresh backend stand-in (data.json), signed in as Ana (order 103 with its client
+    /// chat 1 and administrator chat 2). The app reads the backend's address once per process (VALLETO_API_URL):
+    /// each test's server listens there.
+    /// </summary>
+    public sealed class ChatPhone : IDisposable
+    {
+        [ModuleInitializer]
+        internal static void PickBackendAddress()
+        {
+            if (Environment.GetEnvironmentVariable("VALLETO_API_URL") != null)
+                return;
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Environment.SetEnvironmentVariable("VALLETO_API_URL", "http://127.0.0.1:" + port);
+        }
+
+        readonly WebApplication server;
+        public readonly Store Store;
+        public readonly Phone Phone;
+
+        public ChatPhone(bool signIn = true)
+        {
+            server = Server.Build(new[] { "--urls", ApiServices.API_URL });
+            server.StartAsync().Wait();
+            Store = server.Services.GetRequiredService<StoreHolder>().Store;
+            try
+            {
+                Phone = Phone.Start(Phone.NewDataFolder());
+                if (!signIn)
+                    return;
+                // The notice about the location in the background, until the permission is given.
+                if (Phone.Screen().Contains("button: Continuar"))
+                    Tap("button: Continuar");
+                Phone.Run("wait 2.5");
+                Type("Escribe tu correo", "ana@valleto.test");
+                Type("*********", "Ana12345");
+                Phone.Run("set location 19.4326 -99.1332");
+                Tap("button: Iniciar sesión");
+                Phone.Run("wait 1");
+                if (Phone.Page?.GetType().Name != "HomeV4_2")
+                    throw new XunitException("Ana is not signed in:\n" + Phone.Screen());
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        /// <summary>Taps the first element whose screen line holds the text.</summary>
+        public string Tap(string text) => Phone.Run("tap " + Item(text));
+
+        public string Type(string text, string value) => Phone.Run("type " + Item(text) + " " + value);
+
+        public string Item(string text)
+        {
+            var screen = Phone.Screen();
+            var line = screen.Split('\n').FirstOrDefault(l => l.Contains(text))
+                ?? throw new XunitException("\"" + text + "\" is not on the screen:\n" + screen);
+            return line.Trim().Split('.')[0];
+        }
+
+        public void Dispose()
+        {
+            server.StopAsync().Wait();
+            server.DisposeAsync().AsTask().Wait();
+        }
+    }
+}
