@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Example
     /// The jobs of text, images, barcodes, annotations, forms and navigation, each building a
     /// document from the files given.
     /// </summary>
-    public static class ContentJobs
+    public static partial class ContentJobs
     {
         /// <summary>
         /// A page of text in a TrueType font file, once with the WinAnsi (simple) font and once

@@ -1424,6 +1424,9 @@ namespace Mivoza.Pdf
             SaveOptionalContent();
 
             UpdateXmpMetadata();
+
+            // The fonts are embedded (subset) here, so the check sees their font programs.
+            DeleteEmulator();
         }
 
         /// <summary>
@@ -1616,6 +1619,19 @@ namespace Mivoza.Pdf
             if (dss != null)
             {
                 documentSecurityStore = new PdfDocumentSecurityStore(dss);
+            }
+
+            // The logical structure is read with its pages, whose marked content it refers to.
+            PdfCosDictionary markInfo = pdfFile.FormatClient[PdfNames.MarkInfo] as PdfCosDictionary;
+            if (markInfo != null)
+            {
+                MarkInformation = new PdfMarkInformation(markInfo);
+            }
+
+            PdfCosDictionary structTreeRoot = pdfFile.FormatClient[PdfNames.StructTreeRoot] as PdfCosDictionary;
+            if (structTreeRoot != null && documentFeatures.EnablePages)
+            {
+                StructureTree = new PdfStructureTree(structTreeRoot, this);
             }
             
             // Reset after loading so the set-up work above does not mark the catalog as modified.

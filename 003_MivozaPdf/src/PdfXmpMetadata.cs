@@ -383,11 +383,15 @@ namespace Mivoza.Pdf
                 }
 
                 // The stream is emptied only after the whole tree has been built, so a failure
-                // while reading or updating the tree leaves the old bytes in place.
+                // while reading or updating the tree leaves the old bytes in place. The new bytes
+                // are plain, so a Filter of the loaded packet is dropped.
+                stream[PdfNames.Filter] = null;
                 stream.InternalStream.SetLength(0L);
                 // The begin marker holds a U+FEFF byte order mark inside the attribute, the usual
-                // signal in an XMP packet header for the byte encoding of the packet.
-                ControlSerializer.AddToolbar(stream.InternalStream, "<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+                // signal in an XMP packet header for the byte encoding of the packet; it is written
+                // in UTF-8 like the packet.
+                byte[] header = System.Text.Encoding.UTF8.GetBytes("<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+                stream.InternalStream.Write(header, 0, header.Length);
 
                 var settings = new System.Xml.XmlWriterSettings();
 

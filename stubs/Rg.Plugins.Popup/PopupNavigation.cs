@@ -94,17 +94,17 @@ namespace Rg.Plugins.Popup.Services
             return RemovePageAsync(last, animate);
         }
 
-        public async Task PopAllAsync(bool animate = true)
+        /// <summary>
+        /// As in the package, the removals of all the pages start at once.
+        /// </summary>
+        public Task PopAllAsync(bool animate = true)
         {
-            List<PopupPage> pages;
             lock (gate)
             {
                 if (stack.Count == 0)
                     throw new IndexOutOfRangeException("No Page in PopupStack");
-                pages = stack.ToList();
+                return Task.WhenAll(stack.AsEnumerable().Reverse().ToList().Select(page => RemovePageAsync(page, animate)));
             }
-            for (var i = pages.Count - 1; i >= 0; i--)
-                await RemovePageAsync(pages[i], animate);
         }
 
         /// <summary>
@@ -131,12 +131,12 @@ namespace Rg.Plugins.Popup.Services
         async Task Remove(PopupPage page)
         {
             await Task.Yield();
+            page.SendDisappearing();
             lock (gate)
             {
                 stack.Remove(page);
                 removing.Remove(page);
             }
-            page.SendDisappearing();
             page.Parent = null;
         }
     }

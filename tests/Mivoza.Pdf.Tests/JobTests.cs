@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Tests
         }
 
         [Fact]
-        public void Drawing_HasStandardFontsTextAndVectorGraphics()
+        public void Drawing_HasStandardFontsTextVectorGraphicsAndShading()
         {
             MemoryStream output = new MemoryStream();
             Jobs.Drawing().Save(output);
@@ -57,6 +57,8 @@ namespace Mivoza.Pdf.Tests
             Assert.Contains("50 150 m\n550 150 l\nS", content);
             Assert.Contains(" c\n", content);
             Assert.Contains("0.67843 0.84706 0.90196 sc", content);
+            Assert.Contains(" sh\n", content);
+            Assert.Contains("/Coords [50  500  550  500  ]", Assert.Single(pdf.Find("/ShadingType 2 ")));
         }
     }
 }

@@ -133,6 +133,12 @@ namespace Mivoza.Pdf.FlowDocument
                 PdfVisualRectangle[] bounds = new PdfVisualRectangle[] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
                 double usedHeight = 0;
 
+                // In a tagged table the contents are tagged under the cell, once.
+                if (structureElement != null && (content[i].StructureElement == null || content[i].StructureElement.Parent == null))
+                {
+                    content[i].AssignStructureElement(structureElement);
+                }
+
                 content[i].ResetLayout();
                 content[i].Layout(contentLeft, contentTop, contentWidth, double.MaxValue / 2, bounds, ref usedHeight);
                 content[i].Draw(graphics, contentLeft, contentTop, contentWidth, usedHeight, bounds);

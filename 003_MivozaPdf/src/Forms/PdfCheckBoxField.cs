@@ -37,6 +37,46 @@ namespace Mivoza.Pdf.Forms
             CleanEditor();
         }
 
+        /// <summary>
+        /// Gets or sets the value of the field: the export value of the checked widget, or null
+        /// when none is checked. Setting it checks the widgets with that export value and
+        /// unchecks the others.
+        /// </summary>
+        public override object Value
+        {
+            get
+            {
+                string state = ToggleSelection.EditComponent("/V", "/Off");
+                return state == "/Off" || state.Length < 2 ? null : AspectContext.GenerateBitmap(state.Substring(1));
+            }
+            set
+            {
+                string exportValue = value == null ? null : value.ToString();
+                bool found = false;
+                for (int i = 0; i < Widgets.Count; i++)
+                {
+                    PdfCheckWidget widget = Widgets[i] as PdfCheckWidget;
+                    if (widget != null && !found && widget.ExportValue == exportValue)
+                    {
+                        widget.Checked = true;
+                        found = true;
+                    }
+                }
+                if (!found)
+                {
+                    for (int i = 0; i < Widgets.Count; i++)
+                    {
+                        PdfCheckWidget widget = Widgets[i] as PdfCheckWidget;
+                        if (widget != null)
+                        {
+                            widget.Checked = false;
+                        }
+                    }
+                    ToggleSelection[PdfNames.V] = PdfNames.Off;
+                }
+            }
+        }
+
         internal PdfCheckBoxField(string name, PdfCosDictionary fieldDictionary, bool hasParent)
             : base(name)
         {

@@ -35,9 +35,8 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="data">Data to encode.</param>
         public PdfCode128Barcode(string data)
+            : this()
         {
-            // The data is set without the defaults from the parameterless constructor, so quiet
-            // zones and isMixedBarcode keep their field defaults here.
             this.Data = data;
         }
 
@@ -481,7 +480,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         private char DetachTemplate(char currentUserData)
         {           
-            while (this.barcodeSymbolsMap[currentUserData] != null)
+            while (this.barcodeSymbolsMap.ContainsKey(currentUserData))
             {
                 // Adding 256 never lands in the 0–255 range used by the real symbols, so a renamed
                 // key cannot clash with one of them.

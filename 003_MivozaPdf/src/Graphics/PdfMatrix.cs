@@ -181,11 +181,11 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>
-		/// The point (1, 1) transformed by the matrix, translation included.
+		/// The vector (1, 1) transformed by the matrix (no translation): the scale along x and y.
 		/// </summary>
 		internal PdfPoint OpenStream()
 		{
-			return TransformPoint(1, 1);
+			return new PdfPoint(m11 + m21, m12 + m22);
 		}
 
 		internal bool IsSignular

@@ -1,6 +1,5 @@
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Imaging
@@ -32,7 +31,7 @@ namespace Mivoza.Pdf.Imaging
     }
 
     /// <summary>
-    /// DCT (JPEG) image decoder. Placeholder until the JPEG decoding of issue 12.
+    /// DCT (JPEG) image decoder into ARGB pixels for rendering.
     /// </summary>
     internal class PdfJpegDecoder
     {
@@ -50,7 +49,12 @@ namespace Mivoza.Pdf.Imaging
 
         internal void Decode(PdfStream input, PdfArgbStream output, bool argb, bool invert)
         {
-            throw new PdfUnsupportedDataException("Decoding JPEG (DCT) image data is not supported yet.");
+            // RGB and CMYK frames both come out as RGB; the Adobe colour transform of CMYK data is
+            // the decoder's.
+            BookmarkAttribute reader = new BookmarkAttribute(input);
+            reader.ClonePciture(false, image.RegisterMemory(PdfNames.Height, -1));
+            reader.Decode(output, BitMiracle.LibJpeg.Classic.J_COLOR_SPACE.JCS_RGB, invert, argb);
+            output.Position = 0;
         }
     }
 }

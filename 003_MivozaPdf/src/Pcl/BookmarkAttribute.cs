@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 
+using BitMiracle.LibJpeg.Classic;
+
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Exceptions;
 
@@ -194,11 +196,67 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Decodes the JPEG data into pixels. Placeholder until the DCT decoder of issue 12.
+        /// Decodes the JPEG data into pixels (BitMiracle.LibJpeg.NET): one byte a component, gray,
+        /// RGB or CMYK as the frame has 1, 3 or 4 components (4 also when CMYK output was asked
+        /// for); invert gives 255 minus each value.
         /// </summary>
         internal void DeleteEmulator(PdfStream output, bool invert)
         {
-            throw new PdfUnsupportedDataException("Decoding JPEG (DCT) image data is not supported yet.");
+            DeployGroup();
+            J_COLOR_SPACE colorSpace = components == 1 ? J_COLOR_SPACE.JCS_GRAYSCALE
+                : components == 4 || (decodeCmyk && components != 3) ? J_COLOR_SPACE.JCS_CMYK : J_COLOR_SPACE.JCS_RGB;
+            Decode(output, colorSpace, invert, false);
+        }
+
+        /// <summary>
+        /// Decodes the JPEG data into the output: the samples of the colour space, or with argb
+        /// four bytes a pixel, alpha (255), red, green, blue.
+        /// </summary>
+        internal void Decode(Stream output, J_COLOR_SPACE colorSpace, bool invert, bool argb)
+        {
+            jpeg_decompress_struct decompressor = new jpeg_decompress_struct();
+            decompressor.jpeg_stdio_src(stream);
+            decompressor.jpeg_read_header(true);
+            decompressor.Out_color_space = colorSpace;
+            decompressor.jpeg_start_decompress();
+
+            int count = decompressor.Output_components;
+            int stride = decompressor.Output_width * count;
+            byte[][] row = jpeg_common_struct.AllocJpegSamples(stride, 1);
+            byte[] pixels = new byte[decompressor.Output_width * 4];
+            int rows = decodeHeight > 0 ? Math.Min(decodeHeight, decompressor.Output_height) : decompressor.Output_height;
+            while (decompressor.Output_scanline < rows)
+            {
+                decompressor.jpeg_read_scanlines(row, 1);
+                byte[] line = row[0];
+                if (invert)
+                {
+                    for (int i = 0; i < stride; i++)
+                    {
+                        line[i] = (byte)(255 - line[i]);
+                    }
+                }
+
+                if (!argb)
+                {
+                    output.Write(line, 0, stride);
+                    continue;
+                }
+
+                for (int x = 0; x < decompressor.Output_width; x++)
+                {
+                    pixels[4 * x] = 255;
+                    pixels[4 * x + 1] = line[x * count];
+                    pixels[4 * x + 2] = line[x * count + (count > 1 ? 1 : 0)];
+                    pixels[4 * x + 3] = line[x * count + (count > 1 ? 2 : 0)];
+                }
+                output.Write(pixels, 0, pixels.Length);
+            }
+
+            if (decompressor.Output_scanline == decompressor.Output_height)
+            {
+                decompressor.jpeg_finish_decompress();
+            }
         }
     }
 }

@@ -73,10 +73,14 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Text to bytes, the low byte of each character.
+        /// Text to bytes, the low byte of each character; null for null.
         /// </summary>
         internal static byte[] DeleteDrive(string text)
         {
+            if (text == null)
+            {
+                return null;
+            }
             byte[] buffer = new byte[text.Length];
             for (int i = 0; i < text.Length; i++)
             {

@@ -384,26 +384,25 @@ using System.IO;
                 int entryCount = entry.QuoteIcon / 3;
 
                 this.uriLength.CopyMenuItem.Seek(entry.CopyMenuItem, SeekOrigin.Begin);
-                byte[] entryBytes = new byte[2];
 
                 for (int i = 0; i < entryCount; i++)
                 {
-                    this.uriLength.CopyMenuItem.Read(entryBytes, 0, entryBytes.Length);
-                    int value = (256 * entryBytes[0] + entryBytes[1]);
+                    // The colour map is in the byte order of the file.
+                    int value = this.uriLength.DetachAspect();
                     this.containerLength[3 * i] = (byte)(255 * value / 65535d + 0.5);
                 }
 
                 for (int i = 0; i < entryCount; i++)
                 {
-                    this.uriLength.CopyMenuItem.Read(entryBytes, 0, entryBytes.Length);
-                    int value = (256 * entryBytes[0] + entryBytes[1]);
+                    // The colour map is in the byte order of the file.
+                    int value = this.uriLength.DetachAspect();
                     this.containerLength[3 * i + 1] = (byte)(255 * value / 65535d + 0.5);
                 }
 
                 for (int i = 0; i < entryCount; i++)
                 {
-                    this.uriLength.CopyMenuItem.Read(entryBytes, 0, entryBytes.Length);
-                    int value = (256 * entryBytes[0] + entryBytes[1]);
+                    // The colour map is in the byte order of the file.
+                    int value = this.uriLength.DetachAspect();
                     this.containerLength[3 * i + 2] = (byte)(255 * value / 65535d + 0.5);
                 }
             }

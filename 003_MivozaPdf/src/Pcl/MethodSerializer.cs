@@ -269,8 +269,7 @@ namespace Mivoza.Pdf.Pcl
                     PdfPoint cordinates = trm.OpenStream();
                     PdfTextFragment fragment = new PdfTextFragment();
                     fragment.FontSize = gstate.FontSize;
-                    // Uses only the Y of the transformed origin as the scale, so translation in
-                    // CTM × Tm feeds into this size.
+                    // The y scale of CTM × Tm gives the font size on the page.
                     fragment.TransformedFontSize = gstate.FontSize * cordinates.Y;
                     fragment.PostScriptFontName = gstate.DisconnectEmulator();
                     fragment.QuoteIcon = gstate.FontDictionary;

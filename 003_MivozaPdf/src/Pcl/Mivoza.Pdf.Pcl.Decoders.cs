@@ -158,7 +158,9 @@ namespace Mivoza.Pdf.Pcl
     }
 
     /// <summary>
-    /// JPEG 2000 (JPX) decoder. Placeholder until the JPX decoding of issue 12.
+    /// JPEG 2000 (JPX) reader: the size and channels of the header (JP2 ihdr box or codestream
+    /// SIZ marker) and the decoding of the samples (OpenJPEG of the PdfPig.Filters.Jpx.OpenJpeg
+    /// package).
     /// </summary>
     internal class GroupScope
     {
@@ -171,17 +173,124 @@ namespace Mivoza.Pdf.Pcl
         /// </summary>
         internal void CheckView(PdfStream stream, out int width, out int height, out int channels)
         {
-            throw new PdfUnsupportedDataException("Reading JPEG 2000 images is not supported yet.");
+            byte[] data = ReadAll(stream);
+            int siz = Find(data, 0xFF, 0x51);
+            if (data.Length > 12 && data[4] == 'j' && data[5] == 'P')
+            {
+                // JP2 file: the ihdr box holds height, width and the number of components.
+                int ihdr = FindBox(data, "ihdr");
+                if (ihdr < 0)
+                {
+                    throw new PdfInvalidDataException("The JPEG 2000 file has no image header.");
+                }
+                height = (int)BigEndian(data, ihdr, 4);
+                width = (int)BigEndian(data, ihdr + 4, 4);
+                channels = (int)BigEndian(data, ihdr + 8, 2);
+            }
+            else if (siz >= 0 && siz + 40 <= data.Length)
+            {
+                // Codestream: SIZ holds the grid size, its offset and the number of components.
+                width = (int)(BigEndian(data, siz + 6, 4) - BigEndian(data, siz + 14, 4));
+                height = (int)(BigEndian(data, siz + 10, 4) - BigEndian(data, siz + 18, 4));
+                channels = (int)BigEndian(data, siz + 38, 2);
+            }
+            else
+            {
+                throw new PdfInvalidDataException("The stream does not hold JPEG 2000 data.");
+            }
         }
 
+        /// <summary>
+        /// Decodes the samples of the image (8 bits a component) into the destination and gives
+        /// the size of the image.
+        /// </summary>
         internal void DetachAspect(PdfBlockStream source, PdfBlockStream destination, ref int width, ref int height)
         {
-            throw new PdfUnsupportedDataException("Decoding JPEG 2000 (JPX) image data is not supported yet.");
+            int channels;
+            source.Position = 0;
+            CheckView(source, out width, out height, out channels);
+            byte[] data = ReadAll(source);
+            UglyToad.PdfPig.Tokens.DictionaryToken dictionary = new UglyToad.PdfPig.Tokens.DictionaryToken(
+                new Dictionary<UglyToad.PdfPig.Tokens.NameToken, UglyToad.PdfPig.Tokens.IToken>());
+            System.Memory<byte> samples = new UglyToad.PdfPig.Filters.Jpx.OpenJpeg.OpenJpegJpxDecodeFilter().Decode(data, dictionary, null, 0);
+            byte[] result = samples.ToArray();
+            destination.Write(result, 0, result.Length);
+            destination.Position = 0;
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            MemoryStream result = new MemoryStream();
+            stream.Position = 0;
+            stream.CopyTo(result);
+            return result.ToArray();
+        }
+
+        private static long BigEndian(byte[] data, int offset, int count)
+        {
+            long value = 0;
+            for (int i = 0; i < count; i++)
+            {
+                value = (value << 8) | data[offset + i];
+            }
+            return value;
+        }
+
+        private static int Find(byte[] data, byte first, byte second)
+        {
+            for (int i = 0; i + 1 < data.Length; i++)
+            {
+                if (data[i] == first && data[i + 1] == second)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// The offset of the contents of the first box of the type, walking into the jp2h
+        /// super box; -1 when there is none.
+        /// </summary>
+        private static int FindBox(byte[] data, string type)
+        {
+            int offset = 0;
+            while (offset + 8 <= data.Length)
+            {
+                long length = BigEndian(data, offset, 4);
+                string boxType = System.Text.Encoding.ASCII.GetString(data, offset + 4, 4);
+                int header = 8;
+                if (length == 1 && offset + 16 <= data.Length)
+                {
+                    length = BigEndian(data, offset + 8, 8);
+                    header = 16;
+                }
+                else if (length == 0)
+                {
+                    length = data.Length - offset;
+                }
+                if (boxType == type)
+                {
+                    return offset + header;
+                }
+                if (boxType == "jp2h")
+                {
+                    offset += header;
+                    continue;
+                }
+                if (length < header)
+                {
+                    return -1;
+                }
+                offset += (int)length;
+            }
+            return -1;
         }
     }
 
     /// <summary>
-    /// JBIG2 decoder. Placeholder until the JBIG2 decoding of issue 12.
+    /// JBIG2 decoder (the PDFBox JBIG2 decoder of the PdfPig.Filters.Jbig2.PdfboxJbig2 package):
+    /// rows of 1-bit pixels, 0 for black, with the /JBIG2Globals of the parameters.
     /// </summary>
     internal class Activity
     {
@@ -194,35 +303,37 @@ namespace Mivoza.Pdf.Pcl
 
         internal void AddToolbar(PdfBlockStream source, PdfBlockStream destination)
         {
-            throw new PdfUnsupportedDataException("Decoding JBIG2 image data is not supported yet.");
+            Dictionary<UglyToad.PdfPig.Tokens.NameToken, UglyToad.PdfPig.Tokens.IToken> decodeParameters =
+                new Dictionary<UglyToad.PdfPig.Tokens.NameToken, UglyToad.PdfPig.Tokens.IToken>();
+            PdfCosStream globals = parameters == null ? null : parameters["/JBIG2Globals"] as PdfCosStream;
+            if (globals != null)
+            {
+                MemoryStream globalData = new MemoryStream();
+                PdfStream decoded = globals.DecodedStream;
+                decoded.Position = 0;
+                decoded.CopyTo(globalData);
+                decodeParameters[UglyToad.PdfPig.Tokens.NameToken.Create("JBIG2Globals")] = new UglyToad.PdfPig.Tokens.StreamToken(
+                    new UglyToad.PdfPig.Tokens.DictionaryToken(new Dictionary<UglyToad.PdfPig.Tokens.NameToken, UglyToad.PdfPig.Tokens.IToken>()),
+                    globalData.ToArray());
+            }
+            Dictionary<UglyToad.PdfPig.Tokens.NameToken, UglyToad.PdfPig.Tokens.IToken> streamDictionary =
+                new Dictionary<UglyToad.PdfPig.Tokens.NameToken, UglyToad.PdfPig.Tokens.IToken>();
+            streamDictionary[UglyToad.PdfPig.Tokens.NameToken.Create("DecodeParms")] = new UglyToad.PdfPig.Tokens.DictionaryToken(decodeParameters);
+
+            MemoryStream data = new MemoryStream();
+            source.Position = 0;
+            source.CopyTo(data);
+            System.Memory<byte> pixels = new UglyToad.PdfPig.Filters.Jbig2.PdfboxJbig2.PdfboxJbig2DecodeFilter().Decode(
+                data.ToArray(), new UglyToad.PdfPig.Tokens.DictionaryToken(streamDictionary), null, 0);
+            byte[] result = pixels.ToArray();
+            destination.Write(result, 0, result.Length);
+            destination.Position = 0;
         }
     }
 
     /// <summary>
-    /// CCITT fax decoder. Placeholder until the CCITT decoding of issue 12.
-    /// </summary>
-    internal class DirectoryInvoker
-    {
-        private PdfCosDictionary parameters;
-
-        internal DirectoryInvoker(PdfCosDictionary parameters)
-        {
-            this.parameters = parameters;
-        }
-
-        internal void OrderPackage()
-        {
-        }
-
-        internal void OrderDisk(Stream source, PdfBlockStream destination)
-        {
-            throw new PdfUnsupportedDataException("Decoding CCITT fax image data is not supported yet.");
-        }
-    }
-
-    /// <summary>
-    /// The PDF lexer. The hexadecimal digit helpers work; the tokenizer is a placeholder until
-    /// the parsing of existing files (issue 12).
+    /// The PDF lexer: reads one token at a time into a buffer (names without their slash, strings
+    /// decoded) and tells its kind.
     /// </summary>
     internal class ResourceTree
     {
@@ -261,13 +372,23 @@ namespace Mivoza.Pdf.Pcl
             return 0;
         }
 
+        private static bool IsWhiteSpace(int b)
+        {
+            return b == 0 || b == 9 || b == 10 || b == 12 || b == 13 || b == 32;
+        }
+
+        private static bool IsDelimiter(int b)
+        {
+            return b == '(' || b == ')' || b == '<' || b == '>' || b == '[' || b == ']' || b == '{' || b == '}' || b == '/' || b == '%';
+        }
+
         /// <summary>
         /// Skips white space and comments.
         /// </summary>
         internal void DetachAspect()
         {
             int b = stream.Peek();
-            while (b == 0 || b == 9 || b == 10 || b == 12 || b == 13 || b == 32 || b == '%')
+            while (IsWhiteSpace(b) || b == '%')
             {
                 if (b == '%')
                 {
@@ -284,26 +405,264 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Reads the next token into the buffer and returns its length.
+        /// Reads the next token into the buffer and returns its length: 0 with managerEnabled at
+        /// the end of the data, -1 for a token that is malformed or does not fit the buffer.
         /// </summary>
         internal int OpenStream(byte[] buffer, out DialogManager token)
         {
-            throw new PdfUnsupportedDataException("Reading existing PDF files is not supported yet.");
-        }
-    }
-}
+            DetachAspect();
+            int b = stream.ReadByte();
+            token = DialogManager.activeUri;
+            switch (b)
+            {
+                case -1:
+                    token = DialogManager.managerEnabled;
+                    return 0;
+                case '[':
+                    token = DialogManager.dataAvailable;
+                    buffer[0] = (byte)b;
+                    return 1;
+                case ']':
+                    token = DialogManager.cancelLength;
+                    buffer[0] = (byte)b;
+                    return 1;
+                case '{':
+                    token = DialogManager.activeLock;
+                    buffer[0] = (byte)b;
+                    return 1;
+                case '}':
+                    token = DialogManager.messageLength;
+                    buffer[0] = (byte)b;
+                    return 1;
+                case '<':
+                    if (stream.Peek() == '<')
+                    {
+                        stream.ReadByte();
+                        token = DialogManager.cancelCount;
+                        buffer[0] = buffer[1] = (byte)'<';
+                        return 2;
+                    }
+                    token = DialogManager.lastKeywords;
+                    return ReadHexString(buffer);
+                case '>':
+                    if (stream.Peek() == '>')
+                    {
+                        stream.ReadByte();
+                        token = DialogManager.rootWrapper;
+                        buffer[0] = buffer[1] = (byte)'>';
+                        return 2;
+                    }
+                    return -1;
+                case '(':
+                    token = DialogManager.lastKeywords;
+                    return ReadLiteralString(buffer);
+                case ')':
+                    return -1;
+                case '/':
+                    token = DialogManager.rootCategory;
+                    return ReadName(buffer);
+            }
 
-namespace Mivoza.Pdf.Pcl
-{
-    /// <summary>
-    /// Reads the strips of a TIFF image with the horizontal predictor. Placeholder until the TIFF
-    /// reader of issue 11.
-    /// </summary>
-    internal partial class TreeNodeStack
-    {
-        internal PdfBlockStream ReduceDirectory()
+            // A regular token: a number or a keyword.
+            int length = 0;
+            while (true)
+            {
+                if (length >= buffer.Length)
+                {
+                    return -1;
+                }
+                buffer[length++] = (byte)b;
+                b = stream.Peek();
+                if (b == -1 || IsWhiteSpace(b) || IsDelimiter(b))
+                {
+                    break;
+                }
+                stream.ReadByte();
+            }
+
+            token = Classify(buffer, length);
+            return length;
+        }
+
+        private static DialogManager Classify(byte[] buffer, int length)
         {
-            throw new PdfUnsupportedDataException("Reading TIFF images with a predictor is not supported yet.");
+            int i = 0;
+            if (buffer[0] == '+' || buffer[0] == '-')
+            {
+                i++;
+            }
+            bool digits = false;
+            bool point = false;
+            bool number = i < length;
+            for (; i < length; i++)
+            {
+                if (buffer[i] >= '0' && buffer[i] <= '9')
+                {
+                    digits = true;
+                }
+                else if (buffer[i] == '.' && !point)
+                {
+                    point = true;
+                }
+                else
+                {
+                    number = false;
+                    break;
+                }
+            }
+            if (number && digits)
+            {
+                return point ? DialogManager.nameID : DialogManager.currentUserData;
+            }
+
+            switch (System.Text.Encoding.ASCII.GetString(buffer, 0, length))
+            {
+                case "true": return DialogManager.timerCount;
+                case "false": return DialogManager.uriLength;
+                case "null": return DialogManager.parentCategory;
+                case "R": return DialogManager.keywordsCount;
+                case "obj": return DialogManager.cancelInstance;
+                case "endobj": return DialogManager.childLock;
+                case "stream": return DialogManager.outputHeader;
+                case "endstream": return DialogManager.containerLength;
+                case "trailer": return DialogManager.dataList;
+                case "xref": return DialogManager.variableMap;
+                default: return DialogManager.activeUri;
+            }
+        }
+
+        private int ReadName(byte[] buffer)
+        {
+            int length = 0;
+            int b = stream.Peek();
+            while (b != -1 && !IsWhiteSpace(b) && !IsDelimiter(b))
+            {
+                stream.ReadByte();
+                if (b == '#' && AddToolbar(stream.Peek()))
+                {
+                    int hi = DisconnectServer(stream.ReadByte());
+                    int lo = AddToolbar(stream.Peek()) ? DisconnectServer(stream.ReadByte()) : 0;
+                    b = (hi << 4) | lo;
+                }
+                if (length >= buffer.Length)
+                {
+                    return -1;
+                }
+                buffer[length++] = (byte)b;
+                b = stream.Peek();
+            }
+            return length;
+        }
+
+        private int ReadHexString(byte[] buffer)
+        {
+            int length = 0;
+            int high = -1;
+            int b;
+            while ((b = stream.ReadByte()) != '>')
+            {
+                if (b == -1)
+                {
+                    return -1;
+                }
+                if (!AddToolbar(b))
+                {
+                    continue;
+                }
+                if (high < 0)
+                {
+                    high = DisconnectServer(b);
+                    continue;
+                }
+                if (length >= buffer.Length)
+                {
+                    return -1;
+                }
+                buffer[length++] = (byte)((high << 4) | DisconnectServer(b));
+                high = -1;
+            }
+            if (high >= 0)
+            {
+                if (length >= buffer.Length)
+                {
+                    return -1;
+                }
+                buffer[length++] = (byte)(high << 4);
+            }
+            return length;
+        }
+
+        private int ReadLiteralString(byte[] buffer)
+        {
+            int length = 0;
+            int depth = 1;
+            while (true)
+            {
+                int b = stream.ReadByte();
+                if (b == -1)
+                {
+                    return -1;
+                }
+                if (b == '(')
+                {
+                    depth++;
+                }
+                else if (b == ')')
+                {
+                    if (--depth == 0)
+                    {
+                        return length;
+                    }
+                }
+                else if (b == '\\')
+                {
+                    b = stream.ReadByte();
+                    switch (b)
+                    {
+                        case 'n': b = '\n'; break;
+                        case 'r': b = '\r'; break;
+                        case 't': b = '\t'; break;
+                        case 'b': b = '\b'; break;
+                        case 'f': b = '\f'; break;
+                        case '\r':
+                            if (stream.Peek() == '\n')
+                            {
+                                stream.ReadByte();
+                            }
+                            continue;
+                        case '\n':
+                            continue;
+                        case -1:
+                            return -1;
+                        default:
+                            if (b >= '0' && b <= '7')
+                            {
+                                int value = b - '0';
+                                for (int k = 0; k < 2 && stream.Peek() >= '0' && stream.Peek() <= '7'; k++)
+                                {
+                                    value = value * 8 + stream.ReadByte() - '0';
+                                }
+                                b = value & 0xFF;
+                            }
+                            break;
+                    }
+                }
+                else if (b == '\r')
+                {
+                    // An end of line in a string is read as a line feed.
+                    if (stream.Peek() == '\n')
+                    {
+                        stream.ReadByte();
+                    }
+                    b = '\n';
+                }
+
+                if (length >= buffer.Length)
+                {
+                    return -1;
+                }
+                buffer[length++] = (byte)b;
+            }
         }
     }
 }

@@ -95,7 +95,8 @@ namespace Mivoza.Pdf.Pcl
             double xOffset = 0;
             double yOffset = 0;
 
-            if (verticalAlign == PdfStringVerticalAlign.Ascent)
+            // Top, the default alignment, puts the line below the anchor like Ascent.
+            if (verticalAlign == PdfStringVerticalAlign.Ascent || verticalAlign == PdfStringVerticalAlign.Top)
             {
                 yOffset = font.ResolveReference;
             }
@@ -192,7 +193,8 @@ namespace Mivoza.Pdf.Pcl
             double lineHeight = appearance.Font.DeployFile;
             bool s = layout.Height <= 0;
             List<string> result = new List<string>();
-            if (layout.VerticalAlign == PdfStringVerticalAlign.Ascent)
+            // Top, the default alignment, lays the lines out from the ascent like Ascent.
+            if (layout.VerticalAlign == PdfStringVerticalAlign.Ascent || layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
                 baseline = appearance.Font.ResolveReference;
                 double heightSum = 0;

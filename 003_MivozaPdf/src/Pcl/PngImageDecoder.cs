@@ -380,9 +380,8 @@ namespace Mivoza.Pdf.Pcl
 
 						if (bitsPerComponent == 16)
 						{
-							int high = inputRow[k * ((outputCols + 1) * 16) / 8 + outputCols * 16 / 8];
-							int low = inputRow[k * ((outputCols + 1) * 16) / 8 + outputCols * 16 / 8 + 1];
-							valueByte = (byte)((high + low) / 2);
+							// The high byte is the 8-bit value of a 16-bit sample.
+							valueByte = inputRow[k * ((outputCols + 1) * 16) / 8 + outputCols * 16 / 8];
 						}
 
 						mask.WriteByte(valueByte);

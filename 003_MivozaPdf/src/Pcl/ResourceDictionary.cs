@@ -18,6 +18,7 @@ namespace Mivoza.Pdf.Pcl
         private uint adlerA = 1;
         private uint adlerB;
         private bool headerDone;
+        private bool written;
 
         private FeedStream feed;
         private DeflateStream inflater;
@@ -62,6 +63,7 @@ namespace Mivoza.Pdf.Pcl
                 }
 
                 deflater.Write(buffer, offset, count);
+                written |= count > 0;
                 return count;
             }
 
@@ -102,6 +104,14 @@ namespace Mivoza.Pdf.Pcl
                     target.WriteByte(0x78);
                     target.WriteByte(0x9C);
                     headerDone = true;
+                }
+
+                // DeflateStream writes no block at all for empty data; an empty final block keeps
+                // the zlib stream valid.
+                if (!written)
+                {
+                    target.WriteByte(0x03);
+                    target.WriteByte(0x00);
                 }
 
                 deflater.Dispose();

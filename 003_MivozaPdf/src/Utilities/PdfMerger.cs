@@ -109,8 +109,8 @@ namespace Mivoza.Pdf.Utilities
         /// <param name="password">Password if Pdf file is encrypted</param>
         public void AppendFile(Stream input, string password = null)
         {
-            //Open file as is.
-            PdfFile newFile = new PdfFile(input, password);
+            //Open file as is, every object loaded, so the whole tree is written out again.
+            PdfFile newFile = new PdfFile(input, password, null);
 
             //Initialize the document
             if (mergedFile == null)

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using SkiaSharp;
 using ValleTo.Backend;
 using Xamarin.Essentials;
 using Xunit;
@@ -7,22 +8,28 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Job 4 of issue 6: create an account (link code, data, photo, vehicle), then the security code step and
-    /// activation. The document PDFs need Mivoza.Pdf (CreateAccount.3, not in the build yet): that step is left out.
+    /// Job 4 of issue 6: create an account (link code, data, photo, vehicle, documents sent as PDF), then the
+    /// security code step and activation.
     /// </summary>
     [Collection("Phone")]
     public class CreateAccountTests : AccountPhone
     {
+        /// <summary>A JPEG picture, what the camera stand-in hands back.</summary>
         static string Photo()
         {
-            // What the camera stand-in hands back; sign-up only stores and sends the picture's bytes.
             string path = Path.Combine(Path.GetTempPath(), "valleto-account-photo.jpg");
-            File.WriteAllBytes(path, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            using (var bitmap = new SKBitmap(40, 30))
+            {
+                bitmap.Erase(SKColors.White);
+                using (var image = SKImage.FromBitmap(bitmap))
+                using (var data = image.Encode(SKEncodedImageFormat.Jpeg, 80))
+                    File.WriteAllBytes(path, data.ToArray());
+            }
             return path;
         }
 
         [Fact]
-        public void A_new_driver_signs_up_then_activates_the_phone_with_the_SMS_code()
+        public void A_new_driver_signs_up_with_the_documents_as_PDF_then_activates_the_phone_by_SMS()
         {
             Do("tap", "Crea tu cuenta aquí");
             Run("wait 1");
@@ -38,10 +45,18 @@ namespace ValleTo.Tests.Account
             Do("type", "[Opcional]", "NOEXISTE");
             Do("tap", "radio button");
 
+            // A document photographed and cropped becomes its PDF, marked done.
+            DeviceStandIn.NextPhotoPath = Photo();
+            Do("tap", "label: INE frontal");
+            Do("tap", "Abrir cámara");
+            Assert.Equal("CropDocument", PageName);
+            Do("tap", "button: Continuar");
+            Assert.Equal("CreateAccount", PageName);
+            Assert.Contains("label: \\uEA10", screen);
+
             Do("tap", "button: Registrarme");
             Assert.Contains("Por favor sube tu foto de perfil", screen);
             Do("tap", "button: Cerrar");
-            DeviceStandIn.NextPhotoPath = Photo();
             Do("tap", "\\uF030");
             Do("tap", "Abrir cámara");
 
@@ -52,6 +67,8 @@ namespace ValleTo.Tests.Account
             Do("tap", "button: Registrarme");
             Do("tap", "button: Sí");
             Assert.NotNull(Driver("elena@valleto.test"));
+            var pdf = File.ReadAllBytes(Path.Combine(store.Uploads, "DocumentosRepartidor", "elena@valleto.test_1.pdf"));
+            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
             Assert.True(screen.Contains("NUNCA compartas tu NIP"), screen);
             Do("tap", "button: Cerrar");
             Assert.True(PageName == "Login", screen);

@@ -4,10 +4,13 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
 using ValleTo.Backend;
+using ValleTo.DAO;
 using ValleTo.Device;
 using ValleTo.Services;
+using Xamarin.Essentials;
 using Xunit.Sdk;
 
 namespace ValleTo.Tests.Chat
@@ -32,6 +35,7 @@ namespace ValleTo.Tests.Chat
         }
 
         readonly WebApplication server;
+        readonly HubConnection hub;
         public readonly Store Store;
         public readonly Phone Phone;
 
@@ -43,6 +47,9 @@ namespace ValleTo.Tests.Chat
             try
             {
                 Phone = Phone.Start(Phone.NewDataFolder());
+                hub = SocketManager.Connection;
+                // The phone keeps its data between tests of this process: no saved session.
+                SesionDAO.Instance.Collection.DeleteAll();
                 if (!signIn)
                     return;
                 // The notice about the location in the background, until the permission is given.
@@ -79,6 +86,18 @@ namespace ValleTo.Tests.Chat
 
         public void Dispose()
         {
+            // The app's own forced logout, so nothing of this test keeps calling the next test's server; the device
+            // without a position again.
+            if (Phone != null)
+            {
+                Methods.Methods.CloseSesion();
+                Phone.Run("wait 0.5");
+                // The hub connections end with the app (they would reconnect to the next test's server); a start from
+                // a notification made a second one.
+                foreach (var connection in new[] { hub, SocketManager.Connection }.Where(c => c != null).Distinct())
+                    connection.DisposeAsync().AsTask().Wait();
+            }
+            DeviceStandIn.Location = null;
             server.StopAsync().Wait();
             server.DisposeAsync().AsTask().Wait();
         }

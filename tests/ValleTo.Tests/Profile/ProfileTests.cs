@@ -23,6 +23,19 @@ namespace ValleTo.Tests.Profile
             Assert.Equal("Profile", PageName);
         }
 
+        /// <summary>A rejected licence of Ana's, which can be sent again.</summary>
+        void RejectedLicence()
+        {
+            ((Newtonsoft.Json.Linq.JArray)store.Data["documentos"]).Add(new Newtonsoft.Json.Linq.JObject
+            {
+                ["ID"] = 9, ["id_repartidor"] = 11, ["id_tipoDocumento"] = 3, ["tipoDocumento"] = "Licencia", ["id_estatus"] = 3,
+                ["estatus"] = "Rechazado", ["url"] = "Archivos/DocumentosRepartidor/licencia_ana.pdf", ["comentarioRechazo"] = "Ilegible"
+            });
+        }
+
+        /// <summary>The address the document viewer's web view shows.</summary>
+        string Viewed() => ((Controls.CustomWebView)((Xamarin.Forms.StackLayout)((Xamarin.Forms.ContentPage)phone.Page).Content).Children[0]).Uri;
+
         /// <summary>A photo of the given colour on the device, as the camera or gallery gives it.</summary>
         static string Photo(SKColor color)
         {
@@ -39,6 +52,7 @@ namespace ValleTo.Tests.Profile
         [Fact]
         public void The_profile_shows_data_rating_schedule_and_documents()
         {
+            RejectedLicence();
             OpenProfile();
             Assert.Contains("Ana López", screen);
             Assert.Contains("ana@valleto.test", screen);
@@ -58,6 +72,19 @@ namespace ValleTo.Tests.Profile
             Do("tap", "label: Documentación");
             Assert.Contains("INE frontal", screen);
             Assert.Contains("Aprobado", screen);
+            Do("tap", "label: Rechazado");
+            Assert.Equal("PopUpComentarioRechazo", PageName);
+            Assert.Contains("Ilegible", screen);
+            Do("tap", "button: Cerrar");
+            Assert.Equal("Profile", PageName);
+
+            // An approved document opens in the document viewer.
+            Run("tap " + (Item("label: INE frontal") - 2));
+            Run("wait 1");
+            Assert.Equal("WebViewPage", PageName);
+            Assert.Equal(Services.ApiServices.URL + "/Archivos/DocumentosRepartidor/ine_ana.pdf", Viewed());
+            Run("back");
+            Assert.Equal("Profile", PageName);
             Assert.Empty(phone.Crashes);
         }
 
@@ -136,11 +163,12 @@ namespace ValleTo.Tests.Profile
             Assert.Contains("Muy amable y puntual", screen);
             Do("tap", "button: X");
 
+            int dialed = DeviceStandIn.Requests.Count(r => r.Kind == "dialer");
             Run("deny Phone");
             Do("tap", "Llamar al administrador");
             Assert.Contains("Debes conceder el acceso a las llamadas telefónicas para continuar", screen);
             Do("tap", "button: Cerrar");
-            Assert.DoesNotContain(DeviceStandIn.Requests, r => r.Kind == "dialer");
+            Assert.Equal(dialed, DeviceStandIn.Requests.Count(r => r.Kind == "dialer"));
 
             Run("grant Phone");
             Do("tap", "Llamar al administrador");
@@ -148,15 +176,10 @@ namespace ValleTo.Tests.Profile
             Assert.Empty(phone.Crashes);
         }
 
-        [Fact(Skip = "issue 10: SavePDF (Profile.SavePDF.cs) needs Mivoza.Pdf, which does not build yet")]
+        [Fact]
         public void A_document_photo_is_cropped_sent_as_a_one_page_pdf_and_opened_again()
         {
-            // A rejected licence can be sent again.
-            ((Newtonsoft.Json.Linq.JArray)store.Data["documentos"]).Add(new Newtonsoft.Json.Linq.JObject
-            {
-                ["ID"] = 9, ["id_repartidor"] = 11, ["id_tipoDocumento"] = 3, ["tipoDocumento"] = "Licencia", ["id_estatus"] = 3,
-                ["estatus"] = "Rechazado", ["url"] = "Archivos/DocumentosRepartidor/licencia_ana.pdf", ["comentarioRechazo"] = "Ilegible"
-            });
+            RejectedLicence();
             OpenProfile();
             Do("tap", "label: Documentación");
             Run("photo " + Photo(SKColors.Red));
@@ -186,7 +209,7 @@ namespace ValleTo.Tests.Profile
             Run("tap " + (Item("label: Licencia") - 2));
             Run("wait 1");
             Assert.Equal("WebViewPage", PageName);
-            Assert.Contains(Services.ApiServices.URL + "/" + url, ((Controls.CustomWebView)((Xamarin.Forms.StackLayout)((Xamarin.Forms.ContentPage)phone.Page).Content).Children[0]).Uri);
+            Assert.Equal(Services.ApiServices.URL + "/" + url, Viewed());
         }
     }
 }

@@ -151,9 +151,11 @@ namespace ValleTo.Views.Home
 
                 MessagingCenter.Subscribe<Transaction<bool>>(this, "RefreshOrdersAcepted", async res =>
                 {
-                    // Every popup is closed first. The check below then avoids duplicating an
-                    // alert in case a PopUpAlert is pushed again in the meantime.
-                    await PopupNavigation.Instance.PopAllAsync(true);
+                    // Every open popup is closed first (PopAllAsync throws when there is none). The
+                    // check below then avoids duplicating an alert in case a PopUpAlert is pushed
+                    // again in the meantime.
+                    if (PopupNavigation.Instance.PopupStack.Count > 0)
+                        await PopupNavigation.Instance.PopAllAsync(true);
                     PopUpAlert pop = new PopUpAlert(res.Log, res.Result ? PopUpAlert.TypeAlert.Success : PopUpAlert.TypeAlert.Error, "Cerrar");
                     if (PopupNavigation.Instance.PopupStack.ToList().Find(x => x.GetType() == typeof(PopUpAlert)) == null)
                         await PopupNavigation.Instance.PushAsync(pop, true);

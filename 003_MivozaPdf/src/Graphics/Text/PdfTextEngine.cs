@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Text
          options.Width = width;
          options.ForceLongWordsWrap = forceLongWordsWrap;
 
-         List<string> newLines = PdfStringLayouter.LayoutString(s, font, options);
+         List<string> newLines = PcitureAttribute.DetachAspect(s, font, options);
          for (i = 0; i < newLines.Count; i++)
          {
             string currentLineText = newLines[i].TrimEnd(' ', '\r', '\n', '\t');
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Text
          options.Width = width;
          options.ForceLongWordsWrap = forceLongWordsWrap;
 
-         List<string> newLines = PdfStringLayouter.LayoutString(s, font, options);
+         List<string> newLines = PcitureAttribute.DetachAspect(s, font, options);
          var lineCount = Math.Min((int) (height/font.DeployFile), newLines.Count);
 
          var sb = new System.Text.StringBuilder();

@@ -408,6 +408,17 @@ namespace Mivoza.Pdf.Graphics
                 // The new loca table has long offsets.
                 tables["head"][50] = 0;
                 tables["head"][51] = 1;
+                // The glyph names of post are left out (post version 3).
+                if (tables.ContainsKey("post") && tables["post"].Length > 32)
+                {
+                    byte[] post = new byte[32];
+                    Array.Copy(tables["post"], post, 32);
+                    post[0] = 0;
+                    post[1] = 3;
+                    post[2] = 0;
+                    post[3] = 0;
+                    tables["post"] = post;
+                }
             }
 
             // head.checkSumAdjustment is computed over the whole font with the field at zero.

@@ -1,0 +1,332 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Imaging.Png;
+using Mivoza.Pdf.Imaging.Tiff;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests.Content
+{
+    /// <summary>
+    /// The rules the text, picture, barcode and form jobs rest on, with small inputs written here.
+    /// </summary>
+    public class ContentRuleTests
+    {
+        /// <summary>A 1 x 1 GIF with a two-colour palette.</summary>
+        internal static readonly byte[] Gif = Convert.FromBase64String("R0lGODlhAQABAIAAAP///wAAACwAAAAAAQABAAACAkQBADs=");
+
+        internal const string Svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"120\">"
+            + "<circle cx=\"140\" cy=\"40\" r=\"30\" fill=\"orange\"/></svg>";
+
+        /// <summary>An 8-bit RGB or RGBA PNG of a colour gradient.</summary>
+        internal static byte[] Png(int width, int height, bool alpha)
+        {
+            int channels = alpha ? 4 : 3;
+            MemoryStream rows = new MemoryStream();
+            for (int y = 0; y < height; y++)
+            {
+                rows.WriteByte(0);
+                for (int x = 0; x < width; x++)
+                {
+                    rows.Write(new byte[] { (byte)(255 * x / width), (byte)(255 * y / height), 128, 200 }, 0, channels);
+                }
+            }
+            return Png(width, height, (byte)(alpha ? 6 : 2), 8, rows.ToArray());
+        }
+
+        /// <summary>A grey PNG of the given bit depth (1 or 8) whose left half is black.</summary>
+        internal static byte[] GreyPng(int width, int height, int bitDepth)
+        {
+            int rowBytes = (width * bitDepth + 7) / 8;
+            MemoryStream rows = new MemoryStream();
+            for (int y = 0; y < height; y++)
+            {
+                rows.WriteByte(0);
+                byte[] row = new byte[rowBytes];
+                for (int x = width / 2; x < width; x++)
+                {
+                    if (bitDepth == 1)
+                    {
+                        row[x >> 3] |= (byte)(0x80 >> (x & 7));
+                    }
+                    else
+                    {
+                        row[x] = 255;
+                    }
+                }
+                rows.Write(row);
+            }
+            return Png(width, height, 0, (byte)bitDepth, rows.ToArray());
+        }
+
+        private static byte[] Png(int width, int height, byte colorType, byte bitDepth, byte[] rows)
+        {
+            MemoryStream idat = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(idat, CompressionLevel.Optimal, true))
+            {
+                zlib.Write(rows);
+            }
+
+            MemoryStream png = new MemoryStream();
+            png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+            byte[] header = new byte[13];
+            BigEndian(header, 0, width);
+            BigEndian(header, 4, height);
+            header[8] = bitDepth;
+            header[9] = colorType;
+            Chunk(png, "IHDR", header);
+            Chunk(png, "IDAT", idat.ToArray());
+            Chunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        private static void Chunk(Stream png, string type, byte[] data)
+        {
+            byte[] length = new byte[4];
+            BigEndian(length, 0, data.Length);
+            png.Write(length);
+            byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            png.Write(body);
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in body)
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++)
+                {
+                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+                }
+            }
+            byte[] check = new byte[4];
+            BigEndian(check, 0, (int)~crc);
+            png.Write(check);
+        }
+
+        private static void BigEndian(byte[] buffer, int offset, int value)
+        {
+            buffer[offset] = (byte)(value >> 24);
+            buffer[offset + 1] = (byte)(value >> 16);
+            buffer[offset + 2] = (byte)(value >> 8);
+            buffer[offset + 3] = (byte)value;
+        }
+
+        /// <summary>
+        /// A little-endian, uncompressed RGB TIFF with the given number of frames.
+        /// </summary>
+        internal static byte[] Tiff(int width, int height, int frames = 1)
+        {
+            MemoryStream tiff = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(tiff);
+            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
+            for (int f = 0; f < frames; f++)
+            {
+                long ifd = tiff.Position;
+                int entries = 9;
+                long extra = ifd + 2 + entries * 12 + 4;
+                long pixels = extra + 6;
+                ushort[][] tags = new ushort[][] { };
+                w.Write((ushort)entries);
+                Entry(w, 256, 3, 1, (uint)width);
+                Entry(w, 257, 3, 1, (uint)height);
+                Entry(w, 258, 3, 3, (uint)extra);
+                Entry(w, 259, 3, 1, 1);
+                Entry(w, 262, 3, 1, 2);
+                Entry(w, 273, 4, 1, (uint)pixels);
+                Entry(w, 277, 3, 1, 3);
+                Entry(w, 278, 3, 1, (uint)height);
+                Entry(w, 279, 4, 1, (uint)(width * height * 3));
+                long next = pixels + width * height * 3;
+                w.Write(f == frames - 1 ? 0u : (uint)next);
+                w.Write((ushort)8); w.Write((ushort)8); w.Write((ushort)8);
+                for (int i = 0; i < width * height; i++)
+                {
+                    w.Write(new byte[] { (byte)(50 * f), 200, (byte)(10 * i) });
+                }
+            }
+            return tiff.ToArray();
+        }
+
+        private static void Entry(BinaryWriter w, ushort tag, ushort type, uint count, uint value)
+        {
+            w.Write(tag);
+            w.Write(type);
+            w.Write(count);
+            if (type == 3 && count == 1)
+            {
+                w.Write((ushort)value);
+                w.Write((ushort)0);
+            }
+            else
+            {
+                w.Write(value);
+            }
+        }
+
+        [Fact]
+        public void TrueTypeFont_NotEmbedded_KeepsItsNameAndHasNoFontProgram()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            using (FileStream input = File.OpenRead(ContentJobTests.FontFile))
+            {
+                PdfAnsiTrueTypeFont font = new PdfAnsiTrueTypeFont(input, 12, false);
+                Assert.Equal("DejaVuSans", font.Name);
+                document.Pages.Add().Graphics.DrawString("Hello", font, new PdfBrush(PdfRgbColor.Black), 10, 10);
+            }
+
+            PdfFile pdf = ContentJobTests.Save(document);
+            Assert.Contains("/BaseFont /DejaVuSans", Assert.Single(pdf.Find("/Subtype /TrueType")));
+            Assert.Empty(pdf.Find("/FontFile2"));
+        }
+
+        [Fact]
+        public void TrueTypeFont_MeasuresWithTheGlyphWidths()
+        {
+            using (FileStream input = File.OpenRead(ContentJobTests.FontFile))
+            {
+                PdfUnicodeTrueTypeFont font = new PdfUnicodeTrueTypeFont(input, 10, true);
+                // Widths are in 1/1000 em: each character adds its glyph's advance.
+                double a = Mivoza.Pdf.Graphics.Text.PdfTextEngine.MeasureString("A", font).Width;
+                double ii = Mivoza.Pdf.Graphics.Text.PdfTextEngine.MeasureString("ii", font).Width;
+                Assert.InRange(a, 6, 8);
+                Assert.True(ii < a);
+                Assert.Equal(2 * Mivoza.Pdf.Graphics.Text.PdfTextEngine.MeasureString("i", font).Width, ii, 6);
+            }
+        }
+
+        [Fact]
+        public void DataThatIsNoFont_IsRefused()
+        {
+            Assert.ThrowsAny<Exception>(() => new PdfAnsiTrueTypeFont(new MemoryStream(new byte[64]), 12, true));
+        }
+
+        [Fact]
+        public void Png_WithAlpha_GetsASoftMask_AndDataThatIsNoPng_IsRefused()
+        {
+            PdfPngImage opaque = new PdfPngImage(new MemoryStream(Png(3, 2, false)));
+            Assert.Equal(3, opaque.Width);
+            Assert.Equal(2, opaque.Height);
+            Assert.Null(opaque.CosDictionary["/SMask"]);
+            PdfPngImage transparent = new PdfPngImage(new MemoryStream(Png(3, 2, true)));
+            Assert.NotNull(transparent.CosDictionary["/SMask"]);
+
+            Assert.Throws<PngDecodeException>(() => new PdfPngImage(new MemoryStream(Gif)));
+        }
+
+        [Fact]
+        public void Png_With16BitAlpha_TakesTheHighByteForTheSoftMask()
+        {
+            // One RGBA pixel of 16-bit samples, alpha 0xB333.
+            byte[] png = Png(1, 1, 6, 16, new byte[] { 0, 0xFF, 0xFF, 0, 0, 0, 0, 0xB3, 0x33 });
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfPngImage(new MemoryStream(png)), 0, 0, 10, 10);
+
+            PdfFile pdf = ContentJobTests.Save(document);
+            string mask = Assert.Single(pdf.Find("/ColorSpace /DeviceGray"));
+            Assert.All(ContentJobTests.Inflate(mask), alpha => Assert.Equal(0xB3, alpha));
+        }
+
+        [Fact]
+        public void Tiff_ListsEveryFrame_AndDataThatIsNoTiff_IsRefused()
+        {
+            PdfTiffImage tiff = new PdfTiffImage(new MemoryStream(Tiff(4, 3, 2)));
+            Assert.Equal(2, tiff.FrameCount);
+            tiff.ActiveFrame = 1;
+            Assert.Equal(4, tiff.Width);
+            Assert.Equal(3, tiff.Height);
+
+            Assert.Throws<TiffDecodeException>(() => new PdfTiffImage(new MemoryStream(Gif)));
+        }
+
+        /// <summary>A 32 x 16 fax image (a disc and a bar), group 4 and group 3 coded.</summary>
+        private static readonly byte[] TiffGroup4 = Convert.FromBase64String("SUkqAB4AAAAmr/J30H0+n/p//39drtdhcYAIAIAADQAAAQMAAQAAACAAAAABAQMAAQAAABAAAAACAQMAAQAAAAEAAAADAQMAAQAAAAQAAAAGAQMAAQAAAAAAAAAKAQMAAQAAAAEAAAARAQQAAQAAAAgAAAASAQMAAQAAAAEAAAAVAQMAAQAAAAEAAAAWAQMAAQAAABAAAAAXAQQAAQAAABUAAAAcAQMAAQAAAAEAAAApAQMAAgAAAAAAAQAAAAAA");
+        private static readonly byte[] TiffGroup3 = Convert.FromBase64String("SUkqAFYAAAAAATVmAAE1ZgABNWd6AAE1dBkAATVzEQABNX4U4AE1fhTgATV8CUABNXwJQAE1fAlAATV+HoABNX4U4AE1cxEAATV0GQABNWd6AAE1ZgAOAAABAwABAAAAIAAAAAEBAwABAAAAEAAAAAIBAwABAAAAAQAAAAMBAwABAAAAAwAAAAYBAwABAAAAAAAAAAoBAwABAAAAAQAAABEBBAABAAAACAAAABIBAwABAAAAAQAAABUBAwABAAAAAQAAABYBAwABAAAAEAAAABcBBAABAAAATgAAABwBAwABAAAAAQAAACQBBAABAAAABAAAACkBAwACAAAAAAABAAAAAAA=");
+
+        [Fact]
+        public void FaxTiff_IsDecodedAndWrittenAsGroup4()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            foreach (byte[] tiff in new[] { TiffGroup4, TiffGroup3 })
+            {
+                document.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(tiff)), 0, 0, 32, 16);
+            }
+
+            PdfFile pdf = ContentJobTests.Save(document);
+            string[] images = pdf.Find("/Filter /CCITTFaxDecode").ToArray();
+            Assert.Equal(2, images.Length);
+            Assert.Contains("/K -1", images[0]);
+            // Both codings decode to the same picture, which is coded again as the file's own
+            // group 4 strip (21 bytes from offset 8).
+            byte[] strip = TiffGroup4.Skip(8).Take(21).ToArray();
+            Assert.Equal(strip, Encoding.Latin1.GetBytes(PdfFile.StreamData(images[0])));
+            Assert.Equal(strip, Encoding.Latin1.GetBytes(PdfFile.StreamData(images[1])));
+        }
+
+        [Fact]
+        public void PaletteTiff_ReadsItsColourMapInTheFileByteOrder()
+        {
+            // A little-endian 2 x 1 palette TIFF (8 bits) with two colours: (0x1000, 0x8000,
+            // 0xFF00) and (0xFFFF, 0, 0x00FF) in 16-bit colour-map values.
+            MemoryStream tiff = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(tiff);
+            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
+            int entries = 9;
+            uint map = (uint)(8 + 2 + entries * 12 + 4);
+            uint pixels = map + 256 * 3 * 2;
+            w.Write((ushort)entries);
+            Entry(w, 256, 3, 1, 2);
+            Entry(w, 257, 3, 1, 1);
+            Entry(w, 258, 3, 1, 8);
+            Entry(w, 259, 3, 1, 1);
+            Entry(w, 262, 3, 1, 3);
+            Entry(w, 273, 4, 1, pixels);
+            Entry(w, 278, 3, 1, 1);
+            Entry(w, 279, 4, 1, 2);
+            Entry(w, 320, 3, 256 * 3, map);
+            w.Write(0u);
+            ushort[][] colours = { new ushort[] { 0x1000, 0xFFFF }, new ushort[] { 0x8000, 0 }, new ushort[] { 0xFF00, 0x00FF } };
+            foreach (ushort[] channel in colours)
+            {
+                for (int i = 0; i < 256; i++)
+                {
+                    w.Write(i < 2 ? channel[i] : (ushort)0);
+                }
+            }
+            w.Write(new byte[] { 0, 1 });
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(tiff.ToArray())), 0, 0, 20, 10);
+
+            PdfFile pdf = ContentJobTests.Save(document);
+            string image = Assert.Single(pdf.Find("/Subtype /Image"));
+            Assert.Contains("/Indexed /DeviceRGB 255 ", image);
+            string lookup = pdf.Objects.Values.First(o => o.Contains("/Filter /FlateDecode") && !o.Contains("/Subtype") && ContentJobTests.Inflate(o).Length == 768);
+            Assert.Equal(new byte[] { 16, 128, 254, 255, 0, 1 }, ContentJobTests.Inflate(lookup).Take(6).ToArray());
+        }
+
+        [Fact]
+        public void Barcode_WithDataItsSymbologyCannotHold_IsRefused()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => new PdfEan13Barcode("12AB"));
+        }
+
+        [Fact]
+        public void CheckBox_ValueNotAnExportValue_UnchecksIt()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfCheckBoxField agree = new PdfCheckBoxField("agree");
+            PdfCheckBoxWidget widget = new PdfCheckBoxWidget();
+            agree.Widgets.Add(widget);
+            page.Fields.Add(agree);
+
+            agree.Value = "Yes";
+            Assert.True(widget.Checked);
+            agree.Value = "Maybe";
+            Assert.False(widget.Checked);
+            Assert.Null(agree.Value);
+        }
+    }
+}

@@ -1,0 +1,264 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Example;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Operators;
+using Xunit;
+
+namespace Mivoza.Pdf.Tests.Editing
+{
+    /// <summary>
+    /// The jobs on existing files (EditJobs of the example), each on input made by the library
+    /// itself or by qpdf.
+    /// </summary>
+    public class EditJobTests
+    {
+        /// <summary>
+        /// A document of the library: one page per text, each text at 50, 50 in Helvetica 12.
+        /// </summary>
+        internal static byte[] Document(params string[] pages)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            foreach (string text in pages)
+            {
+                PdfPage page = document.Pages.Add();
+                page.Graphics.DrawString(text, new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(PdfRgbColor.Black), 50, 50);
+            }
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            return output.ToArray();
+        }
+
+        internal static PdfFixedDocument Reopen(PdfFixedDocument document)
+        {
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            return new PdfFixedDocument(new MemoryStream(output.ToArray()));
+        }
+
+        /// <summary>
+        /// The text of a page as extracted. The evaluation check of PdfContentExtractor may replace
+        /// every 10th to 19th glyph with a letter of its notice, never one of the first ten: the
+        /// text equals the expected one or differs only there.
+        /// </summary>
+        internal static void AssertText(string expected, string actual)
+        {
+            Assert.Equal(expected.Length, actual.Length);
+            Assert.Equal(expected.Substring(0, Math.Min(10, expected.Length)), actual.Substring(0, Math.Min(10, actual.Length)));
+            for (int i = 0; i < expected.Length; i++)
+            {
+                if (expected[i] != actual[i])
+                {
+                    Assert.Contains(actual[i], "MIVOZAPDFEVALUATIONVERSION");
+                }
+            }
+        }
+
+        internal static string Text(PdfPage page)
+        {
+            return new PdfContentExtractor(page).ExtractText();
+        }
+
+        [Fact]
+        public void Open_ALibraryFile_IsSavedChangedWithTheNewPage()
+        {
+            PdfFixedDocument document = Reopen(EditJobs.Open(new MemoryStream(Document("First page", "Second page")), null));
+
+            Assert.Equal(3, document.Pages.Count);
+            AssertText("First page\r\nOpened and changed by Mivoza.Pdf", Text(document.Pages[0]));
+            AssertText("Second page", Text(document.Pages[1]));
+            AssertText("Page added by Mivoza.Pdf", Text(document.Pages[2]));
+        }
+
+        [Fact]
+        public void Open_AFileWithAWrongStartxref_IsReadByScanningItsObjects()
+        {
+            string file = Encoding.Latin1.GetString(Document("Broken xref", "Two"));
+            file = System.Text.RegularExpressions.Regex.Replace(file, @"startxref\s+\d+", "startxref\n999999");
+
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(file)));
+
+            Assert.Equal(2, document.Pages.Count);
+            AssertText("Broken xref", Text(document.Pages[0]));
+        }
+
+        [Fact]
+        public void Compress_WritesObjectAndXrefStreams_ThatOpenAgain()
+        {
+            MemoryStream output = new MemoryStream();
+            new PdfFixedDocument(new MemoryStream(Document("Compressed file"))).Save(output, true);
+            string text = Encoding.Latin1.GetString(output.ToArray());
+
+            Assert.Contains("/Type /ObjStm", text);
+            Assert.Contains("/Type /XRef", text);
+            Assert.DoesNotContain("\ntrailer", text);
+            PdfFixedDocument reopened = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            AssertText("Compressed file", Text(reopened.Pages[0]));
+        }
+
+        [Fact]
+        public void Open_AQpdfFileWithObjectStreams_ReadsItsPagesAndText()
+        {
+            // Made by: qpdf --object-streams=generate from a two-page Ghostscript file.
+            PdfFixedDocument document = new PdfFixedDocument(File.OpenRead(Path.Combine("Data", "qpdf-objstm.pdf")));
+
+            Assert.Equal(2, document.Pages.Count);
+            AssertText("Hello World from Debian\r\nSecond line of text", Text(document.Pages[0]));
+            AssertText("Page two text", Text(document.Pages[1]));
+        }
+
+        [Fact]
+        public void Merge_PutsThePagesOfAllFilesInOrder()
+        {
+            MemoryStream output = new MemoryStream();
+            EditJobs.Merge(output, new Stream[] { new MemoryStream(Document("A one")), new MemoryStream(Document("B one", "B two")) });
+
+            PdfFixedDocument merged = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(new[] { "A one", "B one", "B two" }, merged.Pages.Select(p => Text(p)).ToArray());
+        }
+
+        [Fact]
+        public void Append_AddsThePagesOfTheOtherFiles()
+        {
+            PdfFixedDocument document = Reopen(EditJobs.Append(new Stream[] { new MemoryStream(Document("A one")), new MemoryStream(Document("B one")), new MemoryStream(Document("C one")) }));
+
+            Assert.Equal(new[] { "A one", "B one", "C one" }, document.Pages.Select(p => Text(p)).ToArray());
+        }
+
+        [Fact]
+        public void Search_FindsWordsWithTheirPlaceOnThePage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Document("Hello World")));
+            PdfContentExtractor extractor = new PdfContentExtractor(document.Pages[0]);
+
+            PdfTextWord hello = extractor.ExtractWords()[0];
+            Assert.Equal("Hello", hello.Text);
+            Assert.Equal(50, hello.WordCorners[0].X, 1);
+            PdfTextSearchResultCollection found = extractor.SearchText("hello");
+            Assert.Single(found);
+            Assert.Empty(extractor.SearchText("absent"));
+        }
+
+        [Fact]
+        public void ExtractVisualObjects_FindsTheTextPathAndImageOfAPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("Text", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(PdfRgbColor.Black), 50, 50);
+            page.Graphics.DrawRectangle(new PdfPen(PdfRgbColor.Red, 1), 50, 100, 100, 50);
+            page.Graphics.DrawImage(new PdfJpegImage(new MemoryStream(JobTests.Jpeg)), 50, 200, 160, 90);
+            document = Reopen(document);
+
+            PdfVisualObjectCollection objects = new PdfContentExtractor(document.Pages[0]).ExtractVisualObjects(false);
+            Assert.Single(objects.OfType<PdfTextVisualObject>());
+            Assert.Single(objects.OfType<PdfImageVisualObject>());
+            Assert.Contains(objects.OfType<PdfPathVisualObject>(), p => p.Pen != null);
+        }
+
+        [Fact]
+        public void ExtractImages_DecodesTheJpegOfAPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawImage(new PdfJpegImage(new MemoryStream(JobTests.Jpeg)), 0, 0, 160, 90);
+            document = Reopen(document);
+
+            PdfVisualImage image = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(16, image.Width);
+            Assert.Equal(9, image.Height);
+            MemoryStream png = new MemoryStream();
+            image.Save(png, PdfVisualImageSaveFormat.Png);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.ToArray().Take(4).ToArray());
+        }
+
+        [Fact]
+        public void Redact_RemovesTheTextOfTheArea_AndKeepsTheRest()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            page.Graphics.DrawString("Secret line", font, new PdfBrush(PdfRgbColor.Black), 50, 50);
+            page.Graphics.DrawString("Public line", font, new PdfBrush(PdfRgbColor.Black), 50, 100);
+
+            document = Reopen(EditJobs.Redact(Reopen(document), 40, 40, 300, 30));
+
+            AssertText("Public line", Text(document.Pages[0]).TrimStart());
+        }
+
+        [Fact]
+        public void Redact_ClearsThePixelsOfAnImageInTheArea()
+        {
+            // The test JPEG is 16 x 9 pixels of orange (254, 165, 0).
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfJpegImage(new MemoryStream(JobTests.Jpeg)), 0, 0, 160, 90);
+            document = Reopen(document);
+            new Redaction.PdfContentRedactor(document.Pages[0]).RedactArea(new PdfVisualRectangle(0, 0, 80, 90), PdfRgbColor.Red);
+            document = Reopen(document);
+
+            // The image is decoded, its left half cleared, and it is stored again as raw RGB.
+            PdfVisualImage image = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(PdfVisualImageFormat.Raw, image.ImageFormat);
+            byte[] row = new byte[16 * 3];
+            image.ImageStream.Position = 0;
+            image.ImageStream.Read(row, 0, row.Length);
+            Assert.Equal(new byte[3], row.AsSpan(0, 3).ToArray());
+            Assert.Equal(new byte[] { 254, 165, 0 }, row.AsSpan(15 * 3, 3).ToArray());
+        }
+
+        [Fact]
+        public void ImagesToGray_MakesTheImagesOfThePageGray()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfJpegImage(new MemoryStream(JobTests.Jpeg)), 0, 0, 160, 90);
+            document = Reopen(document);
+            document = Reopen(EditJobs.Transform(document, "images-gray"));
+
+            PdfVisualImage image = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(1, image.ColorSpace.ColorComponentCount);
+            Assert.Equal(16 * 9, image.ImageStream.Length);
+        }
+
+        [Fact]
+        public void Transform_ConvertsTheColoursOfThePageToGray()
+        {
+            Assert.Equal(new[] { "/DeviceGray" }, ColourSpacesAfter(d => EditJobs.Transform(d, "gray")));
+        }
+
+        [Fact]
+        public void CmykAndRgbTransforms_ConvertTheColoursOfThePage()
+        {
+            Assert.Equal(new[] { "/DeviceCMYK" }, ColourSpacesAfter(d => EditJobs.Transform(d, "cmyk")));
+            Assert.Equal(new[] { "/DeviceRGB" }, ColourSpacesAfter(d => EditJobs.Transform(EditJobs.Transform(d, "gray"), "rgb")));
+        }
+
+        /// <summary>
+        /// The colour spaces set for fill and stroke on a page with a red and blue rectangle after
+        /// the job.
+        /// </summary>
+        private static string[] ColourSpacesAfter(Func<PdfFixedDocument, PdfFixedDocument> job)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawRectangle(new PdfPen(PdfRgbColor.Red, 2), new PdfBrush(PdfRgbColor.Blue), 50, 50, 100, 100);
+
+            document = Reopen(job(Reopen(document)));
+
+            PdfContentStreamOperatorCollection operators = new PdfContentExtractor(document.Pages[0]).ExtractContentStreamOperators();
+            return operators.OfType<PdfSetFillColorSpaceOperator>().Select(o => o.ColorSpaceID.Value)
+                .Concat(operators.OfType<PdfSetStrokeColorSpaceOperator>().Select(o => o.ColorSpaceID.Value)).Distinct().ToArray();
+        }
+
+        [Fact]
+        public void Bates_NumbersEveryPage_AndIsReadBackAndRemoved()
+        {
+            PdfFixedDocument document = Reopen(EditJobs.Bates(new PdfFixedDocument(new MemoryStream(Document("One", "Two"))), "ABC"));
+
+            Assert.Equal("ABC000001", PdfBatesNumber.ReadBatesNumber(document.Pages[0]));
+            Assert.Equal("ABC000002", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
+            PdfBatesNumber.RemoveBatesNumber(document.Pages[1]);
+            Assert.Equal("", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
+        }
+    }
+}
