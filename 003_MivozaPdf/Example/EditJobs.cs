@@ -54,49 +54,78 @@ namespace Mivoza.Pdf.Example
             switch (args[0])
             {
                 case "open":
-                    Save(Open(File.OpenRead(args[2]), args.Length > 3 ? args[3] : null), output);
+                    using (FileStream input = File.OpenRead(args[2]))
+                    {
+                        Save(Open(input, args.Length > 3 ? args[3] : null), output);
+                    }
                     break;
                 case "encrypt":
+                    using (FileStream input = File.OpenRead(args[2]))
                     using (FileStream stream = File.Create(output))
                     {
-                        new PdfFixedDocument(File.OpenRead(args[2])).Save(stream, Security(args[3], args[4], args[5]));
+                        new PdfFixedDocument(input).Save(stream, Security(args[3], args[4], args[5]));
                     }
                     break;
                 case "merge":
                     using (FileStream stream = File.Create(output))
                     {
-                        Merge(stream, Inputs(args, 2));
+                        Stream[] inputs = Inputs(args, 2);
+                        Merge(stream, inputs);
+                        Close(inputs);
                     }
                     break;
                 case "append":
-                    Save(Append(Inputs(args, 2)), output);
+                    {
+                        Stream[] inputs = Inputs(args, 2);
+                        Save(Append(inputs), output);
+                        Close(inputs);
+                    }
                     break;
                 case "compress":
+                    using (FileStream input = File.OpenRead(args[2]))
                     using (FileStream stream = File.Create(output))
                     {
-                        new PdfFixedDocument(File.OpenRead(args[2])).Save(stream, true);
+                        new PdfFixedDocument(input).Save(stream, true);
                     }
                     break;
                 case "text":
-                    File.WriteAllText(output, Text(new PdfFixedDocument(File.OpenRead(args[2]), args.Length > 3 ? args[3] : null)));
+                    using (FileStream input = File.OpenRead(args[2]))
+                    {
+                        File.WriteAllText(output, Text(new PdfFixedDocument(input, args.Length > 3 ? args[3] : null)));
+                    }
                     break;
                 case "search":
-                    File.WriteAllText(output, Search(new PdfFixedDocument(File.OpenRead(args[2])), args[3]));
+                    using (FileStream input = File.OpenRead(args[2]))
+                    {
+                        File.WriteAllText(output, Search(new PdfFixedDocument(input), args[3]));
+                    }
                     break;
                 case "extract-images":
                     Directory.CreateDirectory(output);
-                    int count = Images(new PdfFixedDocument(File.OpenRead(args[2])), output);
-                    Console.WriteLine(output + ": " + count + " image(s)");
+                    using (FileStream input = File.OpenRead(args[2]))
+                    {
+                        int count = Images(new PdfFixedDocument(input), output);
+                        Console.WriteLine(output + ": " + count + " image(s)");
+                    }
                     return 0;
                 case "redact":
-                    Save(Redact(new PdfFixedDocument(File.OpenRead(args[2])), double.Parse(args[3]), double.Parse(args[4]),
-                        double.Parse(args[5]), double.Parse(args[6])), output);
+                    using (FileStream input = File.OpenRead(args[2]))
+                    {
+                        Save(Redact(new PdfFixedDocument(input), double.Parse(args[3]), double.Parse(args[4]),
+                            double.Parse(args[5]), double.Parse(args[6])), output);
+                    }
                     break;
                 case "transform":
-                    Save(Transform(new PdfFixedDocument(File.OpenRead(args[2])), args[3]), output);
+                    using (FileStream input = File.OpenRead(args[2]))
+                    {
+                        Save(Transform(new PdfFixedDocument(input), args[3]), output);
+                    }
                     break;
                 case "bates":
-                    Save(Bates(new PdfFixedDocument(File.OpenRead(args[2])), args[3]), output);
+                    using (FileStream input = File.OpenRead(args[2]))
+                    {
+                        Save(Bates(new PdfFixedDocument(input), args[3]), output);
+                    }
                     break;
             }
             Console.WriteLine(output);
@@ -119,6 +148,14 @@ namespace Mivoza.Pdf.Example
                 inputs[i - first] = File.OpenRead(args[i]);
             }
             return inputs;
+        }
+
+        private static void Close(Stream[] inputs)
+        {
+            foreach (Stream input in inputs)
+            {
+                input.Dispose();
+            }
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Example
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Mivoza.Pdf.Example images|drawing OUTPUT.pdf [INPUT...]");
+                Console.Error.WriteLine("usage: Mivoza.Pdf.Example JOB OUTPUT.pdf [INPUT...]; JOB: images, drawing, fonts, pictures, masks, barcodes, annotations, form, flow, structure, signatures, attachments, portfolio, pdfa, open, encrypt, merge, append, compress, text, search, extract-images, redact, transform, bates");
                 return 2;
             }
 

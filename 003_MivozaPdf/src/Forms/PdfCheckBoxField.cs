@@ -44,36 +44,48 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         public override object Value
         {
-            get
+            get { return CheckedValue(this); }
+            set { CheckedValue(this, value); }
+        }
+
+        /// <summary>
+        /// The value of a check box or radio button field: the export value of its checked widget,
+        /// or null when none is checked.
+        /// </summary>
+        internal static object CheckedValue(PdfField field)
+        {
+            string state = field.ToggleSelection.EditComponent("/V", "/Off");
+            return state == "/Off" || state.Length < 2 ? null : AspectContext.GenerateBitmap(state.Substring(1));
+        }
+
+        /// <summary>
+        /// Checks the widget of a check box or radio button field with the given export value and
+        /// unchecks the others.
+        /// </summary>
+        internal static void CheckedValue(PdfField field, object value)
+        {
+            string exportValue = value == null ? null : value.ToString();
+            bool found = false;
+            for (int i = 0; i < field.Widgets.Count; i++)
             {
-                string state = ToggleSelection.EditComponent("/V", "/Off");
-                return state == "/Off" || state.Length < 2 ? null : AspectContext.GenerateBitmap(state.Substring(1));
+                PdfCheckWidget widget = field.Widgets[i] as PdfCheckWidget;
+                if (widget != null && !found && widget.ExportValue == exportValue)
+                {
+                    widget.Checked = true;
+                    found = true;
+                }
             }
-            set
+            if (!found)
             {
-                string exportValue = value == null ? null : value.ToString();
-                bool found = false;
-                for (int i = 0; i < Widgets.Count; i++)
+                for (int i = 0; i < field.Widgets.Count; i++)
                 {
-                    PdfCheckWidget widget = Widgets[i] as PdfCheckWidget;
-                    if (widget != null && !found && widget.ExportValue == exportValue)
+                    PdfCheckWidget widget = field.Widgets[i] as PdfCheckWidget;
+                    if (widget != null)
                     {
-                        widget.Checked = true;
-                        found = true;
+                        widget.Checked = false;
                     }
                 }
-                if (!found)
-                {
-                    for (int i = 0; i < Widgets.Count; i++)
-                    {
-                        PdfCheckWidget widget = Widgets[i] as PdfCheckWidget;
-                        if (widget != null)
-                        {
-                            widget.Checked = false;
-                        }
-                    }
-                    ToggleSelection[PdfNames.V] = PdfNames.Off;
-                }
+                field.ToggleSelection[PdfNames.V] = PdfNames.Off;
             }
         }
 

@@ -42,37 +42,8 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         public override object Value
         {
-            get
-            {
-                string state = ToggleSelection.EditComponent("/V", "/Off");
-                return state == "/Off" || state.Length < 2 ? null : AspectContext.GenerateBitmap(state.Substring(1));
-            }
-            set
-            {
-                string exportValue = value == null ? null : value.ToString();
-                bool found = false;
-                for (int i = 0; i < Widgets.Count; i++)
-                {
-                    PdfCheckWidget widget = Widgets[i] as PdfCheckWidget;
-                    if (widget != null && !found && widget.ExportValue == exportValue)
-                    {
-                        widget.Checked = true;
-                        found = true;
-                    }
-                }
-                if (!found)
-                {
-                    for (int i = 0; i < Widgets.Count; i++)
-                    {
-                        PdfCheckWidget widget = Widgets[i] as PdfCheckWidget;
-                        if (widget != null)
-                        {
-                            widget.Checked = false;
-                        }
-                    }
-                    ToggleSelection[PdfNames.V] = PdfNames.Off;
-                }
-            }
+            get { return PdfCheckBoxField.CheckedValue(this); }
+            set { PdfCheckBoxField.CheckedValue(this, value); }
         }
 
         internal PdfRadioButtonField(string name, PdfCosDictionary fieldDictionary, bool hasParent)

@@ -212,7 +212,7 @@ using System.IO;
         {
             if (this.dataList.ContainsKey(ReferenceToken.fontEnabled) && this.dataList.ContainsKey(ReferenceToken.keywordsList))
             {
-                DeploymentScope offsetsCountEntry = this.dataList[ReferenceToken.variableMap];
+                DeploymentScope offsetsCountEntry = this.dataList[ReferenceToken.fontEnabled];
 
                 uint[] offsetCount = new uint[offsetsCountEntry.QuoteIcon];
 
@@ -237,7 +237,7 @@ using System.IO;
                     }
                 }
 
-                DeploymentScope offsetsEntry = this.dataList[ReferenceToken.cancelLength];
+                DeploymentScope offsetsEntry = this.dataList[ReferenceToken.keywordsList];
 
                 uint[] offsets = new uint[offsetsEntry.QuoteIcon];
 
@@ -648,6 +648,18 @@ using System.IO;
                             if (nameID == 2)
                             {
                                 var diffStrip = new PdfBlockStream();
+                                if (this.previousHandler[0] == 16 && this.uriLength is QueueManager)
+                                {
+                                    // 16-bit samples of a little-endian file are added (and written) big-endian.
+                                    byte[] samples = tempStrip.ToArray();
+                                    for (int s = 0; s + 1 < samples.Length; s += 2)
+                                    {
+                                        byte high = samples[s + 1];
+                                        samples[s + 1] = samples[s];
+                                        samples[s] = high;
+                                    }
+                                    tempStrip = new PdfBlockStream(new MemoryStream(samples));
+                                }
                                 SymbolInvoker.ListAspect(tempStrip, predictorTiffParms, diffStrip);
                                 tempStrip = diffStrip;
                             }

@@ -511,6 +511,9 @@ namespace Mivoza.Pdf.Pcl
                             case 8:
                                 curPixel = prevLineBytes[curValuePos];
                                 break;
+                            case 16:
+                                curPixel = (prevLineBytes[2 * curValuePos] << 8) | prevLineBytes[2 * curValuePos + 1];
+                                break;
                             default:
                                 break;
                         }
@@ -529,6 +532,10 @@ namespace Mivoza.Pdf.Pcl
                                 break;
                             case 8:
                                 curLineBytes[curValuePos] = (byte)rValue;
+                                break;
+                            case 16:
+                                curLineBytes[2 * curValuePos] = (byte)(rValue >> 8);
+                                curLineBytes[2 * curValuePos + 1] = (byte)rValue;
                                 break;
                             default:
                                 break;
@@ -553,6 +560,8 @@ namespace Mivoza.Pdf.Pcl
             while (eof)
             {
                 filterType = currentUserData.ReadByte();
+                if (filterType < 0)
+                    break;
                 int readLength = currentUserData.Read(prevRow, 0, nameID);
                 switch (filterType)
                 {

@@ -264,6 +264,52 @@ namespace Mivoza.Pdf.Tests.Content
             Assert.Equal(strip, Encoding.Latin1.GetBytes(PdfFile.StreamData(images[1])));
         }
 
+        /// <summary>
+        /// A little-endian 2 x 1 RGB TIFF of 16-bit samples, LZW coded with the horizontal predictor
+        /// (ImageMagick): (0x0102, 0xA0B0, 0xFF01) and (0x0201, 0x0001, 0x0000).
+        /// </summary>
+        private static readonly byte[] Tiff16Predicted = Convert.FromBase64String("SUkqABgAAACAAIArBQAF/v8AFEvwiAgAEAAAAQMAAQAAAAIAAAABAQMAAQAAAAEAAAACAQMAAwAAAN4AAAADAQMAAQAAAAUAAAAGAQMAAQAAAAIAAAAKAQMAAQAAAAEAAAARAQQAAQAAAAgAAAASAQMAAQAAAAEAAAAVAQMAAQAAAAMAAAAWAQMAAQAAAAEAAAAXAQQAAQAAAA8AAAAcAQMAAQAAAAEAAAApAQMAAgAAAAAAAQA9AQMAAQAAAAIAAAA+AQUAAgAAABQBAAA/AQUABgAAAOQAAAAAAAAAEAAQABAAhetRAAAAgADD9agAAAAAAs3MTAAAAAABzcxMAAAAgADNzEwAAAAAAo/C9QAAAAAQNxqgAAAAAAIrhwoAAAAgAA==");
+
+        [Fact]
+        public void Tiff16BitWithPredictor_IsWrittenAsItsBigEndianSamples()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(Tiff16Predicted)), 0, 0, 20, 10);
+
+            string image = Assert.Single(ContentJobTests.Save(document).Find("/Subtype /Image"));
+            Assert.Contains("/BitsPerComponent 16 ", image);
+            Assert.Equal(new byte[] { 0x01, 0x02, 0xA0, 0xB0, 0xFF, 0x01, 0x02, 0x01, 0x00, 0x01, 0x00, 0x00 }, ContentJobTests.Inflate(image));
+        }
+
+        [Fact]
+        public void TiledTiff_IsLoadedFromItsTileTags()
+        {
+            // A little-endian 32 x 2 grey TIFF (8 bits, uncompressed) in two 16 x 16 tiles.
+            MemoryStream tiff = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(tiff);
+            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
+            int entries = 9;
+            uint tables = (uint)(8 + 2 + entries * 12 + 4);
+            w.Write((ushort)entries);
+            Entry(w, 256, 3, 1, 32);
+            Entry(w, 257, 3, 1, 2);
+            Entry(w, 258, 3, 1, 8);
+            Entry(w, 259, 3, 1, 1);
+            Entry(w, 262, 3, 1, 1);
+            Entry(w, 322, 3, 1, 16);
+            Entry(w, 323, 3, 1, 16);
+            Entry(w, 324, 4, 2, tables);
+            Entry(w, 325, 4, 2, tables + 8);
+            w.Write(0u);
+            w.Write(tables + 16); w.Write(tables + 16 + 256);
+            w.Write(256u); w.Write(256u);
+            w.Write(new byte[512]);
+
+            PdfTiffImage image = new PdfTiffImage(new MemoryStream(tiff.ToArray()));
+            Assert.Equal(32, image.Width);
+            Assert.Equal(2, image.Height);
+        }
+
         [Fact]
         public void PaletteTiff_ReadsItsColourMapInTheFileByteOrder()
         {

@@ -129,6 +129,35 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void ExampleProgram_ClosesItsInputFiles()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "pdffix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string first = Path.Combine(folder, "a.pdf");
+                string second = Path.Combine(folder, "b.pdf");
+                File.WriteAllBytes(first, Document("A"));
+                File.WriteAllBytes(second, Document("B"));
+
+                Assert.Equal(0, Program.Main(new[] { "open", Path.Combine(folder, "open.pdf"), first }));
+                Assert.Equal(0, Program.Main(new[] { "append", Path.Combine(folder, "append.pdf"), first, second }));
+
+                // An input still open (shared for reading) refuses to be opened exclusively.
+                foreach (string input in new[] { first, second })
+                {
+                    using (File.Open(input, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    {
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void Search_FindsWordsWithTheirPlaceOnThePage()
         {
             PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Document("Hello World")));

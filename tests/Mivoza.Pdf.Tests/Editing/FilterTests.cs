@@ -57,8 +57,25 @@ namespace Mivoza.Pdf.Tests.Editing
             parameters["/Predictor"] = new PdfCosNumber(12);
             parameters["/Columns"] = new PdfCosNumber(3);
 
-            byte[] decoded = Decode(zlib.ToArray(), "/FlateDecode", parameters);
-            Assert.Equal(new byte[] { 10, 15, 20, 11, 16, 21 }, decoded.AsSpan(0, 6).ToArray());
+            Assert.Equal(new byte[] { 10, 15, 20, 11, 16, 21 }, Decode(zlib.ToArray(), "/FlateDecode", parameters));
+        }
+
+        [Fact]
+        public void Flate_WithTiffPredictor_Adds16BitSamplesToTheirLeftNeighbour()
+        {
+            // One row of three 16-bit samples: 0x01FF, +0x0001, +0x0100 (big-endian).
+            byte[] row = { 0x01, 0xFF, 0x00, 0x01, 0x01, 0x00 };
+            MemoryStream zlib = new MemoryStream();
+            using (ZLibStream deflate = new ZLibStream(zlib, CompressionLevel.Optimal, true))
+            {
+                deflate.Write(row, 0, row.Length);
+            }
+            PdfCosDictionary parameters = new PdfCosDictionary();
+            parameters["/Predictor"] = new PdfCosNumber(2);
+            parameters["/BitsPerComponent"] = new PdfCosNumber(16);
+            parameters["/Columns"] = new PdfCosNumber(3);
+
+            Assert.Equal(new byte[] { 0x01, 0xFF, 0x02, 0x00, 0x03, 0x00 }, Decode(zlib.ToArray(), "/FlateDecode", parameters));
         }
 
         [Fact]

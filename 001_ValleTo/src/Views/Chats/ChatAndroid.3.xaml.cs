@@ -328,11 +328,7 @@ namespace ValleTo.Views.Chats
             {
                 return value;
             }
-            value = Application.Current.Resources[key];
-            // The fonts are OnPlatform resources: they give the running platform's value.
-            if (value is OnPlatform<string> onPlatform)
-                return (string)onPlatform;
-            return value;
+            return Application.Current.Resources[key];
         }
     }
 }
