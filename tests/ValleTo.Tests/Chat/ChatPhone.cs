@@ -39,7 +39,7 @@ namespace ValleTo.Tests.Chat
         public readonly Store Store;
         public readonly Phone Phone;
 
-        public ChatPhone(bool signIn = true)
+        public ChatPhone()
         {
             server = Server.Build(new[] { "--urls", ApiServices.API_URL });
             server.StartAsync().Wait();
@@ -50,8 +50,6 @@ namespace ValleTo.Tests.Chat
                 hub = SocketManager.Connection;
                 // The phone keeps its data between tests of this process: no saved session.
                 SesionDAO.Instance.Collection.DeleteAll();
-                if (!signIn)
-                    return;
                 // The notice about the location in the background, until the permission is given.
                 if (Phone.Screen().Contains("button: Continuar"))
                     Tap("button: Continuar");

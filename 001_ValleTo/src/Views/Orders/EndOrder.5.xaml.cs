@@ -8,9 +8,12 @@ using Xamarin.Forms.Xaml;
 
 namespace ValleTo.Views.Orders
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
+    // [XamlCompilation] stands on EndOrder.xaml.cs already.
     public partial class EndOrder : PopupPage
     {
+        // The order's instructions, shown under its title (bound as "Complements" by the item template below).
+        public string Complements { get; set; }
+
         public EndOrder(Order order)
         {
             InitializeComponent();

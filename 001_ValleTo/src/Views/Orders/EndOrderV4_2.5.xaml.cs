@@ -6,6 +6,8 @@ namespace ValleTo.Views.Orders
     {
         private sealed partial class MerchandiseItemTemplate
         {
+            internal EndOrderV4_2 root;
+
             /// <summary>
             /// Builds the row for one ordered product as three auto-height rows. Row 0 holds
             /// quantity, name and price, row 1 the add-ons and row 2 the divider.
@@ -82,7 +84,7 @@ namespace ValleTo.Views.Orders
                 complementsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "ListComplements");
                 // The add-on template gets the same root, so its resource lookups resolve against
                 // the same page.
-                var complementTemplate = new ComplementItemTemplate { root = root };
+                var complementTemplate = new ComplementsTemplate.TemplateLoader { root = root };
                 BindableLayout.SetItemTemplate(complementsLayout, new DataTemplate(complementTemplate.LoadDataTemplate));
                 grid.Children.Add(complementsLayout);
 

@@ -1,0 +1,15 @@
+// Replaces the order model of the NuGet package AppStorage (not served), with the members EndOrder.5 reads.
+namespace AppStorage
+{
+    public class Order
+    {
+        public Client client { get; set; }
+
+        public string instruction { get; set; }
+    }
+
+    public class Client
+    {
+        public string name { get; set; }
+    }
+}
