@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using ValleTo.Clases;
@@ -36,18 +35,7 @@ namespace ValleTo.ViewModels
         {
             try
             {
-                var ordersUI = new ObservableCollection<NextOrderUI>();
-                var transOrders = await ApiCalls.GetPedidos();
-                if (transOrders.IsSuccess() && transOrders.Result?.Result != null)
-                    foreach (var o in transOrders.Result.Result.Where(p => p.PedidoAsignado))
-                        ordersUI.Add(NextOrdersViewModel.ToOrderUI(o));
-
-                var transServices = await ApiCalls.GetServices();
-                if (transServices.IsSuccess() && transServices.Result?.Result != null)
-                    foreach (var s in transServices.Result.Result.Where(s => s.id_estatus > 2))
-                        ordersUI.Add(NextOrdersViewModel.ToServiceUI(s));
-
-                Orders = ordersUI;
+                Orders = await NextOrdersViewModel.DownloadOrders(p => p.PedidoAsignado, s => s.id_estatus > 2);
             }
             catch (Exception ex)
             {

@@ -39,23 +39,31 @@ namespace ValleTo.ViewModels
         {
             try
             {
-                var ordersUI = new ObservableCollection<NextOrderUI>();
-                var transOrders = await ApiCalls.GetPedidos();
-                if (transOrders.IsSuccess() && transOrders.Result?.Result != null)
-                    foreach (var o in transOrders.Result.Result.Where(p => !p.PedidoAsignado))
-                        ordersUI.Add(ToOrderUI(o));
-
-                var transServices = await ApiCalls.GetServices();
-                if (transServices.IsSuccess() && transServices.Result?.Result != null)
-                    foreach (var s in transServices.Result.Result.Where(s => s.id_estatus < 2))
-                        ordersUI.Add(ToServiceUI(s));
-
-                Orders = ordersUI;
+                Orders = await DownloadOrders(p => !p.PedidoAsignado, s => s.id_estatus < 2);
             }
             catch (Exception ex)
             {
                 ApiCalls.SendLogError(Methods.Methods.GetInfoDevice(ex.Message + ex.StackTrace, "NextOrdersViewModel", "DownloadAnSetNextOrders"));
             }
+        }
+
+        /// <summary>
+        /// The orders and favors the two filters let through, as rows; InProgressOrdersViewModels lists with it too.
+        /// </summary>
+        internal static async Task<ObservableCollection<NextOrderUI>> DownloadOrders(Func<Pedido, bool> orderFilter, Func<ServicioInfo, bool> serviceFilter)
+        {
+            var ordersUI = new ObservableCollection<NextOrderUI>();
+            var transOrders = await ApiCalls.GetPedidos();
+            if (transOrders.IsSuccess() && transOrders.Result?.Result != null)
+                foreach (var o in transOrders.Result.Result.Where(orderFilter))
+                    ordersUI.Add(ToOrderUI(o));
+
+            var transServices = await ApiCalls.GetServices();
+            if (transServices.IsSuccess() && transServices.Result?.Result != null)
+                foreach (var s in transServices.Result.Result.Where(serviceFilter))
+                    ordersUI.Add(ToServiceUI(s));
+
+            return ordersUI;
         }
 
         internal static NextOrderUI ToOrderUI(Pedido o)

@@ -14,15 +14,28 @@ namespace Mivoza.Pdf.Annotations
         /// Initializes a new instance of the PdfPolylineAnnotation class.
         /// </summary>
         public PdfPolylineAnnotation()
+            : this("/PolyLine", PdfAnnotationType.Polyline)
         {
-            OpenBookmark[PdfNames.Subtype] = new PdfCosName("/PolyLine");
-            annotationType = PdfAnnotationType.Polyline;
         }
 
         internal PdfPolylineAnnotation(PdfCosDictionary dictionary)
+            : this(dictionary, PdfAnnotationType.Polyline)
+        {
+        }
+
+        /// <summary>
+        /// For PdfPolygonAnnotation, which shares the vertices and the line color.
+        /// </summary>
+        private protected PdfPolylineAnnotation(string subtype, PdfAnnotationType type)
+        {
+            OpenBookmark[PdfNames.Subtype] = new PdfCosName(subtype);
+            annotationType = type;
+        }
+
+        private protected PdfPolylineAnnotation(PdfCosDictionary dictionary, PdfAnnotationType type)
             : base(dictionary)
         {
-            annotationType = PdfAnnotationType.Polyline;
+            annotationType = type;
         }
 
         /// <summary>

@@ -582,6 +582,14 @@ using System.IO;
 
             PdfBlockStream newDestination = new PdfBlockStream();
 
+            // Decoded tiles, laid out into rows, go on as one uncompressed strip.
+            List<byte[]> strips = this.parentCategory;
+            if (!this.currentUserData && this.outputHeader.Count > 0 && (currentUserData == ViewSettings.currentUserData || currentUserData == ViewSettings.uriLength || currentUserData == ViewSettings.childLock || currentUserData == ViewSettings.parentCategory))
+            {
+                strips = new List<byte[]> { this.JoinTiles(currentUserData, nameID) };
+                currentUserData = ViewSettings.currentUserData;
+            }
+
             switch (currentUserData)
             {
                 case ViewSettings.currentUserData:
@@ -589,17 +597,17 @@ using System.IO;
                     {
                         if (this.urlSet != null)
                         {
-                            for (int i = 0; i < this.parentCategory.Count; i++)
+                            for (int i = 0; i < strips.Count; i++)
                             {
-                                PdfBlockStream tempStrip = this.UpdateCondition(new MemoryStream(this.parentCategory[i]), keywordsCount, metadata);
+                                PdfBlockStream tempStrip = this.UpdateCondition(new MemoryStream(strips[i]), keywordsCount, metadata);
                                 tempStrip.WriteTo(newDestination);
                             }
                         }
                         else
                         {
-                            for (int i = 0; i < this.parentCategory.Count; i++)
+                            for (int i = 0; i < strips.Count; i++)
                             {
-                                newDestination.Write(this.parentCategory[i], 0, this.parentCategory[i].Length);
+                                newDestination.Write(strips[i], 0, strips[i].Length);
                             }
                         }
 
@@ -615,7 +623,7 @@ using System.IO;
                     {
                         for (int i = 0; i < this.parentCategory.Count; i++)
                         {
-                            PdfBlockStream tempStrip = SymbolInvoker.AllocateDrive(new MemoryStream(this.parentCategory[i]));
+                            PdfBlockStream tempStrip = this.DecodeStrip(this.parentCategory[i], currentUserData, nameID, this.DeployFile);
                             if (this.urlSet != null)
                             {
                                 tempStrip = this.UpdateCondition(tempStrip, keywordsCount, metadata);
@@ -633,36 +641,9 @@ using System.IO;
 
                     if (!this.currentUserData)
                     {
-                        PdfCosDictionary predictorTiffParms = new PdfCosDictionary();
-                        predictorTiffParms[PdfNames.Colors] = new PdfCosNumber(this.previousHandler.Length);
-                        predictorTiffParms[PdfNames.BitsPerComponent] = new PdfCosNumber(this.previousHandler[0]);
-                        predictorTiffParms[PdfNames.Columns] = stream[PdfNames.Width];
-                        predictorTiffParms[PdfNames.Predictor] = new PdfCosNumber(2);
-
-                        var manager = new WindowManager(null);
                         for (int i = 0; i < this.parentCategory.Count; i++)
                         {
-                            manager.QuoteIcon(null, false);
-                            PdfBlockStream tempStrip = manager.NavigateQueue(new MemoryStream(this.parentCategory[i]));
-
-                            if (nameID == 2)
-                            {
-                                var diffStrip = new PdfBlockStream();
-                                if (this.previousHandler[0] == 16 && this.uriLength is QueueManager)
-                                {
-                                    // 16-bit samples of a little-endian file are added (and written) big-endian.
-                                    byte[] samples = tempStrip.ToArray();
-                                    for (int s = 0; s + 1 < samples.Length; s += 2)
-                                    {
-                                        byte high = samples[s + 1];
-                                        samples[s + 1] = samples[s];
-                                        samples[s] = high;
-                                    }
-                                    tempStrip = new PdfBlockStream(new MemoryStream(samples));
-                                }
-                                SymbolInvoker.ListAspect(tempStrip, predictorTiffParms, diffStrip);
-                                tempStrip = diffStrip;
-                            }
+                            PdfBlockStream tempStrip = this.DecodeStrip(this.parentCategory[i], currentUserData, nameID, this.DeployFile);
 
                             if (this.urlSet != null)
                             {
@@ -809,6 +790,83 @@ using System.IO;
             }
 
             return stream;
+        }
+
+        /// <summary>
+        /// Decodes one strip (or tile) of the given compression; LZW strips are undone from the
+        /// horizontal predictor over the given number of columns.
+        /// </summary>
+        private PdfBlockStream DecodeStrip(byte[] strip, ViewSettings compression, int predictor, int columns)
+        {
+            if (compression == ViewSettings.childLock || compression == ViewSettings.parentCategory)
+            {
+                return SymbolInvoker.AllocateDrive(new MemoryStream(strip));
+            }
+            if (compression != ViewSettings.uriLength)
+            {
+                return new PdfBlockStream(new MemoryStream(strip));
+            }
+
+            var manager = new WindowManager(null);
+            manager.QuoteIcon(null, false);
+            PdfBlockStream tempStrip = manager.NavigateQueue(new MemoryStream(strip));
+
+            if (predictor == 2)
+            {
+                PdfCosDictionary predictorTiffParms = new PdfCosDictionary();
+                predictorTiffParms[PdfNames.Colors] = new PdfCosNumber(this.previousHandler.Length);
+                predictorTiffParms[PdfNames.BitsPerComponent] = new PdfCosNumber(this.previousHandler[0]);
+                predictorTiffParms[PdfNames.Columns] = new PdfCosNumber(columns);
+                predictorTiffParms[PdfNames.Predictor] = new PdfCosNumber(2);
+
+                var diffStrip = new PdfBlockStream();
+                if (this.previousHandler[0] == 16 && this.uriLength is QueueManager)
+                {
+                    // 16-bit samples of a little-endian file are added (and written) big-endian.
+                    byte[] samples = tempStrip.ToArray();
+                    for (int s = 0; s + 1 < samples.Length; s += 2)
+                    {
+                        byte high = samples[s + 1];
+                        samples[s + 1] = samples[s];
+                        samples[s] = high;
+                    }
+                    tempStrip = new PdfBlockStream(new MemoryStream(samples));
+                }
+                SymbolInvoker.ListAspect(tempStrip, predictorTiffParms, diffStrip);
+                tempStrip = diffStrip;
+            }
+
+            return tempStrip;
+        }
+
+        /// <summary>
+        /// Decodes the tiles and lays them out into the rows of the image, cropping the tiles
+        /// that reach past its right and bottom edges.
+        /// </summary>
+        private byte[] JoinTiles(ViewSettings compression, int predictor)
+        {
+            int width = this.DeployFile;
+            int height = this.IncreaseClient;
+            int tileWidth = this.RemoveFunction;
+            int tileLength = this.DisconnectGroup;
+            int bitsPerPixel = (int)this.previousHandler[0] * this.previousHandler.Length;
+            int rowBytes = (width * bitsPerPixel + 7) / 8;
+            int tileRowBytes = (tileWidth * bitsPerPixel + 7) / 8;
+            int tilesAcross = (width + tileWidth - 1) / tileWidth;
+
+            byte[] rows = new byte[rowBytes * height];
+            for (int t = 0; t < this.outputHeader.Count; t++)
+            {
+                byte[] tile = this.DecodeStrip(this.outputHeader[t], compression, predictor, tileWidth).ToArray();
+                int left = (t % tilesAcross) * tileRowBytes;
+                int top = (t / tilesAcross) * tileLength;
+                int count = Math.Min(tileRowBytes, rowBytes - left);
+                for (int y = 0; y < tileLength && top + y < height && (y + 1) * tileRowBytes <= tile.Length; y++)
+                {
+                    Array.Copy(tile, y * tileRowBytes, rows, (top + y) * rowBytes + left, count);
+                }
+            }
+            return rows;
         }
 
         private PdfBlockStream UpdateCondition(Stream currentUserData, PcitureSerializer nameID, Stream keywordsCount)

@@ -284,7 +284,8 @@ namespace Mivoza.Pdf.Tests.Content
         [Fact]
         public void TiledTiff_IsLoadedFromItsTileTags()
         {
-            // A little-endian 32 x 2 grey TIFF (8 bits, uncompressed) in two 16 x 16 tiles.
+            // A little-endian 32 x 2 grey TIFF (8 bits, uncompressed) in two 16 x 16 tiles; pixel
+            // (x, y) is x + 100 y, the tile rows below the image are 255 and are cropped.
             MemoryStream tiff = new MemoryStream();
             BinaryWriter w = new BinaryWriter(tiff);
             w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
@@ -303,11 +304,22 @@ namespace Mivoza.Pdf.Tests.Content
             w.Write(0u);
             w.Write(tables + 16); w.Write(tables + 16 + 256);
             w.Write(256u); w.Write(256u);
-            w.Write(new byte[512]);
+            for (int t = 0; t < 2; t++)
+            {
+                for (int i = 0; i < 256; i++)
+                {
+                    w.Write(i < 32 ? (byte)(16 * t + i % 16 + 100 * (i / 16)) : (byte)255);
+                }
+            }
 
             PdfTiffImage image = new PdfTiffImage(new MemoryStream(tiff.ToArray()));
             Assert.Equal(32, image.Width);
             Assert.Equal(2, image.Height);
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(image, 0, 0, 32, 2);
+            string saved = Assert.Single(ContentJobTests.Save(document).Find("/Subtype /Image"));
+            Assert.Equal(Enumerable.Range(0, 64).Select(p => (byte)(p % 32 + 100 * (p / 32))), ContentJobTests.Inflate(saved));
         }
 
         [Fact]

@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
@@ -18,22 +15,10 @@ namespace ValleTo.Tests.Chat
     /// <summary>
     /// The app on the phone against a fresh backend stand-in (data.json), signed in as Ana (order 103 with its client
     /// chat 1 and administrator chat 2). The app reads the backend's address once per process (VALLETO_API_URL):
-    /// each test's server listens there.
+    /// each test's server listens there (OrderRefreshTests.PickBackendAddress).
     /// </summary>
     public sealed class ChatPhone : IDisposable
     {
-        [ModuleInitializer]
-        internal static void PickBackendAddress()
-        {
-            if (Environment.GetEnvironmentVariable("VALLETO_API_URL") != null)
-                return;
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Environment.SetEnvironmentVariable("VALLETO_API_URL", "http://127.0.0.1:" + port);
-        }
-
         readonly WebApplication server;
         readonly HubConnection hub;
         public readonly Store Store;

@@ -33,43 +33,38 @@ namespace ValleTo.Views.Orders
 		}
 
 		/// <summary>
-		/// Runs once the order is paid: the driver rates the client (a comment is asked for ratings
-		/// of 4 or below; a dismissed rating counts as 0, a dismissed comment sends no rating), then
-		/// the page closes.
+		/// Runs once the order is paid: the driver rates the client, then the page closes.
 		/// </summary>
-		private async void GoToOrderFinish(int idOrder)
+		private void GoToOrderFinish(int idOrder)
 		{
-			try
+			RateClientAndClose(idOrder, "Pedido finalizado correctamente", "GoToOrderFinish", (calificacion, coment) => ApiCalls.SendRateOrder(new Calificacion()
 			{
-				int? calificacion = await new PopUpCustomerRating().ShowDialog();
-				if (!calificacion.HasValue)
-					calificacion = 0;
-				string coment = "";
-				if (calificacion <= 4)
-					coment = await new PopUpCustomerComent().ShowDialog();
-				if (coment != null)
-				{
-					var result = await ApiCalls.SendRateOrder(new Calificacion()
-					{
-						clienteCalificacion = calificacion.Value,
-						comentario = coment,
-						id_pedido = idOrder,
-						id_sucursal = Pedido.id_sucursal
-					});
-					await ShowRateError(result);
-				}
-				CloseFinished(idOrder, "Pedido finalizado correctamente");
-			}
-			catch (Exception ex)
-			{
-				ApiCalls.SendLogError(Methods.Methods.GetInfoDevice(ex.Message + ex.StackTrace, "EndOrderV4_2", "GoToOrderFinish"));
-			}
+				clienteCalificacion = calificacion,
+				comentario = coment,
+				id_pedido = idOrder,
+				id_sucursal = Pedido.id_sucursal
+			}));
 		}
 
 		/// <summary>
 		/// The favor's counterpart of GoToOrderFinish.
 		/// </summary>
-		private async void GoToServiceFinish(int idService)
+		private void GoToServiceFinish(int idService)
+		{
+			RateClientAndClose(idService, "Favor finalizado correctamente", "GoToServiceFinish", (calificacion, coment) => ApiCalls.SendRateService(new CalificacionRepartidorACliente()
+			{
+				Calificacion = calificacion,
+				comentario = coment,
+				idServicio = idService,
+				tipoServicio = IdTipoServicio
+			}));
+		}
+
+		/// <summary>
+		/// The rating step of GoToOrderFinish and GoToServiceFinish: a comment is asked for ratings of 4 or below; a
+		/// dismissed rating counts as 0, a dismissed comment sends no rating.
+		/// </summary>
+		private async void RateClientAndClose(int id, string message, string method, Func<int, string, System.Threading.Tasks.Task<Transaction<Transaction<bool>>>> sendRate)
 		{
 			try
 			{
@@ -81,20 +76,14 @@ namespace ValleTo.Views.Orders
 					coment = await new PopUpCustomerComent().ShowDialog();
 				if (coment != null)
 				{
-					var result = await ApiCalls.SendRateService(new CalificacionRepartidorACliente()
-					{
-						Calificacion = calificacion.Value,
-						comentario = coment,
-						idServicio = idService,
-						tipoServicio = IdTipoServicio
-					});
+					var result = await sendRate(calificacion.Value, coment);
 					await ShowRateError(result);
 				}
-				CloseFinished(idService, "Favor finalizado correctamente");
+				CloseFinished(id, message);
 			}
 			catch (Exception ex)
 			{
-				ApiCalls.SendLogError(Methods.Methods.GetInfoDevice(ex.Message + ex.StackTrace, "EndOrderV4_2", "GoToServiceFinish"));
+				ApiCalls.SendLogError(Methods.Methods.GetInfoDevice(ex.Message + ex.StackTrace, "EndOrderV4_2", method));
 			}
 		}
 
