@@ -5,7 +5,7 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Core
 {
     /// <summary>
-    /// The PDF names the library reads and writes (keys and values of the PDF specification), one shared instance each.
+    /// The PDF names the library reads and writes (keys and values of the PDF specification), one shared instance each, except those the library changes in place.
     /// </summary>
     internal static class PdfNames
     {
@@ -567,7 +567,8 @@ namespace Mivoza.Pdf.Core
         internal static readonly PdfCosName XPTS = Add("/XPTS");
         internal static readonly PdfCosName XRef = Add("/XRef");
         internal static readonly PdfCosName XStep = Add("/XStep");
-        internal static readonly PdfCosName XYZ = Add("/XYZ");
+        // A new instance each time (and none from GetMatchingName): a destination's ZoomMode changes it in place.
+        internal static PdfCosName XYZ { get { return new PdfCosName("/XYZ"); } }
         internal static readonly PdfCosName Y = Add("/Y");
         internal static readonly PdfCosName Yes = Add("/Yes");
         internal static readonly PdfCosName YStep = Add("/YStep");

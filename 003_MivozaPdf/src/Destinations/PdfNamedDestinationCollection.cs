@@ -243,8 +243,8 @@ namespace Mivoza.Pdf.Destinations
                 isSorted = true;
                 for (int ii = 0; ii < this.Count - 1; ii++)
                 {
-                    // Culture-sensitive string comparison.
-                    if (this[ii].Name.CompareTo(this[ii + 1].Name) > 0)
+                    // Byte (ordinal) order, as a name tree needs.
+                    if (string.CompareOrdinal(this[ii].Name, this[ii + 1].Name) > 0)
                     {
                         PdfNamedDestination temp = this[ii];
                         this[ii] = this[ii + 1];

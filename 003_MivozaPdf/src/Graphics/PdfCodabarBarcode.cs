@@ -65,8 +65,8 @@ namespace Mivoza.Pdf.Graphics
 
 			// Start/stop symbols
 			barcodeSymbolsMap['A'] = new Pcl.BarcodeSymbol('A' /* barcode value */, 0 /* checksum value */,  new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-			// The start symbol A is 10 units wide and the stop symbol B is 9 units wide.
-			barcodeSymbolsMap['B'] = new Pcl.BarcodeSymbol('B' /* barcode value */, 0 /* checksum value */,  new byte[] { 1, 1, 1, 2, 1, 2, 2 });
+			// The start symbol A and the stop symbol B (1-2-1-2-1-1-2) are each 10 units wide.
+			barcodeSymbolsMap['B'] = new Pcl.BarcodeSymbol('B' /* barcode value */, 0 /* checksum value */,  new byte[] { 1, 2, 1, 2, 1, 1, 2 });
 			
 			// cspell: enable
 		}

@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Pcl {
                         PdfCosArray names = root[PdfNames.Names] as PdfCosArray;
                         // Throws if NavigateQueue or a merge has not yet set a Names array on the
                         // root.
-                        return names.Length > 0;
+                        return names.Length == 0;
                 }
 
                 /// <summary>
