@@ -1,8 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
+using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Imaging.Png;
@@ -368,6 +371,31 @@ namespace Mivoza.Pdf.Tests.Content
         public void Barcode_WithDataItsSymbologyCannotHold_IsRefused()
         {
             Assert.Throws<ArgumentOutOfRangeException>(() => new PdfEan13Barcode("12AB"));
+        }
+
+        [Fact]
+        public void Codabar_EndsWithTheStopSymbolB()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawBarcode(new PdfCodabarBarcode("40156"), 50, 40);
+            string content = ContentJobTests.Content(ContentJobTests.Save(document));
+
+            // Each bar is a black rectangle "x0 y m x1 y l ..."; the last four bars and the
+            // spaces between them are the stop symbol, B = 1-2-1-2-1-1-2 narrow/wide units.
+            double[][] bars = Regex.Matches(content, @"0 0 0 sc\n(\S+) \S+ m\n(\S+) \S+ l").TakeLast(4)
+                .Select(m => new[] { double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) }).ToArray();
+            double[] widths = bars.SelectMany((b, i) => i == 0 ? new[] { b[1] - b[0] } : new[] { b[0] - bars[i - 1][1], b[1] - b[0] }).ToArray();
+            Assert.Equal(new[] { 1, 2, 1, 2, 1, 1, 2 }, widths.Select(w => (int)Math.Round(w / widths.Min())).ToArray());
+        }
+
+        [Fact]
+        public void ZoomModeOfOneDestination_LeavesNewDestinationsAtXyz()
+        {
+            PdfPageDirectDestination fit = new PdfPageDirectDestination();
+            fit.ZoomMode = PdfDestinationZoomMode.Fit;
+
+            Assert.Equal(PdfDestinationZoomMode.XYZ, new PdfPageDirectDestination().ZoomMode);
+            Assert.Equal(PdfDestinationZoomMode.Fit, fit.ZoomMode);
         }
 
         [Fact]

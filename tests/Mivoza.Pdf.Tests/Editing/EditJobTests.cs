@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.Example;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Operators;
@@ -118,6 +119,35 @@ namespace Mivoza.Pdf.Tests.Editing
 
             PdfFixedDocument merged = new PdfFixedDocument(new MemoryStream(output.ToArray()));
             Assert.Equal(new[] { "A one", "B one", "B two" }, merged.Pages.Select(p => Text(p)).ToArray());
+        }
+
+        [Fact]
+        public void NamedDestinations_AreSavedInByteOrder_AndMergeKeepsThemAndTheAttachments()
+        {
+            // Byte order puts "0.1.1" before "0:100" and "B" before "a"; culture order does not.
+            PdfFixedDocument named = new PdfFixedDocument();
+            named.Pages.Add();
+            foreach (string name in new[] { "a", "0:100", "B", "0.1.1" })
+            {
+                PdfNamedDestination destination = new PdfNamedDestination(name);
+                destination.Destination = new PdfPageDirectDestination { Page = named.Pages[0] };
+                named.NamedDestinations.Add(destination);
+            }
+            PdfFixedDocument attached = new PdfFixedDocument();
+            attached.Pages.Add();
+            attached.FileAttachments.Add(new PdfDocumentFileAttachment(Encoding.ASCII.GetBytes("data")) { FileName = "a.txt" });
+            MemoryStream first = new MemoryStream(), second = new MemoryStream(), output = new MemoryStream();
+            named.Save(first);
+            attached.Save(second);
+            EditJobs.Merge(output, new Stream[] { new MemoryStream(first.ToArray()), new MemoryStream(second.ToArray()) });
+
+            string[] sorted = { "0.1.1", "0:100", "B", "a" };
+            Assert.Equal(sorted, new PdfFixedDocument(new MemoryStream(first.ToArray())).NamedDestinations.Select(d => d.Name).ToArray());
+            PdfFixedDocument merged = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(sorted, merged.NamedDestinations.Select(d => d.Name).ToArray());
+            Assert.Equal("a.txt", Assert.Single(merged.FileAttachments).FileName);
+            // The empty JavaScript tree gets no entry.
+            Assert.DoesNotContain("/JavaScript", Encoding.Latin1.GetString(output.ToArray()));
         }
 
         [Fact]
