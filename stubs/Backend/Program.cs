@@ -41,10 +41,17 @@ namespace ValleTo.Backend
             });
 
             app.MapHub<RepartidorHub>("/hubs/repartidor");
+            // This run's uploads, else the seed files data.json names (Archivos/ beside it).
+            string seeds = Path.Combine(AppContext.BaseDirectory, "Archivos") + Path.DirectorySeparatorChar;
             app.MapGet("/Archivos/{**ruta}", (string ruta) =>
             {
-                string file = Path.GetFullPath(Path.Combine(store.Uploads, ruta));
-                return file.StartsWith(store.Uploads) && File.Exists(file) ? Results.File(file) : Results.NotFound();
+                foreach (string root in new[] { store.Uploads, seeds })
+                {
+                    string file = Path.GetFullPath(Path.Combine(root, ruta));
+                    if (file.StartsWith(root) && File.Exists(file))
+                        return Results.File(file);
+                }
+                return Results.NotFound();
             });
             new Routes(app, store);
             return app;

@@ -679,7 +679,7 @@ namespace ValleTo.Device
                 case Image image:
                     return image.Source == null ? null : "image: " + Source(image.Source) + Tappable(image);
                 case WebView web:
-                    return "web view: " + ((Platform.GetRenderer(web)?.View as Android.Webkit.WebView)?.Url ?? (web.Source as UrlWebViewSource)?.Url);
+                    return "web view: " + ((Platform.GetRenderer(web) as WebViewRenderer)?.Control?.Url ?? (web.Source as UrlWebViewSource)?.Url);
                 case ActivityIndicator indicator:
                     return indicator.IsRunning ? "(busy)" : null;
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():

@@ -133,6 +133,12 @@ namespace ValleTo.Tests.Orders
             Assert.Contains("button: Favor 202", screen);
             Do("tap", "button: Pedido 103");
             Assert.Contains("Tacos El Güero", screen);
+            // The facade photo data.json names opens: the server gives the picture.
+            Do("tap", "label: Ver fachada");
+            string fachada = ApiServices.URL + "/Archivos/Fachadas/tacos_el_guero.jpg";
+            Assert.Contains("image: " + fachada, screen);
+            Assert.NotNull(SkiaSharp.SKBitmap.Decode(new System.Net.Http.HttpClient().GetByteArrayAsync(fachada).Result));
+            Run("back");
 
             Do("tap", "button: Productos");
             Assert.Equal("PopUpProductsOrders", phone.Page.GetType().Name);
@@ -140,6 +146,8 @@ namespace ValleTo.Tests.Orders
             Run("back");
             Do("tap", "button: Cliente");
             Assert.Contains("Laura Méndez", screen);
+            // The amount to collect: the order's totalPagado.
+            Assert.Contains("label: $120.00", screen);
             Do("tap", "button: Referencias");
             Assert.Equal("PopUpReferences", phone.Page.GetType().Name);
             Run("back");
@@ -304,8 +312,13 @@ namespace ValleTo.Tests.Orders
         [Fact]
         public void A_card_order_sends_only_the_tip_and_a_low_rating_asks_for_its_reason()
         {
-            store.Pedido(103)["pedidoPago"]["tipoPago"] = 1;
-            EndOrder103();
+            // Order 102 is paid by card (data.json); here Ana has it at its destination.
+            var pedido = store.Pedido(102);
+            pedido["Entrega"] = new JObject { ["id_repartidor"] = 11 };
+            pedido["id_estatus"] = 10;
+            SignIn();
+            Do("tap", "button: Pedido 102");
+            Do("tap", "button: Finalizar entrega");
             Assert.DoesNotContain("Efectivo recibido", screen);
             Type("¿Quién recibe?", "Laura");
             Type("Propina", "15");
@@ -320,7 +333,6 @@ namespace ValleTo.Tests.Orders
             Run("wait 1");
 
             Assert.Contains("Pedido finalizado correctamente", screen);
-            var pedido = store.Pedido(103);
             Assert.Equal(11, (int)pedido["id_estatus"]);
             Assert.Equal(15m, (decimal)pedido["pedidoPago"]["propina"]);
             Assert.Equal(0m, (decimal)pedido["pedidoPago"]["pagadoCon"]);
@@ -333,14 +345,16 @@ namespace ValleTo.Tests.Orders
         {
             var servicio = store.Servicio(202);
             servicio["id_estatus"] = 8;
-            servicio["Pago"]["costoTotalFavor"] = 80;
             SignIn();
             Do("tap", "button: Favor 202");
             Do("tap", "button: Finalizar favor");
             Assert.Contains("Entregar favor", screen);
-            Assert.Contains("$80.00", screen);
+            // The errand's costoTotalFavor (data.json), which the cash must cover.
+            Assert.Contains("$120.00", screen);
             Type("¿Quién recibe?", "Laura");
             Type("Efectivo recibido", "100");
+            Assert.Contains("no puede ser menor al total", Refusal());
+            Type("Efectivo recibido", "150");
             Do("tap", "button: Continuar");
             Do("tap", "button: Sí");
             Run("tap " + (Item("\\uE9D7", "Calificar al cliente") + 4));
@@ -349,8 +363,8 @@ namespace ValleTo.Tests.Orders
 
             Assert.Contains("Favor finalizado correctamente", screen);
             Assert.Equal(9, (int)servicio["id_estatus"]);
-            Assert.Equal(100m, (decimal)servicio["Pago"]["pagadoCon"]);
-            Assert.Equal(20m, (decimal)servicio["Pago"]["cambioEntregado"]);
+            Assert.Equal(150m, (decimal)servicio["Pago"]["pagadoCon"]);
+            Assert.Equal(30m, (decimal)servicio["Pago"]["cambioEntregado"]);
             Assert.Equal("Laura", (string)servicio["Pago"]["quienRecibe"]);
             Assert.Contains(servicio["Calificaciones"], c => (string)c["tipoCalificacion"] == "Cliente" && (int)c["calificacion"] == 10);
         }

@@ -23,16 +23,6 @@ namespace ValleTo.Tests.Profile
             Assert.Equal("Profile", PageName);
         }
 
-        /// <summary>A rejected licence of Ana's, which can be sent again.</summary>
-        void RejectedLicence()
-        {
-            ((Newtonsoft.Json.Linq.JArray)store.Data["documentos"]).Add(new Newtonsoft.Json.Linq.JObject
-            {
-                ["ID"] = 9, ["id_repartidor"] = 11, ["id_tipoDocumento"] = 3, ["tipoDocumento"] = "Licencia", ["id_estatus"] = 3,
-                ["estatus"] = "Rechazado", ["url"] = "Archivos/DocumentosRepartidor/licencia_ana.pdf", ["comentarioRechazo"] = "Ilegible"
-            });
-        }
-
         /// <summary>The address the document viewer's web view shows.</summary>
         string Viewed() => ((Controls.CustomWebView)((Xamarin.Forms.StackLayout)((Xamarin.Forms.ContentPage)phone.Page).Content).Children[0]).Uri;
 
@@ -52,7 +42,6 @@ namespace ValleTo.Tests.Profile
         [Fact]
         public void The_profile_shows_data_rating_schedule_and_documents()
         {
-            RejectedLicence();
             OpenProfile();
             Assert.Contains("Ana López", screen);
             Assert.Contains("ana@valleto.test", screen);
@@ -83,6 +72,9 @@ namespace ValleTo.Tests.Profile
             Run("wait 1");
             Assert.Equal("WebViewPage", PageName);
             Assert.Equal(Services.ApiServices.URL + "/Archivos/DocumentosRepartidor/ine_ana.pdf", Viewed());
+            // The phone shows what the web view loads (a PDF through the viewer), and the server gives the file.
+            Assert.Contains("web view: https://drive.google.com/viewerng/viewer?embedded=true&url=" + Viewed(), screen);
+            Assert.StartsWith("%PDF-", new System.Net.Http.HttpClient().GetStringAsync(Viewed()).Result);
             Run("back");
             Assert.Equal("Profile", PageName);
             Assert.Empty(phone.Crashes);
@@ -179,7 +171,6 @@ namespace ValleTo.Tests.Profile
         [Fact]
         public void A_document_photo_is_cropped_sent_as_a_one_page_pdf_and_opened_again()
         {
-            RejectedLicence();
             OpenProfile();
             Do("tap", "label: Documentación");
             Run("photo " + Photo(SKColors.Red));
