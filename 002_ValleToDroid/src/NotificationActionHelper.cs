@@ -13,8 +13,8 @@ namespace ValleTo.Droid
     /// <summary>
     /// Opens the page a tapped push notification is about, from what MainActivity copied out of
     /// its extras into App. App.CodePage (the payload's tipoNotificacion): "1" the order App.IdPedido
-    /// on HomeV4_2, "2" the next-orders list (NextOrdersv4_2), "3" the chat of the order
-    /// (App.IdChat / App.TipoChat). Built after the saved session signs in (App.NotificationEvent)
+    /// on HomeV4_2, "2" the next-orders list (NextOrdersv4_2), "3" the chat App.IdChat (without one, the
+    /// chats of the order App.IdPedido; App.TipoChat). Built after the saved session signs in (App.NotificationEvent)
     /// or, with the app open, when the tap arrives (OnNewIntent).
     /// </summary>
     public class NotificationActionHelper
@@ -37,10 +37,12 @@ namespace ValleTo.Droid
                 if (codePage == null && !App.NotificationAction)
                     return;
                 var idSucursal = App.IdSucursal;
+                var idChat = App.IdChat;
                 // Handled once: a later tap or start without notification changes nothing.
                 App.CodePage = null;
                 App.NotificationAction = false;
                 App.IdSucursal = Guid.Empty;
+                App.IdChat = 0;
 
                 // A notification for another branch than the signed-in driver's is not opened.
                 if (DataApplication.DataUser?.MiUsuario == null ||
@@ -62,7 +64,19 @@ namespace ValleTo.Droid
                         MessagingCenter.Send("NotificationActionHelper", "OpenNextList");
                         break;
                     case CHAT:
-                        var transChats = await ApiCalls.GetChatsByIdOrder(App.IdPedido, App.TipoServicio);
+                        int idOrder = App.IdPedido, tipoServicio = App.TipoServicio;
+                        // The chat the push names gives its order (App.IdPedido may be an earlier push's).
+                        if (idChat != 0)
+                        {
+                            var transList = await ApiCalls.GetChatList();
+                            var named = transList.IsSuccess() && transList.Result.IsSuccess() ? transList.Result.Result?.FirstOrDefault(c => c.ID == idChat) : null;
+                            if (named != null)
+                            {
+                                tipoServicio = named.id_tipo_servicio ?? tipoServicio;
+                                idOrder = (int)(tipoServicio == 1 ? named.id_pedido : named.id_servicio);
+                            }
+                        }
+                        var transChats = await ApiCalls.GetChatsByIdOrder(idOrder, tipoServicio);
                         if (!transChats.IsSuccess() || !transChats.Result.IsSuccess() || transChats.Result.Result == null)
                             return;
                         var chats = transChats.Result.Result;
@@ -70,12 +84,12 @@ namespace ValleTo.Droid
                         var reparto = chats.FirstOrDefault(c => c.tipoChat == 2);
                         var chatUI = new ChatListUI()
                         {
-                            IdOrder = App.IdPedido,
+                            IdOrder = idOrder,
                             IDChatNegocio = negocio?.ID ?? 0,
                             IDChatReparto = reparto?.ID ?? 0,
                             IntegrantesNegocio = negocio?.Integrantes,
                             IntegrantesReparto = reparto?.Integrantes,
-                            TypeChatNotification = chats.FirstOrDefault(c => c.ID == App.IdChat)?.tipoChat ?? App.TipoChat
+                            TypeChatNotification = chats.FirstOrDefault(c => c.ID == idChat)?.tipoChat ?? App.TipoChat
                         };
                         await Application.Current.MainPage.Navigation.PushAsync(new ChatAndroid(chatUI));
                         break;

@@ -760,6 +760,7 @@ namespace ValleTo.Backend
                 {
                     ["ID"] = id, ["id_chat"] = chat["ID"], ["id_remitente"] = Store.Id(c.Driver), ["mensaje"] = c.Body["mensaje"],
                     ["fechaCreacion"] = store.Now(), ["visto"] = false,
+                    ["latitud"] = c.Body["latitud"], ["longitud"] = c.Body["longitud"],
                     ["files"] = new JArray((c.Body["files"] as JArray ?? new JArray()).Select((f, i) => new JObject { ["ID"] = i + 1, ["id_mensaje"] = id, ["fileUrl"] = f }))
                 });
                 foreach (string e in new[] { "UpdateChat", "UpdateChatList", "UpdateIndicatorHome", "UpdateIndicatorEndOrder" })

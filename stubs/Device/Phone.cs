@@ -11,7 +11,8 @@
 //     phone.Run("tap 5");
 //     Assert.Contains("Login", phone.Screen());         // or phone.Page (the top page or popup), phone.Crashes
 // Commands: tap N | type N TEXT | del N | pick N ITEM | back | home | launch (the app's icon)
-//     | set location LAT LNG | photo PATH
+//     | set location LAT LNG [country=... street=... postalcode=... locality=...] (the place's address, as the
+//     geocoder answers it for that position) | photo PATH
 //     | grant PERMISSION | deny PERMISSION | sms | notifications | tap-notification N | push key=value ... (a value
 //     may hold spaces: push title=Hola body=Nuevo pedido idPedido=5)
 //     | wait SECONDS | screen | log
@@ -157,6 +158,21 @@ namespace ValleTo.Device
             if (parts.Length == 0)
                 return "";
             string Rest(int from) => string.Join(" ", parts.Skip(from));
+            // key=value pairs; a word without '=' goes on the value before it (body=Nuevo pedido).
+            Dictionary<string, string> Pairs(int from)
+            {
+                var data = new Dictionary<string, string>();
+                string last = null;
+                foreach (var word in parts.Skip(from))
+                {
+                    var pair = word.Split(new[] { '=' }, 2);
+                    if (pair.Length == 2)
+                        data[last = pair[0]] = pair[1];
+                    else if (last != null)
+                        data[last] += " " + word;
+                }
+                return data;
+            }
             switch (parts[0].ToLowerInvariant())
             {
                 case "screen":
@@ -179,12 +195,18 @@ namespace ValleTo.Device
                     ActivityThread.Launch(ActivityThread.FindLauncherActivity(app));
                     return "";
                 case "set":
-                    if (parts.Length == 4 && parts[1] == "location")
+                    if (parts.Length >= 4 && parts[1] == "location")
                     {
                         DeviceStandIn.Location = new Location(double.Parse(parts[2], CultureInfo.InvariantCulture), double.Parse(parts[3], CultureInfo.InvariantCulture));
-                        return "location: " + parts[2] + ", " + parts[3];
+                        var address = Pairs(4);
+                        DeviceStandIn.Place = address.Count == 0 ? null : new Placemark
+                        {
+                            Location = DeviceStandIn.Location, CountryName = address.GetValueOrDefault("country", ""), Thoroughfare = address.GetValueOrDefault("street", ""),
+                            PostalCode = address.GetValueOrDefault("postalcode", ""), Locality = address.GetValueOrDefault("locality", "")
+                        };
+                        return "location: " + parts[2] + ", " + parts[3] + (address.Count == 0 ? "" : " (" + string.Join(", ", address.Select(a => a.Key + ": " + a.Value)) + ")");
                     }
-                    return "usage: set location LAT LNG";
+                    return "usage: set location LAT LNG [country=... street=... postalcode=... locality=...]";
                 case "photo":
                     DeviceStandIn.NextPhotoPath = parts.Length > 1 ? Rest(1) : null;
                     return "the camera and the gallery return: " + (DeviceStandIn.NextPhotoPath ?? "nothing (cancel)");
@@ -208,18 +230,7 @@ namespace ValleTo.Device
                     ActivityThread.TapNotification(shown[n - 1]);
                     return "";
                 case "push":
-                    // key=value pairs; a word without '=' goes on the value before it (body=Nuevo pedido).
-                    var data = new Dictionary<string, string>();
-                    string last = null;
-                    foreach (var word in parts.Skip(1))
-                    {
-                        var pair = word.Split(new[] { '=' }, 2);
-                        if (pair.Length == 2)
-                            data[last = pair[0]] = pair[1];
-                        else if (last != null)
-                            data[last] += " " + word;
-                    }
-                    FirebaseMessaging.Deliver(app, data);
+                    FirebaseMessaging.Deliver(app, Pairs(1));
                     return "";
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(parts.Length > 1 ? double.Parse(parts[1], CultureInfo.InvariantCulture) : 1));

@@ -1,6 +1,7 @@
 // Replaces SegmentedBarControl (NuGet, not served): a row of text segments (Children) with a line under the selected
 // one (ItemSelected), above the view's Content. Tapping a segment or setting ItemSelected selects it and raises
-// SelectedItemChanged (only on a change of the selection).
+// SelectedItemChanged (only on a change of the selection). As the control does when shown, it starts on its first
+// segment: after its segments are set, once the page's current work is done, unless a segment is selected by then.
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -89,6 +90,11 @@ namespace SegmentedBarControl
             }
 
             UpdateSegments();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                if (ItemSelected == null && items.Count > 0)
+                    ItemSelected = items[0];
+            });
         }
 
         void OnItemSelectedChanged(string item)

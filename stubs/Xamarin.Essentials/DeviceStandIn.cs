@@ -80,6 +80,9 @@ namespace Xamarin.Essentials
         /// <summary>The device's current position; null while it has no fix.</summary>
         public static Location Location { get; set; }
 
+        /// <summary>The address of the position last set (its Location), as the geocoder answers it; null: none known.</summary>
+        public static Placemark Place { get; set; }
+
         /// <summary>Whether the device's location service is on.</summary>
         public static bool GeolocationEnabled { get; set; } = true;
 

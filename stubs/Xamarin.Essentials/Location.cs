@@ -1,5 +1,6 @@
 // Replaces Xamarin.Essentials (NuGet; its netstandard build only throws): Location, Geolocation and Geocoding. The
-// position is DeviceStandIn.Location; a placemark holds only what the coordinates give (no address data).
+// position is DeviceStandIn.Location; a placemark is DeviceStandIn.Place for that position, else it holds only what
+// the coordinates give (no address data).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -133,11 +134,13 @@ namespace Xamarin.Essentials
             return GetPlacemarksAsync(location.Latitude, location.Longitude);
         }
 
-        // The stand-in device has no address data: the placemark names only the coordinates.
+        // The address given for the position (DeviceStandIn.Place), else a placemark that names only the coordinates.
         public static Task<IEnumerable<Placemark>> GetPlacemarksAsync(double latitude, double longitude)
         {
+            var place = DeviceStandIn.Place;
             IEnumerable<Placemark> placemarks = new[]
             {
+                place != null && place.Location.Latitude == latitude && place.Location.Longitude == longitude ? place :
                 new Placemark
                 {
                     Location = new Location(latitude, longitude),

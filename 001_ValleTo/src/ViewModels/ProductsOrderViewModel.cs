@@ -77,7 +77,7 @@ namespace ValleTo.ViewModels
                 {
                     Name = p.nombreProducto,
                     Quantity = p.cantidad.ToString(),
-                    Price = p.precio.ToString("C"),
+                    Price = (p.cantidad * p.precio).ToString("C"),
                     ListComplements = complementos,
                     HasComplements = complementos.Count > 0,
                     HasComents = !string.IsNullOrEmpty(p.comentario),

@@ -147,20 +147,20 @@ namespace ValleTo.ViewModels
                 // UTC-6.
                 var d = System.Convert.ToDateTime(user.MiUsuario.inicioJornada.ToString());
                 d = d.ToLocalTime();
-                // "hh" is the 12-hour clock, and the quoted colon keeps the separator fixed
+                // "HH" is the 24-hour clock, and the quoted colon keeps the separator fixed
                 // whatever the culture.
-                string inicioJ = d.ToString("hh':'mm");
+                string inicioJ = d.ToString("HH':'mm");
                 d = System.Convert.ToDateTime(user.MiUsuario.finJornada.ToString());
                 d = d.ToLocalTime();
-                string finJ = d.ToString("hh':'mm");
+                string finJ = d.ToString("HH':'mm");
                 WorkingHours = inicioJ + " - " + finJ;
 
                 d = Convert.ToDateTime(user.MiUsuario.inicioComida.ToString());
                 d = d.ToLocalTime();
-                string inicioC = d.ToString("hh':'mm");
+                string inicioC = d.ToString("HH':'mm");
                 d = Convert.ToDateTime(user.MiUsuario.finComida.ToString());
                 d = d.ToLocalTime();
-                string finC = d.ToString("hh':'mm");
+                string finC = d.ToString("HH':'mm");
                 foodHours = $"{inicioC} - {finC}";
                 // The raw TimeSpans are kept as stored, without the local-time shift applied to
                 // the display strings.

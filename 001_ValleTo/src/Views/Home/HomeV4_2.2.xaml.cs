@@ -151,9 +151,9 @@ namespace ValleTo.Views.Home
 						FachadaReferenciaDestino = servicio.DireccionDestino.calle + " " + servicio.DireccionDestino.numeroExterior + " " + servicio.DireccionDestino.colonia;
 					}
 
-					// ShowDataNegocio chooses the pickup (business or origin) side; otherwise the
-					// drop-off side is shown.
-					if (_VM.ShowDataNegocio)
+					// ShowDataNegocio (an order's) or ShowDataRecoleccion (an errand's) chooses the
+					// pickup (business or origin) side; otherwise the drop-off side is shown.
+					if (_VM.ShowDataNegocio || _VM.ShowDataRecoleccion)
 					{
 						PopUpReferences references = new PopUpReferences("Dirección del negocio", ReferenciaOrigen, fachadas, true, FachadaReferenciaOrigen);
 						references.Animation = ValleTo.Methods.Methods.AnimationPageFromBottom();
@@ -232,7 +232,7 @@ namespace ValleTo.Views.Home
 						longLDestino = servicio.DireccionDestino.longitud;
 					}
 
-					if (_VM.ShowDataNegocio)
+					if (_VM.ShowDataNegocio || _VM.ShowDataRecoleccion)
 					{
 						// Stored coordinates are decimals; Location needs doubles, so they are
 						// cast.
