@@ -79,9 +79,10 @@ namespace ValleTo.Tests.Chat
             Assert.StartsWith("Archivos/Chats/", file);
             Assert.Contains("image: " + Services.ApiServices.URL + "/" + file, screen);
 
-            app.Phone.Run("set location 19.4326 -99.1332");
+            app.Phone.Run("set location 19.427 -99.1677 country=México street=Paseo de la Reforma 222 postalcode=06600 locality=Ciudad de México");
             app.Tap(Location);
-            Assert.StartsWith("Dirección enviada:", (string)Messages(app, 1).Last()["mensaje"]);
+            Assert.Equal("Dirección enviada: México, Paseo de la Reforma 222, 06600, Ciudad de México", (string)Messages(app, 1).Last()["mensaje"]);
+            Assert.Equal(19.427m, (decimal)Messages(app, 1).Last()["latitud"]);
 
             Assert.Contains("label: El pedido 103 ya está listo en el negocio", app.Tap("label: Admin"));
             Receive(app, 2, 21, "¿Ya lo recogiste?");
@@ -128,6 +129,10 @@ namespace ValleTo.Tests.Chat
             screen = app.Phone.Run("tap-notification 1");
             Assert.Equal("NextOrdersv4_2", app.Phone.Page.GetType().Name);
             Assert.Contains("label: Pedido 101", screen);
+
+            // A push that names only its chat opens that chat (not one of order 101, the last push's).
+            app.Phone.Run("push title=Mensaje body=Hola tipoNotificacion=3 idChat=1");
+            Assert.Contains("label: ¿Ya vienes en camino?", app.Phone.Run("tap-notification 1"));
         }
 
         [Fact]

@@ -137,6 +137,7 @@ namespace ValleTo.Tests.Orders
             Do("tap", "button: Productos");
             Assert.Equal("PopUpProductsOrders", phone.Page.GetType().Name);
             Assert.Contains("Quesadilla", screen);
+            Assert.Contains("label: $120.00", screen); // P. Total: 4 x $30.00
             Run("back");
             Do("tap", "button: Cliente");
             Assert.Contains("Laura Méndez", screen);
@@ -146,8 +147,12 @@ namespace ValleTo.Tests.Orders
 
             Do("tap", "button: Favor 202");
             Assert.Contains("button: Recolección", screen);
+            // The errand's pickup side: its origin.
+            Do("tap", "button: Referencias");
+            Assert.Contains("label: Farmacia San Pablo 10 Centro", screen);
+            Run("back");
             Do("tap", "button: Ver mapa");
-            Assert.Contains("the app handed out map", screen);
+            Assert.Contains("map: 19.43,-99.13", screen);
         }
 
         [Fact]

@@ -62,10 +62,11 @@ namespace ValleTo.Tests.Profile
             string full = $"label: \\u{(int)((string)Xamarin.Forms.Application.Current.Resources["Star_Full"])[0]:X4}";
             Assert.Equal(3, screen.Split('\n').Count(l => l.EndsWith(full)));
 
-            Do("tap", "label: Información");
+            // The first tab shows on opening.
             Assert.Contains("label: Activo", screen);
 
             Do("tap", "label: Horario");
+            Assert.Contains("label: 09:00 - 18:00", screen);
             Assert.Contains("time picker: 09:00", screen);
             Assert.Contains("time picker: 18:00", screen);
 
