@@ -51,6 +51,7 @@ namespace ValleTo.Backend
             Services();
             Chats();
             Files();
+            OtherParties();
         }
 
         IEnumerable<JObject> List(string name) => store.List(name);
@@ -469,8 +470,8 @@ namespace ValleTo.Backend
                     SetEstatus(pedido, 4);
                 OpenChats(pedido, c.Driver, 1);
                 string log = $"El pedido {id} te fue asignado";
-                store.Raise("RefreshNextOrders", id);
-                store.Raise("RefreshOrdersPreasignacion", id);
+                store.Raise("RefreshNextOrders", id, by: c.Driver);
+                store.Raise("RefreshOrdersPreasignacion", id, by: c.Driver);
                 store.Raise("RefreshOrdersAcepted", JsonConvert.SerializeObject(new { Result = true, StatusCode = 200, Log = log }), c.Driver);
                 return Ok(true, log);
             });
@@ -486,7 +487,7 @@ namespace ValleTo.Backend
                 SetEstatus(pedido, estatus);
                 ((JArray)store.Data["posiciones"]).Add(new JObject { ["id_repartidor"] = Store.Id(c.Driver), ["id_pedido"] = pedido["ID"], ["lat"] = c.Body["lat"], ["lng"] = c.Body["lng"], ["fecha"] = store.Now() });
                 foreach (string e in new[] { "RefreshOrders", "RefreshInfoOrders", "RefreshInProgressOrders", "UpdatePinHome" })
-                    store.Raise(e, pedido["ID"]);
+                    store.Raise(e, pedido["ID"], by: c.Driver);
                 return Ok(true);
             });
 
@@ -505,7 +506,7 @@ namespace ValleTo.Backend
                 pago["totalPagado"] = total + propina;
                 pago["fechaPago"] = store.Now();
                 pago["quienRecibe"] = c.Body["quienRecibe"];
-                store.Raise("RefreshInfoOrders", pedido["ID"]);
+                store.Raise("RefreshInfoOrders", pedido["ID"], by: c.Driver);
                 return Ok(true);
             });
 
@@ -518,7 +519,7 @@ namespace ValleTo.Backend
                     return Ok(false, "La propina no puede ser negativa");
                 pedido["pedidoPago"]["propina"] = c.Body["propina"];
                 pedido["pedidoPago"]["quienRecibe"] = c.Body["quienRecibe"];
-                store.Raise("RefreshInfoOrders", pedido["ID"]);
+                store.Raise("RefreshInfoOrders", pedido["ID"], by: c.Driver);
                 return Ok(true);
             });
 
@@ -577,7 +578,7 @@ namespace ValleTo.Backend
             return refusal == null ? servicio : null;
         }
 
-        void ServiceStatus(JObject servicio, int estatus, string nombre)
+        void ServiceStatus(JObject servicio, int estatus, string nombre, JObject by)
         {
             servicio["id_estatus"] = estatus;
             ((JArray)(servicio["Estatus"] ?? (servicio["Estatus"] = new JArray()))).Add(new JObject
@@ -585,7 +586,7 @@ namespace ValleTo.Backend
                 ["id_servicio"] = servicio["id_servicio"], ["id_estatus"] = estatus, ["estatus"] = nombre, ["fechaRegistro"] = store.Now()
             });
             foreach (string e in new[] { "RefreshNextOrders", "RefreshOrdersPreasignacion", "RefreshOrders", "RefreshInProgressOrders" })
-                store.Raise(e, servicio["id_servicio"]);
+                store.Raise(e, servicio["id_servicio"], by: by);
         }
 
         void Services()
@@ -605,7 +606,7 @@ namespace ValleTo.Backend
                     return Ok(false, "El servicio ya fue aceptado por otro repartidor");
                 var vehiculo = ((JArray)c.Driver["Vehiculos"]).FirstOrDefault(v => (bool)v["activo"]);
                 servicio["Entrega"] = new JObject { ["id_servicio"] = servicio["id_servicio"], ["id_repartidor"] = Store.Id(c.Driver), ["id_vehiculo"] = vehiculo?["ID"] ?? 0 };
-                ServiceStatus(servicio, 3, "Favor aceptado");
+                ServiceStatus(servicio, 3, "Favor aceptado", c.Driver);
                 OpenChats(servicio, c.Driver, 2);
                 return Ok(true, "El servicio te fue asignado");
             });
@@ -619,7 +620,7 @@ namespace ValleTo.Backend
                 if (estatus <= (int)servicio["id_estatus"] || estatus > 9)
                     return Fail(400, "El servicio ya pasó por ese estatus");
                 ServiceStatus(servicio, estatus, new[] { "", "Nuevo favor", "Cancelado", "Favor aceptado", "En camino a la compra", "En el lugar de la compra",
-                    "Productos recolectados", "En camino al destino", "En el destino", "Entregado" }[estatus]);
+                    "Productos recolectados", "En camino al destino", "En el destino", "Entregado" }[estatus], c.Driver);
                 return Ok(true);
             });
 
@@ -652,7 +653,7 @@ namespace ValleTo.Backend
                     pago[field] = c.Body[field];
                 pago["fechaPago"] = store.Now();
                 pago["pagado"] = true;
-                store.Raise("RefreshInfoOrders", servicio["id_servicio"]);
+                store.Raise("RefreshInfoOrders", servicio["id_servicio"], by: c.Driver);
                 return Ok(true);
             });
 
@@ -763,7 +764,7 @@ namespace ValleTo.Backend
                     ["files"] = new JArray((c.Body["files"] as JArray ?? new JArray()).Select((f, i) => new JObject { ["ID"] = i + 1, ["id_mensaje"] = id, ["fileUrl"] = f }))
                 });
                 foreach (string e in new[] { "UpdateChat", "UpdateChatList", "UpdateIndicatorHome", "UpdateIndicatorEndOrder" })
-                    store.Raise(e, chat["ID"]);
+                    store.Raise(e, chat["ID"], by: c.Driver);
                 return Ok(true);
             });
 
@@ -797,6 +798,53 @@ namespace ValleTo.Backend
                 using (var file = File.Create(Path.Combine(store.Uploads, c["carpeta"], Path.GetFileName(c["archivo"]))))
                     c.File.CopyTo(file);
                 return Ok(ruta);
+            }, false);
+        }
+
+        // ---------------------------------------------------------------- the other parties' apps
+
+        /// <summary>
+        /// The plainest stand-ins for the apps of the client, the administrator and the business, whose calls the
+        /// real server takes: what they send reaches the driver's app. They ask no session.
+        /// </summary>
+        void OtherParties()
+        {
+            // The client's or the administrator's app: a member of the chat other than its driver writes to it
+            // ({"id_chat":1,"id_remitente":501,"mensaje":"..."}); the chat's driver is told.
+            On("POST", "/api/Integrante/Chat/EnviarMensaje", c =>
+            {
+                var chat = store.Chat((int)c.Body["id_chat"]);
+                if (chat == null)
+                    return Fail(404, "El chat no existe");
+                int remitente = (int)c.Body["id_remitente"];
+                var driver = chat["Integrantes"].Select(i => store.DriverById((int)i["Id"])).FirstOrDefault(r => r != null);
+                if (!chat["Integrantes"].Any(i => (int)i["Id"] == remitente) || remitente == Store.Id(driver))
+                    return Fail(403, "El remitente no es el cliente ni el administrador del chat");
+                ((JArray)chat["mensajes"]).Add(new JObject
+                {
+                    ["ID"] = List("chats").SelectMany(ch => ch["mensajes"]).Select(m => (int)m["ID"]).DefaultIfEmpty(0).Max() + 1,
+                    ["id_chat"] = chat["ID"], ["id_remitente"] = remitente, ["mensaje"] = c.Body["mensaje"],
+                    ["fechaCreacion"] = store.Now(), ["visto"] = false, ["files"] = new JArray()
+                });
+                foreach (string e in new[] { "UpdateChat", "UpdateChatList", "UpdateIndicatorHome", "UpdateIndicatorEndOrder" })
+                    store.Raise(e, chat["ID"], driver);
+                return Ok(true);
+            }, false);
+
+            // The business's app: it moves one of its orders up to ready, 6 ({"id_pedido":101,"id_estatus":6});
+            // every driver's app is told.
+            On("PUT", "/api/Negocio/Pedido/CambiarEstatus", c =>
+            {
+                var pedido = store.Pedido((int)c.Body["id_pedido"]);
+                if (pedido == null)
+                    return Fail(404, "El pedido no existe");
+                int estatus = (int)c.Body["id_estatus"];
+                if (estatus <= (int)pedido["id_estatus"] || estatus > 6)
+                    return Fail(400, $"El pedido está en «{EstatusName((int)pedido["id_estatus"])}»: el negocio solo lo lleva hasta «{EstatusName(6)}»");
+                SetEstatus(pedido, estatus);
+                foreach (string e in new[] { "RefreshOrders", "RefreshNextOrders", "RefreshInfoOrders", "RefreshInProgressOrders", "UpdatePinHome" })
+                    store.Raise(e, pedido["ID"]);
+                return Ok(true);
             }, false);
         }
     }

@@ -107,12 +107,15 @@ namespace ValleTo.Backend
         }
 
         /// <summary>
-        /// Sends a hub event: to the driver's connection when one is given, else to every app.
+        /// Sends a hub event: to the driver's connection when one is given (to nobody when he has none), else to
+        /// every app but the connection of the driver whose call raised it (by).
         /// </summary>
-        public void Raise(string name, object sender, JObject driver = null)
+        public void Raise(string name, object sender, JObject driver = null, JObject by = null)
         {
-            string socket = driver == null ? null : Sesiones.Values.FirstOrDefault(s => s.IdUsuario == Id(driver))?.Socket;
-            var clients = string.IsNullOrEmpty(socket) ? hub.Clients.All : hub.Clients.Client(socket);
+            string socket = (driver ?? by) == null ? null : Sesiones.Values.FirstOrDefault(s => s.IdUsuario == Id(driver ?? by))?.Socket;
+            if (driver != null && string.IsNullOrEmpty(socket))
+                return;
+            var clients = driver != null ? hub.Clients.Client(socket) : string.IsNullOrEmpty(socket) ? hub.Clients.All : hub.Clients.AllExcept(socket);
             _ = clients.SendAsync(name, sender?.ToString());
         }
     }

@@ -10,7 +10,7 @@ namespace ValleTo.Services
     /// <summary>
     /// Live connection to the server's hub (ApiServices.URL + "/hubs/repartidor"). The server's
     /// events carry the name of the MessagingCenter message the pages subscribe to and one string:
-    /// it is sent on as that message's sender (RefreshOrdersAcepted: the JSON of a
+    /// it is sent on, on the main thread, as that message's sender (RefreshOrdersAcepted: the JSON of a
     /// Transaction&lt;bool&gt;, sent on as that). The connection id is kept in
     /// DataApplication.SocketConnection, which Login sends as socketID.
     /// </summary>
@@ -35,10 +35,10 @@ namespace ValleTo.Services
                     .Build();
 
                 foreach (string message in Messages)
-                    Connection.On<string>(message, sender => MessagingCenter.Send(sender ?? message, message));
+                    Connection.On<string>(message, sender => Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(sender ?? message, message)));
 
-                Connection.On<string>("RefreshOrdersAcepted", json =>
-                    MessagingCenter.Send(JsonConvert.DeserializeObject<Transaction<bool>>(json), "RefreshOrdersAcepted"));
+                Connection.On<string>("RefreshOrdersAcepted", json => Device.BeginInvokeOnMainThread(() =>
+                    MessagingCenter.Send(JsonConvert.DeserializeObject<Transaction<bool>>(json), "RefreshOrdersAcepted")));
 
                 Connection.Reconnected += connectionId =>
                 {

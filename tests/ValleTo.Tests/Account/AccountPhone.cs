@@ -13,7 +13,8 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Each account test: a fresh backend stand-in (data.json) on a free 127.0.0.1 port, and the app launched on
+    /// Each account test: a fresh backend stand-in (data.json) where the app finds it and its hub (VALLETO_API_URL,
+    /// OrderRefreshTests.PickBackendAddress), and the app launched on
     /// the phone stand-in from MainActivity with location on and no saved session, at the Login screen.
     /// </summary>
     public abstract class AccountPhone : IAsyncLifetime
@@ -25,7 +26,7 @@ namespace ValleTo.Tests.Account
 
         public async Task InitializeAsync()
         {
-            server = Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            server = Server.Build(new[] { "--urls", ApiServices.API_URL });
             await server.StartAsync();
             store = server.Services.GetRequiredService<StoreHolder>().Store;
             DeviceStandIn.SetPermissionStatus("LocationWhenInUse", PermissionStatus.Granted);
@@ -34,7 +35,6 @@ namespace ValleTo.Tests.Account
             phone = Phone.Start(Phone.NewDataFolder());
             // The phone keeps its data between tests of this process: no saved session, this test's server.
             DAO.SesionDAO.Instance.Collection.DeleteAll();
-            ApiServices.URL = server.Urls.First();
             screen = phone.Run("wait 2.5");
             Assert.True(PageName == "Login", screen);
         }
@@ -45,6 +45,8 @@ namespace ValleTo.Tests.Account
             // calling the next test's server.
             Methods.Methods.CloseSesion();
             phone.Run("wait 0.5");
+            // The hub connection ends with the app (it would reconnect to the next test's server).
+            await SocketManager.Connection.DisposeAsync();
             // The device as other tests expect it: location permission not asked yet, no position.
             DeviceStandIn.SetPermissionStatus("LocationWhenInUse", PermissionStatus.Unknown);
             DeviceStandIn.Location = null;
@@ -54,8 +56,8 @@ namespace ValleTo.Tests.Account
         /// <summary>Relaunches the app on the same data (the saved session stays).</summary>
         protected void Relaunch()
         {
+            SocketManager.Connection.DisposeAsync().AsTask().Wait();
             phone = Phone.Start();
-            ApiServices.URL = server.Urls.First();
             screen = phone.Run("wait 2.5");
         }
 

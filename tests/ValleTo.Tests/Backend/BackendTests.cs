@@ -105,15 +105,17 @@ namespace ValleTo.Tests.Backend
         public async Task Accepting_an_order_assigns_it_and_refreshes_the_others_lists()
         {
             var refreshed = new TaskCompletionSource<string>();
-            var confirmed = new TaskCompletionSource<Transaction<bool>>();
-            var subscriber = new object();
-            MessagingCenter.Subscribe<string>(subscriber, "RefreshNextOrders", id => refreshed.TrySetResult(id));
-            MessagingCenter.Subscribe<Transaction<bool>>(subscriber, "RefreshOrdersAcepted", answer => confirmed.TrySetResult(answer));
+            var confirmed = new TaskCompletionSource<string>();
+            // The accepting driver's app hears its confirmation; the others' apps hear the refresh.
+            var mine = new HubConnectionBuilder().WithUrl(ApiServices.URL + "/hubs/repartidor").Build();
+            var others = new HubConnectionBuilder().WithUrl(ApiServices.URL + "/hubs/repartidor").Build();
+            mine.On<string>("RefreshOrdersAcepted", json => confirmed.TrySetResult(json));
+            others.On<string>("RefreshNextOrders", id => refreshed.TrySetResult(id));
             try
             {
-                new SocketManager();
-                for (int i = 0; i < 200 && SocketManager.Connection.State != HubConnectionState.Connected; i++)
-                    await Task.Delay(50);
+                await mine.StartAsync();
+                await others.StartAsync();
+                DataApplication.SocketConnection = mine.ConnectionId;
                 await LogIn("beto@valleto.test", "Beto12345");
                 Assert.Contains((await ApiCalls.GetPedidos()).Result.Result, p => p.ID == 101 && !p.PedidoAsignado);
                 await LogOut("beto@valleto.test", "Beto12345");
@@ -122,7 +124,7 @@ namespace ValleTo.Tests.Backend
                 var accepted = await ApiCalls.AceptOrder(new AceptarPedidoRepartidor { IdPedido = 101 });
                 Assert.True(accepted.Result.Result);
                 Assert.Equal("101", await refreshed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
-                Assert.True((await confirmed.Task.WaitAsync(TimeSpan.FromSeconds(10))).Result);
+                Assert.Contains("\"Result\":true", await confirmed.Task.WaitAsync(TimeSpan.FromSeconds(10)));
                 Assert.Contains((await ApiCalls.GetPedidos()).Result.Result, p => p.ID == 101 && p.PedidoAsignado);
                 await LogOut("ana@valleto.test", "Ana12345");
 
@@ -133,9 +135,8 @@ namespace ValleTo.Tests.Backend
             }
             finally
             {
-                MessagingCenter.Unsubscribe<string>(subscriber, "RefreshNextOrders");
-                MessagingCenter.Unsubscribe<Transaction<bool>>(subscriber, "RefreshOrdersAcepted");
-                await SocketManager.Connection.DisposeAsync();
+                await mine.DisposeAsync();
+                await others.DisposeAsync();
             }
         }
 

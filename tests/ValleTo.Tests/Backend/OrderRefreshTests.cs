@@ -61,9 +61,11 @@ namespace ValleTo.Tests.Backend
                 Send(beto, HttpMethod.Put, "/api/Usuarios/Repartidor/LogIn", "{\"correo\":\"beto@valleto.test\",\"contraseña\":\"Beto12345\",\"version\":\"1.0.0\",\"OS\":1}");
                 Assert.Contains("\"Result\":true", Send(beto, HttpMethod.Put, "/api/Core/Repartidor/Pedido/AceptarPedido", "{\"IdPedido\":101}"));
 
-                // The backend's hub event reaches the open Home, which reloads its next list.
+                // The backend's hub event reaches the open Home, which reloads its next list; Beto's confirmation,
+                // without a socket of his, reaches nobody.
                 screen = phone.Run("wait 1");
                 Assert.Equal("2", NextCount(screen));
+                Assert.DoesNotContain("te fue asignado", screen);
                 Assert.Empty(phone.Crashes);
             }
             finally

@@ -15,8 +15,9 @@ namespace ValleTo.Tests.Orders
     /// <summary>
     /// The shift and order jobs, each from the start: a fresh backend stand-in (data.json: Ana, driver 11, has order
     /// 103 at status 7 and errand 202 at status 4; orders 101, 102 and errand 201 wait for a driver; 104 was
-    /// delivered), the app launched on the phone stand-in from MainActivity at a known position with location
-    /// allowed always, and Ana signed in through the Login page.
+    /// delivered), listening where the app finds it and its hub (VALLETO_API_URL, OrderRefreshTests.PickBackendAddress),
+    /// the app launched on the phone stand-in from MainActivity at a known position with location allowed always,
+    /// and Ana signed in through the Login page.
     /// </summary>
     [Collection("Phone")]
     public class OrdersTests : IAsyncLifetime
@@ -28,7 +29,7 @@ namespace ValleTo.Tests.Orders
 
         public async Task InitializeAsync()
         {
-            server = Server.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            server = Server.Build(new[] { "--urls", ApiServices.API_URL });
             await server.StartAsync();
             store = server.Services.GetRequiredService<StoreHolder>().Store;
             DeviceStandIn.SetPermissionStatus("LocationWhenInUse", PermissionStatus.Granted);
@@ -55,7 +56,6 @@ namespace ValleTo.Tests.Orders
         {
             phone = Phone.Start(Phone.NewDataFolder());
             DAO.SesionDAO.Instance.Collection.DeleteAll();
-            ApiServices.URL = server.Urls.First();
             Run("wait 2.5");
             Do("type", "[Escribe tu correo]", "ana@valleto.test");
             Do("type", "[*********]", "Ana12345");
@@ -94,6 +94,7 @@ namespace ValleTo.Tests.Orders
             Assert.Equal("PopUpConfirm", phone.Page.GetType().Name);
             Do("tap", "button: Sí");
             Run("wait 0.5");
+            Assert.DoesNotContain("Ocurrió un error", screen);
         }
 
         string MainPage => ((Xamarin.Forms.NavigationPage)Xamarin.Forms.Application.Current.MainPage).CurrentPage.GetType().Name;
