@@ -764,7 +764,7 @@ namespace ValleTo.Backend
                     ["files"] = new JArray((c.Body["files"] as JArray ?? new JArray()).Select((f, i) => new JObject { ["ID"] = i + 1, ["id_mensaje"] = id, ["fileUrl"] = f }))
                 });
                 foreach (string e in new[] { "UpdateChat", "UpdateChatList", "UpdateIndicatorHome", "UpdateIndicatorEndOrder" })
-                    store.Raise(e, chat["ID"], by: c.Driver);
+                    store.Raise(e, chat["ID"]);
                 return Ok(true);
             });
 

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using Newtonsoft.Json.Linq;
 using ValleTo.DAO;
 using Xunit;
@@ -18,17 +20,14 @@ namespace ValleTo.Tests.Chat
 
         static JArray Messages(ChatPhone app, int chat) => (JArray)app.Store.Chat(chat)["mensajes"];
 
-        /// <summary>A member of the chat writes: the server stores the message and tells the app (SocketManager).</summary>
+        /// <summary>A member of the chat writes from the client's or the administrator's app: the server stores the
+        /// message and tells the app (SocketManager).</summary>
         static void Receive(ChatPhone app, int chat, int from, string text)
         {
-            int id = app.Store.List("chats").SelectMany(c => c["mensajes"]).Max(m => (int)m["ID"]) + 1;
-            Messages(app, chat).Add(new JObject
-            {
-                ["ID"] = id, ["id_chat"] = chat, ["id_remitente"] = from, ["mensaje"] = text,
-                ["fechaCreacion"] = app.Store.Now(), ["files"] = new JArray(), ["visto"] = false
-            });
-            app.Store.Raise("UpdateChat", chat);
-            app.Store.Raise("UpdateChatList", chat);
+            var message = new JObject { ["id_chat"] = chat, ["id_remitente"] = from, ["mensaje"] = text };
+            var answer = new HttpClient().PostAsync(Services.ApiServices.API_URL + "/api/Integrante/Chat/EnviarMensaje",
+                new StringContent(message.ToString(), Encoding.UTF8, "application/json")).Result;
+            Assert.Contains("\"StatusCode\":200", answer.Content.ReadAsStringAsync().Result);
             app.Phone.Run("wait 1");
         }
 
@@ -87,6 +86,26 @@ namespace ValleTo.Tests.Chat
             Receive(app, 2, 21, "¿Ya lo recogiste?");
             Assert.Contains("label: ¿Ya lo recogiste?", app.Phone.Screen());
         }
+
+        [Fact]
+        public void A_message_from_the_client_shows_the_Home_badge_and_arrives_live_in_the_open_chat()
+        {
+            using var app = new ChatPhone();
+            OpenChat(app);
+            app.Phone.Run("back");
+            Assert.Equal("HomeV4_2", app.Phone.Page.GetType().Name);
+            Assert.False(Badge(app));
+
+            Receive(app, 1, 501, "Ya estoy en la puerta");
+            Assert.True(Badge(app));
+            Assert.Contains("label: Ya estoy en la puerta", OpenChat(app));
+            Receive(app, 1, 501, "¿Me avisas al llegar?");
+            Assert.Contains("label: ¿Me avisas al llegar?", app.Phone.Screen());
+            Assert.Empty(app.Phone.Crashes);
+        }
+
+        /// <summary>Home's mark of unread messages, by its Chat button.</summary>
+        static bool Badge(ChatPhone app) => ((Xamarin.Forms.VisualElement)app.Phone.Page.FindByName("indicatorChat")).IsVisible;
 
         [Fact]
         public void Calling_the_client_spends_an_attempt_and_notifies_the_server()

@@ -200,6 +200,25 @@ namespace ValleTo.Tests.Orders
         }
 
         [Fact]
+        public void An_order_advances_once_the_business_marks_it_ready()
+        {
+            store.Pedido(103)["id_estatus"] = 5;
+            SignIn();
+            Do("tap", "button: Pedido 103");
+            Do("tap", "button: Pedido recolectado");
+            Assert.Contains("El negocio aún no tiene tu pedido listo", screen);
+            Home();
+
+            // The business's app marks the order ready; the backend tells the driver's app.
+            var ready = new System.Net.Http.HttpClient().PutAsync(ApiServices.API_URL + "/api/Negocio/Pedido/CambiarEstatus",
+                new System.Net.Http.StringContent("{\"id_pedido\":103,\"id_estatus\":6}", System.Text.Encoding.UTF8, "application/json")).Result;
+            Assert.Contains("\"StatusCode\":200", ready.Content.ReadAsStringAsync().Result);
+            Run("wait 1");
+            Confirm("Pedido recolectado");
+            Assert.Equal(8, (int)store.Pedido(103)["id_estatus"]);
+        }
+
+        [Fact]
         public void An_order_paid_in_cash_is_delivered_with_its_change_and_the_client_is_rated()
         {
             EndOrder103();
