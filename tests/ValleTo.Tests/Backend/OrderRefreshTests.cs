@@ -7,9 +7,11 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
 using ValleTo.Backend;
+using ValleTo.Clases;
 using ValleTo.Device;
 using ValleTo.Services;
 using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ValleTo.Tests.Backend
@@ -22,7 +24,7 @@ namespace ValleTo.Tests.Backend
     {
         /// <summary>
         /// The app reads the backend's address once per process (VALLETO_API_URL) and its hub connects there: the
-        /// server of a test that watches the hub listens at it, on a free port.
+        /// server of each test that runs the app listens at it, on a free port.
         /// </summary>
         [ModuleInitializer]
         internal static void PickBackendAddress()
@@ -56,20 +58,22 @@ namespace ValleTo.Tests.Backend
                 screen = phone.Run("wait 2");
                 Assert.Equal("3", NextCount(screen));
 
-                // Beto, on his own phone, takes order 101.
+                // Beto, on his own phone, takes order 101; his confirmation, without a socket of his, reaches nobody.
+                bool told = false;
+                MessagingCenter.Subscribe<Transaction<bool>>(this, "RefreshOrdersAcepted", _ => told = true);
                 var beto = new HttpClient();
                 Send(beto, HttpMethod.Put, "/api/Usuarios/Repartidor/LogIn", "{\"correo\":\"beto@valleto.test\",\"contraseña\":\"Beto12345\",\"version\":\"1.0.0\",\"OS\":1}");
                 Assert.Contains("\"Result\":true", Send(beto, HttpMethod.Put, "/api/Core/Repartidor/Pedido/AceptarPedido", "{\"IdPedido\":101}"));
 
-                // The backend's hub event reaches the open Home, which reloads its next list; Beto's confirmation,
-                // without a socket of his, reaches nobody.
+                // The backend's hub event reaches the open Home, which reloads its next list.
                 screen = phone.Run("wait 1");
                 Assert.Equal("2", NextCount(screen));
-                Assert.DoesNotContain("te fue asignado", screen);
+                Assert.False(told);
                 Assert.Empty(phone.Crashes);
             }
             finally
             {
+                MessagingCenter.Unsubscribe<Transaction<bool>>(this, "RefreshOrdersAcepted");
                 Methods.Methods.CloseSesion();
                 phone?.Run("wait 0.5");
                 DeviceStandIn.SetPermissionStatus("LocationWhenInUse", PermissionStatus.Unknown);
