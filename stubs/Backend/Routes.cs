@@ -763,6 +763,7 @@ namespace ValleTo.Backend
                     ["fechaCreacion"] = store.Now(), ["visto"] = false,
                     ["files"] = new JArray((c.Body["files"] as JArray ?? new JArray()).Select((f, i) => new JObject { ["ID"] = i + 1, ["id_mensaje"] = id, ["fileUrl"] = f }))
                 });
+                // To every app, the sender's too: its open chat shows a call's notice only by this (ChatAndroid).
                 foreach (string e in new[] { "UpdateChat", "UpdateChatList", "UpdateIndicatorHome", "UpdateIndicatorEndOrder" })
                     store.Raise(e, chat["ID"]);
                 return Ok(true);
