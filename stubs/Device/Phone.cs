@@ -691,6 +691,8 @@ namespace ValleTo.Device
                     return image.Source == null ? null : "image: " + Source(image.Source) + Tappable(image);
                 case WebView web:
                     return "web view: " + ((Platform.GetRenderer(web) as WebViewRenderer)?.Control?.Url ?? (web.Source as UrlWebViewSource)?.Url);
+                case BoxView dot when dot.WidthRequest > 0 && dot.WidthRequest <= 10 && dot.HeightRequest <= 10:
+                    return "dot: " + dot.Color.ToHex();
                 case ActivityIndicator indicator:
                     return indicator.IsRunning ? "(busy)" : null;
                 case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():

@@ -105,8 +105,8 @@ namespace ValleTo.Tests.Chat
             Assert.Empty(app.Phone.Crashes);
         }
 
-        /// <summary>Home's mark of unread messages, by its Chat button.</summary>
-        static bool Badge(ChatPhone app) => ((Xamarin.Forms.VisualElement)app.Phone.Page.FindByName("indicatorChat")).IsVisible;
+        /// <summary>Home's mark of unread messages (a red dot by its Chat button), as the screen shows it.</summary>
+        static bool Badge(ChatPhone app) => app.Phone.Screen().Contains("dot: #FFFF0000");
 
         [Fact]
         public void Calling_the_client_spends_an_attempt_and_notifies_the_server()
