@@ -190,9 +190,10 @@ namespace ValleTo.Backend
                 ((JArray)store.Data["repartidores"]).Add(new JObject
                 {
                     ["celularConfirmado"] = false,
+                    ["fechaBaja"] = null,
                     ["MiUsuario"] = new JObject
                     {
-                        ["id_sucursal"] = sucursal?["id_sucursal"] ?? Guid.Empty, ["id_usuario"] = id, ["validado"] = false, ["activo"] = true,
+                        ["id_sucursal"] = sucursal?["id_sucursal"] ?? Guid.Empty, ["id_usuario"] = id, ["validado"] = false, ["activo"] = true, ["status"] = 1,
                         ["usuario"] = new JObject { ["nombre"] = alta["nombre"], ["correo"] = alta["correo"], ["celular"] = alta["celular"], ["contraseña"] = alta["contraseña"] }
                     },
                     ["Vehiculos"] = new JArray()
@@ -215,24 +216,7 @@ namespace ValleTo.Backend
                 Ok(new JArray(List("documentos").Where(d => (int)d["id_repartidor"] == Store.Id(c.Driver)))));
 
             On("PUT", "/api/Usuarios/Repartidor/Cuenta/Documento", c =>
-            {
-                int tipo = (int)c.Body["id_tipoDocumento"];
-                var requerido = List("documentosRequeridos").FirstOrDefault(d => (int)d["id"] == tipo);
-                if (requerido == null)
-                    return Fail(404, "El tipo de documento no existe");
-                var documentos = (JArray)store.Data["documentos"];
-                var documento = List("documentos").FirstOrDefault(d => (int)d["id_repartidor"] == Store.Id(c.Driver) && (int)d["id_tipoDocumento"] == tipo);
-                if (documento == null)
-                {
-                    documento = new JObject { ["ID"] = documentos.Count + 1, ["id_repartidor"] = Store.Id(c.Driver), ["id_tipoDocumento"] = tipo, ["tipoDocumento"] = requerido["tipoDocumento"] };
-                    documentos.Add(documento);
-                }
-                documento["url"] = c.Body["url"];
-                documento["id_estatus"] = 1;
-                documento["estatus"] = "En revisión";
-                documento["comentarioRechazo"] = null;
-                return Ok(true);
-            });
+                InReview(c.Driver, (int)c.Body["id_tipoDocumento"], c.Body["url"]) ? Ok(true) : Fail(404, "El tipo de documento no existe"));
 
             On("GET", "/api/Informacion/DeleteMessages/{tipo}", c =>
             {
@@ -275,6 +259,28 @@ namespace ValleTo.Backend
                 ((JArray)store.Data["logs"]).Add(c.Body ?? JValue.CreateNull());
                 return Ok(true);
             }, false);
+        }
+
+        /// <summary>
+        /// The driver's document of the type now has the file at url, "En revisión"; false when the type does not exist.
+        /// </summary>
+        bool InReview(JObject driver, int tipo, JToken url)
+        {
+            var requerido = List("documentosRequeridos").FirstOrDefault(d => (int)d["id"] == tipo);
+            if (requerido == null)
+                return false;
+            var documentos = (JArray)store.Data["documentos"];
+            var documento = List("documentos").FirstOrDefault(d => (int)d["id_repartidor"] == Store.Id(driver) && (int)d["id_tipoDocumento"] == tipo);
+            if (documento == null)
+            {
+                documento = new JObject { ["ID"] = documentos.Count + 1, ["id_repartidor"] = Store.Id(driver), ["id_tipoDocumento"] = tipo, ["tipoDocumento"] = requerido["tipoDocumento"] };
+                documentos.Add(documento);
+            }
+            documento["url"] = url;
+            documento["id_estatus"] = 1;
+            documento["estatus"] = "En revisión";
+            documento["comentarioRechazo"] = null;
+            return true;
         }
 
         /// <summary>
@@ -354,8 +360,6 @@ namespace ValleTo.Backend
                 string correo = (string)c.Body["correo"];
                 var codigo = store.LiveCode(correo) ?? store.LiveCode((string)c.Body["celular"]);
                 bool valido = codigo != null && codigo.Valor == (string)c.Body["codigoVerificacion"];
-                if (valido)
-                    codigo.Validado = true;
                 return Ok(new { valido, correo });
             }, false);
 
@@ -383,9 +387,9 @@ namespace ValleTo.Backend
                 var driver = store.DriverByCorreo(correo);
                 if (driver == null)
                     return Fail(404, "El correo no está registrado");
-                var codigo = store.LiveCode(correo);
+                // Without a code it was checked before: by the phone itself (SMS, Firebase) or by ValidarCodigo.
                 string code = (string)c.Body["codigo"];
-                if (codigo == null || (code == null ? !codigo.Validado : codigo.Valor != code))
+                if (code != null && store.LiveCode(correo)?.Valor != code)
                     return Ok(false, "El código ingresado es incorrecto o ha expirado");
                 store.Codigos.Remove(correo);
                 Store.Usuario(driver)["contraseña"] = c.Body["nuevaContraseña"];
@@ -796,6 +800,15 @@ namespace ValleTo.Backend
                 Directory.CreateDirectory(Path.Combine(store.Uploads, c["carpeta"]));
                 using (var file = File.Create(Path.Combine(store.Uploads, c["carpeta"], Path.GetFileName(c["archivo"]))))
                     c.File.CopyTo(file);
+                // Sign-up uploads, before there is a session, the photo as {correo}.jpg and each document as
+                // {correo}_{idTipo}.pdf: they are that driver's photo and documents.
+                string nombre = Path.GetFileNameWithoutExtension(c["archivo"]);
+                int guion = nombre.LastIndexOf('_');
+                if (c["carpeta"] == "Repartidores" && store.DriverByCorreo(nombre) is JObject driver)
+                    driver["MiUsuario"]["foto"] = ruta;
+                if (c["carpeta"] == "DocumentosRepartidor" && guion > 0 && int.TryParse(nombre.Substring(guion + 1), out int tipo)
+                    && store.DriverByCorreo(nombre.Substring(0, guion)) is JObject dueño)
+                    InReview(dueño, tipo, ruta);
                 return Ok(ruta);
             }, false);
         }

@@ -18,13 +18,12 @@ namespace ValleTo.Backend
         }
 
         /// <summary>
-        /// A verification code for an e-mail or phone; Validado once checked by ValidarCodigo.
+        /// A verification code for an e-mail or phone.
         /// </summary>
         public class Codigo
         {
             public string Valor;
             public DateTime Expira;
-            public bool Validado;
         }
 
         public readonly JObject Data;

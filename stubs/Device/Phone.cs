@@ -93,6 +93,7 @@ namespace ValleTo.Device
                 if (dataFolder != null)
                     DeviceStandIn.DataFolder = dataFolder;
                 Directory.CreateDirectory(DeviceStandIn.DataFolder);
+                DeviceStandIn.LoadPermissions();
                 Environment.SetEnvironmentVariable("VALLETO_DATA_DIR", DeviceStandIn.DataFolder);
                 Environment.SetEnvironmentVariable("HOME", DeviceStandIn.DataFolder);
                 // Personal, the app's files folder on Android, is HOME/Documents on this runtime (when it exists).

@@ -42,6 +42,29 @@ namespace Xamarin.Essentials
         // Permission names: Camera, LocationAlways, LocationWhenInUse, Phone (Essentials and Plugin.Permissions share them).
         static readonly Dictionary<string, PermissionStatus> permissionStatus = new Dictionary<string, PermissionStatus>();
         static readonly Dictionary<string, PermissionStatus> permissionAnswer = new Dictionary<string, PermissionStatus>();
+        // Where the statuses are kept with the app's data, as a phone keeps them; null until the phone turns on.
+        static string permissionsPath;
+
+        /// <summary>
+        /// The phone turns on: the statuses kept in the data folder hold again, and each change is kept there.
+        /// </summary>
+        public static void LoadPermissions()
+        {
+            lock (gate)
+            {
+                permissionsPath = Path.Combine(DataFolder, "permissions.json");
+                if (File.Exists(permissionsPath))
+                    foreach (var kept in JsonConvert.DeserializeObject<Dictionary<string, PermissionStatus>>(File.ReadAllText(permissionsPath)))
+                        permissionStatus[kept.Key] = kept.Value;
+                KeepPermissions();
+            }
+        }
+
+        static void KeepPermissions()
+        {
+            if (permissionsPath != null)
+                File.WriteAllText(permissionsPath, JsonConvert.SerializeObject(permissionStatus));
+        }
 
         /// <summary>What the user answers when the app asks for the permission (Granted unless set).</summary>
         public static void SetPermissionAnswer(string permission, PermissionStatus answer)
@@ -52,7 +75,11 @@ namespace Xamarin.Essentials
         /// <summary>Sets the permission's status as if changed in the device settings.</summary>
         public static void SetPermissionStatus(string permission, PermissionStatus status)
         {
-            lock (gate) permissionStatus[permission] = status;
+            lock (gate)
+            {
+                permissionStatus[permission] = status;
+                KeepPermissions();
+            }
         }
 
         /// <summary>The permission's status: Unknown until the app has asked for it.</summary>
@@ -71,6 +98,7 @@ namespace Xamarin.Essentials
                     return status;
                 status = permissionAnswer.TryGetValue(permission, out var answer) ? answer : PermissionStatus.Granted;
                 permissionStatus[permission] = status;
+                KeepPermissions();
                 return status;
             }
         }

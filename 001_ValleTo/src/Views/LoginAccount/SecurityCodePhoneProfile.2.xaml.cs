@@ -175,6 +175,7 @@ namespace ValleTo.Views.LoginAccount
                     }
                     else
                     {
+                        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(loader);
                         transValidateCode = await ApiCalls.ValidateCode(new CodigoVerificacion
                         {
                             celular = null,
