@@ -89,5 +89,16 @@ namespace ValleTo.Tests.Account
         }
 
         protected JObject Driver(string correo) => store.DriverByCorreo(correo);
+
+        /// <summary>Types the code into the six digit boxes of the code screen.</summary>
+        protected void TypeCode(string code)
+        {
+            var boxes = screen.Split('\n').Where(l => l.Contains(". entry: []")).Select(l => int.Parse(l.Trim().Split('.')[0])).ToList();
+            for (int i = 0; i < 6; i++)
+                Run("type " + boxes[i] + " " + code[i]);
+            Run("wait 1");
+        }
+
+        protected string LastSms() => phone.Run("sms").Split('\n').Last(l => l.StartsWith("sms ")).Split(':')[2].Trim().Substring(0, 6);
     }
 }

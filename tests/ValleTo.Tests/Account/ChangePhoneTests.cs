@@ -31,12 +31,32 @@ namespace ValleTo.Tests.Account
             Run("wait 1");
             Assert.Equal("SecurityCodePhoneProfile", PageName);
 
-            string code = phone.Run("sms").Split('\n').Last(l => l.StartsWith("sms ")).Split(':')[2].Trim().Substring(0, 6);
-            var boxes = screen.Split('\n').Where(l => l.Contains(". entry: []")).Select(l => l.Trim().Split('.')[0]).ToList();
-            for (int i = 0; i < 6; i++)
-                Run("type " + boxes[i] + " " + code[i]);
-            Run("wait 1");
+            TypeCode(LastSms());
             Assert.Contains("Cuenta actualizada correctamente", screen);
+            Assert.Equal("5512345678", (string)Store.Usuario(Driver("ana@valleto.test"))["celular"]);
+            Assert.Empty(phone.Crashes);
+        }
+
+        /// <summary>Issue 17: by e-mail, a wrong code leaves the page ready for the right one.</summary>
+        [Fact]
+        public void By_e_mail_the_right_code_is_taken_after_a_wrong_one()
+        {
+            SignIn("ana@valleto.test", "Ana12345");
+            Do("tap", "button: Menú");
+            Do("tap", "Mi cuenta");
+            Do("tap", "\\uE905");
+            Do("type", "[Número de celular]", "5512345678");
+            Do("tap", "button: Continuar");
+            Do("tap", "button: Sí");
+            Run("wait 1");
+            Do("tap", "button: Enviar por correo");
+
+            foreach (string code in new[] { "000000", store.Codigos["ana@valleto.test"].Valor })
+            {
+                TypeCode(code);
+                Assert.Contains(code == "000000" ? "El código ingresado es incorrecto o ha expirado" : "Cuenta actualizada correctamente", screen);
+                Do("tap", "button: Cerrar");
+            }
             Assert.Equal("5512345678", (string)Store.Usuario(Driver("ana@valleto.test"))["celular"]);
             Assert.Empty(phone.Crashes);
         }

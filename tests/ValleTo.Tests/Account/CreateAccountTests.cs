@@ -9,7 +9,7 @@ namespace ValleTo.Tests.Account
 {
     /// <summary>
     /// Job 4 of issue 6: create an account (link code, data, photo, vehicle, documents sent as PDF), then the
-    /// security code step and activation.
+    /// security code step and activation; then her profile and the account's deletion (issue 17).
     /// </summary>
     [Collection("Phone")]
     public class CreateAccountTests : AccountPhone
@@ -77,13 +77,24 @@ namespace ValleTo.Tests.Account
             SignIn("elena@valleto.test", "Elena12345");
             Run("wait 1");
             Assert.Equal("SecurityCode", PageName);
-            string code = phone.Run("sms").Split('\n').Last(l => l.StartsWith("sms ")).Split(':')[2].Trim().Substring(0, 6);
-            var boxes = screen.Split('\n').Where(l => l.Contains(". entry: []")).Select(l => l.Trim().Split('.')[0]).ToList();
-            for (int i = 0; i < 6; i++)
-                Run("type " + boxes[i] + " " + code[i]);
-            Run("wait 1");
+            TypeCode(LastSms());
             Assert.Equal("HomeV4_2", MainPageName);
             Assert.True((bool)Driver("elena@valleto.test")["celularConfirmado"]);
+
+            // Issue 17: her photo and document, sent at sign-up before she had a session, are her profile's; and
+            // she can delete her account.
+            Run("wait 1");
+            Do("tap", "button: Aceptar");
+            Do("tap", "button: Menú");
+            Do("tap", "Mi cuenta");
+            Assert.Contains("/Archivos/Repartidores/elena@valleto.test.jpg", screen);
+            Do("tap", "Documentación");
+            Assert.Contains("En revisión", screen);
+            Do("tap", "Información");
+            Do("tap", "Eliminar mi cuenta");
+            Do("type", "[*********]", "Elena12345");
+            Do("tap", "button: Eliminar cuenta");
+            Assert.Contains("Solicitud de eliminación enviada correctamente", screen);
             Assert.Empty(phone.Crashes);
         }
     }

@@ -20,11 +20,7 @@ namespace ValleTo.Tests.Account
             Assert.Equal("SecurityCode", PageName);
 
             Do("tap", "button: Enviar por correo");
-            string code = store.Codigos["ana@valleto.test"].Valor;
-            var boxes = screen.Split('\n').Where(l => l.Contains(". entry: []")).Select(l => l.Trim().Split('.')[0]).ToList();
-            for (int i = 0; i < 6; i++)
-                Run("type " + boxes[i] + " " + code[i]);
-            Run("wait 1");
+            TypeCode(store.Codigos["ana@valleto.test"].Valor);
             Assert.Equal("RecoverPassword", PageName);
 
             var passwords = screen.Split('\n').Where(l => l.Contains("[   *******]")).Select(l => l.Trim().Split('.')[0]).ToList();
@@ -40,6 +36,26 @@ namespace ValleTo.Tests.Account
             Do("tap", "button: Sí");
             Run("wait 1");
             Assert.Equal("HomeV4_2", MainPageName);
+            Assert.Empty(phone.Crashes);
+        }
+
+        /// <summary>
+        /// Issue 17: by SMS the phone checks the code itself (Firebase) and the app sends the new password without it.
+        /// </summary>
+        [Fact]
+        public void A_forgotten_password_is_replaced_after_the_SMS_code()
+        {
+            Do("tap", "Olvide mi contraseña");
+            Do("type", "[Correo electrónico]", "beto@valleto.test");
+            Do("tap", "button: Enviar código");
+            Run("wait 1");
+            TypeCode(LastSms());
+            Assert.Equal("RecoverPassword", PageName);
+
+            foreach (var password in screen.Split('\n').Where(l => l.Contains("[   *******]")).Select(l => l.Trim().Split('.')[0]).ToList())
+                Run("type " + password + " Beto2026");
+            Do("tap", "button: Continuar");
+            Assert.Equal("Beto2026", (string)Store.Usuario(Driver("beto@valleto.test"))["contraseña"]);
             Assert.Empty(phone.Crashes);
         }
     }
