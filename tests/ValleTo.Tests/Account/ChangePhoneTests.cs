@@ -51,12 +51,12 @@ namespace ValleTo.Tests.Account
             Run("wait 1");
             Do("tap", "button: Enviar por correo");
 
-            foreach (string code in new[] { "000000", store.Codigos["ana@valleto.test"].Valor })
-            {
-                TypeCode(code);
-                Assert.Contains(code == "000000" ? "El código ingresado es incorrecto o ha expirado" : "Cuenta actualizada correctamente", screen);
-                Do("tap", "button: Cerrar");
-            }
+            TypeCode("000000");
+            Assert.Contains("El código ingresado es incorrecto o ha expirado", screen);
+            Do("tap", "button: Cerrar");
+            TypeCode(store.Codigos["ana@valleto.test"].Valor);
+            Assert.Contains("Cuenta actualizada correctamente", screen);
+            Run("wait 3");  // the page closes its alert itself after 3 seconds
             Assert.Equal("5512345678", (string)Store.Usuario(Driver("ana@valleto.test"))["celular"]);
             Assert.Empty(phone.Crashes);
         }
