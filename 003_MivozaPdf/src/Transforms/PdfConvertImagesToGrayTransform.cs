@@ -95,6 +95,11 @@ namespace Mivoza.Pdf.Transforms
 				image = SplitMenu(currentUserData);
 			}
 
+			// The new data is decoded already and not predicted, so the source's Decode and
+			// DecodeParms, shared through its dictionary, must not be applied to it again.
+			image[PdfNames.Decode] = null;
+			image[PdfNames.DecodeParms] = null;
+
 			return image;
 		}
 
