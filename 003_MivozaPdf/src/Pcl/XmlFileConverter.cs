@@ -288,13 +288,13 @@ namespace Mivoza.Pdf.Pcl {
                                 int count = names.Length / 2;
                                 for (int idx = 0; idx < count; idx++) {
                                         PdfCosString cosString = names[2 * idx] as PdfCosString;
-                                        PdfCosDictionary cosDictionary = names[2 * idx + 1] as PdfCosDictionary;
+                                        PdfCosObject value = names[2 * idx + 1];
 
-                                        // Pairs whose value is not a dictionary are dropped from
-                                        // the flattened array.
-                                        if (cosString != null && cosDictionary != null) {
+                                        // Pairs whose value is neither a dictionary nor an array
+                                        // (a bare destination) are dropped from the flattened array.
+                                        if (cosString != null && (value is PdfCosDictionary || value is PdfCosArray)) {
                                                 allNames.Add(cosString);
-                                                allNames.Add(cosDictionary);
+                                                allNames.Add(value);
                                         }
                                 }
                         }

@@ -39,6 +39,12 @@ namespace Mivoza.Pdf.Tests.Documents
                 signatureDictionary ?? "null",
                 "<< /Length 4 >>\nstream\nCERT\nendstream",
             };
+            return Pdf(objects);
+        }
+
+        /// <summary>A PDF of the given objects, the first the catalog, with its cross-reference table.</summary>
+        internal static byte[] Pdf(string[] objects)
+        {
             StringBuilder pdf = new StringBuilder("%PDF-1.7\n");
             int[] offsets = new int[objects.Length];
             for (int i = 0; i < objects.Length; i++)
