@@ -21,6 +21,11 @@ namespace Mivoza.Pdf.Graphics
         internal const char activeLock = 'û';
 
         /// <summary>
+        /// Indicates whether FNC1 ('ð', value 102) is drawn right after the start symbol.
+        /// </summary>
+        protected bool drawsFnc1;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="PdfCode128CBarcode"/> class.
         /// </summary>
         public PdfCode128CBarcode()
@@ -175,6 +180,11 @@ namespace Mivoza.Pdf.Graphics
                 BarcodeSymbol symbol = barcodeSymbolsMap[startSymbol];
 
                 int bitmap = symbol.CheckValue;
+                // A drawn FNC1 counts at place 1 and moves every pair one place on.
+                if (drawsFnc1)
+                {
+                    bitmap += barcodeSymbolsMap['ð'].CheckValue;
+                }
                 String strForChecksum = GetDataForChecksum();
                 // An odd digit count gets a leading zero so the pairing lines up with
                 // GetDataToEncode, which pads the same way; for "123" both work on "01" and "23".
@@ -196,10 +206,10 @@ namespace Mivoza.Pdf.Graphics
                     // A pair with no table entry adds nothing to the sum rather than failing.
                     if (symbol != null)
                     {
-                        // The weight is the pair's 1-based position, and the start symbol's value
-                        // counts with weight 1. For data "1234" with start value 105: 105 + 12*1 +
-                        // 34*2 = 185.
-                        bitmap += symbol.CheckValue * (i / 2 + 1);
+                        // The weight is the pair's 1-based position after start (FNC1 included),
+                        // and the start symbol's value counts with weight 1. For data "1234" with
+                        // start value 105: 105 + 12*1 + 34*2 = 185.
+                        bitmap += symbol.CheckValue * (i / 2 + (drawsFnc1 ? 2 : 1));
                     }
                 }
 

@@ -21,6 +21,7 @@ namespace Mivoza.Pdf.Graphics
             requiredLength = new int[] { 21 };
             showCheckSum = true;
             enableCheckSum = true;
+            drawsFnc1 = true;
         }
 
         /// <summary>

@@ -33,6 +33,7 @@ namespace Mivoza.Pdf.Graphics
             requiredLength = new int[1] { 13 };
             showCheckSum = true;
             enableCheckSum = true;
+            drawsFnc1 = true;
         }
 
         /// <summary>
@@ -71,6 +72,15 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
+        /// Gets the digits drawn after FNC1: the application identifier, the data and its check digit.
+        /// </summary>
+        /// <returns></returns>
+        protected internal override string GetDataForChecksum()
+        {
+            return "01" + data + GetCheckSumSymbols()[0];
+        }
+
+        /// <summary>
         /// Gets the barcode text.
         /// </summary>
         /// <returns></returns>
@@ -101,12 +111,13 @@ namespace Mivoza.Pdf.Graphics
             // This character is placed right after start as the GS1 marker, so the result reads as
             // GS1-128 with application identifier 01.
             string gs1 = new string('\u00F0', 1);
-            char[] checkSumSymbols = GetCheckSumSymbols();
+            // The Code 128 check character, counted over FNC1 and the digit pairs.
+            char[] checkSumSymbols = base.GetCheckSumSymbols();
             // When enableCheckSum is false GetCheckSumSymbols returns null and this line throws;
             // Initialize turns it on.
             string checkSum = new string(checkSumSymbols[0], 1);
 
-            string newCharSets = startSym + gs1 + "01" + data + checkSum + stopSym;
+            string newCharSets = startSym + gs1 + GetDataToEncode(GetDataForChecksum()) + checkSum + stopSym;
 
             return newCharSets;
         }

@@ -34,6 +34,7 @@ namespace Mivoza.Pdf.Graphics
             requiredLength = new int[1] { 17 };
             showCheckSum = true;
             enableCheckSum = true;
+            drawsFnc1 = true;
         }
 
         /// <summary>
@@ -72,6 +73,15 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
+        /// Gets the digits drawn after FNC1: the application identifier, the data and its check digit.
+        /// </summary>
+        /// <returns></returns>
+        protected internal override string GetDataForChecksum()
+        {
+            return "00" + data + GetCheckSumSymbols()[0];
+        }
+
+        /// <summary>
         /// Gets the barcode text.
         /// </summary>
         /// <returns></returns>
@@ -100,12 +110,13 @@ namespace Mivoza.Pdf.Graphics
             // This character is placed right after start as the GS1 marker, followed by
             // application identifier 00.
             string gs1 = new string('\u00F0', 1);
-            char[] checkSumSymbols = GetCheckSumSymbols();
+            // The Code 128 check character, counted over FNC1 and the digit pairs.
+            char[] checkSumSymbols = base.GetCheckSumSymbols();
             // When enableCheckSum is false GetCheckSumSymbols returns null and this line throws;
             // Initialize turns it on.
             string checkSum = new string(checkSumSymbols[0], 1);
 
-            string newCharSets = startSym + gs1 + "00" + data + checkSum + stopSym;
+            string newCharSets = startSym + gs1 + GetDataToEncode(GetDataForChecksum()) + checkSum + stopSym;
 
             return newCharSets;
         }

@@ -34,6 +34,7 @@ namespace Mivoza.Pdf.Graphics
             requiredLength = new int[2] { 21, 29 };
             showCheckSum = true;
             enableCheckSum = true;
+            drawsFnc1 = true;
         }
 
         /// <summary>
