@@ -7,7 +7,8 @@
 //                                                       // later Starts relaunch it on the same data (a saved
 //                                                       // session signs in again: sign out through the app)
 //     phone.Run("wait 4");                              // timers run; returns the screen after the step
-//     phone.Run("type 2 ana@mail.com");                 // numbers are those of the last Screen()/Run()
+//     phone.Run("type 2 ana@mail.com");                 // numbers are those of the last Screen()/Run() (if
+//                                                       // that screen has gone, it answers so, as a phone would)
 //     phone.Run("tap 5");
 //     Assert.Contains("Login", phone.Screen());         // or phone.Page (the top page or popup), phone.Crashes
 // Commands: tap N | type N TEXT | del N | pick N ITEM | back | home | launch (the app's icon)
@@ -57,6 +58,7 @@ namespace ValleTo.Device
         readonly HashSet<VisualElement> watched = new HashSet<VisualElement>();
         int shownToasts, shownIntents, shownCrashes, shownRequests, shownServices, firstCrash;
         VisualElement focused;
+        object shownOn;
 
         /// <summary>How long the app must be quiet before a step counts as done.</summary>
         public static TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(150);
@@ -248,8 +250,11 @@ namespace ValleTo.Device
             if (parts.Length < 2 || !int.TryParse(parts[1], out var n) || n < 1 || n > items.Count)
                 return "no item " + parts.ElementAtOrDefault(1) + " on the screen";
             var target = items[n - 1];
-            return Looper.MainLooper.Send(() => action(target), Anr);
+            return Looper.MainLooper.Send(() => OnScreen() != shownOn ? "the screen has changed" : action(target), Anr);
         }
+
+        /// <summary>What the numbered items belong to: the dialog shown, else the top page or popup.</summary>
+        static object OnScreen() => ActivityThread.ShownDialog is Dialog dialog && dialog.IsShowing ? dialog : (object)TopPage();
 
         string Tap((string kind, Element element, object item, int index) target)
         {
@@ -469,6 +474,7 @@ namespace ValleTo.Device
         {
             var text = new StringBuilder();
             items.Clear();
+            shownOn = OnScreen();
             var page = TopPage();
             if (ActivityThread.TopActivity == null)
                 text.AppendLine("(the app is not running)");
