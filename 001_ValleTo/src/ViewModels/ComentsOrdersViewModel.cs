@@ -6,8 +6,8 @@ using Xamarin.Forms;
 namespace ValleTo.ViewModels
 {
     /// <summary>
-    /// The driver's ratings, one row per order or favor, with its stars (two points per star)
-    /// and comment.
+    /// The driver's ratings, one row per order or favor, with its stars (as Profile's ShowRating:
+    /// 2 to 10 fill one star per two points, rounded up) and comment.
     /// </summary>
     public class ComentsOrdersViewModel
     {
@@ -46,7 +46,7 @@ namespace ValleTo.ViewModels
 
         private static string Star(int calificacion, int star)
         {
-            return (string)Application.Current.Resources[calificacion >= star * 2 ? "Star_Full" : "Star_Empty"];
+            return (string)Application.Current.Resources[calificacion > 1 && calificacion <= 10 && calificacion >= star * 2 - 1 ? "Star_Full" : "Star_Empty"];
         }
     }
 }

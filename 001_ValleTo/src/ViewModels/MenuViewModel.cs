@@ -38,10 +38,11 @@ namespace ValleTo.ViewModels
             PhotoUser = string.IsNullOrEmpty(usuario.foto) ? "Perfil.png" : ApiServices.URL + "/" + usuario.foto;
             NameUser = usuario.usuario.nombre;
 
-            // Ratings run from 2 to 10, two points per star.
+            // As Profile's ShowRating: ratings 2 to 10 fill one star per two points, rounded up
+            // (5 fills three); any other value leaves all five empty.
             var stars = new string[5];
             for (int i = 0; i < 5; i++)
-                stars[i] = (string)Application.Current.Resources[usuario.calificacion >= (i + 1) * 2 ? "Star_Full" : "Star_Empty"];
+                stars[i] = (string)Application.Current.Resources[usuario.calificacion > 1 && usuario.calificacion <= 10 && usuario.calificacion >= (i + 1) * 2 - 1 ? "Star_Full" : "Star_Empty"];
             Star1 = stars[0];
             Star2 = stars[1];
             Star3 = stars[2];

@@ -142,28 +142,22 @@ namespace ValleTo.ViewModels
                 Mail = user.MiUsuario.usuario.correo;
                 Workdays = user.MiUsuario.diasLaborales;
 
-                // The TimeSpan is turned into a time on today's date with Kind Unspecified.
-                // ToLocalTime treats that as UTC, so a stored 14:30 shows as 08:30 on a device at
-                // UTC-6.
+                // The TimeSpan is turned into a time on today's date with Kind Unspecified and
+                // shown as stored, whatever the device's time zone.
                 var d = System.Convert.ToDateTime(user.MiUsuario.inicioJornada.ToString());
-                d = d.ToLocalTime();
                 // "HH" is the 24-hour clock, and the quoted colon keeps the separator fixed
                 // whatever the culture.
                 string inicioJ = d.ToString("HH':'mm");
                 d = System.Convert.ToDateTime(user.MiUsuario.finJornada.ToString());
-                d = d.ToLocalTime();
                 string finJ = d.ToString("HH':'mm");
                 WorkingHours = inicioJ + " - " + finJ;
 
                 d = Convert.ToDateTime(user.MiUsuario.inicioComida.ToString());
-                d = d.ToLocalTime();
                 string inicioC = d.ToString("HH':'mm");
                 d = Convert.ToDateTime(user.MiUsuario.finComida.ToString());
-                d = d.ToLocalTime();
                 string finC = d.ToString("HH':'mm");
                 foodHours = $"{inicioC} - {finC}";
-                // The raw TimeSpans are kept as stored, without the local-time shift applied to
-                // the display strings.
+                // The raw TimeSpans are kept as stored, as the display strings show them.
                 this.inicioJ = user.MiUsuario.inicioJornada;
                 this.finJ = user.MiUsuario.finJornada;
                 this.inicioC = user.MiUsuario.inicioComida;
