@@ -735,11 +735,9 @@ namespace ValleTo.ViewModels
                         NameNegocio = p.Sucursal.nombre;
                         AddressNegocio = p.Sucursal.direccion;
                         // horaRecoleccion is a time of day. Convert.ToDateTime places it on
-                        // today's date with an unspecified kind, and ToLocalTime treats that as
-                        // UTC. So the stored hour is shown shifted to the device zone: 14:30:00 on
-                        // a device at UTC-6 shows as 8:30 AM. The list's Hour uses the raw,
-                        // unshifted value.
-                        RecolectionHour = Convert.ToDateTime(p.horaRecoleccion.ToString()).ToLocalTime().ToShortTimeString();
+                        // today's date with an unspecified kind, and it is shown as stored,
+                        // whatever the device zone, as the list's Hour is.
+                        RecolectionHour = Convert.ToDateTime(p.horaRecoleccion.ToString()).ToShortTimeString();
                         PagarNegocio = p.pedidoPago.tipoPago != (int) PaymentTypeNew.EFECTIVO
                             ? "No Aplica"
                             : p.pedidoPago.importe.ToString("C");

@@ -42,7 +42,7 @@ namespace ValleTo.ViewModels
             Title = $"Pedido {p.ID}";
             NameClient = p.Cliente?.nombre;
             NameBusiness = p.Sucursal?.nombre;
-            RecolectionHour = Convert.ToDateTime(p.horaRecoleccion.ToString()).ToLocalTime().ToShortTimeString();
+            RecolectionHour = Convert.ToDateTime(p.horaRecoleccion.ToString()).ToShortTimeString();
             AddressBusiness = p.Sucursal?.direccion;
             AddressClient = p.direccion;
             TotalPay = cash ? p.pedidoPago.importe.ToString("C") : "No Aplica";

@@ -6,8 +6,8 @@ using Xunit;
 namespace ValleTo.Tests.Profile
 {
     /// <summary>
-    /// Issue 23: the menu and the comments fill stars as the profile does, and the profile shows the work and meal
-    /// hours as stored on a phone outside UTC.
+    /// Issue 23: the menu and the comments fill stars as the profile does, and the profile's work and meal hours and
+    /// Home's pickup hour show as stored on a phone outside UTC.
     /// </summary>
     [Collection("Phone")]
     public class StarsAndHoursTests : AccountPhone
@@ -48,6 +48,9 @@ namespace ValleTo.Tests.Profile
             {
                 Assert.Equal(TimeSpan.FromHours(-6), TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
                 SignIn("ana@valleto.test", "Ana12345");
+                // Order 103's pickup hour, stored 13:30.
+                Do("tap", "button: Pedido 103");
+                Assert.Contains("label: 13:30", screen);
                 OpenProfile();
                 Do("tap", "label: Horario");
                 Assert.Contains("label: 09:00 - 18:00", screen);

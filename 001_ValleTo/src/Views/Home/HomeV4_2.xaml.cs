@@ -477,7 +477,7 @@ namespace ValleTo.Views.Home
                         TitleType = $"<strong style=\"color:black\">Tipo:</strong> Reparto",
                         Address = $"<strong style=\"color:black\">Dirección:</strong> {o.direccion}",
                         idClient = o.id_cliente,
-                        CreationDate = $"{o.fechaCreacion.ToLocalTime():dd/MM/yyyy} {Convert.ToDateTime(o.horaRecoleccion.ToString()).ToLocalTime():HH':'mm}"
+                        CreationDate = $"{o.fechaCreacion.ToLocalTime():dd/MM/yyyy} {Convert.ToDateTime(o.horaRecoleccion.ToString()):HH':'mm}"
                     });
                 }
 
