@@ -1,12 +1,15 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.Example;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Tests.Documents;
 using Xunit;
 
 namespace Mivoza.Pdf.Tests.Editing
@@ -318,6 +321,86 @@ namespace Mivoza.Pdf.Tests.Editing
             Assert.Equal("ABC000002", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
             PdfBatesNumber.RemoveBatesNumber(document.Pages[1]);
             Assert.Equal("", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
+        }
+
+        /// <summary>
+        /// ImageMagick's 16 x 8 CMYK JPEG (Adobe marker, inverted samples): left half white, right
+        /// half black.
+        /// </summary>
+        private static readonly byte[] CmykJpeg = Convert.FromBase64String(
+            "/9j/7gAOQWRvYmUAZAAAAAAC/9sAQwADAgIDAgIDAwMDBAMDBAUIBQUEBAUKBwcGCAwKDAwLCgsLDQ4SEA0OEQ4LCxAWEBETFBUVFQwPFxgWFBgSFBUU/9sAQwEDBAQFBAUJBQUJFA0LDRQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQUFBQU/8AAFAgACAAQBAERAAIRAQMRAQQRAP/EABYAAQEBAAAAAAAAAAAAAAAAAAkACv/EABQQAQAAAAAAAAAAAAAAAAAAAAD/xAAUAQEAAAAAAAAAAAAAAAAAAAAA/8QAFBEBAAAAAAAAAAAAAAAAAAAAAP/aAA4EAQACEQMRBAAAPwAqgKmgZV3/2Q==");
+
+        /// <summary>
+        /// The grey samples of the single image of a page with the given image, after images-gray.
+        /// </summary>
+        private static byte[] GrayAfterJob(PdfImage image)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(image, 0, 0, 160, 80);
+            document = EditJobTests.Reopen(EditJobTests.Reopen(EditJobs.Transform(EditJobTests.Reopen(document), "images-gray")));
+
+            PdfVisualImage gray = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(1, gray.ColorSpace.ColorComponentCount);
+            byte[] samples = new byte[gray.Width * gray.Height];
+            gray.ImageStream.Position = 0;
+            Assert.Equal(samples.Length, gray.ImageStream.Read(samples, 0, samples.Length));
+            return samples;
+        }
+
+        [Fact]
+        public void ImagesToGray_ACmykJpegWithInvertedDecode_IsNotANegative()
+        {
+            byte[] gray = GrayAfterJob(new PdfJpegImage(new MemoryStream(CmykJpeg)));
+
+            // First row: white on the left, black on the right (JPEG rounding allowed); CMYK black
+            // is a dark grey, about 32, as poppler also renders it. A negative gives 0 and 223.
+            Assert.InRange(gray[0], 245, 255);
+            Assert.InRange(gray[15], 0, 50);
+        }
+
+        [Fact]
+        public void ImagesToGray_AFlateImageWithPngPredictor_KeepsItsRows()
+        {
+            // 2 x 2 RGB, each row tagged "None": red, white / black, blue.
+            byte[] rows = { 0, 255, 0, 0, 255, 255, 255, 0, 0, 0, 0, 0, 0, 255 };
+            MemoryStream zlib = new MemoryStream();
+            using (ZLibStream deflate = new ZLibStream(zlib, CompressionLevel.Optimal, true))
+            {
+                deflate.Write(rows, 0, rows.Length);
+            }
+            zlib.Position = 0;
+            PdfRawImage image = new PdfRawImage(zlib, false);
+            image.Width = 2;
+            image.Height = 2;
+            image.BitsPerComponent = 8;
+            image.ColorSpace = new PdfRgbColorSpace();
+            image.CosDictionary["/Filter"] = new PdfCosName("/FlateDecode");
+            PdfCosDictionary parameters = new PdfCosDictionary();
+            parameters["/Predictor"] = new PdfCosNumber(15);
+            parameters["/Colors"] = new PdfCosNumber(3);
+            parameters["/Columns"] = new PdfCosNumber(2);
+            image.CosDictionary["/DecodeParms"] = parameters;
+
+            // Luminance 0.21 R + 0.72 G + 0.07 B of each pixel, in place.
+            Assert.Equal(new byte[] { 54, 255, 0, 18 }, GrayAfterJob(image));
+        }
+
+        [Fact]
+        public void Merge_KeepsNamedDestinationsStoredAsArrays_AndTheLinksToThem()
+        {
+            // The Dests tree holds a bare array beside a dictionary; the page links to the array.
+            byte[] named = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R /Names << /Dests << /Names [(array) [3 0 R /Fit] (dictionary) << /D [3 0 R /Fit] >>] >> >> >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Annots [<< /Type /Annot /Subtype /Link /Rect [0 0 99 99] /Dest (array) >>] >>",
+            });
+            MemoryStream output = new MemoryStream();
+            EditJobs.Merge(output, new Stream[] { new MemoryStream(named), new MemoryStream(EditJobTests.Document("B")) });
+
+            PdfFixedDocument merged = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(new[] { "array", "dictionary" }, merged.NamedDestinations.Select(d => d.Name).ToArray());
+            Assert.All(merged.NamedDestinations, d => Assert.Same(merged.Pages[0], ((PdfPageDirectDestination)d.Destination).Page));
         }
     }
 }
