@@ -16,11 +16,11 @@ namespace ValleTo.Tests
         }
 
         [Fact]
-        public void ForeachGivesIndexesFromMinusOne()
+        public void ForeachGivesIndexesFromZero()
         {
             var seen = new List<int>();
             new Dictionary<string, int> { ["a"] = 1, ["b"] = 2 }.Foreach((i, k, v) => seen.Add(i));
-            Assert.Equal(new[] { -1, 0 }, seen);
+            Assert.Equal(new[] { 0, 1 }, seen);
         }
     }
 }

@@ -26,9 +26,9 @@ namespace ValleTo.Clases
 
         public static void Foreach<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, Action<Int32, TKey, TValue> action)
         {
-            // Starts at -1 and uses post-increment, so the first pair receives index -1, the
-            // second 0, and so on.
-            Int32 i = -1;
+            // Starts at 0 and uses post-increment, so the first pair receives index 0, the
+            // second 1, and so on.
+            Int32 i = 0;
 
             // A null dictionary is ignored silently; a null action also iterates without calling
             // anything.
