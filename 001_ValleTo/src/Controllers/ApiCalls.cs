@@ -312,7 +312,7 @@ namespace ValleTo.Controllers
 
         public static async Task<Transaction<Transaction<bool>>> UnsubscribeClient(int idRepartidor, string password)
         {
-            return await ApiServices.Post<Transaction<bool>>($"{ApiServices.URL}/api/Usuarios/Cliente/DarBajaRepartidor/Informacion/{idRepartidor}/{password}", null);
+            return await ApiServices.Post<Transaction<bool>>($"{ApiServices.URL}/api/Usuarios/Cliente/DarBajaRepartidor/Informacion/{idRepartidor}/{Uri.EscapeDataString(password)}", null);
         }
 
         public static async Task<Transaction<Transaction<bool>>> ReactivateRepartidor(int idRepartidor)
