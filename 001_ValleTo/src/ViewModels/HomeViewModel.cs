@@ -833,10 +833,7 @@ namespace ValleTo.ViewModels
                             _ => "Efectivo"
                         };
 
-                        if (PaymentType == "Efectivo")
-                        {
-                            ShowCollectMoney = true;
-                        }
+                        ShowCollectMoney = PaymentType == "Efectivo";
 
                         AddressRecoleccion =
                             $"Calle {direccionOrigenCalle} #{s.DireccionOrigen.numeroExterior}, Colonia {s.DireccionOrigen.colonia}, {s.DireccionOrigen.CP}.";
