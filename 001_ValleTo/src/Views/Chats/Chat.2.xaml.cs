@@ -120,11 +120,11 @@ namespace ValleTo.Views.Chats {
 
                 // The call button starts enabled only if something else enabled it; this timer
                 // starts at most once per page instance because TimerRunning is never reset here.
-                // After two minutes it leaves the button disabled but restores full opacity.
+                // After two minutes it enables the button and restores full opacity.
                 if (!containerCall.IsEnabled && !TimerRunning) {
                     TimerRunning = true;
                     Device.StartTimer(TimeSpan.FromMinutes(2), () => {
-                        containerCall.IsEnabled = false;
+                        containerCall.IsEnabled = true;
                         containerCall.Opacity = 1;
                         return false;
                     });
@@ -269,7 +269,7 @@ namespace ValleTo.Views.Chats {
                     if (!containerCall.IsEnabled && !TimerRunning) {
                         TimerRunning = true;
                         Device.StartTimer(TimeSpan.FromMinutes(2), () => {
-                            containerCall.IsEnabled = false;
+                            containerCall.IsEnabled = true;
                             containerCall.Opacity = 1;
                             return false;
                         });
@@ -368,7 +368,7 @@ namespace ValleTo.Views.Chats {
                     if (!containerCall.IsEnabled && !TimerRunning) {
                         TimerRunning = true;
                         Device.StartTimer(TimeSpan.FromMinutes(2), () => {
-                            containerCall.IsEnabled = false;
+                            containerCall.IsEnabled = true;
                             containerCall.Opacity = 1;
                             return false;
                         });

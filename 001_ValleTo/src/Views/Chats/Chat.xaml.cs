@@ -507,7 +507,7 @@ namespace ValleTo.Views.Chats
                             // minutes.
                             Device.StartTimer(TimeSpan.FromMinutes(2), () =>
                             {
-                                containerCall.IsEnabled = false;
+                                containerCall.IsEnabled = true;
                                 containerCall.Opacity = 1;
                                 return false;
                             });
