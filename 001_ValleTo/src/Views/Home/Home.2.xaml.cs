@@ -39,6 +39,8 @@ namespace ValleTo.Views.Home
 {
     public partial class Home : ContentPage
     {
+        private bool footerTapAttached;
+
         /// <summary>
         /// Chooses what the home screen shows from the courier's orders and services. It has four
         /// outcomes: nothing assigned, exactly one job under way, several jobs under way, or an
@@ -97,14 +99,17 @@ namespace ValleTo.Views.Home
                     // Both can be null, and the route calls below read location.Latitude without a
                     // check, so a null ends in the catch block.
                     var location = await Geolocation.GetLocationAsync() ?? await Geolocation.GetLastKnownLocationAsync();
+                    if (location == null && (OrderHelperHome != null || ordersInProgress.Count + servicesInProgress.Count == 1))
+                    {
+                        throw new InvalidOperationException("No se pudo obtener la ubicación");
+                    }
                     // OrderHelperHome holds the job picked on an earlier call. While it is set,
                     // the counts are ignored and that job's route is redrawn.
                     if (OrderHelperHome == null)
                     {
-                        // This is an OR, so one order together with several services, or the
-                        // reverse, still counts as a single job. Orders are checked first, so with
-                        // one of each the order wins.
-                        if (ordersInProgress.Count == 1 || servicesInProgress.Count == 1)
+                        // Only exactly one job in total, either one order or one service, counts
+                        // as a single job.
+                        if (ordersInProgress.Count + servicesInProgress.Count == 1)
                         {
                             #region -V Solo hay un pedido para el y lo traemos para trabajar con el -V
                             if (ordersInProgress.Count == 1)
@@ -351,11 +356,14 @@ namespace ValleTo.Views.Home
                 }
                 #region -V Mostrar detalles del viaje -V
                 // Only the no-jobs-under-way branch reaches this point, because every other path
-                // returns earlier. Each such call adds another recognizer to stackFooter, so one
-                // tap fires StackTapped_Tapped once for every time this ran.
-                TapGestureRecognizer informationOrderTapped = new TapGestureRecognizer();
-                informationOrderTapped.Tapped += StackTapped_Tapped;
-                this.stackFooter.GestureRecognizers.Add(informationOrderTapped);
+                // returns earlier. The recognizer is added to stackFooter only once.
+                if (!footerTapAttached)
+                {
+                    TapGestureRecognizer informationOrderTapped = new TapGestureRecognizer();
+                    informationOrderTapped.Tapped += StackTapped_Tapped;
+                    this.stackFooter.GestureRecognizers.Add(informationOrderTapped);
+                    footerTapAttached = true;
+                }
                 if (PopupNavigation.Instance.PopupStack.Contains(loader))
                 {
                     await PopupNavigation.Instance.RemovePageAsync(loader);
