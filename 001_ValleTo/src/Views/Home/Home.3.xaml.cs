@@ -188,8 +188,8 @@ namespace ValleTo.Views.Home
         // Handler for open remaining orders
         private async void StackTapped_Tapped(object sender, EventArgs e)
         {
-            // All exceptions are swallowed. If one is thrown after OpenNextOrders is set to true,
-            // the flag stays true and later taps are ignored.
+            // All exceptions are swallowed. The catch releases OpenNextOrders so later taps are
+            // still handled.
             try
             {
                 // OpenNextOrders works as a re-entrancy guard, so repeated taps while a popup is
@@ -248,7 +248,7 @@ namespace ValleTo.Views.Home
                         page = new InfoOrder(servicioSelected, (int)OrderHelperHome.idOrder,OrderHelperHome.idTipoServicio);
                     }
                     // For any other service type page stays null. Setting the animation then
-                    // throws, and the catch leaves OpenNextOrders set to true.
+                    // throws, and the catch releases OpenNextOrders.
                     page.Animation = Methods.Methods.AnimationPageFromBottom();
                     page.Disappearing += InfoOrder_Disappearing;
                     App.Page = "InfoOrder";
@@ -259,6 +259,7 @@ namespace ValleTo.Views.Home
             }
             catch (Exception)
             {
+                OpenNextOrders = false;
             }
         }
 
@@ -465,8 +466,8 @@ namespace ValleTo.Views.Home
                                         {
                                             int idToChange = 0;
                                             // Service status path: 3→4→5→6→7→8. Status 8 finishes
-                                            // the service. Any status not listed leaves idToChange
-                                            // at 0, and that 0 is still sent to the API.
+                                            // the service. Any status not listed returns without
+                                            // calling the API.
                                             switch (servicioSelected.id_estatus)
                                             {
                                                 case 3:
@@ -487,6 +488,8 @@ namespace ValleTo.Views.Home
                                                     break;
                                                 case 8:
                                                     FinishService(servicioSelected);return;
+                                                default:
+                                                    return;
                                             }
 
                                             var response = await ApiCalls.ChangeEstatusService((int)OrderHelperHome.idOrder, idToChange, servicioSelected.id_cliente, OrderHelperHome.idTipoServicio);

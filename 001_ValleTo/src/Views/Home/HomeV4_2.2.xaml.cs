@@ -524,11 +524,12 @@ namespace ValleTo.Views.Home
 									case (int)EstatusServicioEnum.COMPLETADO:
 										FinishService(servicioSelected);
 										return;
+									default:
+										return;
 
 								}
 
-								// Unlike the order path, this path always sends the request, even
-								// when idToChange is still 0 for a status not listed above. The
+								// A status not listed above returns without a request. The
 								// loader and flags are reset after every outcome.
 								await PopupNavigation.Instance.PushAsync(loader, true);
 								// idOrder holds the service id here; it is the same value used to
