@@ -135,6 +135,8 @@ namespace ValleTo.Views.Home
                 // Eventos
                 popUpConfirm.Confirm += async _evento =>
                 {
+                    try
+                    {
                     if (_evento == PopUpConfirm.Evento.Acepto)
                     {
                         var cliente = Servicios.Find(x => x.id_servicio == OrderHelperHome.idOrder);
@@ -155,6 +157,11 @@ namespace ValleTo.Views.Home
                         }
                     }
                     else
+                    {
+                        DisponibilityAction = false;
+                    }
+                    }
+                    catch (Exception)
                     {
                         DisponibilityAction = false;
                     }
