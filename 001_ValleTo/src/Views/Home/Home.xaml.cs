@@ -255,11 +255,13 @@ namespace ValleTo.Views.Home
             {
                 var request = new GeolocationRequest(GeolocationAccuracy.Medium);
                 // The last known position is tried first because it returns quickly; a fresh fix
-                // is requested only when none is cached. If both give null, the property access
-                // below throws and the map keeps its defaults.
+                // is requested only when none is cached. If both give null, the method returns
+                // and the map keeps its defaults.
                 location = await Geolocation.GetLastKnownLocationAsync();
                 if (location == null)
                     location = await Geolocation.GetLocationAsync();
+                if (location == null)
+                    return;
 
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -267,9 +269,12 @@ namespace ValleTo.Views.Home
                         new CameraPosition(new Position(location.Latitude, location.Longitude), 18d, 30d, 0d));
                     map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(location.Latitude, location.Longitude), Distance.FromKilometers(1)), true);
                 });
-                // All pins are cleared so only the courier's own position pin remains after this
-                // call.
-                map.Pins.Clear();
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                // Pins without an order tag are cleared so only one courier position pin remains
+                // after this call, alongside any order pins.
+                foreach (var oldPin in map.Pins.Where(p => !(p.Tag is OrderHelperHome)).ToList())
+                    map.Pins.Remove(oldPin);
                 var UserPin = new Pin()
                 {
                     Position = new Position(location.Latitude, location.Longitude),
@@ -279,6 +284,7 @@ namespace ValleTo.Views.Home
                     IsDraggable = false
                 };
                 map.Pins.Add(UserPin);
+                });
             }
             catch (Exception ex) { }
         }
