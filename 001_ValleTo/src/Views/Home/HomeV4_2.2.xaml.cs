@@ -453,7 +453,7 @@ namespace ValleTo.Views.Home
 								{
 									await PopupNavigation.Instance.RemovePageAsync(loader, true);
 									ChangeEstatusAction = false;
-									if (string.IsNullOrEmpty(transChangeEstatus.Result.Log))
+									if (string.IsNullOrEmpty(transChangeEstatus.Log))
 									{
 										await PopupNavigation.Instance.PushAsync(new PopUpAlert("Verifique su conexión de internet y vuelva a intentarlo.", PopUpAlert.TypeAlert.ERROR, "Cerrar"), true);
 									}
