@@ -99,8 +99,9 @@ namespace ValleTo.Views.LoginAccount
                     
                     // Docs is set to null before the new value so that bindings on Docs always see
                     // a change, even if the same list instance comes back.
+                    var docs = await ViewModel.GetDocumentos();
                     ViewModel.Docs = null;
-                    ViewModel.Docs = await ViewModel.GetDocumentos();  
+                    ViewModel.Docs = docs;  
                     await PopupNavigation.Instance.RemovePageAsync(loader);
                 }
                 catch (Exception e)
@@ -111,6 +112,7 @@ namespace ValleTo.Views.LoginAccount
                     {
                         await PopupNavigation.Instance.RemovePageAsync(loader);
                     }
+                    await PopupNavigation.Instance.PushAsync(new PopUpAlert("Ocurrió un error al cargar los documentos, reintenta más tarde", PopUpAlert.TypeAlert.ERROR, "Cerrar"));
                 }
                 
             });
