@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
@@ -91,9 +92,18 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception)
             {
-                // Any exception only resets the guard; no message is shown and the loader popup is
-                // not removed here.
+                // Any exception resets the guard, removes the loader popup if still shown and
+                // shows an error message.
                 ContinueAction = false;
+                try
+                {
+                    if (PopupNavigation.Instance.PopupStack.Contains(loader))
+                        await PopupNavigation.Instance.RemovePageAsync(loader, true);
+                    await PopupNavigation.Instance.PushAsync(new PopUpAlert("Ocurrió un error al validar tu correo, reintenta más tarde", PopUpAlert.TypeAlert.ERROR, "Cerrar"), true);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
