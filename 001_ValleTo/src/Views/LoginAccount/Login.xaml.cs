@@ -567,9 +567,12 @@ namespace ValleTo.Views.LoginAccount
                                 }
                             }
 
-                            // The loader is removed here on every Accept path, including after the
-                            // branches that already removed it.
-                            await this.Navigation.RemovePopupPageAsync(loader, true);
+                            // The loader is removed here on every Accept path where it is still
+                            // shown.
+                            if (PopupNavigation.Instance.PopupStack.Contains(loader))
+                            {
+                                await this.Navigation.RemovePopupPageAsync(loader, true);
+                            }
                             break;
                         default:
                             await this.Navigation.RemovePopupPageAsync(PopUpConf, true);
