@@ -46,6 +46,8 @@ namespace ValleTo.Views.LoginAccount
                     optionsCamera.Disappearing += OptionsCamera_Disappearing;
                     optionsCamera.Confirm += async (ev) =>
                     {
+                        try
+                        {
                         // The options popup is removed before the camera or gallery opens. Its
                         // Disappearing event has already cleared OpenCameraAction by this point,
                         // so a new tap during the upload can open the options again.
@@ -256,6 +258,14 @@ namespace ValleTo.Views.LoginAccount
                             DataApplication.DataUser.MiUsuario.foto = transRoute.Result.Result;
                             _ViewModel.FotoPerfil = string.IsNullOrEmpty(DataApplication.DataUser.MiUsuario.foto) ? "Perfil.png" : Services.ApiServices.URL + "/" + DataApplication.DataUser.MiUsuario.foto;
 
+                        }
+                        }
+                        catch (Exception)
+                        {
+                            if ((PopupNavigation.Instance.PopupStack).Contains(loader))
+                            {
+                                await PopupNavigation.Instance.RemovePageAsync(loader);
+                            }
                         }
                     };
                 }
