@@ -212,6 +212,11 @@ namespace ValleTo.Views.LoginAccount
                         }
                     });
                 }
+                else
+                {
+                    await PopupNavigation.Instance.RemovePageAsync(loader, true);
+                    await PopupNavigation.Instance.PushAsync(new PopUpAlert("Verifique su conexión de internet y vuelva a intentarlo.", PopUpAlert.TypeAlert.ERROR, "Cerrar"), true);
+                }
             }
             catch (Exception)
             {
