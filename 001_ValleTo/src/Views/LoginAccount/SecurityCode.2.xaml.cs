@@ -234,7 +234,10 @@ namespace ValleTo.Views.LoginAccount
                                     // Login() runs before the loader is removed. Only the
                                     // activation success paths reach it.
                                     Login();
-                                    await PopupNavigation.Instance.RemovePageAsync(loader);
+                                    if (PopupNavigation.Instance.PopupStack.Contains(loader))
+                                    {
+                                        await PopupNavigation.Instance.RemovePageAsync(loader);
+                                    }
                                 }
                                 else
                                 {
@@ -420,12 +423,14 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception _)
             {
+                ValidateAction = false;
                 // Most paths have already removed the loader before an exception can occur.
                 // Checking the stack first avoids removing it a second time.
                 if (PopupNavigation.Instance.PopupStack.Contains(loader))
                 {
                     await PopupNavigation.Instance.RemovePageAsync(loader);
                 }
+                await PopupNavigation.Instance.PushAsync(new PopUpAlert("Ocurrió un error al validar el código, reintenta más tarde", PopUpAlert.TypeAlert.ERROR, "Cerrar"));
             }
         }
     }
