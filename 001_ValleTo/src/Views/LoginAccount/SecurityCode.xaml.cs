@@ -202,7 +202,8 @@ namespace ValleTo.Views.LoginAccount
                     entryDigit2.Text +
                     entryDigit3.Text +
                     entryDigit4.Text +
-                    entryDigit5.Text;
+                    entryDigit5.Text +
+                    entryDigit6.Text;
 
 
                     if (RestorePassword)
@@ -323,6 +324,11 @@ namespace ValleTo.Views.LoginAccount
                         }
                     });
                 }
+                else
+                {
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(loader, true);
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new PopUpAlert("Ocurrió un error al iniciar sesión, reintenta más tarde", PopUpAlert.TypeAlert.ERROR, "Cerrar"), true);
+                }
             }
             catch (Exception ex)
             {
@@ -403,6 +409,11 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception ex)
             {
+                SendMailAction = false;
+                if (PopupNavigation.Instance.PopupStack.Contains(loader))
+                {
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(loader, true);
+                }
             }
         }
 
