@@ -36,7 +36,7 @@ namespace ValleTo.Views.LoginAccount
                     //Loader
                     await PopupNavigation.Instance.PushAsync(Loader);
                     
-                    if ((entryDigit1.Text + entryDigit2.Text + entryDigit3.Text + entryDigit4.Text + entryDigit5.Text).Equals(this.Code))
+                    if ((entryDigit1.Text + entryDigit2.Text + entryDigit3.Text + entryDigit4.Text + entryDigit5.Text + entryDigit6.Text).Equals(this.Code))
                     {
 
                         Transaction<Transaction<Models.CodigosValidacion.CodigoValidado>> transValidateCode = await ApiCalls.ValidateCode(new Models.CodigosValidacion.CodigoVerificacion { correo = DataApplication.DataUser.MiUsuario.usuario.correo, codigoVerificacion = Code, celular = null });
@@ -201,6 +201,7 @@ namespace ValleTo.Views.LoginAccount
                     {
                         if (transSendMail.Result.Result)
                         {
+                            Code = AuxCode.ToString();
                             isCodeForFirebase = false;
                             stackMsjEmail.IsVisible = true;
                             entryDigit1.Text = null;
