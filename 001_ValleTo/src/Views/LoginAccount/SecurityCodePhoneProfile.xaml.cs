@@ -255,6 +255,7 @@ namespace ValleTo.Views.LoginAccount
         private void entryDigit6_Focused(object sender, FocusEventArgs e)
         {
 
+            entryDigit6.TextChanged -= entryDigit6_TextChanged;
             entryDigit6.TextChanged += entryDigit6_TextChanged;
 
         }
@@ -292,6 +293,7 @@ namespace ValleTo.Views.LoginAccount
 
                             // Rehooked after the trimmed write, so a later edit of the sixth box
                             // is checked again.
+                            entryDigit6.TextChanged -= entryDigit6_TextChanged;
                             entryDigit6.TextChanged += entryDigit6_TextChanged;
 
                             // This is the only place the code check starts: after the sixth box
