@@ -118,6 +118,9 @@ namespace ValleTo.Views.LoginAccount
                 // popup that is not there would throw again inside the catch.
                 if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(loader))
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(loader, true);
+
+                ContinueAction = false;
+                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Views.PopUps.PopUpAlert("No se pudo continuar con el registro, intenta de nuevo.", Views.PopUps.PopUpAlert.TypeAlert.WARNING, "Cerrar"), true);
             }
         }
 
@@ -175,7 +178,7 @@ namespace ValleTo.Views.LoginAccount
             // The message depends on the prefix range: when minimo is below maximo the number is
             // variable length and "at least minimo" is shown; otherwise the length is fixed and
             // the exact maximo is shown.
-            if (phone.PhoneData.PhoneNumber.Length < phone.PhoneData.Prefijo.minimo)
+            if (phone.PhoneData.Prefijo != null && phone.PhoneData.PhoneNumber.Length < phone.PhoneData.Prefijo.minimo)
             {
                 if (phone.PhoneData.Prefijo.minimo < phone.PhoneData.Prefijo.maximo)
                 {
