@@ -54,12 +54,21 @@ namespace ValleTo.Views.Menu
             try
             {
                 var Usuario = DataApplication.DataUser.MiUsuario;
-                // A status of 2 closes this menu and shows the account-unavailable page. Nothing
-                // else in the menu is set up in that case.
+                // A status of 2 closes this menu once it appears and shows the account-unavailable
+                // page. Nothing else in the menu is set up in that case.
                 if (Usuario.status == 2)
                 {
-                    await PopupNavigation.PopAsync(true);
-                    await PopupNavigation.PushAsync(new AccountDisavaible(), true);
+                    Appearing += async (s, e) =>
+                    {
+                        try
+                        {
+                            await PopupNavigation.Instance.RemovePageAsync(this, true);
+                            await PopupNavigation.PushAsync(new AccountDisavaible(), true);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    };
                     return;
                 }
                 else if (!Usuario.validado)
@@ -296,10 +305,10 @@ namespace ValleTo.Views.Menu
                     }
                     return;
                 }
-                await PopupNavigation.Instance.PushAsync(loader, true);
                 if (!UpdateDisAction)
                 {
                     UpdateDisAction = true;
+                    await PopupNavigation.Instance.PushAsync(loader, true);
                     // The icon, text, GPS service and UserActive change only after the server
                     // confirms the new availability. A failed call leaves everything as it was.
                     if (DataApplication.UserActive)
