@@ -253,10 +253,18 @@ namespace ValleTo.Views.Orders
                         // the background task as in the service flow.
                         await PopupNavigation.Instance.PushAsync(loader);
                         var noCalificacion = await new PopUpCustomerRating().ShowDialog();
-                        if (noCalificacion == null) return;
+                        if (noCalificacion == null)
+                        {
+                            await PopupNavigation.Instance.RemovePageAsync(loader);
+                            return;
+                        }
                         var comentario = "";
                         if (noCalificacion <= 4) comentario = await new PopUpCustomerComent().ShowDialog();
-                        if (comentario == null) return;
+                        if (comentario == null)
+                        {
+                            await PopupNavigation.Instance.RemovePageAsync(loader);
+                            return;
+                        }
                         var calificacion = new Calificacion
                         {
                             clienteCalificacion = (int)noCalificacion,
@@ -582,12 +590,12 @@ namespace ValleTo.Views.Orders
 
                 // Input that cannot be parsed throws, and the catch below leaves both the text and
                 // Cash unchanged.
-                var notationCash = Convert.ToDouble(sCash);
+                var notationCash = Convert.ToDouble(sCash, CultureInfo.InvariantCulture);
                 // The "#,#" format rounds to a whole number and writes zero as an empty string.
                 var formatCash = string.Format(CultureInfo.InvariantCulture, "{0:#,#}", notationCash);
                 entryEfectivo.Text = formatCash.Insert(0, "$");
                 // Cash holds the rounded, formatted amount, not the raw text.
-                _ViewModel.Cash = Convert.ToDecimal(formatCash);
+                _ViewModel.Cash = Convert.ToDecimal(formatCash, CultureInfo.InvariantCulture);
             }
             catch (Exception exception)
             {
@@ -610,10 +618,10 @@ namespace ValleTo.Views.Orders
                     return;
                 }
 
-                var notationPropina = Convert.ToDouble(sPropina);
+                var notationPropina = Convert.ToDouble(sPropina, CultureInfo.InvariantCulture);
                 var formatPropina = string.Format(CultureInfo.InvariantCulture, "{0:#,#}", notationPropina);
                 entryPropina.Text = formatPropina.Insert(0, "$");
-                _ViewModel.Propina = Convert.ToDecimal(formatPropina);
+                _ViewModel.Propina = Convert.ToDecimal(formatPropina, CultureInfo.InvariantCulture);
             }
             catch (Exception exception)
             {
