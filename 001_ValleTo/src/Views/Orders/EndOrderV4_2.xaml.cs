@@ -203,12 +203,12 @@ namespace ValleTo.Views.Orders
                 }
                 else
                 {
-                    var valueDouble = Convert.ToDouble(value);
+                    var valueDouble = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
                     // "#,#" with InvariantCulture groups thousands with commas and no decimals.
                     // For example, 1234 becomes "1,234" and the field shows "$1,234".
                     string valueToFormat = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:#,#}", valueDouble);
                     entryEfectivo.Text = valueToFormat.Insert(0, "$");
-                    _ViewModel.Cash = Convert.ToDecimal(valueToFormat);
+                    _ViewModel.Cash = Convert.ToDecimal(valueToFormat, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception) { }
@@ -228,10 +228,10 @@ namespace ValleTo.Views.Orders
                 }
                 else
                 {
-                    var valueDouble = Convert.ToDouble(value);
+                    var valueDouble = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
                     string valueToFormat = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:#,#}", valueDouble);
                     entryPropina.Text = valueToFormat.Insert(0, "$");
-                    _ViewModel.Propina = Convert.ToDecimal(valueToFormat);
+                    _ViewModel.Propina = Convert.ToDecimal(valueToFormat, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception) { }
