@@ -182,6 +182,8 @@ namespace ValleTo.Views
             }
             catch (Exception ex)
             {
+                Console.WriteLine(ex);
+                await Navigation.PushAsync(new LoginAccount.Login());
                 Navigation.RemovePage(this);
             }
         }
