@@ -39,8 +39,8 @@ namespace ValleTo.Droid.FirebaseServices
         }
 
         /// <summary>
-        /// Runs when Firebase verifies the number without manual entry. It never completes
-        /// _phoneAuthTcs and only logs rejections.
+        /// Runs when Firebase verifies the number without manual entry. It completes
+        /// _phoneAuthTcs with the server result and logs rejections.
         /// </summary>
         public override async void OnVerificationCompleted(PhoneAuthCredential p0)
         {
@@ -51,6 +51,7 @@ namespace ValleTo.Droid.FirebaseServices
                 {
                     var logError = Methods.Methods.GetInfoDevice(transactionResult.Log, nameof(AccountService), nameof(this.OnVerificationCompleted));
                     ApiCalls.SendLogError(logError);
+                    _phoneAuthTcs?.TrySetResult(false);
                     return;
                 }
 
@@ -60,12 +61,14 @@ namespace ValleTo.Droid.FirebaseServices
                 {
                     var logError = Methods.Methods.GetInfoDevice(transactionResult.Result.Log, nameof(AccountService), nameof(this.OnVerificationCompleted));
                     ApiCalls.SendLogError(logError);
+                    _phoneAuthTcs?.TrySetResult(false);
                     return;
                 }
+                _phoneAuthTcs?.TrySetResult(true);
             }
             catch (System.Exception ex)
             {
-
+                _phoneAuthTcs?.TrySetResult(false);
             }
         }
 
