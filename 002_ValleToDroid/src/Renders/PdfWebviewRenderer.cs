@@ -48,13 +48,13 @@ namespace ValleTo.Droid.Renders
             }
             else
             {
-                // PDFs go through the Google Drive viewer, with the document URL appended as is.
-                TryLoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + customWebView.Uri);
+                // PDFs go through the Google Drive viewer, with the document URL appended percent-encoded.
+                TryLoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + System.Uri.EscapeDataString(customWebView.Uri));
                 // The same URL is loaded once more after 5 seconds. Returning false stops the
                 // timer.
                 Device.StartTimer(TimeSpan.FromSeconds(5), () =>
                 {
-                    TryLoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + customWebView.Uri);
+                    TryLoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + System.Uri.EscapeDataString(customWebView.Uri));
                     return false;
                 });
             }

@@ -74,7 +74,7 @@ namespace ValleTo.Tests.Profile
             Assert.Equal("WebViewPage", PageName);
             Assert.Equal(Services.ApiServices.URL + "/Archivos/DocumentosRepartidor/ine_ana.pdf", Viewed());
             // The phone shows what the web view loads (a PDF through the viewer), and the server gives the file.
-            Assert.Contains("web view: https://drive.google.com/viewerng/viewer?embedded=true&url=" + Viewed(), screen);
+            Assert.Contains("web view: https://drive.google.com/viewerng/viewer?embedded=true&url=" + System.Uri.EscapeDataString(Viewed()), screen);
             Assert.StartsWith("%PDF-", new System.Net.Http.HttpClient().GetStringAsync(Viewed()).Result);
             Run("back");
             Assert.Equal("Profile", PageName);
