@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.Actions
         }
 
         /// <summary>
-        /// Only dictionary entries become actions; anything else in the array is skipped, yet items
-        /// are inserted at the array index i.
+        /// Only dictionary entries become actions; anything else in the array is skipped, and items
+        /// are appended in array order.
         /// </summary>
         internal PdfActionCollection(PdfCosArray cosActionsArray)
         {
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Actions
                     PdfAction action = PdfAction.CreateAction(cosAction);
                     // The base insert is called so the array, which already holds these
                     // dictionaries, is not written to again.
-                    base.InsertItem(i, action);
+                    base.InsertItem(this.Count, action);
                 }
             }
         }
@@ -71,8 +71,15 @@ namespace Mivoza.Pdf.Actions
         /// <param name="action">The new action.</param>
         protected override void SetItem(int index, PdfAction action)
         {
-            // Only the managed list is replaced; the array keeps the old dictionary at this index.
+            // The managed list is replaced and the old dictionary in the array is swapped for the new one.
+            var oldCosAction = this[index].CosAction;
+            int cosIndex = cosActionsArray.IndexOf(oldCosAction);
             base.SetItem(index, action);
+            if (cosIndex != -1)
+            {
+                cosActionsArray.Remove(oldCosAction);
+                cosActionsArray.Insert(cosIndex, action.CosAction);
+            }
         }
 
         /// <summary>
