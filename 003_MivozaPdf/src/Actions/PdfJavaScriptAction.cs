@@ -89,6 +89,8 @@ namespace Mivoza.Pdf.Actions
                 }
                 else
                 {
+                    js = new PdfCosStream();
+                    CosAction[PdfNames.JS] = js;
                     js.InternalStream = new PdfBlockStream();
                     js.InternalStream.Write(bytes, 0, bytes.Length);
                 }
