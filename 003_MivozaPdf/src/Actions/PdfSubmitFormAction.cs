@@ -201,8 +201,13 @@ namespace Mivoza.Pdf.Actions
                 this.fields = value;
 
                 PdfCosArray fields = CosAction[PdfNames.Fields] as PdfCosArray;
-                // The array is rewritten only when /Fields already exists. On an action without
-                // /Fields, nothing is written to the dictionary.
+                // An action without /Fields gets a new array, so the list is always written to
+                // the dictionary.
+                if (fields == null)
+                {
+                    fields = new PdfCosArray();
+                    CosAction[PdfNames.Fields] = fields;
+                }
                 if (fields != null)
                 {
                     fields.Clear();
