@@ -119,9 +119,9 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 Pdf3DDeactivationMode result = Pdf3DDeactivationMode.ExplicitDeactivation;
-                // A missing or unknown /D value reads as ExplicitDeactivation, which the setter
-                // writes as /XD.
-                string name = this.AddToolbar.EditComponent("/D", "");
+                // A missing /D value reads as PageInvisible. An unknown value reads as
+                // ExplicitDeactivation, which the setter writes as /XD.
+                string name = this.AddToolbar.EditComponent("/D", "/PI");
                 switch (name)
                 {
                     case "/PC":
@@ -217,8 +217,8 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                // A missing /NP reads as true, although the public constructor writes false.
-                return this.AddToolbar.DisconnectEmulator("/NP", true);
+                // A missing /NP reads as false, as the public constructor writes.
+                return this.AddToolbar.DisconnectEmulator("/NP", false);
             }
 
             set
