@@ -30,7 +30,6 @@ namespace Mivoza.Pdf.Annotations
             this.nativeDictionary[PdfNames.CS] = PdfNames.DeviceRGB;
             this.nativeDictionary[PdfNames.EA] = new PdfCosBoolean(false);
             PdfCosArray defaultColor = new PdfCosArray(new double[] { 1.0, 1.0, 1.0 });
-            defaultColor.Insert(0, PdfNames.DeviceRGB);
             this.nativeDictionary[PdfNames.C] = defaultColor;            
         }
 
