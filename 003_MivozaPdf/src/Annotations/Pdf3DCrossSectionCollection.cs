@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.Annotations
                     if (annotDict != null)
                     {
                         Pdf3DCrossSection crossSection = new Pdf3DCrossSection(annotDict);
-                        // Add goes through InsertItem, which finds each dictionary already in the
-                        // array and so does not store it twice.
-                        this.Add(crossSection);
+                        // Items.Add bypasses InsertItem, so the dictionary already in the
+                        // array is not stored twice.
+                        this.Items.Add(crossSection);
                     }
                 }
             }
