@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
                     if (annotDict != null)
                     {
                         Pdf3DNode node = new Pdf3DNode(annotDict);
-                        this.Add(node);
+                        base.InsertItem(this.Count, node);
                     }
                 }
             }

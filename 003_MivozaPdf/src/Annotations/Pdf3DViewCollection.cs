@@ -27,9 +27,9 @@ namespace Mivoza.Pdf.Annotations
                 if (cosView != null)
                 {
                     Pdf3DView view = new Pdf3DView(cosView);
-                    // base.Add bypasses InsertItem so loading does not write the array it reads
-                    // from.
-                    base.Add(view);
+                    // base.InsertItem bypasses the override so loading does not write the array it
+                    // reads from.
+                    base.InsertItem(this.Count, view);
                 }
             }
         }
