@@ -24,8 +24,8 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DProjection()
         {
             this.nativeDictionary = new PdfCosDictionaryContainer();
-            this.nativeDictionary[PdfNames.Subtype] = new PdfCosString("/P");
-            this.nativeDictionary[PdfNames.CS] = new PdfCosString("/ANF");
+            this.nativeDictionary[PdfNames.Subtype] = PdfNames.GetMatchingName("/P");
+            this.nativeDictionary[PdfNames.CS] = PdfNames.GetMatchingName("/ANF");
             this.nativeDictionary[PdfNames.FOV] = new PdfCosNumber(90.0);
         }
 
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 string val = value == Pdf3DProjectionType.Orthographic ? "/O" : "/P";
-                    this.nativeDictionary[PdfNames.Subtype] = new PdfCosString(val);
+                    this.nativeDictionary[PdfNames.Subtype] = PdfNames.GetMatchingName(val);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 string val = value == Pdf3DProjectionClippingStyle.AutomaticNearFar ? "/ANF" : "/XNF";
-                this.nativeDictionary[PdfNames.CS] = new PdfCosString(val);
+                this.nativeDictionary[PdfNames.CS] = PdfNames.GetMatchingName(val);
             }
         }
 
