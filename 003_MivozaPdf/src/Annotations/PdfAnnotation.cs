@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 if (value != this.ModifiedDate)
                 {
-                    this.cosDictionary[PdfNames.ModDate] = new PdfCosString(Component.GenerateBitmap(value));
+                    this.cosDictionary[PdfNames.M] = new PdfCosString(Component.GenerateBitmap(value));
                 }
             }
         }
@@ -654,8 +654,18 @@ namespace Mivoza.Pdf.Annotations
             PdfCosStream contentStream = null;
             bool drive = true;
 
-            // Flattening needs an attached page whose Contents is an array.
+            // Flattening needs an attached page; a single Contents stream is wrapped in an array.
             PdfCosArray contents = this.Page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            if (contents == null)
+            {
+                PdfCosStream single = this.Page.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
+                contents = new PdfCosArray(new double[0]);
+                if (single != null)
+                {
+                    contents.Add(single);
+                }
+                this.Page.ContentStreamContainer[PdfNames.Contents] = contents;
+            }
             
    
             // This looks for a content stream already tagged with the IconEditor marker, so
