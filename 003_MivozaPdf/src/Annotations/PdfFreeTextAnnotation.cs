@@ -713,7 +713,7 @@ namespace Mivoza.Pdf.Annotations
 			string daValue = this.FormatDefaultAppearance(this.font, this.TextColor);
 			this.OpenBookmark[PdfNames.DA] = new PdfCosString(daValue);
 
-			string apValue = this.Contents;
+			string apValue = this.Contents ?? "";
 
 			//if appearance font is not set, use DA font
 			PdfFont apFont = this.appearanceFont;
@@ -727,8 +727,8 @@ namespace Mivoza.Pdf.Annotations
 				{
 					//true if the value contains characters above 255.
 					bool convertible = false;
-					// apValue comes straight from Contents, which may be null once Contents is
-					// cleared, so a null value here would fail on .Length.
+					// apValue comes from Contents, and is an empty string once Contents is
+					// cleared.
 					for (int i = 0; i < apValue.Length; i++)
 					{
 						if (apValue[i] > 255)
