@@ -303,9 +303,12 @@ namespace Mivoza.Pdf.Annotations
                     cosDictionary[PdfNames.C] = null;
                 }
 
-                // Unlike the other setters, this one always rebuilds the appearance, even when the
-                // stamp name is not a standard one.
-                NavigateOptions();
+                // Like the other setters, only standard stamps are redrawn, because custom stamps
+                // keep their own appearance.
+                if (PdfRubberStampAnnotationName.IsStandardName(StampName))
+                {
+                    NavigateOptions();
+                }
 
             }
         }
