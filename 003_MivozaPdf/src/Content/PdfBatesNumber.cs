@@ -187,9 +187,10 @@ namespace Mivoza.Pdf.Content
 
 							PageContentArray.Insert(firstRemoveIndex, stream);
 
+                            // streamIndex is moved back to the merged stream, so the stream right
+                            // after the run is visited next.
+                            streamIndex = firstRemoveIndex;
                             firstRemoveIndex = -1;
-                            // streamIndex is not moved back after the array shrinks, so the stream
-                            // right after the run is skipped.
                             blockStream.SetLength(0);
                         }
                         else
@@ -212,6 +213,28 @@ namespace Mivoza.Pdf.Content
 
                     streamIndex++;
 				} while (streamIndex < PageContentArray.Length);
+
+                if (blockStream.Position > 0)
+                {
+                    blockStream.Position = 0;
+
+					contentParser.OpenBookmark = new PdfBlockStream();
+					contentParser.ParseContent(blockStream, true, true);
+					contentParser.OpenBookmark.Position = 0;
+
+					PdfCosStream mergedStream = new PdfCosStream();
+					mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
+					mergedStream.InternalStream = SymbolInvoker.CopyMenuItem(contentParser.OpenBookmark);
+
+                    for (; removeCount > 0; removeCount--)
+                    {
+						PageContentArray.RemoveAt(firstRemoveIndex);
+                    }
+
+					PageContentArray.Insert(firstRemoveIndex, mergedStream);
+
+                    blockStream.SetLength(0);
+                }
             }
         }
 
