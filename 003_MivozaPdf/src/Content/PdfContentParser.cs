@@ -982,8 +982,8 @@ namespace Mivoza.Pdf.Content
         /// <param name="operands">Double values operands.</param>
         protected void HandleMoveTextPosition(PdfGraphicsState gs, double[] operands)
         {
-            // Tm is translated in place and Tlm is then taken from it. This moves relative to the
-            // current Tm, not to Tlm.
+            // Tm is translated in place and Tlm is then taken from it. Tm holds the line start here,
+            // as showing text advances Tlm only, so this moves relative to the line start.
             gs.Tm.Translate((double)operands[1], (double)operands[2]);
             gs.Tlm = new PdfMatrix(gs.Tm);
         }
@@ -1096,7 +1096,7 @@ namespace Mivoza.Pdf.Content
             if (bi == 0x0d || bi == 0x0a || bi == 0x20) // CR LF SP
             {
                 currentUserData.CheckView.ReadByte();
-                if (currentUserData.CheckView.Peek() == 0x0a)
+                if (bi == 0x0d && currentUserData.CheckView.Peek() == 0x0a)
                     bi = currentUserData.CheckView.ReadByte();
             }
 
