@@ -280,6 +280,8 @@ namespace Mivoza.Pdf.Content
             PdfTextFragment newFragment = new PdfTextFragment();
             newFragment.PostScriptFontName = this.fontName;
             newFragment.FontSize = this.fontSize;
+            newFragment.TransformedFontSize = this.transformedFontSize;
+            newFragment.QuoteIcon = this.fontDict;
             newFragment.Pen = this.pen;
             newFragment.Brush = this.brush;
 
