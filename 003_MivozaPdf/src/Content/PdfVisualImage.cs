@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Content
                 TiffEncoder tiffEncoder = new TiffEncoder(width, height, imageData);
                 tiffEncoder.BitsPerComponent = bitsPerComponent;
 
-                switch (colorSpace.Type)
+                switch (colorSpace != null ? colorSpace.Type : colorSpaceType)
                 {
                     case PdfColorSpaceType.Rgb:
                     case PdfColorSpaceType.CalRgb:
@@ -541,8 +541,8 @@ namespace Mivoza.Pdf.Content
                         {
                             // Alpha is only added for RGB images; for gray or indexed images the
                             // mask or chroma key is not used.
-                            if (colorSpace.Type == PdfColorSpaceType.Rgb
-                            || colorSpace.Type == PdfColorSpaceType.CalRgb)
+                            if (colorSpaceType == PdfColorSpaceType.Rgb
+                            || colorSpaceType == PdfColorSpaceType.CalRgb)
                             {
                                 byte[] rgbaPixel = new byte[4];
                                 imageData.Position = 0;
@@ -736,11 +736,11 @@ namespace Mivoza.Pdf.Content
 
             byte value = memoryStream.Buffer[byteIndex];
 
-            // The first byte may be partly covered; with left 3 and 2 bits, the mask 0x1F << 3
+            // The first byte may be partly covered; with left 3 and 2 bits, the mask 0x03 << 3
             // then inverted clears bits 3 and 4 only.
             int firstBits = Math.Min(bitCount, 8 - bitOffset);
 
-            int bitMask = 255 >> bitOffset;
+            int bitMask = 255 >> (8 - firstBits);
             bitMask = bitMask << (8 - (bitOffset + firstBits));
             bitMask = ~bitMask;
 
