@@ -88,9 +88,12 @@ namespace Mivoza.Pdf.Content {
                         holder = holder.SaveQueue;
                     }
 
-                    // If the outermost container is not a PdfPage, targetPage is null and the next
-                    // line throws.
+                    // If the outermost container is not a PdfPage, targetPage is null and no
+                    // structure element is looked up.
                     PdfPage targetPage = holder as PdfPage;
+                    if (targetPage == null) {
+                        return null;
+                    }
                     
                     PdfStructureTree structureTree = (targetPage.Document).StructureTree;
                     if (structureTree != null) {
