@@ -43,9 +43,9 @@ namespace Mivoza.Pdf.Core
         {
             get
             {
-                //if bit count is equal to 0, then end of strem
+                //if bit count is equal to 0, then end of strem only when no unread bytes remain
                 if (bitsLeft == 0)
-                    return true;
+                    return stream.Position >= stream.Length;
 
                 else if (currentByte == -1)
                     return true;
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Core
         /// <value><c>true</c> if [more data]; otherwise, <c>false</c>.</value>
         public bool MoreData
         {
-            // NoMoreData is also true before the first read, since bitsLeft starts at 0.
+            // Before the first read, bitsLeft is 0, so NoMoreData depends on the unread stream bytes.
             get { return !NoMoreData; }
         }
 
