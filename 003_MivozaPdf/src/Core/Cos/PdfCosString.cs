@@ -117,15 +117,31 @@ namespace Mivoza.Pdf.Core.Cos {
                                 return false;
                         }
 
-                        // Compares only the text values; byte-only strings both have a null Value
-                        // and so always match each other.
-                        return cosNumber.Value == this.Value;
+                        // Compares the text values; byte-only strings both have a null Value, so
+                        // their bytes decide the match.
+                        return cosNumber.Value == this.Value && (this.Value != null || BytesMatch(cosNumber.binaryValue, this.binaryValue));
+                }
+
+                private static bool BytesMatch(byte[] first, byte[] second) {
+                        if (first == second) {
+                                return true;
+                        }
+                        if (first == null || second == null || first.Length != second.Length) {
+                                return false;
+                        }
+                        for (int idx = 0; idx < first.Length; idx++) {
+                                if (first[idx] != second[idx]) {
+                                        return false;
+                                }
+                        }
+                        return true;
                 }
 
                 internal override PdfCosObject AllocateDeployment() {
-                        // The copy carries only the text, so an instance built from bytes copies
-                        // as a string with a null value.
-                        return new PdfCosString(this.stringValue);
+                        // The copy carries both the text and its own copy of the bytes.
+                        PdfCosString copy = new PdfCosString(this.stringValue);
+                        copy.binaryValue = this.binaryValue == null ? null : (byte[])this.binaryValue.Clone();
+                        return copy;
                 }
         }
 }
