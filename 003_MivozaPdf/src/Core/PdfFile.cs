@@ -1281,6 +1281,11 @@ namespace Mivoza.Pdf.Core
                 {
                     // create xref stream dictionary and write out xref stream
                     trailer = CreateXrefStream(processor);
+
+                    if (m_encrypt != null)
+                    {
+                        trailer[PdfNames.Encrypt] = m_encrypt;
+                    }
                 }
 
                 trailer[PdfNames.Root] = m_catalog;
