@@ -1015,8 +1015,7 @@ namespace Mivoza.Pdf.Core.Security
             PdfStandardSecurityHandler result = null;
 
             // For these revisions the cipher comes from the crypt filter named by /StmF. If /CF or
-            // that filter entry is missing, result stays null and the next assignment throws a
-            // NullReferenceException.
+            // that filter entry is missing, an encryption exception is thrown.
             if ( (v == 4 && r == 4) || (v == 5 && r == 6) || (v == 5 && r == 5))
             {
                 string stmF = encDictionary.EditComponent("/StmF", "");
@@ -1044,6 +1043,11 @@ namespace Mivoza.Pdf.Core.Security
                             result = new PdfRc4SecurityHandler();
                         }
                     }
+                }
+
+                if (result == null)
+                {
+                    throw new Exceptions.PdfEncryptionException("Unknown encryption algorithm.");
                 }
 
                 // This is assigned before KeySize, so the 40-to-128 bump in the EncryptMetadata
