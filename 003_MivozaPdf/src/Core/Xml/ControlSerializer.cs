@@ -77,7 +77,8 @@ namespace Mivoza.Pdf.Core.Xml
             Mivoza.Pdf.Pcl.ControlSerializer.AddToolbar(stream, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n");
 
             XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Encoding = Encoding.UTF8;
+            settings.Encoding = new UTF8Encoding(false);
+            settings.OmitXmlDeclaration = true;
             XmlWriter serializer = XmlWriter.Create(stream, settings);
             root.Save(serializer);
             // Flushes without disposing, so the stream stays open for the caller.
@@ -725,14 +726,15 @@ namespace Mivoza.Pdf.Core.Xml
         /// </summary>
         internal void UpdateNamespace()
         {
-            // An unprefixed element has prefix "", which matches only an attribute named with an
-            // empty local part, so the namespace stays null.
+            // An unprefixed element has prefix "" and takes its namespace from a default "xmlns"
+            // declaration.
             string prefix = this.Name.Prefix;
             if (this.attributes != null)
             {
                 foreach (KeyValuePair<XmlName, string> annotationEntry in this.attributes)
                 {
-                    if (annotationEntry.Key.Prefix == "xmlns" && annotationEntry.Key.LocalName == prefix)
+                    if (prefix == "" ? annotationEntry.Key.Value == "xmlns"
+                        : annotationEntry.Key.Prefix == "xmlns" && annotationEntry.Key.LocalName == prefix)
                     {
                         // Stores the declaring attribute's name; Save later reads its value from
                         // the attributes to get the namespace URI.
@@ -871,6 +873,10 @@ namespace Mivoza.Pdf.Core.Xml
 
                         xtw.WriteStartElement(localName, localPart, nsValue);
                     }
+                }
+                else if (this.xmlNamespace != null)
+                {
+                    xtw.WriteStartElement(this.name.Value, this.attributes[this.xmlNamespace]);
                 }
                 else
                 {
