@@ -749,10 +749,10 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         private void DrawPageDecorators(PdfPage page)
         {
-            // Page parity uses the zero-based index, so index 1, which is the second page, counts
-            // as odd.
+            // Page parity uses the one-based page number, so index 1, which is the second page, counts
+            // as even.
             bool isFirstPage = fixedDocument.Pages.IndexOf(page) == 0;
-            bool isOddPage = fixedDocument.Pages.IndexOf(page) % 2 == 1;
+            bool isOddPage = fixedDocument.Pages.IndexOf(page) % 2 == 0;
 
             //footer
             // footer is artifact

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.FlowDocument
         public PdfFlowDocumentFooter EvenPagesFooter { get; set; }
 
         /// <summary>
-        /// The header of a page; isOddPage is true for the pages with an odd (zero-based) index.
+        /// The header of a page; isOddPage is true for the pages with an odd (one-based) number.
         /// </summary>
         internal PdfFlowDocumentHeader GetHeader(bool isFirstPage, bool isOddPage)
         {
