@@ -272,6 +272,12 @@ namespace Mivoza.Pdf.FlowDocument
 				pdfFlowTableContent.Background = Background;
 				pdfFlowTableContent.Border = border;
 				pdfFlowTableContent.MinRowHeight = MinRowHeight;
+				for (int h = 0; headerRows != null && h < headerRows.Rows.Count; h++)
+				{
+					pdfFlowTableContent.HeaderRows.Add(headerRows.Rows[h].GenerateBitmap());
+				}
+				pdfFlowTableContent.BeforeCellDraw = BeforeCellDraw;
+				pdfFlowTableContent.AfterCellDraw = AfterCellDraw;
 				if (OuterMargins != null)
 				{
 					pdfFlowTableContent.OuterMargins = new PdfFlowContentMargins(OuterMargins);
@@ -293,6 +299,12 @@ namespace Mivoza.Pdf.FlowDocument
 				pdfFlowTableContent2.Background = Background;
 				pdfFlowTableContent2.Border = border;
 				pdfFlowTableContent2.MinRowHeight = MinRowHeight;
+				for (int h = 0; headerRows != null && h < headerRows.Rows.Count; h++)
+				{
+					pdfFlowTableContent2.HeaderRows.Add(headerRows.Rows[h].GenerateBitmap());
+				}
+				pdfFlowTableContent2.BeforeCellDraw = BeforeCellDraw;
+				pdfFlowTableContent2.AfterCellDraw = AfterCellDraw;
 				if (OuterMargins != null)
 				{
 					pdfFlowTableContent2.OuterMargins = new PdfFlowContentMargins(OuterMargins);
@@ -619,6 +631,7 @@ namespace Mivoza.Pdf.FlowDocument
 							// and not recorded.
 							if (endRow - i > 1 || endColumn - startColumn > 1)
 							{
+								overlaps = false;
 								for (int l = i; l < endRow && !overlaps; l++)
 								{
 									for (int m = startColumn; m < endColumn && !overlaps; m++)
@@ -705,9 +718,10 @@ namespace Mivoza.Pdf.FlowDocument
 						columnWidths[k] = autoWidth;
 					}
 				}
+				totalWidth = tableWidth;
 			}
-			// The returned width is the fixed plus relative sum. It does not include the shared
-			// width given to zero-width columns.
+			// The returned width is the fixed plus relative sum, plus the shared width given to
+			// zero-width columns.
 			return totalWidth;
 		}
 
