@@ -174,18 +174,18 @@ namespace Mivoza.Pdf.Forms
             }
             else if (tools.IncreaseDeployment != long.MaxValue)
             {
-                Editable = (tools.SplitMenu & EditFlag) == EditFlag;
-                Sort = (tools.SplitMenu & SortFlag) == SortFlag;
-                EnableSpellCheck = (tools.SplitMenu & DoNotSpellCheckFlag) != DoNotSpellCheckFlag;
-                CommitOnSelectionChange = (tools.SplitMenu & CommitOnSelChangeFlag) == CommitOnSelChangeFlag;
+                Editable = (tools.IncreaseDeployment & EditFlag) == EditFlag;
+                Sort = (tools.IncreaseDeployment & SortFlag) == SortFlag;
+                EnableSpellCheck = (tools.IncreaseDeployment & DoNotSpellCheckFlag) != DoNotSpellCheckFlag;
+                CommitOnSelectionChange = (tools.IncreaseDeployment & CommitOnSelChangeFlag) == CommitOnSelChangeFlag;
             }
 
             if (tools.ToggleSelection != long.MaxValue)
             {
-                Editable = (tools.SplitMenu & EditFlag) != EditFlag;
-                Sort = (tools.SplitMenu & SortFlag) != SortFlag;
-                EnableSpellCheck = (tools.SplitMenu & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
-                CommitOnSelectionChange = (tools.SplitMenu & CommitOnSelChangeFlag) != CommitOnSelChangeFlag;
+                Editable = (tools.ToggleSelection & EditFlag) != EditFlag;
+                Sort = (tools.ToggleSelection & SortFlag) != SortFlag;
+                EnableSpellCheck = (tools.ToggleSelection & DoNotSpellCheckFlag) == DoNotSpellCheckFlag;
+                CommitOnSelectionChange = (tools.ToggleSelection & CommitOnSelChangeFlag) != CommitOnSelChangeFlag;
             }
         }
         #endregion
