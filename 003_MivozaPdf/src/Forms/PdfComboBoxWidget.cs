@@ -96,6 +96,7 @@ namespace Mivoza.Pdf.Forms
             // Only the border and background are drawn when there is no font or no selected item.
             if (Font == null || ShowDockingPane.SelectedIndex == -1)
             {
+                this.appearance.Graphics.CompressAndClose();
                 return;
             }
 
@@ -144,6 +145,7 @@ namespace Mivoza.Pdf.Forms
             ControlSerializer.AddToolbar(this.appearance.Graphics.AllocateDrive.InternalStream, "/Tx BMC\nBT\n");
 
             string value = AllocateServer(Font, TextColor);
+            double fontHeight = Font.ResolveReference;
 
             // A size of 0 means auto-size in the default appearance. The stream is written at 10
             // pt, and 0 is put back afterwards.
@@ -151,6 +153,7 @@ namespace Mivoza.Pdf.Forms
             {
                 Font.Size = 10;
                 value = AllocateServer(Font, TextColor);
+                fontHeight = Font.ResolveReference;
                 Font.Size = 0;
             }
 
@@ -160,7 +163,7 @@ namespace Mivoza.Pdf.Forms
 
             // Centres the text vertically. When the font height is larger than the box, the offset
             // becomes 1 instead of a negative number.
-            double hY = (height - Font.ResolveReference) / 2;
+            double hY = (height - fontHeight) / 2;
             if (hY < 0)
             {
                 hY = 1;
