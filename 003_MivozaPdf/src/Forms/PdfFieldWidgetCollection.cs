@@ -132,11 +132,17 @@ namespace Mivoza.Pdf.Forms
             // annotation as they are.
             PdfFieldWidget oldItem = this.Items[index];
 
+            if ((object)newItem == (object)oldItem)
+            {
+                return;
+            }
+
+            // The new widget goes through the same checks and Kids linking as an insert.
+            this.InsertItem(index, newItem);
+
             oldItem.Field = null;
 
-            base.SetItem(index, newItem);
-
-            newItem.Field = this.ownerField;
+            base.RemoveItem(index + 1);
         }
 
         /// <summary>
@@ -173,6 +179,11 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected override void ClearItems()
         {
+            for (int i = this.Count - 1; i >= 0; i--)
+            {
+                this.RemoveItem(i);
+            }
+
             base.ClearItems();
         }
 
