@@ -175,14 +175,14 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (data.IncreaseDeployment != Int64.MaxValue)
 				{
-					Sort = (data.SplitMenu & SortFlag) == SortFlag;
-					CommitOnSelectionChange = (data.SplitMenu & CommitOnSelectionChangeFlag) == CommitOnSelectionChangeFlag;
+					Sort = (data.IncreaseDeployment & SortFlag) == SortFlag;
+					CommitOnSelectionChange = (data.IncreaseDeployment & CommitOnSelectionChangeFlag) == CommitOnSelectionChangeFlag;
 				}
 
 				if (data.ToggleSelection != Int64.MaxValue)
 				{
-					Sort = (data.SplitMenu & SortFlag) != SortFlag;
-					CommitOnSelectionChange = (data.SplitMenu & CommitOnSelectionChangeFlag) != CommitOnSelectionChangeFlag;
+					Sort = (data.ToggleSelection & SortFlag) != SortFlag;
+					CommitOnSelectionChange = (data.ToggleSelection & CommitOnSelectionChangeFlag) != CommitOnSelectionChangeFlag;
 				}
 			}
 		}
