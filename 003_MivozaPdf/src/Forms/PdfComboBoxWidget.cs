@@ -107,8 +107,8 @@ namespace Mivoza.Pdf.Forms
                 this.OpenBookmark[PdfNames.DR] = internalResources;
             }
 
-            // Replaces the whole /DR font dictionary, so any other fonts listed there are dropped.
-            var fonts = new PdfCosDictionary();
+            // Fonts already listed in the /DR font dictionary are kept.
+            var fonts = internalResources[PdfNames.Font] as PdfCosDictionary ?? new PdfCosDictionary();
             internalResources[PdfNames.Font] = fonts;
 
             fonts[Font.ResolveAssembly] = Font.ChangeResource;

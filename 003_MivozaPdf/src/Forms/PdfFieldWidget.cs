@@ -746,9 +746,8 @@ namespace Mivoza.Pdf.Forms
                     cosDictionary[PdfNames.DR] = defaultResources;
                 }
 
-                // A new Font subdictionary replaces any existing one, so the default resources
-                // keep only the current font.
-                PdfCosDictionary defaultResourceFonts = new PdfCosDictionary();
+                // Fonts already listed in the Font subdictionary are kept.
+                PdfCosDictionary defaultResourceFonts = defaultResources[PdfNames.Font] as PdfCosDictionary ?? new PdfCosDictionary();
                 defaultResourceFonts[font.ResolveAssembly] = font.ChangeResource;
 
                 defaultResources[PdfNames.Font] = defaultResourceFonts;

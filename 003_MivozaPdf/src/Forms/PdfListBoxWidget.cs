@@ -90,8 +90,12 @@ namespace Mivoza.Pdf.Forms
 				OpenBookmark[PdfNames.DR] = dr;
 			}
 
-			var font = new PdfCosDictionary();
-			dr[PdfNames.Font] = font;
+			var font = dr[PdfNames.Font] as PdfCosDictionary;
+			if (font == null)
+			{
+				font = new PdfCosDictionary();
+				dr[PdfNames.Font] = font;
+			}
 			font[Font.ResolveAssembly] = Font.ChangeResource;
 
 			string da = AllocateServer(Font, TextColor);

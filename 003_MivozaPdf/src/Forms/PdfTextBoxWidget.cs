@@ -153,9 +153,8 @@ namespace Mivoza.Pdf.Forms
                 OpenBookmark[PdfNames.DR] = dr;
             }
 
-            // The DR font dictionary is replaced outright, so only the current font stays listed
-            // there.
-            PdfCosDictionary fonts = new PdfCosDictionary();
+            // Fonts already listed in the DR font dictionary are kept.
+            PdfCosDictionary fonts = dr[PdfNames.Font] as PdfCosDictionary ?? new PdfCosDictionary();
             dr[PdfNames.Font] = fonts;
             fonts[Font.ResolveAssembly] = Font.ChangeResource;
 
