@@ -377,16 +377,16 @@ namespace Mivoza.Pdf.Forms
                             // A non-editable field rejects an unknown value by clearing the
                             // selection. An editable field stores the text as its value and still
                             // has no selected index.
+                            // selectedIndex is already -1 on entry here unless an item was
+                            // selected before; the early return in InternalSelectedIndex keeps a
+                            // repeat from redrawing.
+                            this.InternalSelectedIndex = -1;
+
                             if (edit)
                             {
                                 isUnlistedValue = true;
                                 base.SetFieldValue(value);
                             }
-                            
-                            // selectedIndex is already -1 on entry here unless an item was
-                            // selected before; the early return in InternalSelectedIndex keeps a
-                            // repeat from redrawing.
-                            this.InternalSelectedIndex = -1;
                         }
                     }
                 }
@@ -438,6 +438,11 @@ namespace Mivoza.Pdf.Forms
             {
                 useSingleValue = false;
                 indexes.AddRange(indexArray.DisableClient());
+
+                if (singleValue != null)
+                {
+                    values.Add(singleValue);
+                }
             }
 
             // If value count is not the same as index count, index couldn't be used
