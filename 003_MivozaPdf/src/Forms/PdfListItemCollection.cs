@@ -98,9 +98,12 @@ namespace Mivoza.Pdf.Forms
 		/// </summary>
 		protected override void ClearItems()
 		{
-			// Opt is cleared even while sync is suppressed, unlike insert, set and remove.
-			var opt = field.ToggleSelection[PdfNames.Opt] as PdfCosArray;
-			opt.Clear();
+			// Opt is left as it is while sync is suppressed, like insert, set and remove.
+			if (!suppressSync)
+			{
+				var opt = field.ToggleSelection[PdfNames.Opt] as PdfCosArray;
+				opt.Clear();
+			}
 
 			base.ClearItems();
 		}
