@@ -88,7 +88,8 @@ namespace Mivoza.Pdf.Forms
             PdfBrush textBrush = new PdfBrush(TextColor != null ? TextColor : new PdfRgbColor(0, 0, 0));
 
             // Empty parts are left out so no blank label is drawn.
-            string signerLine = string.IsNullOrEmpty(PrintReference.Signature.ContactInfo) ? "" : "Digitally signed by " + PrintReference.Signature.ContactInfo;
+            PdfCosString signerName = PrintReference.Signature.DeployGroup[PdfNames.Name] as PdfCosString;
+            string signerLine = (signerName == null || string.IsNullOrEmpty(signerName.Value)) ? "" : "Digitally signed by " + signerName.Value;
             string reasonLine = string.IsNullOrEmpty(PrintReference.Signature.Reason) ? "" : "Reason: " + PrintReference.Signature.Reason;
             string locationLine = string.IsNullOrEmpty(PrintReference.Signature.Location) ? "" : "Location: " + PrintReference.Signature.Location;
 
