@@ -416,11 +416,11 @@ namespace Mivoza.Pdf.Forms
 
             if (options.ToggleSelection != Int64.MaxValue)
             {
-                Multiline = !((options.SplitMenu & MultilineFlag) == MultilineFlag);
-                Password = !((options.SplitMenu & PasswordFlag) == PasswordFlag);
-                SpellCheck = ((options.SplitMenu & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
-                Scroll = ((options.SplitMenu & DoNotScrollFlag) == DoNotScrollFlag);
-                Comb = !((options.SplitMenu & CombFlag) == CombFlag);
+                Multiline = !((options.ToggleSelection & MultilineFlag) == MultilineFlag);
+                Password = !((options.ToggleSelection & PasswordFlag) == PasswordFlag);
+                SpellCheck = ((options.ToggleSelection & DoNotSpellCheckFlag) == DoNotSpellCheckFlag);
+                Scroll = ((options.ToggleSelection & DoNotScrollFlag) == DoNotScrollFlag);
+                Comb = !((options.ToggleSelection & CombFlag) == CombFlag);
             }
         }
 
