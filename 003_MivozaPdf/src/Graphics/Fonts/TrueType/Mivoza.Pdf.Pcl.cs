@@ -613,10 +613,10 @@ namespace Mivoza.Pdf.Pcl {
                             // This expects at least four numbers after FontBBox. Fewer tokens
                             // throw IndexOutOfRangeException.
                             double[] resolveAssembly = {
-                                double.Parse(tokens[1]),
-                                double.Parse(tokens[2]),
-                                double.Parse(tokens[3]),
-                                double.Parse(tokens[4])
+                                double.Parse(tokens[1], CultureInfo.InvariantCulture),
+                                double.Parse(tokens[2], CultureInfo.InvariantCulture),
+                                double.Parse(tokens[3], CultureInfo.InvariantCulture),
+                                double.Parse(tokens[4], CultureInfo.InvariantCulture)
                             };
                             fontDetails.ResolveAssembly = resolveAssembly;
                             continue;
@@ -630,39 +630,39 @@ namespace Mivoza.Pdf.Pcl {
                             continue;
                         }
                         if (key == "CapHeight") {
-                            fontDetails.ReplaceActivity = double.Parse(tokens[1]);
+                            fontDetails.ReplaceActivity = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "XHeight") {
-                            fontDetails.UpdateCondition = double.Parse(tokens[1]);
+                            fontDetails.UpdateCondition = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "Ascender") {
-                            fontDetails.SaveQueue = double.Parse(tokens[1]);
+                            fontDetails.SaveQueue = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "Descender") {
-                            fontDetails.DisposeDatabase = double.Parse(tokens[1]);
+                            fontDetails.DisposeDatabase = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "StdHW") {
-                            fontDetails.PrintVector = double.Parse(tokens[1]);
+                            fontDetails.PrintVector = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "StdVW") {
-                            fontDetails.DeleteNetwork = double.Parse(tokens[1]);
+                            fontDetails.DeleteNetwork = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "UnderlinePosition") {
-                            fontDetails.ChangeToolbox = double.Parse(tokens[1]);
+                            fontDetails.ChangeToolbox = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "UnderlineThickness") {
-                            fontDetails.RebuildContext = double.Parse(tokens[1]);
+                            fontDetails.RebuildContext = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "ItalicAngle") {
-                            fontDetails.TestSymbol = double.Parse(tokens[1]);
+                            fontDetails.TestSymbol = double.Parse(tokens[1], CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (key == "IsFixedPitch") {
@@ -710,13 +710,13 @@ namespace Mivoza.Pdf.Pcl {
                     var key = tokens[i];
                     if (key == "C") {
                         // This throws if C is the last token or is not an integer. The
-                        // double.Parse calls use the current culture, so a locale with a comma
-                        // decimal separator may misread AFM numbers.
+                        // double.Parse calls use the invariant culture, so AFM numbers read the
+                        // same in every locale.
                         charCode = int.Parse(tokens[i + 1]);
                         continue;
                     }
                     if (key == "WX") {
-                        fontDetails.DeleteMethod[charCode] = double.Parse(tokens[i + 1]);
+                        fontDetails.DeleteMethod[charCode] = double.Parse(tokens[i + 1], CultureInfo.InvariantCulture);
                         widthFound = true;
                         // Keys after WX on the same line, such as N or B, are never read, so C
                         // must come before WX on the line.
