@@ -168,7 +168,16 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                     throw new System.InvalidOperationException("The ParagraphHeights property can be read after the Wrap method has been called with a specific width.");
                 }
 
-                double[] heights = new double[_paragraphs.Count];
+                int rowParagraphCount = 0;
+                for (int l = 0; l < _rows.Count; l++)
+                {
+                    if (_rows[l].IsParagraphStart || l == 0)
+                    {
+                        rowParagraphCount++;
+                    }
+                }
+
+                double[] heights = new double[_isSplitResult ? rowParagraphCount : _paragraphs.Count];
 
                 // The index starts at -1 so the first row always opens paragraph 0, even when that
                 // row is not marked as a paragraph start.
