@@ -330,8 +330,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		{
 			get
 			{
-				// Each block is cast to a text block without a check; any other block type gives
-				// null here and the next call throws.
+				// Each block is cast to a text block; any other block type gives null here and is
+				// skipped.
 				PdfFormattedTextBlock block = null;
 				List<PathDesigner> lines = new List<PathDesigner>();
 				List<PdfFormattedTextBlock> spilitTextBlockList;
@@ -341,6 +341,10 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					for (i = 0; i < mBlocks.Count; i++)
 					{
 						block = mBlocks[i] as PdfFormattedTextBlock;
+						if (block == null)
+						{
+							continue;
+						}
 						spilitTextBlockList = block.SplitIntoWords();
 						if (spilitTextBlockList.Count > 0)
 						{
