@@ -82,9 +82,8 @@ namespace Mivoza.Pdf.Graphics.Operators
 			get => m_Font;
             set
 			{
-				// Reassigning the same instance clears the flag, so the font is not registered
-				// twice.
-				m_FontSet = !ReferenceEquals(value, m_Font);
+				// Reassigning the same instance keeps the flag as it was.
+				m_FontSet = m_FontSet || !ReferenceEquals(value, m_Font);
 				m_Font = value;
 			}
 		}
