@@ -44,8 +44,8 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                 PdfCosArray childNodesArray = treeArray[i] as PdfCosArray;
                 if (childNodesArray != null)
                 {
-                    // An array with no preceding node is parsed on its own and only its first node
-                    // is kept, e.g. a leading [ "A" g1 ] keeps just the "A" node.
+                    // An array with no preceding node is parsed on its own and all of its nodes
+                    // are added at the top level.
                     if (parentNode != null)
                     {
                         parentNode.Nodes = new PdfOptionalContentDisplayTreeNodeCollection(childNodesArray, groupList);
@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
                     else
                     {
                         PdfOptionalContentDisplayTreeNodeCollection tmpNodes = new PdfOptionalContentDisplayTreeNodeCollection(childNodesArray, groupList);
-                        if (tmpNodes.Count > 0)
+                        for (int j = 0; j < tmpNodes.Count; ++j)
                         {
-                            mNodes.Add(tmpNodes[0]);
+                            mNodes.Add(tmpNodes[j]);
                         }
                     }
                 }
