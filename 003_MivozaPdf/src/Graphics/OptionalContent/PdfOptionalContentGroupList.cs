@@ -89,15 +89,29 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 
         protected override void SetItem(int index, PdfOptionalContentGroup newItem)
         {
+            // Looks up the array position of the replaced group, since list and array indexes can differ.
+            var arrayIndex = this.cosOCGArray.IndexOf(this[index].DetachAspect);
             base.SetItem(index, newItem);
-            // Assumes list and array indexes match; SetItem and RemoveItem both rely on this.
-            this.cosOCGArray[index] = newItem.DetachAspect;
+
+            if (arrayIndex != -1)
+            {
+                this.cosOCGArray[arrayIndex] = newItem.DetachAspect;
+            }
+            else
+            {
+                this.cosOCGArray.Add(newItem.DetachAspect);
+            }
         }
 
         protected override void RemoveItem(int index)
         {
+            var arrayIndex = this.cosOCGArray.IndexOf(this[index].DetachAspect);
             base.RemoveItem(index);
-            this.cosOCGArray.RemoveAt(index);
+
+            if (arrayIndex != -1)
+            {
+                this.cosOCGArray.RemoveAt(arrayIndex);
+            }
         }
 
         protected override void ClearItems()
@@ -113,13 +127,14 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
         internal PdfOptionalContentGroup GetOptionalContentGroupForCosObject(PdfCosObject cosOCG)
         {
             PdfOptionalContentGroup ocg = null;
-            // Looks the object up in the array and returns the list item at the same index, so
-            // this needs the two to be aligned; null when not found.
-            var index = this.cosOCGArray.IndexOf(cosOCG);
-
-            if (index != -1)
+            // Looks the object up in the list itself, since list and array indexes can differ;
+            // null when not found.
+            for (int i = 0; i < this.Count && ocg == null; i++)
             {
-                ocg = this[index];
+                if (Equals(this[i].DetachAspect, cosOCG))
+                {
+                    ocg = this[i];
+                }
             }
 
             return ocg;
