@@ -153,9 +153,9 @@ namespace Mivoza.Pdf.Graphics
                 number /= 32;
                 sb.Insert(0, this.dataCount[index].ToString());
             }
-            // A leading "0" is always prepended. A value of zero yields just "0", because the loop
-            // never runs.
-            return "0" + sb.ToString();
+            // The symbols are padded on the left with "0" to exactly six. A value of zero yields
+            // "000000", because the loop never runs.
+            return sb.ToString().PadLeft(6, '0');
         }
 
         protected override string GetBarcodeText()
