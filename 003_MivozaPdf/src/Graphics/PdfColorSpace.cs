@@ -329,16 +329,16 @@ namespace Mivoza.Pdf.Graphics
             // way.
             double[] rangeWhitePoint = WhitePoint;
 
-            // Only color[0] is read, so colorOffset has no effect.
-            double x = rangeWhitePoint[0] * color[0];
-            double y = rangeWhitePoint[1] * color[0];
-            double z = rangeWhitePoint[2] * color[0];
+            // Only the element at colorOffset is read.
+            double x = rangeWhitePoint[0] * color[colorOffset];
+            double y = rangeWhitePoint[1] * color[colorOffset];
+            double z = rangeWhitePoint[2] * color[colorOffset];
 
             double[] rgbVal = new double[3];
             // This is the XYZ to linear sRGB matrix; for gray 1 with the default white point it
             // gives about (1,1,1).
             rgbVal[0] = x * 3.2410 - y * 1.5374 - z * 0.4986;
-            rgbVal[1] = -x * 0.9692 + y * 1.8760 - z * 0.0416;
+            rgbVal[1] = -x * 0.9692 + y * 1.8760 + z * 0.0416;
             rgbVal[2] = x * 0.0556 - y * 0.2040 + z * 1.0570;
 
             for (int i = 0; i < 3; i++)
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Graphics
 
             double[] abcVal = new double[3];
             abcVal[0] = x * 3.2410 - y * 1.5374 - z * 0.4986;
-            abcVal[1] = -x * 0.9692 + y * 1.8760 - z * 0.0416;
+            abcVal[1] = -x * 0.9692 + y * 1.8760 + z * 0.0416;
             abcVal[2] = x * 0.0556 - y * 0.2040 + z * 1.0570;
 
             for (int i = 0; i < 3; i++)
