@@ -152,9 +152,9 @@ namespace Mivoza.Pdf.Graphics
                     }
                 case PdfImageOrientation.BottomLeft:
                     {
-                        // BottomLeft is drawn with the same call as TopRight, a horizontal flip
-                        // and no rotation.
-                        this.graphics.DrawImage(image, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
+                        // BottomLeft is a vertical flip, drawn as a 180 degree turn combined with
+                        // a horizontal flip, anchored like BottomRight.
+                        this.graphics.DrawImage(image, width, height, width, height, 180, PdfFlipDirection.HorizontalFlip);
                         break;
                     }
                 case PdfImageOrientation.LeftTop:
