@@ -842,9 +842,9 @@ namespace Mivoza.Pdf.Graphics
                 double iWidth = font.ExitAssembly("i");
                 double mWidth = font.ExitAssembly("m");
                 double lineThickness = iWidth == mWidth ? iWidth / 10 : iWidth / 3;
-                // The brush colour is read directly, so decorations need a brush even when the
-                // text itself is drawn with a pen alone.
-                PdfPen linePen = new PdfPen(brush.Color, lineThickness * 0.75f);
+                // The brush colour is used when a brush is given, otherwise the pen colour, so
+                // text drawn with a pen alone still gets its decorations.
+                PdfPen linePen = new PdfPen(brush != null ? brush.Color : pen.Color, lineThickness * 0.75f);
 
                 if (font.Underline)
                 {
@@ -1050,7 +1050,7 @@ namespace Mivoza.Pdf.Graphics
                     double lineThickness = iWidth == mWidth ? iWidth / 10 : iWidth / 3;
                     // Unlike the single-line path, the pen here uses the full thickness without
                     // the 0.75 factor.
-                    PdfPen linePen = new PdfPen(appearanceOptions.Brush.Color, lineThickness);
+                    PdfPen linePen = new PdfPen(appearanceOptions.Brush != null ? appearanceOptions.Brush.Color : appearanceOptions.Pen.Color, lineThickness);
 
                     for (int i = 0; i < underlines.Count; i += 3)
                     {
