@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				var indexedColorSpace = ColorSpace as PdfIndexedColorSpace;
 				// Both the check and the message refer to the color count of the colorspace.
-				if (colorIndex < 0 || colorIndex >= indexedColorSpace.ColorCount)
+				if (value < 0 || value >= indexedColorSpace.ColorCount)
 				{
 					throw new ArgumentOutOfRangeException("ColorIndex", "ColorIndex cannot be less than 0 or greater than number of colors defined in the colorspace.");
 				}
