@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Graphics
                         var compsBase = new double[numCompsBase];
                         var numComps = numCompsBase;
                         // For a separation base, each entry is sized by the alternate space's
-                        // components. Entries are still placed at a stride of numCompsBase.
+                        // components. Entries are placed at a stride of numComps.
                         var separationColorSpace = baseColorSpace as PdfSeparationColorSpace;
                         if (separationColorSpace != null)
                         {
@@ -358,7 +358,7 @@ namespace Mivoza.Pdf.Graphics
                                 compsBase[j] = ct[i * numCompsBase + j] / 255.0;
                             }
 
-                            baseColorSpace.ToggleSelection(compsBase, 0, array, i * numCompsBase);
+                            baseColorSpace.ToggleSelection(compsBase, 0, array, i * numComps);
                         }
 
                         indexedColorTable = array;
@@ -386,9 +386,14 @@ namespace Mivoza.Pdf.Graphics
         {
             var colorIndex = (int)currentUserData[nameID];
             var numComponents = baseColorSpace.ColorComponentCount;
+            var separationColorSpace = baseColorSpace as PdfSeparationColorSpace;
+            if (separationColorSpace != null)
+            {
+                numComponents = separationColorSpace.AlternateColorSpace.ColorComponentCount;
+            }
 
-            // Reads base-component values at the stride of the base space's component count. This
-            // needs the table built by Init.
+            // Reads the values of one entry at the stride Init wrote them, the base space's component
+            // count, or the alternate's for a separation base. This needs the table built by Init.
             for (int i = 0, index = numComponents * colorIndex; i < numComponents; i++)
             {
                 keywordsCount[timerCount + i] = indexedColorTable[index + i];
