@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Graphics
 				angle = 1;
 			}
 
-			angles = new PdfPoint[] { new PdfPoint(1, 0) };
+			angles = new PdfPoint[] { new PdfPoint(0, 1) };
 			this.TransformVectors(angles);
 			double angleVert = Math.Sqrt(angles[0].X * angles[0].X + angles[0].Y * angles[0].Y);
 			if (Math.Abs(1 - angleVert) < 0.0000001)
