@@ -61,6 +61,8 @@ namespace Mivoza.Pdf.Graphics
 
                 if (checkSum % 11 == 0)
                     symbols[0] = '0';
+                else if (checkSum % 11 == 1)
+                    symbols = new char[] { '1', '0' };
                 else
                     symbols[0] = (char)('0' + (11 - (checkSum % 11)));
 
