@@ -68,12 +68,16 @@ namespace Mivoza.Pdf.Graphics
 				// in that encoding.
 				formStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			}
-			else
+			else if (contents.Length == 1)
 			{
 				// A single stream is shared as stored, raw bytes with its own /Filter, without
 				// decoding.
 				formStream.InternalStream = (contents[0] as PdfCosStream).InternalStream;
 				formStream[PdfNames.Filter] = (contents[0] as PdfCosStream)[PdfNames.Filter];
+			}
+			else
+			{
+				formStream.InternalStream = new PdfBlockStream();
 			}
 			PdfCosDictionary resources = pageDictionary[PdfNames.Resources] as PdfCosDictionary;
 			if (resources != null)
