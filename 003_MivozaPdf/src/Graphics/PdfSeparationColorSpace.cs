@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics {
         /// entries. A fresh three-byte array is cached, not the caller's buffer, so later writes to
         /// rgb cannot alter the cache.
         /// </summary>
-        [EditorBrowsable(EditorBrowsableState.Never)] public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset) { byte[] cachedRgb; if (rgbCache.ContainsKey(color[0])) { cachedRgb = rgbCache[color[0]]; rgb[rgbOffset] = cachedRgb[0]; rgb[rgbOffset + 1] = cachedRgb[1]; rgb[rgbOffset + 2] = cachedRgb[2]; return; } byte[] rgbValues = new byte[3]; double[] alternateColor = tintTransform.Calculate(color); alternateColorSpace.ConvertToRgb(alternateColor, 0, rgb, rgbOffset); rgbValues[0] = rgb[rgbOffset]; rgbValues[1] = rgb[rgbOffset + 1]; rgbValues[2] = rgb[rgbOffset + 2]; rgbCache[color[0]] = rgbValues; }
+        [EditorBrowsable(EditorBrowsableState.Never)] public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset) { byte[] cachedRgb; double tint = color[colorOffset]; if (rgbCache.ContainsKey(tint)) { cachedRgb = rgbCache[tint]; rgb[rgbOffset] = cachedRgb[0]; rgb[rgbOffset + 1] = cachedRgb[1]; rgb[rgbOffset + 2] = cachedRgb[2]; return; } byte[] rgbValues = new byte[3]; double[] alternateColor = tintTransform.Calculate(new double[] { tint }); alternateColorSpace.ConvertToRgb(alternateColor, 0, rgb, rgbOffset); rgbValues[0] = rgb[rgbOffset]; rgbValues[1] = rgb[rgbOffset + 1]; rgbValues[2] = rgb[rgbOffset + 2]; rgbCache[tint] = rgbValues; }
         /// <summary>
         /// Converts through the tint function each time. No cache is used here.
         /// </summary>
