@@ -390,6 +390,7 @@ namespace Mivoza.Pdf.Graphics
             if (font14 < 100)
             { 
                 // 14 standard font.
+                this.outputHeader = null;
                 font = new PdfCosDictionaryContainer();
                 font[PdfNames.Type] = (PdfCosObject)PdfNames.Font;
                 font[PdfNames.Subtype] = (PdfCosObject)PdfNames.Type1;
