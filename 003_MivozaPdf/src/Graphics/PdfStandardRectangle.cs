@@ -43,10 +43,24 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="ur">Upper right point.</param>
 		public PdfStandardRectangle(PdfPoint ll, PdfPoint ur) : this()
 		{
-			// LL and UR setters do not reorder, so corners passed the wrong way round stay
-			// inverted and Width or Height turn negative.
+			// LL and UR setters do not reorder, so corners passed the wrong way round are
+			// swapped here to keep Width and Height non-negative.
 			LL = ll;
 			UR = ur;
+
+			if (LLX > URX)
+			{
+				double temp = LLX;
+				LLX = URX;
+				URX = temp;
+			}
+
+			if (LLY > URY)
+			{
+				double temp = LLY;
+				LLY = URY;
+				URY = temp;
+			}
 		}
 
 
