@@ -44,9 +44,9 @@ namespace Mivoza.Pdf.Graphics
         protected override string GetBarcodeText()
         {
             string formattedData = GetDataForChecksum();
-            // A 22-digit result that starts with "91" is grouped 4-4-4-4-4-2; other lengths use
+            // A 22-digit result is grouped 4-4-4-4-4-2; other lengths use
             // the 30-digit grouping 3-5-4-4-4-4-4-2.
-            if (formattedData.StartsWith("91"))
+            if (formattedData.Length == 22)
                 return formattedData.Substring(0, 4) + " " + formattedData.Substring(4, 4) + " " + formattedData.Substring(8, 4) + " " + formattedData.Substring(12, 4) + " " + formattedData.Substring(16, 4) + " " + formattedData.Substring(20);
 
             return formattedData.Substring(0, 3) + " " + formattedData.Substring(3, 5) + " " + formattedData.Substring(8, 4) + " " + formattedData.Substring(12, 4) + " " + formattedData.Substring(16, 4) + " " + formattedData.Substring(20, 4) + " " + formattedData.Substring(24, 4) + " " + formattedData.Substring(28);
