@@ -163,11 +163,13 @@ namespace Mivoza.Pdf.Graphics.Svg
             node.Attributes.TryGetValue(this.nameCache.GetName("viewBox"), out viewBox);
             if (viewBox != null)
             {
-                string[] viewBoxParts = viewBox.Split(new char[2] { ' ', ',' });
+                string[] viewBoxParts = viewBox.Split(new char[2] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
                 Double.TryParse(viewBoxParts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out viewBoxMinX);
                 Double.TryParse(viewBoxParts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out viewBoxMinY);
                 Double.TryParse(viewBoxParts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out viewBoxMaxX);
                 Double.TryParse(viewBoxParts[3], NumberStyles.Float, CultureInfo.InvariantCulture, out viewBoxMaxY);
+                viewBoxMaxX += viewBoxMinX;
+                viewBoxMaxY += viewBoxMinY;
             }
                        
             if (width <= 0)
@@ -221,6 +223,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                     // The children draw into the nested form, so their coordinates are in view box
                     // units.
                     graphics = formXObject.Graphics;
+                    graphics.TranslateTransform(-viewBoxMinX, -viewBoxMinY);
                     size = new PdfSize(formXObject.Width, formXObject.Height);
                 }
 
@@ -249,9 +252,23 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             // A "use" element is replaced by the node its link resolves to. If it resolves to
             // null, the element draws nothing.
+            bool useOffset = false;
             if (childNode.Name.Value == "use")
             {
+                PdfMatrix useMatrix = Mivoza.Pdf.Pcl.PathInfo.BuildDatabase(childNode, this.nameCache.GetName("transform"));
+                double useX = Mivoza.Pdf.Pcl.PathInfo.SplitMenu(childNode, this.nameCache.GetName("x"), 0d);
+                double useY = Mivoza.Pdf.Pcl.PathInfo.SplitMenu(childNode, this.nameCache.GetName("y"), 0d);
                 childNode = Mivoza.Pdf.Pcl.PathInfo.DeleteDrive(childNode, this.nameCache.GetName("xlink:href"));
+                if (childNode != null)
+                {
+                    graphics.SaveGraphicsState();
+                    useOffset = true;
+                    if (useMatrix != null)
+                    {
+                        graphics.MultiplyTransform(useMatrix.M11, useMatrix.M12, useMatrix.M21, useMatrix.M22, useMatrix.TX, useMatrix.TY);
+                    }
+                    graphics.TranslateTransform(useX, useY);
+                }
             }
 
             if (childNode != null)
@@ -267,6 +284,10 @@ namespace Mivoza.Pdf.Graphics.Svg
                     DrawNode(graphics, childNode.ChildNodes[i], size);
                 }
                 this.EndDrawNode(graphics, childNode);
+                if (useOffset)
+                {
+                    graphics.RestoreGraphicsState();
+                }
             }
         }
 
@@ -445,7 +466,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             node.Attributes.TryGetValue(this.nameCache.GetName("viewBox"), out viewBox);
             if (viewBox != null)
             {
-                string[] viewBoxParts = viewBox.Split(new char[2] { ' ', ',' });
+                string[] viewBoxParts = viewBox.Split(new char[2] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
                 double viewBoxMinX = 0d;
                 double.TryParse(viewBoxParts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out viewBoxMinX);
                 double viewBoxMinY = 0d;
@@ -454,6 +475,8 @@ namespace Mivoza.Pdf.Graphics.Svg
                 double.TryParse(viewBoxParts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out viewBoxMaxX);
                 double viewBoxMaxY = 0d;
                 double.TryParse(viewBoxParts[3], NumberStyles.Float, CultureInfo.InvariantCulture, out viewBoxMaxY);
+                viewBoxMaxX += viewBoxMinX;
+                viewBoxMaxY += viewBoxMinY;
 
                 if (viewBoxMaxX - viewBoxMinX > 0d && viewBoxMaxY - viewBoxMinY > 0d)
                 {
@@ -616,6 +639,8 @@ namespace Mivoza.Pdf.Graphics.Svg
                     {
                         graphics.ScaleTransform(width / (viewBoxMaxX - viewBoxMinX), height / (viewBoxMaxY - viewBoxMinY));
                     }
+
+                    graphics.TranslateTransform(-viewBoxMinX, -viewBoxMinY);
 
                 }
             }
@@ -1374,7 +1399,10 @@ namespace Mivoza.Pdf.Graphics.Svg
             double RenderWidth = width;
             double RenderHeight = height;
 
+            double x = Mivoza.Pdf.Pcl.PathInfo.SplitMenu(node, this.nameCache.GetName("x"), 0d);
+            double y = Mivoza.Pdf.Pcl.PathInfo.SplitMenu(node, this.nameCache.GetName("y"), 0d);
             graphics.SaveGraphicsState();
+            graphics.TranslateTransform(x, y);
             PdfPath rect = new PdfPath();
             rect.AddRectangle(0d, 0d, width, height);
             graphics.SetClip(rect);
