@@ -75,8 +75,10 @@ namespace Mivoza.Pdf.Imaging.Gif
 						switch (num)
 						{
 							case 0xFE: // comment extension
+								SkipSubBlocks(input);
 								break;
 							case 0xFF: // application extension
+								SkipSubBlocks(input);
 								break;
 							case 0xF9: // graphic control extension
 								input.ReadByte(); // block size
@@ -93,6 +95,7 @@ namespace Mivoza.Pdf.Imaging.Gif
 								break;
 							case 0x01: // plain text extension
 								transparentColorIndex = -1;
+								SkipSubBlocks(input);
 								break;
 						}
 						break;
@@ -118,6 +121,19 @@ namespace Mivoza.Pdf.Imaging.Gif
 			if (!flag)
 			{
 				throw new GifDecodeException("Invalid GIF signature.");
+			}
+		}
+
+		private static void SkipSubBlocks(Stream input)
+		{
+			int size;
+			while ((size = input.ReadByte()) > 0)
+			{
+				for (int i = 0; i < size; i++)
+				{
+					if (input.ReadByte() < 0)
+						return;
+				}
 			}
 		}
 
