@@ -38,8 +38,8 @@ namespace Mivoza.Pdf.LogicalStructure
         // constructors
         internal PdfStructureTree(PdfCosDictionary cosDictionary, PdfFixedDocument pdfDocument)
         {
-            // The reading constructor leaves ParentTreeDictionary null when the file has no parent
-            // tree; Complete then cannot register keys.
+            // The reading constructor creates an empty ParentTreeDictionary when the file has no
+            // parent tree, so Complete can register keys.
             this.cosDictionary = cosDictionary;
             this.dictionary = new Dictionary<PdfCosDictionary, PdfStructureElement>();
 
@@ -74,6 +74,11 @@ namespace Mivoza.Pdf.LogicalStructure
             if (parentTreeDictionary != null)
             {
                 this.ParentTreeDictionary = new VectorInvoker(parentTreeDictionary);
+            }
+            else
+            {
+                this.ParentTreeDictionary = new VectorInvoker();
+                this.cosDictionary[PdfNames.ParentTree] = ParentTreeDictionary.AddToolbar;
             }
 
             // id map
