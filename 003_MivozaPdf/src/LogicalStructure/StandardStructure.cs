@@ -1199,7 +1199,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     // The base InsertItem is called so the wrapped array is not written a second
                     // time. The overridden InsertItem would insert into the array again and set
                     // Parent, which BuildDatabase has already done.
-                    base.InsertItem(i, retVal);
+                    base.InsertItem(Count, retVal);
                 }
             }
         }
