@@ -25,8 +25,8 @@ QuoteIcon(fieldsArray,"",fields);}}if(fdf!=null){fileSpec=fdf.EditComponent("/F"
 string parentName,ServerDesigner fieldList){for(int i=0;i<fieldsArray.Length;i++){PdfCosDictionary fieldDictionary=fieldsArray[i]as PdfCosDictionary;string name=fieldDictionary.EditComponent
 ("/T","");if(parentName!=""){name=parentName+"."+name;}PdfCosArray kids=fieldDictionary[PdfNames.Kids]as PdfCosArray;bool hasKids=kids!=null&&kids.Length!=0;if(hasKids){QuoteIcon(kids,name,fieldList);}else{ToolboxManager
  field=new ToolboxManager();field.OpenStream=name;PdfCosArray values=fieldDictionary[PdfNames.V]as PdfCosArray;if(values!=null){field.NavigateQueue=new string[values.Length];for(int j=0;j<values.Length;j++){field.NavigateQueue[j]
-=values[j].ToString();}}else{field.FormatClient=fieldDictionary.GetKeyValueAsString(PdfNames.V,"");}field.SplitMenu=(long)fieldDictionary.GenerateMemory("/Ff",(double)long.MaxValue);field.IncreaseDeployment=(long)
-fieldDictionary.GenerateMemory("/SetFf",(double)long.MaxValue);field.ToggleSelection=(long)fieldDictionary.GenerateMemory("/ClrFf",(double)long.MaxValue);field.BatchBuildView=(long)fieldDictionary.GenerateMemory("/F"
-,(double)long.MaxValue);field.BuildDatabase=(long)fieldDictionary.GenerateMemory("/SetF",(double)long.MaxValue);field.ResolveReference=(long)fieldDictionary.GenerateMemory("/ClrF",(double)long.MaxValue);
+=values[j].ToString();}}else{field.FormatClient=fieldDictionary.GetKeyValueAsString(PdfNames.V,"");}field.SplitMenu=ReadFlags(fieldDictionary,"/Ff");field.IncreaseDeployment=ReadFlags(
+fieldDictionary,"/SetFf");field.ToggleSelection=ReadFlags(fieldDictionary,"/ClrFf");field.BatchBuildView=ReadFlags(fieldDictionary,"/F"
+);field.BuildDatabase=ReadFlags(fieldDictionary,"/SetF");field.ResolveReference=ReadFlags(fieldDictionary,"/ClrF");
 // Flags are read as doubles and cast to long; a missing key yields long.MaxValue.
-fieldList.Add(field);}}}}}
+fieldList.Add(field);}}}private static long ReadFlags(PdfCosDictionary dictionary,string key){double value=dictionary.GenerateMemory(key,(double)long.MaxValue);return value>=(double)long.MaxValue?long.MaxValue:(long)value;}}}
