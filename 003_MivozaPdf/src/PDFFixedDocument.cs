@@ -1352,7 +1352,7 @@ namespace Mivoza.Pdf
         public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
         {
             // Runs before anything else in the save.
-            for (int i = 0; i < pages.Count; i++)
+            for (int i = 0; pages != null && i < pages.Count; i++)
             {
                 pages[i].ClearDirectory();
             }
@@ -1945,7 +1945,7 @@ namespace Mivoza.Pdf
             {
                 optionalContentProperties = new PdfOptionalContentProperties(optionalContentPropertiesDictionary);
 
-                for (int i = 0; i < pages.Count; i++)
+                for (int i = 0; pages != null && i < pages.Count; i++)
                 {
                     PdfCosDictionary resources = pages[i].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                     if (resources != null)
