@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Pcl
             {
                 // The value is passed through this call before being stored as a name with a
                 // leading slash.
-                AspectContext.DetachAspect(value);
+                value = AspectContext.DetachAspect(value);
 
                 fileStream[PdfNames.Subtype] = new PdfCosName("/" + value);
             }
