@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.Pcl
 				if(value != fontFace)
 				{
 					fontFace = value;
-					// The dictionary is rebuilt only on a real change; metrics are not reloaded
-					// here.
+					// The dictionary is rebuilt only on a real change; metrics are reloaded from it.
 					ChangeResource = CreateFontDictionary();
+					LoadMetrics();
 				}
 			}
 		}
