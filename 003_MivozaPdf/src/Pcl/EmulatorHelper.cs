@@ -16,7 +16,6 @@ namespace Mivoza.Pdf.Pcl
             this.currentUserData = currentUserData;
             if (this.currentUserData != null)
             {
-                this.currentUserData.EditComponent("/ColorSpace", "");
                 this.nameID = GenerateBitmap(this.currentUserData);
                 this.keywordsCount = this.currentUserData.RegisterMemory(PdfNames.Height, -1);
             }
