@@ -247,10 +247,10 @@ namespace Mivoza.Pdf.Pcl
                                 PdfCosArray descendants = currentFont[PdfNames.DescendantFonts] as PdfCosArray;
                                 if (descendants != null)
                                 {
-                                    currentFont = descendants[0] as PdfCosDictionary;
-                                    if (currentFont != null)
+                                    PdfCosDictionary descendantFont = descendants[0] as PdfCosDictionary;
+                                    if (descendantFont != null)
                                     {
-                                        fontdescriptor = currentFont[PdfNames.FontDescriptor] as PdfCosDictionary;
+                                        fontdescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
                                     }
                                 }
                             }
