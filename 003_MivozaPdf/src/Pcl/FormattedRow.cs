@@ -164,6 +164,7 @@ namespace Mivoza.Pdf.Pcl
             if (rowParagraph.IsParagraphStart && rowParagraph.Paragraph.FirstLineIndent >= 0)
             {
                 lineX += rowParagraph.Paragraph.FirstLineIndent;
+                offset -= rowParagraph.Paragraph.FirstLineIndent;
             }
 
             // A negative first-line indent shifts later rows right by its size, so the first row
