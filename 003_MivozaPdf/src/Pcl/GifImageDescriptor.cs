@@ -216,8 +216,12 @@ namespace Mivoza.Pdf.Pcl
 
 					firstCodePixel = suffixTable[newCode];
 
-					if (reserved > (1 << 0xC))
-						break;
+					if (reserved >= (1 << 0xC))
+					{
+						stack[stackLength++] = suffixTable[newCode];
+						oldCode = lastCode;
+						continue;
+					}
 
 					stack[stackLength++] = suffixTable[newCode];
 					prefixTable[reserved] = oldCode;
