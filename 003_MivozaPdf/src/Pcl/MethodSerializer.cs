@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Pcl
                     // moves it +2 units.
                     if (addSP != 0)
                     {
-                        gstate.Tlm.Translate(-addSP * gstate.FontSize / 1000d, 0);
+                        gstate.Tlm.Translate(-addSP * gstate.FontSize / 1000d * gstate.HorizontalScaling, 0);
                     }
                 }
              }
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Pcl
                 cdx = glyphDXSP[glyphDXSP.Length - 2] + glyphDXSP[glyphDXSP.Length - 1];
             }
 
-            gstate.Tlm.Translate(cdx * ffs, 0);
+            gstate.Tlm.Translate(cdx * ffs * gstate.HorizontalScaling, 0);
 
 
             // Filtering runs after the line matrix is advanced, so glyphs dropped outside the area
