@@ -114,9 +114,14 @@ namespace Mivoza.Pdf.Pcl
             for (index = 0; index < a.Length; index = index + 2)
             {
                 PdfCosNumber n = a[index] as PdfCosNumber;
-                // Stopping at the first larger key keeps pairs sorted ascending; a duplicate key
-                // goes after existing equal keys, so both are kept. Keys [1, 5] with key 3 insert
+                // Stopping at the first larger key keeps pairs sorted ascending; an existing key
+                // has its value replaced in place. Keys [1, 5] with key 3 insert
                 // at index 2.
+                if (n.Value == key)
+                {
+                    a[index + 1] = o;
+                    return;
+                }
                 if (n.Value > key)
                 {
                     break;
