@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Pcl {
         uriToken = 28,
         pathHeader = 29,
         nodeInstance = 30,
-        previousSyncObject = 21
+        previousSyncObject = 31
     }
 
     internal enum RegistryTree {
