@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Pcl
                 {
                     PdfTextGlyph textglyph = new PdfTextGlyph();
 
-                    if (bytes[i] < 128)
+                    if ((bytes[i] < 128) || ((i + 1) >= bytes.Length))
                     {
                         textglyph.DetachAspect = bytes[i];
                         textglyph.Text = new string(myencoding.ListAspect((int)bytes[i]));
@@ -213,6 +213,12 @@ namespace Mivoza.Pdf.Pcl
             }
 
             LoadNamedEncoding(encodingName, true);
+
+            if (myencoding == null)
+            {
+                LoadNamedEncoding(PdfNames.WinAnsiEncoding, true);
+            }
+
             PdfCosArray differences = encodingDictionary[PdfNames.Differences] as PdfCosArray;
 
             if (differences != null)
