@@ -68,6 +68,10 @@ namespace Mivoza.Pdf.Pcl
                     {
                         stream.WriteByte(alpha);
                     }
+                    else
+                    {
+                        stream.ReadByte();
+                    }
                 }
 
                 smask.InternalStream = SymbolInvoker.CopyMenuItem(stream);
