@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Pcl
 
             CommandInvoker dec = new CommandInvoker();
             dec.CleanEditor = familyName;
-            dec.ResolveFunction = ((header.PitchAndFamily & 0x01) == 0x01 || header.AvgWidth == header.MaxWidth);
+            dec.ResolveFunction = ((header.PitchAndFamily & 0x01) == 0x00 || header.AvgWidth == header.MaxWidth);
             dec.SaveQueue = header.Ascent;
             dec.ReplaceActivity = metrics.CapHeight;
             dec.DisposeDatabase = metrics.LowerCaseDescent;
