@@ -26,6 +26,7 @@ namespace Mivoza.Pdf.Pcl
 		private List<long> pageObjectNumbers;
 		private int pageCount;
 		private byte[] readBuffer = new byte[1048576];
+		private HashSet<long> readXrefPositions = new HashSet<long>();
 
 		internal StreamConverter(System.IO.Stream input)
 		{
@@ -1336,6 +1337,10 @@ namespace Mivoza.Pdf.Pcl
 		}
 		internal bool ToggleForm(byte[] tmpBuffer, long dictPos)
 		{
+			if (!readXrefPositions.Add(dictPos))
+			{
+				return true;
+			}
 			if (ClonePciture(tmpBuffer, dictPos))
 			{
 				PdfCosStream stream = trailers[trailers.Count - 1];
