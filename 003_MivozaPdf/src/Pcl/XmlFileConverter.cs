@@ -223,12 +223,12 @@ namespace Mivoza.Pdf.Pcl {
                                 // A name below the first limit or above the last one replaces that
                                 // bound in place, and the limits are flagged via OrderDisk.
                                 if (string.CompareOrdinal(name, first) < 0) {
-                                        ((PdfCosString)limits[0]).Value = name;
+                                        limits[0] = new PdfCosString(name);
                                         limits.OrderDisk = true;
                                 }
 
                                 if (string.CompareOrdinal(name, last) > 0) {
-                                        ((PdfCosString)limits[1]).Value = name;
+                                        limits[1] = new PdfCosString(name);
                                         limits.OrderDisk = true;
                                 }
                         }
