@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.PdfFunctions
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override double[] Calculate(double[] input)
         {
-            // Missing C0 and C1 become zero arrays, although C1 would be all ones by default, and
+            // A missing C0 becomes a zero array and a missing C1 an array of ones, and
             // a missing Range clamps every output to 0..1. Domain must be set, or indexing it
             // throws.
             int n = DetachAspect;
@@ -323,6 +323,10 @@ namespace Mivoza.Pdf.PdfFunctions
             if (c1 == null)
             {
                 c1 = new double[n];
+                for (int i = 0; i < n; i++)
+                {
+                    c1[i] = 1;
+                }
             }
             
             double[] range = Range;
@@ -384,7 +388,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 if (function != null)
                 {
                     PdfFunction newFunction = PdfFunction.CreateFromCosFunction(function);
-                    base.InsertItem(i, newFunction);
+                    base.InsertItem(Count, newFunction);
                 }
             }
         }
