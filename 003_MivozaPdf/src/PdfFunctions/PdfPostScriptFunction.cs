@@ -109,6 +109,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 value = input[m] > domain[2 * m + 1] ? domain[2 * m + 1] : input[m] < domain[2 * m] ? domain[2 * m] : input[m];
                 stack.PushNumber(value);
             }
+            this.CopyMenuItem();
             this.Execute(stack, 0);
 
             for (num = outputCount - 1; num >= 0; num--)
@@ -157,6 +158,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     case DialogManager.activeLock:
                         count = this.tokens.Count;
+                        num3 = -1;
 
                         this.tokens.Add(new PostScriptToken());
                         this.tokens.Add(new PostScriptToken());
@@ -582,7 +584,7 @@ namespace Mivoza.Pdf.PdfFunctions
 								stack.PushNumber(Math.Cos(num1 * 3.1415926535897931 / 180.0));
 								break;
 							case 8:
-								stack.PushNumber(stack.PopNumber());
+								stack.PushNumber((int)stack.PopNumber());
 								break;
 							case 9:
 								stack.PushNumber(stack.PopNumber());
@@ -748,7 +750,7 @@ namespace Mivoza.Pdf.PdfFunctions
 								{
 									this.Execute(stack, (int)this.tokens[i + 2].Value);
 								}
-								i = (int)this.tokens[i + 2].Value + 1;
+								i = (int)this.tokens[i + 3].Value - 1;
 								break;
 							case 41:
 								bool1 = stack.PopBoolean();
@@ -760,7 +762,7 @@ namespace Mivoza.Pdf.PdfFunctions
 								{
 									this.Execute(stack, (int)this.tokens[i + 1].Value);
 								}
-								i = (int)this.tokens[i + 2].Value + 1;
+								i = (int)this.tokens[i + 3].Value - 1;
 								break;
 							case 42:
 								return;
