@@ -144,9 +144,9 @@ namespace Mivoza.Pdf
 
                 PdfCosStream updatedStream = actionDict[PdfNames.JS] as PdfCosStream;
 
-                // Only sources longer than 32 bytes are compressed; shorter ones are stored raw
-                // with any earlier Filter entry left as it was.
-                if (strmStream.Length > 32)
+                // Sources longer than 32 bytes, or streams that already carry a Filter entry, are
+                // compressed; other short sources are stored raw.
+                if (strmStream.Length > 32 || updatedStream[PdfNames.Filter] != null)
                 {
                     strmStream = SymbolInvoker.CopyMenuItem(strmStream);
                     updatedStream[PdfNames.Filter] = PdfNames.FlateDecode;
