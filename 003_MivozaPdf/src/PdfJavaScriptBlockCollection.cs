@@ -128,11 +128,11 @@ namespace Mivoza.Pdf
             {
                 base.InsertItem(index, newItem);
 
-                // A generated name is written to the list only; the block's own name stays empty
-                // and no longer matches the stored entry.
+                // A generated name is given to the block and written to the list.
                 if (string.IsNullOrEmpty(newItem.Name))
                 {
-                    names.Insert(index * 2, new PdfCosString(DateTime.Now.Ticks.ToString() + base.Count.ToString()));
+                    newItem.NameString = new PdfCosString(DateTime.Now.Ticks.ToString() + base.Count.ToString());
+                    names.Insert(index * 2, newItem.NameString);
                 }
                 else
                 {
