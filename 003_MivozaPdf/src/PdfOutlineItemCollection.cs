@@ -87,9 +87,9 @@ namespace Mivoza.Pdf
                 int count = parent.RegisterMemory("/Count", 0);
                
                 // The count keeps its sign: a positive count grows (open parent) and a zero or
-                // negative count moves further below zero (closed). So a parent with count 0 gets
-                // -1 and its first child starts out collapsed.
-                if (count > 0)
+                // negative count moves further below zero (closed). So a bookmark with count 0 gets
+                // -1 and its first child starts out collapsed. The outline root count always grows.
+                if (count > 0 || parentItem == null)
                 {
                     count++;
                 }
