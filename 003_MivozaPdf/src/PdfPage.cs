@@ -501,6 +501,12 @@ namespace Mivoza.Pdf {
 					if(contentsStream != null) {
 						contentsArray.Add(contentsStream);
 					}
+					else {
+						ContextStack numObj= contentStreamContainer[PdfNames.Contents] as ContextStack;
+						if(numObj != null) {
+							contentsArray.Add(numObj);
+						}
+					}
 
 					contentStreamContainer[PdfNames.Contents]= contentsArray;
 				}
@@ -883,7 +889,9 @@ namespace Mivoza.Pdf {
 
 			// Image XObjects are removed from the resources, recursively through form XObjects,
 			// leaving only their already written references behind.
-			this.ProcessStream(contentStreamContainerResources);
+			if(contentStreamContainerResources != null) {
+				this.ProcessStream(contentStreamContainerResources);
+			}
 		}
 
 		public void SaveImages() {
