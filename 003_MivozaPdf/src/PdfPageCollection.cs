@@ -154,21 +154,31 @@ namespace Mivoza.Pdf
         /// <param name="newItem">The new value for the element at the specified index.</param>
         protected override void SetItem(int index, PdfPage newItem)
         {
-            // Unlike InsertItem, nothing here removes the page that was replaced from the Kids
-            // array's parents or outlines. The index is used directly in the root Kids array, so
-            // it only matches flat trees.
+            // Unlike RemoveItem, nothing here clears the replaced page's fields, ownership or
+            // outlines. The replaced page leaves its parent node and the new page is linked beside
+            // a neighbouring page, as in InsertItem.
             if (newItem.Document != null)
             {
                 throw new InvalidOperationException("Page already belongs to a document.");
             }
 
+            PdfPage oldPage = this[index];
             base.SetItem(index, newItem);
+            this.RemovePageFromTree(oldPage);
 
             PdfCosArray kidsArray = this.pagesRoot[PdfNames.Kids] as PdfCosArray;
 
-            kidsArray[index] = newItem.ContentStreamContainer;
-            newItem.ContentStreamContainer[PdfNames.Parent] = this.pagesRoot;
-            pagesRoot[PdfNames.Count] = new PdfCosNumber(kidsArray.Length);
+            if (kidsArray.Length == 0)
+            {
+                kidsArray.Insert(0, newItem.ContentStreamContainer);
+                newItem.ContentStreamContainer[PdfNames.Parent] = this.pagesRoot;
+                pagesRoot[PdfNames.Count] = new PdfCosNumber(kidsArray.Length);
+            }
+            else
+            {
+                this.FindParentHierarchyForKidInsert(index, newItem.CosDictionary);
+            }
+
             newItem.Document = document;
         }
 
@@ -198,6 +208,11 @@ namespace Mivoza.Pdf
         {
             // Only the root Kids array is emptied. Intermediate nodes and the Parent links on the
             // removed pages are left untouched.
+            for (int i = 0; i < this.Count; i++)
+            {
+                this[i].Document = null;
+            }
+
             base.ClearItems();
 
             PdfCosArray kidsArray = this.pagesRoot[PdfNames.Kids] as PdfCosArray;
