@@ -126,6 +126,29 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
+        /// Replaces a page label tree that has child nodes with a root holding one flat Nums array
+        /// built from the current items, so item i sits at slots 2*i and 2*i+1.
+        /// </summary>
+        private void FlattenTree()
+        {
+            PdfCosDictionary pageLabelTree = this.cosDictionary[PdfNames.PageLabels] as PdfCosDictionary;
+
+            if ((pageLabelTree != null) && (pageLabelTree[PdfNames.Kids] is PdfCosArray))
+            {
+                PdfCosArray nums = new PdfCosArray();
+                for (int i = 0; i < Count; i++)
+                {
+                    nums.Insert(nums.Length, new PdfCosNumber(this[i].DocumentPageNumber));
+                    nums.Insert(nums.Length, this[i].DisconnectServer);
+                }
+
+                PdfCosDictionary flatTree = new PdfCosDictionaryContainer();
+                flatTree[PdfNames.Nums] = nums;
+                this.cosDictionary[PdfNames.PageLabels] = flatTree;
+            }
+        }
+
+        /// <summary>
         /// Inserts a page labeling range into the collection.
         /// </summary>
         /// <param name="index"> The zero-based index at which range should be inserted.</param>
@@ -139,6 +162,7 @@ namespace Mivoza.Pdf
 
             // The list is updated before the array; if GetNumsArray or Insert throws, the list
             // already holds the new item and the two are out of step.
+            FlattenTree();
             base.InsertItem(index, newItem);
 
             PdfCosArray nums = GetNumsArray(true);
@@ -160,6 +184,7 @@ namespace Mivoza.Pdf
                 throw new ArgumentNullException("PageLabelingRange");
             }
 
+            FlattenTree();
             base.SetItem(index, newItem);
 
             // Assumes the array already holds a pair at this index, which holds while it is kept
@@ -175,6 +200,7 @@ namespace Mivoza.Pdf
         /// <param name="index">The zero-based index of the item to remove</param>
         protected override void RemoveItem(int index)
         {
+            FlattenTree();
             base.RemoveItem(index);
 
             // Nothing is created on removal; if no Nums array exists, only the list changes.
@@ -194,6 +220,7 @@ namespace Mivoza.Pdf
         /// </summary>
         protected override void ClearItems()
         {
+            FlattenTree();
             base.ClearItems();
 
             PdfCosArray nums = GetNumsArray(false);
