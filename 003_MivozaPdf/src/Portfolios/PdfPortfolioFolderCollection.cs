@@ -33,8 +33,9 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     PdfPortfolioFolder childFolder = new PdfPortfolioFolder(childData);
                     // base.InsertItem is used so loading only wraps the existing links; the
-                    // overridden InsertItem would rewrite /Parent, /Next and /Child.
+                    // overridden InsertItem would rewrite /Next and /Child.
                     base.InsertItem(insertIndex, childFolder);
+                    childFolder.Parent = this.m_parent;
                     insertIndex++;
                 }
                 childData = childData[PdfNames.Next] as PdfCosDictionary;
@@ -201,6 +202,8 @@ namespace Mivoza.Pdf.Portfolios
             foreach (PdfPortfolioFolder folder in this.Items)
             {
                 folder.Folders.Clear();
+                folder.ContainerElement[PdfNames.Next] = null;
+                folder.Parent = null;
             }
             base.ClearItems();
         }
