@@ -34,8 +34,8 @@ namespace Mivoza.Pdf.Portfolios
         }
 
         /// <summary>
-        /// Wraps an existing file specification. Creation and modification dates are still set to
-        /// now, which overwrites any dates already stored in the embedded parameters.
+        /// Wraps an existing file specification. Creation and modification dates are set to now
+        /// only when the embedded parameters do not already hold them.
         /// </summary>
         internal PdfPortfolioItem(PdfCosDictionary itemData)
         {
@@ -51,8 +51,14 @@ namespace Mivoza.Pdf.Portfolios
             }
 
             DateTime now = DateTime.Now;
-            this.CreationDate = now;
-            this.ModifyDate = now;
+            if (this.CreationDate == DateTime.MinValue)
+            {
+                this.CreationDate = now;
+            }
+            if (this.ModifyDate == DateTime.MinValue)
+            {
+                this.ModifyDate = now;
+            }
         }
 
         /// <summary>
