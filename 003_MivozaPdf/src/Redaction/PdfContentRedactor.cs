@@ -226,14 +226,15 @@ namespace Mivoza.Pdf.Redaction
                             stream.InternalStream = SymbolInvoker.CopyMenuItem(parser.RegisterFile);
                             // Example: if the run starts at index 2 with mergedCount 3,
                             // RemoveAt(2) runs three times and the merged stream is inserted at 2.
-                            // The flagged stream is then at index 3, and index++ moves on to it.
-                            // That stream itself is skipped on this pass.
+                            // The flagged stream is then at index 3; index is set back to 2 so
+                            // that index++ moves on to it and it is parsed on the next pass.
                             for (; mergedCount > 0; mergedCount--)
                             {
                                 contentArray.RemoveAt(originalStreamIndex);
                             }
 
                             contentArray.Insert(originalStreamIndex, stream);
+                            index = originalStreamIndex;
                             originalStreamIndex = -1;
                             dynamicStream.SetLength(0);
                         }
@@ -258,6 +259,24 @@ namespace Mivoza.Pdf.Redaction
                     index++;
                 }
                 while (index < contentArray.Length);
+
+                if (dynamicStream.Position > 0)
+                {
+                    dynamicStream.Position = 0;
+                    parser.RegisterFile = new PdfBlockStream();
+                    parser.ParseContent(dynamicStream, true, true);
+                    parser.RegisterFile.Position = 0;
+                    PdfCosStream mergedStream = new PdfCosStream();
+                    mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                    mergedStream.InternalStream = SymbolInvoker.CopyMenuItem(parser.RegisterFile);
+                    for (; mergedCount > 0; mergedCount--)
+                    {
+                        contentArray.RemoveAt(originalStreamIndex);
+                    }
+
+                    contentArray.Insert(originalStreamIndex, mergedStream);
+                    dynamicStream.SetLength(0);
+                }
             }
 
             PdfBrush redactionBrush = new PdfBrush();
