@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Services
         public static double ReadFixed(Stream stream, Byte[] buffer)
         {
             // 16.16 fixed point: 0x00018000 gives 1.5.
-            return (float)ReadUInt(stream, buffer) / 65536f;
+            return (float)ReadInt(stream, buffer) / 65536f;
         }
 
         public static UInt16 ReadUShort(Stream stream, Byte[] buffer)
