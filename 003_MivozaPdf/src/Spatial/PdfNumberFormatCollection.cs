@@ -25,8 +25,7 @@ namespace Mivoza.Pdf.Spatial
         internal PdfNumberFormatCollection(PdfCosArray cosArray)
         {
             this.cosArray = cosArray;
-            // Non-dictionary entries are skipped; inserting at index i can then point past the
-            // list end and throw, because the list index follows the array index.
+            // Non-dictionary entries are skipped; each loaded item is appended at the list end.
             for (int i = 0; i < cosArray.Length; i++)
             {
                 PdfCosDictionary cosDictionary = cosArray[i] as PdfCosDictionary;
@@ -35,7 +34,7 @@ namespace Mivoza.Pdf.Spatial
                     PdfNumberFormat numberFormat = new PdfNumberFormat(cosDictionary);
                     // Calls base.InsertItem directly so the override does not insert the
                     // dictionary into cosArray a second time.
-                    base.InsertItem(i, numberFormat);
+                    base.InsertItem(this.Count, numberFormat);
                 }
             }
         }
@@ -71,9 +70,15 @@ namespace Mivoza.Pdf.Spatial
         /// <param name="viewport">The new PdfNumberFormat object.</param>
         protected override void SetItem(int index, PdfNumberFormat viewport)
         {
-            // Replacing an item only updates the list, so the backing array still holds the old
-            // dictionary.
+            // Replacing an item also replaces the old dictionary in the backing array.
+            PdfCosDictionary oldDictionary = base[index].CosDictionary;
+            int cosIndex = cosArray.IndexOf(oldDictionary);
             base.SetItem(index, viewport);
+            if (cosIndex != -1)
+            {
+                cosArray.Remove(oldDictionary);
+                cosArray.Insert(cosIndex, viewport.CosDictionary);
+            }
         }
 
         /// <summary>
