@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Spatial
                     PdfViewport v = new PdfViewport(d);
                     // Calls base.InsertItem so the items read from the array are not inserted into
                     // it a second time.
-                    base.InsertItem(i, v);
+                    base.InsertItem(Count, v);
                 }
             }
         }
@@ -66,8 +66,15 @@ namespace Mivoza.Pdf.Spatial
         /// </summary>
         protected override void SetItem(int index, PdfViewport viewport)
         {
-            // Only the managed list changes here; the COS array keeps its old entry at this index.
+            // The COS array entry holding the old dictionary is replaced by the new one.
+            PdfViewport oldViewport = this[index];
             base.SetItem(index, viewport);
+            int arrayIndex = viewportArray.IndexOf(oldViewport.DetachAspect);
+            if (arrayIndex != -1)
+            {
+                viewportArray.Remove(oldViewport.DetachAspect);
+                viewportArray.Insert(arrayIndex, viewport.DetachAspect);
+            }
         }
 
         /// <summary>
