@@ -85,10 +85,12 @@ namespace Mivoza.Pdf.Standards
 		internal override void CopyMenuItem(PdfFixedDocument document, bool formatter)
 		{
 			// Both lists are cleared so errors and in-progress resources from an earlier check on
-			// this instance do not carry into this one. The output profile flags are not reset, so
-			// a profile seen by an earlier check stays in effect.
+			// this instance do not carry into this one. The output profile flags are reset too, so
+			// only this document's output intents are in effect.
 			errors.Clear();
 			resourcesInProgress.Clear();
+			validationProfileHasRGB = false;
+			validationProfileHasCMYK = false;
 
 			//start the check
 			CheckPdfDictionary(document.CosDictionary, formatter);
@@ -245,27 +247,45 @@ namespace Mivoza.Pdf.Standards
 				}
 			}
 
-			// Only the direct /Kids of the root /Pages node are visited as pages. The page number
-			// counts every kid, including kids that are not dictionaries, and starts at 0.
+			// Intermediate page tree nodes are walked down to their pages. The page number counts
+			// every leaf kid, including kids that are not dictionaries, and starts at 0.
 			PdfCosDictionary pages = document[PdfNames.Pages] as PdfCosDictionary;
 			if(pages != null)
 			{
 				int pageNumber = 0;
-				PdfCosArray kids = pages[PdfNames.Kids] as PdfCosArray;
-                if (kids != null)
-                {
-                    for (int kidIndex = 0; kidIndex < kids.Length; kidIndex++)
-                    {
-                        PdfCosDictionary page = kids[kidIndex] as PdfCosDictionary;
-                        if (page != null)
-                        {
-                            // The profile flags are filled in by the output intent loop above, and
-                            // the page checks read them, so that loop must run first.
-                            CheckPage(page, pageNumber, formatter, format, formatName);
-                        }
-                        pageNumber++;
-                    }
-                }
+				List<PdfCosDictionary> visitedNodes = new List<PdfCosDictionary>();
+				visitedNodes.Add(pages);
+				CheckPageTreeNode(pages, ref pageNumber, formatter, visitedNodes);
+			}
+		}
+
+		private void CheckPageTreeNode(PdfCosDictionary node, ref int pageNumber, bool formatter, List<PdfCosDictionary> visitedNodes)
+		{
+			PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
+			if(kids == null)
+			{
+				return;
+			}
+			for(int kidIndex = 0; kidIndex < kids.Length; kidIndex++)
+			{
+				PdfCosDictionary page = kids[kidIndex] as PdfCosDictionary;
+				if((page != null) && ((page[PdfNames.Kids] as PdfCosArray) != null))
+				{
+					// A node that is already on the visited list is not entered again.
+					if(!ContainsReference(visitedNodes, page))
+					{
+						visitedNodes.Add(page);
+						CheckPageTreeNode(page, ref pageNumber, formatter, visitedNodes);
+					}
+					continue;
+				}
+				if(page != null)
+				{
+					// The profile flags are filled in by the output intent loop above, and
+					// the page checks read them, so that loop must run first.
+					CheckPage(page, pageNumber, formatter, format, formatName);
+				}
+				pageNumber++;
 			}
 		}
 
@@ -326,14 +346,24 @@ namespace Mivoza.Pdf.Standards
             }
             colorParser.HandleEndParsing();
 
-			// Gray colours found in the content never cause an error here. RGB or CMYK only needs
-			// some output profile to exist; the profile's kind is not compared with the colour
-			// kind.
+			// Gray colours found in the content never cause an error here. RGB or CMYK needs an
+			// output profile, and the profile's kind must match the colour kind.
 			if((contentsHaveRGBColors == true) || (contentsHaveCMYKColors == true))
 			{
 				if((validationProfileHasRGB == false) && (validationProfileHasCMYK == false))
 				{
 					errors.Add(new PdfAException(PdfAError.RgbCmykMixIsNotAllowed, "Page " + pageNumber + ": RGB and/or CMYK colors cannot be used if the document does not include an output profile."));
+				}
+				else
+				{
+					if((contentsHaveRGBColors == true) && (validationProfileHasRGB == false))
+					{
+						errors.Add(new PdfAException(PdfAError.RgbOutputProfileDoesNotMatchDocumentContent, "Page " + pageNumber + ": Page content uses RGB colors but the document Output Profile is not set to RGB."));
+					}
+					if((contentsHaveCMYKColors == true) && (validationProfileHasCMYK == false))
+					{
+						errors.Add(new PdfAException(PdfAError.CmykOutputProfileDoesNotMatchDocumentContent, "Page " + pageNumber + ": Page content uses CMYK colors but the document Output Profile is not set to CMYK."));
+					}
 				}
 			}
 		}
