@@ -58,7 +58,8 @@ namespace Mivoza.Pdf.Transforms
 									// The image is replaced in the resource dictionary and the
 									// operator itself is kept, so the page still draws the same
 									// name.
-									XObjectDict[op.ImageID] = imageStream;
+									if (imageStream != null)
+										XObjectDict[op.ImageID] = imageStream;
 								}
 							}
 						}
@@ -94,6 +95,9 @@ namespace Mivoza.Pdf.Transforms
 			{
 				image = SplitMenu(currentUserData);
 			}
+
+			if (image == null)
+				return null;
 
 			// The new data is decoded already and not predicted, so the source's Decode and
 			// DecodeParms, shared through its dictionary, must not be applied to it again.
@@ -171,6 +175,10 @@ namespace Mivoza.Pdf.Transforms
 					}
 				}
 			}
+			else
+			{
+				return null;
+			}
 
 			portion.Position = 0;
 
@@ -178,7 +186,7 @@ namespace Mivoza.Pdf.Transforms
 			image[PdfNames.Filter] = PdfNames.FlateDecode;
 			image[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 			// The output is always 8 bits per component, including 4-bit input. For bit depths
-			// other than 4 and 8 the data stays empty.
+			// other than 4 and 8 no image is produced.
 			image[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 			image.InternalStream = SymbolInvoker.CopyMenuItem(portion);
 
@@ -240,6 +248,10 @@ namespace Mivoza.Pdf.Transforms
 					byte gray = ((byte)((0.21 * (double)workBuffer[0]) + (0.72 * (double)workBuffer[1]) + (0.07 * (double)workBuffer[2]) + 0.5));
 					portion.WriteByte(gray);
 				}
+			}
+			else
+			{
+				return null;
 			}
 
 			portion.Position = 0;
