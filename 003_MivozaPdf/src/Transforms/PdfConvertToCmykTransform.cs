@@ -118,8 +118,11 @@ namespace Mivoza.Pdf.Transforms
             }
             else if (input.Type == PdfContentStreamOperatorType.RestoreGraphicsState)
             {
-                strokeColorSpaces.RemoveAt(strokeColorSpaces.Count - 1);
-                fillColorSpaces.RemoveAt(fillColorSpaces.Count - 1);
+                if (strokeColorSpaces.Count > 1 && fillColorSpaces.Count > 1)
+                {
+                    strokeColorSpaces.RemoveAt(strokeColorSpaces.Count - 1);
+                    fillColorSpaces.RemoveAt(fillColorSpaces.Count - 1);
+                }
             }
             else if (input.Type == PdfContentStreamOperatorType.SetStrokeColorSpace || input.Type == PdfContentStreamOperatorType.SetFillColorSpace)
             {
@@ -350,9 +353,10 @@ namespace Mivoza.Pdf.Transforms
                     inlineStream.InternalStream = new PdfBlockStream();
                     inlineStream.InternalStream.Write(inlineImage.ImageData, 0, inlineImage.ImageData.Length);
                     // Compression is off for inline images. The converted bytes are written back
-                    // into the operator, and no Filter entry is added to the inline dictionary.
+                    // into the operator, and any Filter entry is removed from the inline dictionary.
                     convertedInlineStream = ConvertImageToCmyk(inlineStream, inlineColorSpace, false);
                     inlineImage.ImageData = (convertedInlineStream.DecodedStream as PdfBlockStream).BuildDatabase();
+                    inlineImage.ImageDictionary[PdfNames.Filter] = null;
                     // The color space is taken from the converted stream. For an indexed image,
                     // this is the rewritten indexed space. Otherwise it is DeviceCMYK.
                     inlineImage.ImageDictionary[PdfNames.ColorSpace] = convertedInlineStream[PdfNames.ColorSpace];

@@ -306,6 +306,7 @@ namespace Mivoza.Pdf.Transforms
 					// The converted data and its new color space replace the inline image's data
 					// and /ColorSpace in place on the same operator.
 					imageOperator.ImageData = (imageStream.DecodedStream as PdfBlockStream).BuildDatabase();
+					imageOperator.ImageDictionary[PdfNames.Filter] = null;
 
 					imageOperator.ImageDictionary[PdfNames.ColorSpace] = imageStream[PdfNames.ColorSpace];
 				}
