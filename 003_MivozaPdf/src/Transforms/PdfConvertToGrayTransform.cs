@@ -335,6 +335,8 @@ namespace Mivoza.Pdf.Transforms
                     // The ColorSpace entry is replaced together with the data, so the dictionary
                     // keeps describing the new samples.
                     beginOperation.ImageDictionary[PdfNames.ColorSpace] = resultImage[PdfNames.ColorSpace];
+                    beginOperation.ImageDictionary[PdfNames.BitsPerComponent] = resultImage[PdfNames.BitsPerComponent];
+                    beginOperation.ImageDictionary[PdfNames.Filter] = null;
                 }
             }
             else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)
@@ -416,6 +418,17 @@ namespace Mivoza.Pdf.Transforms
             return sourceImage;
         }
 
+        private static int ReadSample(byte[] data, int index, int bitsPerComponent)
+        {
+            if (bitsPerComponent == 16)
+            {
+                return (data[2 * index] << 8) | data[2 * index + 1];
+            }
+            int bitOffset = index * bitsPerComponent;
+            int shift = 8 - bitsPerComponent - (bitOffset % 8);
+            return (data[bitOffset / 8] >> shift) & ((1 << bitsPerComponent) - 1);
+        }
+
         private PdfCosStream CreateGrayImage(PdfVisualImage image, bool flateDecode)
         {
             PdfBlockStream imageStream = new PdfBlockStream();
@@ -427,10 +440,11 @@ namespace Mivoza.Pdf.Transforms
             int height = image.Height;
             bool rgb = image.ColorSpace.Type == PdfColorSpaceType.Rgb;
 
-            // Only 8 bits per component is converted. For any other depth no samples are written,
-            // yet the header below still declares 8-bit DeviceGray.
-            if (image.BitsPerComponent == 8)
+            // Depths of 1, 2, 4, 8 and 16 bits per component are converted to 8-bit DeviceGray.
+            int bitsPerComponent = image.BitsPerComponent;
+            if (bitsPerComponent == 1 || bitsPerComponent == 2 || bitsPerComponent == 4 || bitsPerComponent == 8 || bitsPerComponent == 16)
             {
+                double maxValue = (1 << bitsPerComponent) - 1;
                 double[] components = new double[componentCount];
                 double red = 0;
                 double green = 0;
@@ -438,7 +452,7 @@ namespace Mivoza.Pdf.Transforms
                 double gray = 0;
                 // checked makes an oversized row length throw instead of wrapping into a short
                 // buffer.
-                byte[] container = new byte[checked(width * componentCount)];
+                byte[] container = new byte[checked((width * componentCount * bitsPerComponent + 7) / 8)];
 
                 for (int row = 0; row < height; row++)
                 {
@@ -449,7 +463,7 @@ namespace Mivoza.Pdf.Transforms
                     {
                         // Plain RGB samples are weighted directly in the 0..255 range. This path
                         // assumes exactly three bytes per pixel.
-                        if (rgb)
+                        if (rgb && bitsPerComponent == 8)
                         {
                             gray = 0.21 * container[column * 3] + 0.72 * container[column * 3 + 1] + 0.07 * container[column * 3 + 2];
                             imageStream.WriteByte((byte)(gray + 0.5));
@@ -461,7 +475,7 @@ namespace Mivoza.Pdf.Transforms
                                 // Other spaces are normalised to 0..1 before conversion, so the
                                 // result is scaled back by 0xff below. For example, gray 0.5 is
                                 // written as 128.
-                                components[i] = container[column * componentCount + i] / 255.0;
+                                components[i] = ReadSample(container, column * componentCount + i, bitsPerComponent) / maxValue;
                             }
                             image.ColorSpace.ToggleSelection(components, 0, _colorComponents, 0);
 
