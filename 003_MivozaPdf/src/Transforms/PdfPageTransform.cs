@@ -49,14 +49,18 @@ namespace Mivoza.Pdf.Transforms
 
 			Setup();
 
-            // Contents may be an array of streams; when it is not, the container's own stream is
-            // parsed as the single content stream.
+            // Contents may be an array of streams or a single stream; when it is neither, the
+            // container's own stream is parsed as the single content stream.
             PdfCosArray contentStreamList = context.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
             if (contentStreamList == null)
             {
                 contentStreamList = new PdfCosArray();
-                contentStreamList.Add(Context.ContentStreamContainer);
+                PdfCosStream singleStream = context.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
+                if (singleStream != null)
+                    contentStreamList.Add(singleStream);
+                else
+                    contentStreamList.Add(Context.ContentStreamContainer);
             }
 
             if (contentStreamList != null)
