@@ -44,5 +44,19 @@ namespace ValleTo.Tests.Account
             Assert.Equal("HomeV4_2", MainPageName);
             Assert.Empty(phone.Crashes);
         }
+
+        [Fact]
+        public void A_password_with_a_hash_deletes_the_account()
+        {
+            Store.Usuario(Driver("ana@valleto.test"))["contraseña"] = "Ana#2024";
+            SignIn("ana@valleto.test", "Ana#2024");
+            Do("tap", "button: Menú");
+            Do("tap", "Mi cuenta");
+            Do("tap", "Eliminar mi cuenta");
+            Do("type", "[*********]", "Ana#2024");
+            Do("tap", "button: Eliminar cuenta");
+            Assert.Contains("Solicitud de eliminación enviada correctamente", screen);
+            Assert.Equal(2, (int)Driver("ana@valleto.test")["MiUsuario"]["status"]);
+        }
     }
 }

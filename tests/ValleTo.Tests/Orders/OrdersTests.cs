@@ -232,6 +232,19 @@ namespace ValleTo.Tests.Orders
         }
 
         [Fact]
+        public void An_order_step_that_cannot_reach_the_server_shows_the_connection_message()
+        {
+            SignIn();
+            Do("tap", "button: Pedido 103");
+            server.StopAsync().Wait();
+            Do("tap", "button: Pedido recolectado");
+            Do("tap", "button: Sí");
+            Run("wait 0.5");
+            Assert.Contains("Verifique su conexión de internet", screen);
+            Assert.Empty(phone.Crashes);
+        }
+
+        [Fact]
         public void An_order_paid_in_cash_is_delivered_with_its_change_and_the_client_is_rated()
         {
             EndOrder103();
