@@ -165,6 +165,25 @@ namespace ValleTo.Tests.Orders
         }
 
         [Fact]
+        public void A_card_errand_shown_after_a_cash_one_asks_no_money()
+        {
+            store.Servicio(201)["Pago"]["id_metodo_pago"] = 1;
+            SignIn();
+            Do("tap", "label: Próximos");
+            Run("tap " + Item("button: Aceptar", "Favor 201"));
+            Do("tap", "button: Sí");
+            Run("wait 2.5");
+            Home();
+            Do("tap", "button: Favor 202");
+            Do("tap", "button: Entrega");
+            Assert.Contains("label: $120.00", screen);
+            Do("tap", "button: Favor 201");
+            Do("tap", "button: Entrega");
+            Assert.Contains("label: Tarjeta", screen);
+            Assert.DoesNotContain("label: $120.00", screen);
+        }
+
+        [Fact]
         public void An_order_and_an_errand_accepted_from_the_next_list_become_current()
         {
             SignIn();
