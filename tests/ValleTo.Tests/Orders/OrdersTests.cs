@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -290,6 +291,35 @@ namespace ValleTo.Tests.Orders
             Assert.Equal(10m, (decimal)pedido["pedidoPago"]["propina"]);
             Assert.Equal("Laura Mendez", (string)pedido["pedidoPago"]["quienRecibe"]);
             Assert.Equal(10, (int)pedido["CalificacionPedido"]["clienteCalificacion"]);
+        }
+
+        [Fact]
+        public void Cash_and_tip_of_a_thousand_or_more_are_kept_on_a_phone_whose_decimal_separator_is_a_comma()
+        {
+            EndOrder103();
+            var culture = Android.OS.Looper.MainLooper.Send(() => CultureInfo.CurrentCulture);
+            Android.OS.Looper.MainLooper.Send(() => CultureInfo.CurrentCulture = new CultureInfo("es-ES"));
+            try
+            {
+                Type("¿Quién recibe?", "Laura Mendez");
+                Type("Efectivo recibido", "1500");
+                Type("Propina", "1000");
+                Assert.Contains("$1,500", screen);
+                Do("tap", "button: Continuar");
+                Do("tap", "button: Sí");
+                Run("tap " + (Item("\\uE9D7", "Calificar al cliente") + 4));
+                Do("tap", "button: Continuar");
+                Run("wait 1");
+
+                Assert.Contains("Pedido finalizado correctamente", screen);
+                var pedido = store.Pedido(103);
+                Assert.Equal(1500m, (decimal)pedido["pedidoPago"]["pagadoCon"]);
+                Assert.Equal(1000m, (decimal)pedido["pedidoPago"]["propina"]);
+            }
+            finally
+            {
+                Android.OS.Looper.MainLooper.Send(() => CultureInfo.CurrentCulture = culture);
+            }
         }
 
         [Fact]
