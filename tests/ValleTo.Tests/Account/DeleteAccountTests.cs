@@ -10,6 +10,19 @@ namespace ValleTo.Tests.Account
     public class DeleteAccountTests : AccountPhone
     {
         [Fact]
+        public void The_menu_of_an_account_in_deletion_offers_only_its_reactivation()
+        {
+            Driver("ana@valleto.test")["MiUsuario"]["status"] = 2;
+            SignIn("ana@valleto.test", "Ana12345");
+            Run("wait 1");
+            Assert.Equal("AccountDisavaible", PageName);
+            Run("back");
+            Do("tap", "button: Menú");
+            Assert.Equal("AccountDisavaible", PageName);
+            Assert.Empty(phone.Crashes);
+        }
+
+        [Fact]
         public void A_deleted_account_asks_for_its_password_and_can_be_reactivated_within_its_days()
         {
             SignIn("ana@valleto.test", "Ana12345");
