@@ -399,6 +399,18 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void JavaScriptAction_ShortenedScript_ReadsAsTheShortScript()
+        {
+            Actions.PdfJavaScriptAction shortened = new Actions.PdfJavaScriptAction();
+            shortened.Script = "app.alert('A script long enough to be stored compressed.');";
+            shortened.Script = "app.alert('Hi');";
+            Actions.PdfJavaScriptAction written = new Actions.PdfJavaScriptAction();
+            written.Script = "app.alert('Hi');";
+
+            Assert.Equal(written.Script, shortened.Script);
+        }
+
+        [Fact]
         public void CheckBox_ValueNotAnExportValue_UnchecksIt()
         {
             PdfFixedDocument document = new PdfFixedDocument();

@@ -271,6 +271,23 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Redact_ClearsOnlyThePixelsInTheAreaOfABlackAndWhiteImage()
+        {
+            // 16 x 1 pixels, the left half black: the area covers the white pixels 10 to 12.
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfPngImage(new MemoryStream(Content.ContentRuleTests.GreyPng(16, 1, 1))), 0, 0, 160, 10);
+            document = Reopen(document);
+            new Redaction.PdfContentRedactor(document.Pages[0]).RedactArea(new PdfVisualRectangle(105, 0, 20, 10), PdfRgbColor.Red);
+            document = Reopen(document);
+
+            PdfVisualImage image = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            byte[] row = new byte[2];
+            image.ImageStream.Position = 0;
+            image.ImageStream.Read(row, 0, row.Length);
+            Assert.Equal(new byte[] { 0x00, 0xC7 }, row);
+        }
+
+        [Fact]
         public void ImagesToGray_MakesTheImagesOfThePageGray()
         {
             PdfFixedDocument document = new PdfFixedDocument();
@@ -321,6 +338,17 @@ namespace Mivoza.Pdf.Tests.Editing
             Assert.Equal("ABC000002", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
             PdfBatesNumber.RemoveBatesNumber(document.Pages[1]);
             Assert.Equal("", PdfBatesNumber.ReadBatesNumber(document.Pages[1]));
+        }
+
+        [Fact]
+        public void Bates_RemovedBeforeSaving_TakesTheNumberOffThePage()
+        {
+            PdfFixedDocument document = EditJobs.Bates(new PdfFixedDocument(new MemoryStream(Document("One"))), "ABC");
+
+            PdfBatesNumber.RemoveBatesNumber(document.Pages[0]);
+
+            Assert.Equal("", PdfBatesNumber.ReadBatesNumber(document.Pages[0]));
+            AssertText("One", Text(Reopen(document).Pages[0]).Trim());
         }
 
         /// <summary>
