@@ -426,5 +426,41 @@ namespace Mivoza.Pdf.Tests.Content
             Assert.False(widget.Checked);
             Assert.Null(agree.Value);
         }
+
+        [Fact]
+        public void ListBox_SelectionSaved_IsSelectedAgainWhenOpened()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfListBoxField sizes = new PdfListBoxField("sizes");
+            sizes.Items.Add(new PdfListItem("Small", "S"));
+            sizes.Items.Add(new PdfListItem("Medium", "M"));
+            page.Fields.Add(sizes);
+            sizes.SelectedIndex = 1;
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfListField opened = (PdfListField)new PdfFixedDocument(new MemoryStream(output.ToArray())).Form.Fields["sizes"];
+
+            Assert.Equal(1, opened.SelectedIndex);
+            Assert.Equal("M", opened.Value);
+        }
+
+        [Fact]
+        public void EditableComboBox_KeepsATypedValueThatIsNoItem()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfComboBoxField city = new PdfComboBoxField("city");
+            city.Items.Add(new PdfListItem("Valletta", "Valletta"));
+            page.Fields.Add(city);
+            city.Editable = true;
+            city.SelectedIndex = 0;
+
+            city.Value = "Mdina";
+
+            Assert.Equal("Mdina", city.Value);
+            Assert.Equal(-1, city.SelectedIndex);
+        }
     }
 }
