@@ -122,6 +122,25 @@ namespace Mivoza.Pdf.Tests.Documents
         }
 
         [Fact]
+        public void FlowPages_TheFirstPageIsAnOddPage()
+        {
+            PdfFlowDocument document = new PdfFlowDocument();
+            PdfFlowDocumentHeader odd = new PdfFlowDocumentHeader();
+            odd.Content.Add(new PdfFlowTextContent(Text("Odd header", 10)));
+            PdfFlowDocumentHeader even = new PdfFlowDocumentHeader();
+            even.Content.Add(new PdfFlowTextContent(Text("Even header", 10)));
+            document.HeadersFooters.OddPagesHeader = odd;
+            document.HeadersFooters.EvenPagesHeader = even;
+            document.AddContent(new PdfFlowTextContent(Text("one", 12)));
+
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+            string content = DocumentJobTests.Content(new PdfFile(output.ToArray()));
+            Assert.Contains("[(Odd header)] TJ", content);
+            Assert.DoesNotContain("[(Even header)] TJ", content);
+        }
+
+        [Fact]
         public void PdfA_ADocumentBreakingTheRules_IsRefusedWithEachError_AndNothingIsWritten()
         {
             PdfFixedDocument document = new PdfFixedDocument();
