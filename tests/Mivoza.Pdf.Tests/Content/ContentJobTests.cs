@@ -223,6 +223,17 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void UspsPic_OfTwentyOneDigitsNotStartingWith91_ShowsThemAndItsCheckDigitInGroupsOfFour()
+        {
+            string list = Path.GetTempFileName();
+            File.WriteAllLines(list, new[] { "UspsPic 921234567890123456789" });
+
+            string content = ContentJobTests.Content(ContentJobTests.Save(ContentJobs.Barcodes(list)));
+
+            Assert.Contains("(9212 3456 7890 1234 5678 91)", content);
+        }
+
+        [Fact]
         public void Planet_OfElevenDigits_ReadsAsThemAndItsCheckDigit()
         {
             string list = Path.GetTempFileName();

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Svg;
 using Mivoza.Pdf.Imaging.Png;
 using Mivoza.Pdf.Imaging.Tiff;
 using Xunit;
@@ -200,6 +201,26 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void UnderlinedText_DrawnWithAPenAlone_GetsItsUnderlineInThePenColour()
+        {
+            PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
+            font.Underline = true;
+            PdfStringAppearanceOptions appearance = new PdfStringAppearanceOptions(font, new PdfPen(PdfRgbColor.Red, 1), null);
+            PdfStringLayoutOptions layout = new PdfStringLayoutOptions();
+            layout.X = 50;
+            layout.Y = 50;
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("one line", appearance, layout);
+            layout.Width = 200;
+            page.Graphics.DrawString("wrapped", appearance, layout);
+
+            string content = ContentJobTests.Content(ContentJobTests.Save(document));
+            // Each text is stroked, then its underline is stroked in red.
+            Assert.Equal(2, Regex.Matches(content, @"ET\n1 0 0 SC\n\S+ w\n\S+ \S+ m\n\S+ \S+ l\nS").Count);
+        }
+
+        [Fact]
         public void DataThatIsNoFont_IsRefused()
         {
             Assert.ThrowsAny<Exception>(() => new PdfAnsiTrueTypeFont(new MemoryStream(new byte[64]), 12, true));
@@ -229,6 +250,37 @@ namespace Mivoza.Pdf.Tests.Content
             PdfFile pdf = ContentJobTests.Save(document);
             string mask = Assert.Single(pdf.Find("/ColorSpace /DeviceGray"));
             Assert.All(ContentJobTests.Inflate(mask), alpha => Assert.Equal(0xB3, alpha));
+        }
+
+        [Fact]
+        public void Gif_WithACommentHoldingBlockMarkers_IsDecoded()
+        {
+            // The comment ",;!" goes before the image descriptor.
+            byte[] gif = Gif.Take(19).Concat(new byte[] { 0x21, 0xFE, 3, 0x2C, 0x3B, 0x21, 0 }).Concat(Gif.Skip(19)).ToArray();
+
+            PdfGifImage image = new PdfGifImage(new MemoryStream(gif));
+
+            Assert.Equal(1, image.Width);
+            Assert.Equal(1, image.Height);
+        }
+
+        [Fact]
+        public void Svg_WithAViewBoxOfCommasAndSpacesNotAtTheOrigin_PlacesItsContentAndItsUseElement()
+        {
+            string svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" viewBox=\"100, 50, 200, 100\">"
+                + "<defs><rect id=\"r\" width=\"10\" height=\"10\"/></defs><rect x=\"150\" y=\"60\" width=\"20\" height=\"20\"/>"
+                + "<use xlink:href=\"#r\" x=\"200\" y=\"100\"/></svg>";
+            PdfSvgDrawing drawing = new PdfSvgDrawing(new MemoryStream(Encoding.UTF8.GetBytes(svg)));
+            drawing.RenderSvgDrawing();
+            Assert.Equal(200, drawing.Width);
+            Assert.Equal(100, drawing.Height);
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawFormXObject(drawing, 0, 0, drawing.Width, drawing.Height);
+
+            string content = Assert.Single(ContentJobTests.Save(document).Find("/Subtype /Form"), f => f.Contains(" m\n"));
+            // The view box origin moves to 0 0, and the use element moves its rectangle to x, y.
+            Assert.Contains("1 0 0 1 -100 -50 cm\n", content);
+            Assert.Contains("q\n1 0 0 1 200 100 cm\n0 0 0 sc\n0 0 m\n", content);
         }
 
         [Fact]

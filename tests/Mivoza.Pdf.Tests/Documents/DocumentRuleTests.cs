@@ -223,6 +223,23 @@ namespace Mivoza.Pdf.Tests.Documents
         }
 
         [Fact]
+        public void DocumentWithLayers_OpenedWithoutPages_KeepsItsLayers_AndIsSaved()
+        {
+            MemoryStream first = new MemoryStream();
+            Example.ContentJobs.Structure().Save(first);
+            PdfDocumentFeatures features = new PdfDocumentFeatures();
+            features.EnablePages = false;
+
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(first.ToArray()), features);
+            Assert.Null(document.Pages);
+            Assert.NotNull(document.OptionalContentProperties);
+            MemoryStream second = new MemoryStream();
+            document.Save(second);
+
+            Assert.Contains("/OCGs [", Encoding.Latin1.GetString(second.ToArray()));
+        }
+
+        [Fact]
         public void Layer_OnAPageOutsideADocument_IsRefused()
         {
             PdfPage page = new PdfPage();
