@@ -90,6 +90,19 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Open_AFileWhosePrevXrefIsItsOwnXref_IsRead()
+        {
+            string file = Encoding.Latin1.GetString(Document("Looped xref", "Two"));
+            string startxref = System.Text.RegularExpressions.Regex.Match(file, @"startxref\s+(\d+)").Groups[1].Value;
+            file = file.Replace("trailer\r\n<<", "trailer\r\n<</Prev " + startxref + " ");
+
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Encoding.Latin1.GetBytes(file)));
+
+            Assert.Equal(2, document.Pages.Count);
+            AssertText("Looped xref", Text(document.Pages[0]));
+        }
+
+        [Fact]
         public void Compress_WritesObjectAndXrefStreams_ThatOpenAgain()
         {
             MemoryStream output = new MemoryStream();
