@@ -8,6 +8,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Pcl;
+using Mivoza.Pdf.PdfFunctions;
 using Xunit;
 
 namespace Mivoza.Pdf.Tests
@@ -70,6 +71,19 @@ namespace Mivoza.Pdf.Tests
             inflater.NavigateQueue(zlib, 0, 10);
             inflater.NavigateQueue(zlib, 10, zlib.Length - 10);
             Assert.Equal(data, inflated.ToArray());
+        }
+
+        [Fact]
+        public void PostScriptFunction_RunsItsConditionalsAndWhatFollowsThem()
+        {
+            // x above 0.5 is doubled, else tripled; a result above 1 gets 1 added; then 10 times it, cvi.
+            PdfPostScriptFunction function = new PdfPostScriptFunction(Encoding.ASCII.GetBytes(
+                "{ dup 0.5 gt { 2 mul } { 3 mul } ifelse dup 1 gt { 1 add } if 10 mul cvi }"));
+            function.Domain = new double[] { 0, 1 };
+            function.Range = new double[] { 0, 100 };
+
+            Assert.Equal(new double[] { 25 }, function.Calculate(new double[] { 0.75 }));
+            Assert.Equal(new double[] { 7 }, function.Calculate(new double[] { 0.25 }));
         }
 
         [Fact]
