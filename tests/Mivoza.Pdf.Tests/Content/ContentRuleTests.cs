@@ -284,6 +284,50 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void Gif_WhoseCodesGoOnAfterTheCodeTableIsFull_IsDecoded()
+        {
+            // 80 x 50 pixels of indexes 0, 1, 0, 1...: 8-bit LZW of literal codes only, so the table
+            // fills up after 3839 codes and the rest follow without a clear code (a deferred clear).
+            MemoryStream lzw = new MemoryStream();
+            int bits = 0, count = 0, size = 9, next = 258;
+            Action<int> put = code =>
+            {
+                bits |= code << count;
+                for (count += size; count >= 8; count -= 8, bits >>= 8)
+                {
+                    lzw.WriteByte((byte)bits);
+                }
+            };
+            put(256);
+            for (int i = 0; i < 80 * 50; i++)
+            {
+                put(i % 2);
+                if (i > 0 && next < 4096 && ++next == 1 << size && next < 4096)
+                {
+                    size++;
+                }
+            }
+            put(257);
+            put(0);
+            MemoryStream gif = new MemoryStream();
+            gif.Write(Encoding.ASCII.GetBytes("GIF89a"));
+            gif.Write(new byte[] { 80, 0, 50, 0, 0x80, 0, 0, 0, 0, 0, 0xFF, 0xFF, 0xFF, 0x2C, 0, 0, 0, 0, 80, 0, 50, 0, 0, 8 });
+            byte[] data = lzw.ToArray();
+            for (int offset = 0; offset < data.Length; offset += 255)
+            {
+                gif.WriteByte((byte)Math.Min(255, data.Length - offset));
+                gif.Write(data, offset, Math.Min(255, data.Length - offset));
+            }
+            gif.Write(new byte[] { 0, 0x3B });
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfGifImage(new MemoryStream(gif.ToArray())), 0, 0, 80, 50);
+
+            byte[] pixels = ContentJobTests.Inflate(Assert.Single(ContentJobTests.Save(document).Find("/Indexed")));
+            Assert.Equal(Enumerable.Range(0, 80 * 50).Select(i => (byte)(i % 2)), pixels);
+        }
+
+        [Fact]
         public void Tiff_ListsEveryFrame_AndDataThatIsNoTiff_IsRefused()
         {
             PdfTiffImage tiff = new PdfTiffImage(new MemoryStream(Tiff(4, 3, 2)));
