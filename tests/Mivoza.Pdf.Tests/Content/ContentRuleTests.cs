@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Mivoza.Pdf.Destinations;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.Svg;
 using Mivoza.Pdf.Imaging.Png;
 using Mivoza.Pdf.Imaging.Tiff;
@@ -218,6 +219,22 @@ namespace Mivoza.Pdf.Tests.Content
             string content = ContentJobTests.Content(ContentJobTests.Save(document));
             // Each text is stroked, then its underline is stroked in red.
             Assert.Equal(2, Regex.Matches(content, @"ET\n1 0 0 SC\n\S+ w\n\S+ \S+ m\n\S+ \S+ l\nS").Count);
+        }
+
+        [Fact]
+        public void RightAlignedParagraph_WithAFirstLineIndent_EndsAtTheRightEdge()
+        {
+            PdfFormattedParagraph paragraph = new PdfFormattedParagraph();
+            paragraph.HorizontalAlign = PdfStringHorizontalAlign.Right;
+            paragraph.FirstLineIndent = 20;
+            paragraph.Blocks.Add(new PdfFormattedTextBlock("Hello", new PdfStandardFont(PdfStandardFontFace.Helvetica, 10)));
+            PdfFormattedContent content = new PdfFormattedContent();
+            content.Paragraphs.Add(paragraph);
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawFormattedContent(content, 100, 100, 200, 50);
+
+            // "Hello" is 22.78 wide, so it starts at 200 - 22.78 of the box.
+            Assert.Contains("177.22 0 Td\n", ContentJobTests.Content(ContentJobTests.Save(document)));
         }
 
         [Fact]
