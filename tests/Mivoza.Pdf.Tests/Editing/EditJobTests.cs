@@ -314,6 +314,27 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void ImagesToGray_A16BitImage_IsKeptWithItsSamples()
+        {
+            // 2 x 1 RGB at 16 bits per component, a depth the job does not convert: red, blue.
+            byte[] samples = { 255, 255, 0, 0, 0, 0, 0, 0, 0, 0, 255, 255 };
+            PdfRawImage image = new PdfRawImage(new MemoryStream(samples), false);
+            image.Width = 2;
+            image.Height = 1;
+            image.BitsPerComponent = 16;
+            image.ColorSpace = new PdfRgbColorSpace();
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(image, 0, 0, 160, 80);
+
+            document = Reopen(EditJobs.Transform(Reopen(document), "images-gray"));
+
+            PdfVisualImage kept = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(3, kept.ColorSpace.ColorComponentCount);
+            Assert.Equal(16, kept.BitsPerComponent);
+            Assert.Equal(samples.Length, kept.ImageStream.Length);
+        }
+
+        [Fact]
         public void Transform_ConvertsTheColoursOfThePageToGray()
         {
             Assert.Equal(new[] { "/DeviceGray" }, ColourSpacesAfter(d => EditJobs.Transform(d, "gray")));
