@@ -335,6 +335,29 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Transform_ToGray_ConvertsA16BitImage()
+        {
+            // 2 x 1 RGB at 16 bits per component: red, blue.
+            PdfRawImage image = new PdfRawImage(new MemoryStream(new byte[] { 255, 255, 0, 0, 0, 0, 0, 0, 0, 0, 255, 255 }), false);
+            image.Width = 2;
+            image.Height = 1;
+            image.BitsPerComponent = 16;
+            image.ColorSpace = new PdfRgbColorSpace();
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(image, 0, 0, 160, 80);
+
+            document = Reopen(EditJobs.Transform(Reopen(document), "gray"));
+
+            PdfVisualImage gray = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(1, gray.ColorSpace.ColorComponentCount);
+            byte[] samples = new byte[2];
+            gray.ImageStream.Position = 0;
+            Assert.Equal(2, gray.ImageStream.Read(samples, 0, 2));
+            // Luminance 0.21 R + 0.72 G + 0.07 B of each pixel.
+            Assert.Equal(new byte[] { 54, 18 }, samples);
+        }
+
+        [Fact]
         public void Transform_ConvertsTheColoursOfThePageToGray()
         {
             Assert.Equal(new[] { "/DeviceGray" }, ColourSpacesAfter(d => EditJobs.Transform(d, "gray")));
