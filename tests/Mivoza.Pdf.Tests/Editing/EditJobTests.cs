@@ -103,6 +103,28 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Open_AFileWithANestedPageTree_TakesAPageInPlaceOfAnother()
+        {
+            byte[] file = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 2 >>",
+                "<< /Type /Pages /Parent 2 0 R /Kids [4 0 R 5 0 R] /Count 2 >>",
+                "<< /Type /Page /Parent 3 0 R /MediaBox [0 0 612 792] >>",
+                "<< /Type /Page /Parent 3 0 R /MediaBox [0 0 612 792] >>",
+            });
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(file));
+            PdfPage page = new PdfPage();
+            page.Graphics.DrawString("New second page", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(PdfRgbColor.Black), 50, 50);
+
+            document.Pages[1] = page;
+            document = Reopen(document);
+
+            Assert.Equal(2, document.Pages.Count);
+            AssertText("New second page", Text(document.Pages[1]));
+        }
+
+        [Fact]
         public void Compress_WritesObjectAndXrefStreams_ThatOpenAgain()
         {
             MemoryStream output = new MemoryStream();
