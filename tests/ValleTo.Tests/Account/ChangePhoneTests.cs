@@ -5,7 +5,7 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Job 7 of issue 6: change the phone number from the profile (PopUpNewPhone, SecurityCodePhoneProfile).
+    /// Change the phone number from the profile (PopUpNewPhone, SecurityCodePhoneProfile).
     /// </summary>
     [Collection("Phone")]
     public class ChangePhoneTests : AccountPhone
@@ -37,7 +37,7 @@ namespace ValleTo.Tests.Account
             Assert.Empty(phone.Crashes);
         }
 
-        /// <summary>Issue 17: by e-mail, a wrong code leaves the page ready for the right one.</summary>
+        /// <summary>By e-mail, a wrong code leaves the page ready for the right one.</summary>
         [Fact]
         public void By_e_mail_the_right_code_is_taken_after_a_wrong_one()
         {

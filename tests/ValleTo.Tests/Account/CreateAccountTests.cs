@@ -8,8 +8,8 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Job 4 of issue 6: create an account (link code, data, photo, vehicle, documents sent as PDF), then the
-    /// security code step and activation; then her profile and the account's deletion (issue 17).
+    /// Create an account (link code, data, photo, vehicle, documents sent as PDF), then the
+    /// security code step and activation; then her profile and the account's deletion.
     /// </summary>
     [Collection("Phone")]
     public class CreateAccountTests : AccountPhone
@@ -81,7 +81,7 @@ namespace ValleTo.Tests.Account
             Assert.Equal("HomeV4_2", MainPageName);
             Assert.True((bool)Driver("elena@valleto.test")["celularConfirmado"]);
 
-            // Issue 17: her photo and document, sent at sign-up before she had a session, are her profile's; and
+            // Her photo and document, sent at sign-up before she had a session, are her profile's; and
             // she can delete her account.
             Run("wait 1");
             Do("tap", "button: Aceptar");

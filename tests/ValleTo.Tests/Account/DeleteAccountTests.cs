@@ -4,7 +4,7 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Job 8 of issue 6: delete the account (DeleteAccount) and reactivate it (AccountDisavaible).
+    /// Delete the account (DeleteAccount) and reactivate it (AccountDisavaible).
     /// </summary>
     [Collection("Phone")]
     public class DeleteAccountTests : AccountPhone

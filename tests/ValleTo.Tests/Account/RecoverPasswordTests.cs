@@ -5,7 +5,7 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Job 6 of issue 6: recover the password (e-mail, code, new password) and sign in with it.
+    /// Recover the password (e-mail, code, new password) and sign in with it.
     /// </summary>
     [Collection("Phone")]
     public class RecoverPasswordTests : AccountPhone
@@ -40,7 +40,7 @@ namespace ValleTo.Tests.Account
         }
 
         /// <summary>
-        /// Issue 17: by SMS the phone checks the code itself (Firebase) and the app sends the new password without it.
+        /// By SMS the phone checks the code itself (Firebase) and the app sends the new password without it.
         /// </summary>
         [Fact]
         public void A_forgotten_password_is_replaced_after_the_SMS_code()

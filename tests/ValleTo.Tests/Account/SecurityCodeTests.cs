@@ -4,7 +4,7 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Job 5 of issue 6: the security code of an unconfirmed phone, by SMS (Firebase on the phone) and by e-mail.
+    /// The security code of an unconfirmed phone, by SMS (Firebase on the phone) and by e-mail.
     /// carla@valleto.test has not confirmed her phone: signing in sends the SMS and opens SecurityCode.
     /// </summary>
     [Collection("Phone")]

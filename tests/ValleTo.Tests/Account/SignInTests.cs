@@ -8,7 +8,7 @@ using Xunit;
 namespace ValleTo.Tests.Account
 {
     /// <summary>
-    /// Jobs 1-3 of issue 6: sign in, start again signed in, log out.
+    /// Sign in, start again signed in, log out.
     /// </summary>
     [Collection("Phone")]
     public class SignInTests : AccountPhone

@@ -9,7 +9,7 @@ using Xunit;
 namespace ValleTo.Tests.Profile
 {
     /// <summary>
-    /// Jobs of issue 9: the driver's profile, opened from the menu after signing in.
+    /// The driver's profile, opened from the menu after signing in.
     /// </summary>
     [Collection("Phone")]
     public class ProfileTests : AccountPhone

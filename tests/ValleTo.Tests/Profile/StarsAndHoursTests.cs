@@ -6,7 +6,7 @@ using Xunit;
 namespace ValleTo.Tests.Profile
 {
     /// <summary>
-    /// Issue 23: the menu and the comments fill stars as the profile does, and the profile's work and meal hours and
+    /// The menu and the comments fill stars as the profile does, and the profile's work and meal hours and
     /// Home's pickup hour show as stored on a phone outside UTC.
     /// </summary>
     [Collection("Phone")]

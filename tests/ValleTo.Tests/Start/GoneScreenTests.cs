@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ValleTo.Tests.Start
 {
-    /// <summary>Issue 23, item 3: a tap on a screen that has gone since it was shown reaches nothing.</summary>
+    /// <summary>A tap on a screen that has gone since it was shown reaches nothing.</summary>
     [Collection("Phone")]
     public class GoneScreenTests : AccountPhone
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace ValleTo.Tests.Start
 {
     /// <summary>
-    /// Issue 17: the phone keeps the permissions given to the app with the app's data, so the location notice of
+    /// The phone keeps the permissions given to the app with the app's data, so the location notice of
     /// the first launch does not come back when the app is started again, in a new process, on the same data.
     /// </summary>
     public class RelaunchTests
