@@ -1,4 +1,4 @@
-// Replaces the order model of the NuGet package AppStorage (not served), with the members EndOrder.5 reads.
+// Replaces the order model of the NuGet package AppStorage (not served), with the members EndOrder.OrderInfo reads.
 namespace AppStorage
 {
     public class Order

@@ -1,5 +1,5 @@
 // Replaces FFImageLoading (NuGet Xamarin.FFImageLoading, not served): its Stream.ToByteArray extension, which the
-// document pages (Profile.SavePDF, CreateAccount.3) call on the MemoryStream a PDF was saved to.
+// document pages (Profile.SavePDF, CreateAccount.Documents) call on the MemoryStream a PDF was saved to.
 using System.IO;
 
 namespace FFImageLoading

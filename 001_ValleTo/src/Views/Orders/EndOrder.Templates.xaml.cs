@@ -34,7 +34,7 @@ namespace ValleTo.Views.Orders
         }
 
         /// <summary>
-        /// One row of the products list (EndOrder.3).
+        /// One row of the products list (EndOrder.Layout).
         /// </summary>
         private object LoadProductTemplate()
         {

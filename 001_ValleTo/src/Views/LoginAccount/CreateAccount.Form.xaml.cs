@@ -28,7 +28,7 @@ namespace ValleTo.Views.LoginAccount
         }
 
         /// <summary>
-        /// Turns a cropped document photo into the PDF of its type (CreateAccount.3.xaml.cs, which
+        /// Turns a cropped document photo into the PDF of its type (CreateAccount.Documents.xaml.cs, which
         /// needs Mivoza.Pdf; while that piece is out of the build the photo is not kept).
         /// </summary>
         partial void OnEditDocument(int IDtipoDocumento, byte[] imageFile);
