@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
 
 			FormatClient[PdfNames.Filter] = PdfNames.DCTDecode;
 
-			BookmarkAttribute jpgHelper = new BookmarkAttribute(FormatClient.InternalStream);
+			JpegHeaderReader jpgHelper = new JpegHeaderReader(FormatClient.InternalStream);
 			jpgHelper.DeployGroup();
 			int num = 0, num2 = 1;
 			// When the flag is set on a 4-channel image, the decode array becomes [1 0] per

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
             this.FormatClient[Core.PdfNames.Subtype] = Core.PdfNames.Image;
             this.FormatClient[Core.PdfNames.Filter] = Core.PdfNames.DCTDecode;
 
-            Mivoza.Pdf.Pcl.BookmarkAttribute pclImage = new Mivoza.Pdf.Pcl.BookmarkAttribute(stream);
+            Mivoza.Pdf.Pcl.JpegHeaderReader pclImage = new Mivoza.Pdf.Pcl.JpegHeaderReader(stream);
             // Reading the header moves the stream, hence the rewind on the next line.
             pclImage.DeployGroup();
             stream.Position = position;

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Imaging
         {
             // RGB and CMYK frames both come out as RGB; the Adobe colour transform of CMYK data is
             // the decoder's.
-            BookmarkAttribute reader = new BookmarkAttribute(input);
+            JpegHeaderReader reader = new JpegHeaderReader(input);
             reader.ClonePciture(false, image.RegisterMemory(PdfNames.Height, -1));
             reader.Decode(output, BitMiracle.LibJpeg.Classic.J_COLOR_SPACE.JCS_RGB, invert, argb);
             output.Position = 0;

@@ -12,18 +12,18 @@ namespace Mivoza.Pdf.LogicalStructure
 	public class PdfIdMap
 	{
 		private Dictionary<string, PdfStructureElement> elements;
-		private XmlFileConverter idTree;
+		private PdfNameTree idTree;
 
 		// Methods
 		public PdfIdMap()
 		{
-			idTree = new XmlFileConverter();
+			idTree = new PdfNameTree();
 			elements = new Dictionary<string, PdfStructureElement>();
 		}
 
 		internal PdfIdMap(PdfCosDictionary dictionary)
 		{
-			idTree = new XmlFileConverter(dictionary);
+			idTree = new PdfNameTree(dictionary);
 			elements = new Dictionary<string, PdfStructureElement>();
 		}
 

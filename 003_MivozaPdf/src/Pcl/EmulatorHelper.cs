@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal void AllocateDrive(Stream currentUserData, PdfStream nameID, bool keywordsCount, bool timerCount)
         {
-            BookmarkAttribute element = new BookmarkAttribute(currentUserData);
+            JpegHeaderReader element = new JpegHeaderReader(currentUserData);
             element.ClonePciture(this.nameID, this.keywordsCount);
             element.DeleteEmulator(nameID, keywordsCount);
         }

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Pcl
     }
 
     /// <summary>
-    /// Base of the SHA-2 digests (GroupSerializer: SHA-256, ToolbarInfo: SHA-384 and SHA-512).
+    /// Base of the SHA-2 digests (Sha256Digest: SHA-256, Sha384Or512Digest: SHA-384 and SHA-512).
     /// </summary>
     internal abstract class MenuItemTree
     {

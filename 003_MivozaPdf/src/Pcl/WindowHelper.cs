@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Pcl
 
             // Normalization runs after mapping and before the prohibited and direction checks, so
             // those checks see the final form that is returned.
-            builder = new StringBuilder(NetworkEventArgs.QuoteIcon(builder.ToString()));
+            builder = new StringBuilder(NfcNormalizer.QuoteIcon(builder.ToString()));
 
             if (
                 ContainsAny(builder, IconScope.childLock) ||

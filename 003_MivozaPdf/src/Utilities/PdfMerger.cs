@@ -24,18 +24,18 @@ namespace Mivoza.Pdf.Utilities
         /// Accumulate the Dests, JavaScript and EmbeddedFiles name trees of every appended file;
         /// they are only written into the catalog by Save.
         /// </summary>
-        XmlFileConverter destinationNames;
-        XmlFileConverter javaScriptNames;
-        XmlFileConverter embeddedFileNames;
+        PdfNameTree destinationNames;
+        PdfNameTree javaScriptNames;
+        PdfNameTree embeddedFileNames;
 
         /// <summary>
         /// PdfMerger CTOR
         /// </summary>
         public PdfMerger()
         {
-            destinationNames = new XmlFileConverter(new PdfCosDictionaryContainer(PdfNames.Names, new PdfCosArray()));
-            javaScriptNames = new XmlFileConverter(new PdfCosDictionaryContainer(PdfNames.Names, new PdfCosArray()));
-            embeddedFileNames = new XmlFileConverter(new PdfCosDictionaryContainer(PdfNames.Names, new PdfCosArray()));
+            destinationNames = new PdfNameTree(new PdfCosDictionaryContainer(PdfNames.Names, new PdfCosArray()));
+            javaScriptNames = new PdfNameTree(new PdfCosDictionaryContainer(PdfNames.Names, new PdfCosArray()));
+            embeddedFileNames = new PdfNameTree(new PdfCosDictionaryContainer(PdfNames.Names, new PdfCosArray()));
         }
 
         #region public
@@ -460,14 +460,14 @@ namespace Mivoza.Pdf.Utilities
         /// A null Names dictionary or missing key is ignored, so files without that tree add
         /// nothing.
         /// </summary>
-        private void CollectNameTree(XmlFileConverter tree, PdfCosDictionary names, PdfCosName key)
+        private void CollectNameTree(PdfNameTree tree, PdfCosDictionary names, PdfCosName key)
         {
             if (names != null)
             {
                 PdfCosDictionary nameNode = names[key] as PdfCosDictionary;
                 if (nameNode != null)
                 {
-                    XmlFileConverter sourceTree = new XmlFileConverter(nameNode);
+                    PdfNameTree sourceTree = new PdfNameTree(nameNode);
                     // The source tree is prepared before its entries are added into the
                     // accumulated tree.
                     sourceTree.NavigateQueue();

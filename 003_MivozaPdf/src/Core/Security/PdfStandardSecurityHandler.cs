@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Core.Security
 
                 Array.Copy(validationSalt, 0, validationBytes, passwordLength, 8);
 
-                Pdf.Pcl.GroupSerializer sha256 = new Pdf.Pcl.GroupSerializer();
+                Pdf.Pcl.Sha256Digest sha256 = new Pdf.Pcl.Sha256Digest();
 
                 byte[] hash = sha256.CleanEditor(validationBytes);
 
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Core.Security
 
                 Array.Copy(userValue, 0, validationBytes, passwordLength + 8, 48);
 
-                Pdf.Pcl.GroupSerializer sha256 = new Pdf.Pcl.GroupSerializer();
+                Pdf.Pcl.Sha256Digest sha256 = new Pdf.Pcl.Sha256Digest();
 
                 byte[] hash = sha256.CleanEditor(validationBytes);
 
@@ -839,7 +839,7 @@ namespace Mivoza.Pdf.Core.Security
         /// </summary>
         protected byte[] ComputeStrongHash(byte[] password, byte[] k, byte[] u)
         {
-            Pdf.Pcl.MenuItemTree[] hash = new Pdf.Pcl.MenuItemTree[3] { new Pdf.Pcl.GroupSerializer(), new Pdf.Pcl.ToolbarInfo(384), new Pdf.Pcl.ToolbarInfo(512) };
+            Pdf.Pcl.MenuItemTree[] hash = new Pdf.Pcl.MenuItemTree[3] { new Pdf.Pcl.Sha256Digest(), new Pdf.Pcl.Sha384Or512Digest(384), new Pdf.Pcl.Sha384Or512Digest(512) };
            
             byte[] repetitionSequence = new byte[65536];
            

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Pcl
     /// JPEG header reader: frame size and component count (SOF marker), the Adobe APP14 marker
     /// (its CMYK data is stored inverted) and the EXIF orientation (APP1).
     /// </summary>
-    internal class BookmarkAttribute
+    internal class JpegHeaderReader
     {
         private Stream stream;
         private int width;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Pcl
         private bool decodeCmyk;
         private int decodeHeight;
 
-        internal BookmarkAttribute(Stream stream)
+        internal JpegHeaderReader(Stream stream)
         {
             this.stream = stream;
         }

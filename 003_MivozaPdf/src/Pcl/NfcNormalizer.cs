@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
     /// <summary>
     /// Normalizes text to NFC form
     /// </summary>
-    internal class NetworkEventArgs
+    internal class NfcNormalizer
     {
         // Constants
         private const int HangulSyllableBase = 0xAC00;
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Pcl
         private static readonly int syllablesPerLeading = TrailingCount * VowelCount;
         private static readonly int syllableCount = LeadingCount * syllablesPerLeading;
 
-        public NetworkEventArgs()
+        public NfcNormalizer()
         {
         }
 
@@ -263,21 +263,21 @@ namespace Mivoza.Pdf.Pcl
         private static string DecomposeHangul(char c)
         {
             int SIndex = c - HangulSyllableBase;
-            if (SIndex < 0 || SIndex >= NetworkEventArgs.syllableCount)
+            if (SIndex < 0 || SIndex >= NfcNormalizer.syllableCount)
             {
                 return c.ToString();
             }
             StringBuilder r = new StringBuilder();
             // 0xAC01 gives SIndex 1, so L = 0x1100, V = 0x1161 + 1 / 28 = 0x1161, and T = 0x11A7 +
             // 1 = 0x11A8.
-            int L = LeadingBase + SIndex / NetworkEventArgs.syllablesPerLeading;
-            int V = NetworkEventArgs.VowelBase + (SIndex % NetworkEventArgs.syllablesPerLeading) / TrailingCount;
-            int T = NetworkEventArgs.TrailingBase + (SIndex % TrailingCount);
+            int L = LeadingBase + SIndex / NfcNormalizer.syllablesPerLeading;
+            int V = NfcNormalizer.VowelBase + (SIndex % NfcNormalizer.syllablesPerLeading) / TrailingCount;
+            int T = NfcNormalizer.TrailingBase + (SIndex % TrailingCount);
             r.Append((char)L);
             r.Append((char)V);
             // A trailing index of 0 means the syllable has no final consonant, so only two letters
             // are emitted.
-            if (T != NetworkEventArgs.TrailingBase)
+            if (T != NfcNormalizer.TrailingBase)
             {
                 r.Append((char)T);
             }
@@ -287,24 +287,24 @@ namespace Mivoza.Pdf.Pcl
         // look for two hangul combine into one
         private static int ComposeHangul(char leftChar, char rightChar)
         {
-            int leftIndex = leftChar - NetworkEventArgs.LeadingBase;
+            int leftIndex = leftChar - NfcNormalizer.LeadingBase;
             if (leftIndex >= 0 && leftIndex < LeadingCount)
             {
                 // left is L
-                int rightIndex = rightChar - NetworkEventArgs.VowelBase;
-                if (rightIndex >= 0 && rightIndex < NetworkEventArgs.VowelCount)
+                int rightIndex = rightChar - NfcNormalizer.VowelBase;
+                if (rightIndex >= 0 && rightIndex < NfcNormalizer.VowelCount)
                 {
                     // right is V
-                    return (NetworkEventArgs.HangulSyllableBase + ((leftIndex * NetworkEventArgs.VowelCount + rightIndex) * NetworkEventArgs.TrailingCount));
+                    return (NfcNormalizer.HangulSyllableBase + ((leftIndex * NfcNormalizer.VowelCount + rightIndex) * NfcNormalizer.TrailingCount));
                 }
             }
-            int SIndex = leftChar - NetworkEventArgs.HangulSyllableBase;
+            int SIndex = leftChar - NfcNormalizer.HangulSyllableBase;
             // An LV syllable is one whose index is a multiple of 28, meaning it has no trailing
             // consonant yet.
-            if (SIndex >= 0 && SIndex < NetworkEventArgs.syllableCount && (SIndex % NetworkEventArgs.TrailingCount) == 0)
+            if (SIndex >= 0 && SIndex < NfcNormalizer.syllableCount && (SIndex % NfcNormalizer.TrailingCount) == 0)
             {
                 // left is a LV
-                int trailingIndex = rightChar - NetworkEventArgs.TrailingBase;
+                int trailingIndex = rightChar - NfcNormalizer.TrailingBase;
                 if (trailingIndex >= 0 && trailingIndex <= TrailingCount)
                 {
                     // right is a T

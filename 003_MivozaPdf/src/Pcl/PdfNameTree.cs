@@ -10,10 +10,10 @@ namespace Mivoza.Pdf.Pcl {
         /// and value entries, or Kids pages, where each page has Limits giving its first and last
         /// key.
         /// </summary>
-        internal class XmlFileConverter {
+        internal class PdfNameTree {
                 private PdfCosDictionary root;
 
-                internal XmlFileConverter() {
+                internal PdfNameTree() {
                         // A fresh tree starts with one leaf whose limits are two empty strings, so
                         // FindInsertionPath and UpdateLimits have limits to read on the first
                         // insert.
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Pcl {
                         root[PdfNames.Kids] = kids;
                 }
 
-                internal XmlFileConverter(PdfCosDictionary root) {
+                internal PdfNameTree(PdfCosDictionary root) {
                         this.root = root;
                 }
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Pcl {
                 /// break key order, so ToggleSelection is needed before the tree is relied on as
                 /// sorted.
                 /// </summary>
-                internal void GenerateBitmap(XmlFileConverter other) {
+                internal void GenerateBitmap(PdfNameTree other) {
                         PdfCosArray myNames = this.root[PdfNames.Names] as PdfCosArray;
                         PdfCosArray otherNames = other.AddToolbar[PdfNames.Names] as PdfCosArray;
 

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
     /// SHA-256 digest producing 32 bytes; words are accumulated big-endian into a 16-word block and
     /// expanded to 64 words per block.
     /// </summary>
-    internal class GroupSerializer : MenuItemTree
+    internal class Sha256Digest : MenuItemTree
     {
         private const int DigestLength = 32;
         private uint stateA;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Pcl
         private int byteCount;
         private long totalBytes;
 
-        internal GroupSerializer()
+        internal Sha256Digest()
         {
             Reset();
         }

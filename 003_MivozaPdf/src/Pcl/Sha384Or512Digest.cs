@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Pcl
     /// SHA-384 or SHA-512 digest, chosen by the bit length passed in (384 or 512); words are 64-bit
     /// big-endian in a 16-word block expanded to 80.
     /// </summary>
-    internal class ToolbarInfo : MenuItemTree
+    internal class Sha384Or512Digest : MenuItemTree
     {
         /// <summary>
         /// 2^61 - 1: the largest byte count whose value times eight still fits in a long.
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Pcl
         internal ulong parentCategory;
         private int wordCount;
 
-        internal ToolbarInfo(int bitLength)
+        internal Sha384Or512Digest(int bitLength)
         {
             // Only 384 and 512 set initial hash values in RemoveFunction; the digest size is this
             // value divided by eight, e.g. 384 gives 48 bytes.
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Pcl
 
         internal override byte[] CleanEditor(byte[] input, int offset, int length)
         {
-            // Unlike GroupSerializer this does not reset first; it relies on ChangeToolbox
+            // Unlike Sha256Digest this does not reset first; it relies on ChangeToolbox
             // resetting the state after each digest.
             byte[] digest = new byte[variableMap / 8];
 

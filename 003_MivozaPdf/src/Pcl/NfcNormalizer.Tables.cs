@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Pcl
 {
-    // Unicode normalization data for NetworkEventArgs (NFC), generated from the Unicode Character
+    // Unicode normalization data for NfcNormalizer (NFC), generated from the Unicode Character
     // Database (canonical decompositions, canonical combining classes, primary compositions) of
     // the Basic Multilingual Plane; Hangul syllables are computed, not listed.
 
