@@ -30,7 +30,6 @@ namespace ValleTo.Views.Chats {
 
                 await PopupNavigation.Instance.PushAsync(loader);
 
-                var _ = file.Path;
                 // The whole photo is read into memory before upload.
                 var imageAsBytes = File.ReadAllBytes(file.Path);
                 var transRoute = await ApiCalls.SendImageChat(

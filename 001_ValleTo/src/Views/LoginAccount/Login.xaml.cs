@@ -487,7 +487,6 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception ex)
             {
-                _ = ex;
                 LoginAction = false;
 
                 await this.Navigation.PushPopupAsync(new PopUpAlert("Ocurrió un error al iniciar sesión, reintenta más tarde", TypeAlert.ERROR, "Cerrar"), true);
@@ -583,7 +582,6 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception ex)
             {
-                _ = ex;
                 LoginAction = false;
                 // The loader is shown as a popup, so this check looks in the ModalStack for it.
                 if (this.Navigation.ModalStack.Contains(loader))
@@ -642,7 +640,6 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception ex)
             {
-                _ = ex;
             }
 
         }

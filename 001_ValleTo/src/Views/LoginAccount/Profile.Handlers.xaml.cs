@@ -407,8 +407,6 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception ex)
             {
-                _ = ex;
-
                 ContinueAction = false;
 
                 // The loader is removed only when it is on the popup stack, because an exception
