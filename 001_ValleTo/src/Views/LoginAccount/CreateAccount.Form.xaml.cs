@@ -49,7 +49,7 @@ namespace ValleTo.Views.LoginAccount
         {
         }
 
-        private async Task apk()
+        private async Task LoadDocumentTypes()
         {
             var loader = global::ValleTo.Methods.Methods.Loader();
             try
