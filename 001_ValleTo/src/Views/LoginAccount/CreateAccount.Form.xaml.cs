@@ -29,7 +29,7 @@ namespace ValleTo.Views.LoginAccount
 
         /// <summary>
         /// Turns a cropped document photo into the PDF of its type (CreateAccount.Documents.xaml.cs, which
-        /// needs Mivoza.Pdf; while that piece is out of the build the photo is not kept).
+        /// needs Mivoza.Pdf).
         /// </summary>
         partial void OnEditDocument(int IDtipoDocumento, byte[] imageFile);
 
