@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Pcl
                     // built, and FindAction runs only for fonts that have metrics.
                     if (!ddata.FormatClient.ContainsKey(gstate.FontDictionary))
                     {
-                        ddata.FormatClient[gstate.FontDictionary] = new BuilderAttribute(gstate.FontDictionary, ddata.SplitMenu);
+                        ddata.FormatClient[gstate.FontDictionary] = new FontTextDecoder(gstate.FontDictionary, ddata.SplitMenu);
                     }
 
                     if (!ddata.NavigateQueue.ContainsKey(gstate.FontDictionary))
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Pcl
                 if(gstate.FontDictionary != null && ddata.FormatClient.ContainsKey(gstate.FontDictionary))
                 {
                     List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
-                    BuilderAttribute builder = ddata.FormatClient[gstate.FontDictionary];
+                    FontTextDecoder builder = ddata.FormatClient[gstate.FontDictionary];
                     double dx = 0;
                     double addSP = 0;
                     for (int i = 0; i < array.Length; i++)
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Pcl
             // no fragment and does not advance the text position.
             if (gstate.FontDictionary != null && contentData.FormatClient.ContainsKey(gstate.FontDictionary))
             {
-                BuilderAttribute builder = contentData.FormatClient[gstate.FontDictionary];
+                FontTextDecoder builder = contentData.FormatClient[gstate.FontDictionary];
                 List<PdfTextGlyph> glyphs = builder.DisconnectServer(textBytes);
 
                 PdfMatrix trm = new PdfMatrix(gstate.CTM);
@@ -688,7 +688,7 @@ namespace Mivoza.Pdf.Pcl
     internal class ConnectionTable
     {
         PdfCosDictionary resources;
-        Dictionary<PdfCosDictionary, BuilderAttribute> fontBuilders;
+        Dictionary<PdfCosDictionary, FontTextDecoder> fontBuilders;
         Dictionary<PdfCosDictionary, PdfFontMetrics> fontMetrics;
         PdfEncodingCollection encodings;
         PdfTextExtractionOptions extractionOptions;
@@ -697,7 +697,7 @@ namespace Mivoza.Pdf.Pcl
         internal ConnectionTable(PdfCosDictionary resources)
         {
             this.resources = resources;
-            fontBuilders = new Dictionary<PdfCosDictionary, BuilderAttribute>();
+            fontBuilders = new Dictionary<PdfCosDictionary, FontTextDecoder>();
             fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
             formsInProgress = new List<PdfCosStream>();
         }
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Pcl
             set { resources = value; }
         }
 
-        internal Dictionary<PdfCosDictionary, BuilderAttribute> FormatClient
+        internal Dictionary<PdfCosDictionary, FontTextDecoder> FormatClient
         {
             get { return fontBuilders; }
         }

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Pcl
 
             if (table.FormatClient.ContainsKey(state.FontDictionary))
             {
-                BuilderAttribute fontDecoder = table.FormatClient[state.FontDictionary];
+                FontTextDecoder fontDecoder = table.FormatClient[state.FontDictionary];
                 List<PdfTextGlyph> glyphs = fontDecoder.DisconnectServer(bytes);
 
                 for (int i = 0; i < glyphs.Count; i++)

@@ -10,13 +10,13 @@ using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Pcl
 {
-    // Mivoza.Pdf.Pcl.BuilderAttribute
-    internal class BuilderAttribute
+    // Mivoza.Pdf.Pcl.FontTextDecoder
+    internal class FontTextDecoder
     {
 
         private PdfEncoding myencoding;
 
-        internal BuilderAttribute(PdfCosDictionary fontDictionary, PdfEncodingCollection encodings)
+        internal FontTextDecoder(PdfCosDictionary fontDictionary, PdfEncodingCollection encodings)
         {
             myencoding = ResolveEncoding(fontDictionary, encodings);
         }
@@ -648,5 +648,5 @@ namespace Mivoza.Pdf.Pcl
                 (myencoding as SymbolFactory).IncreaseClient(codepoints[0], codesLength[0]);
             }
         }
-    } // End internal class BuilderAttribute
+    } // End internal class FontTextDecoder
 } // End Namespace Mivoza.Pdf.Pcl
