@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.Annotations
             if (contents == null)
             {
                 PdfCosStream single = this.Page.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
-                contents = new PdfCosArray(new double[0]);
+                contents = new PdfCosArray();
                 if (single != null)
                 {
                     contents.Add(single);
