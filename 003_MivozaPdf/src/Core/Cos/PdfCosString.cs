@@ -2,6 +2,7 @@ namespace Mivoza.Pdf.Core.Cos {
         using System.ComponentModel;
         using Mivoza.Pdf.Pcl;
         using System.IO;
+        using System.Linq;
 
         public class PdfCosString : PdfCosObject {
                 private string stringValue;
@@ -123,18 +124,7 @@ namespace Mivoza.Pdf.Core.Cos {
                 }
 
                 private static bool BytesMatch(byte[] first, byte[] second) {
-                        if (first == second) {
-                                return true;
-                        }
-                        if (first == null || second == null || first.Length != second.Length) {
-                                return false;
-                        }
-                        for (int idx = 0; idx < first.Length; idx++) {
-                                if (first[idx] != second[idx]) {
-                                        return false;
-                                }
-                        }
-                        return true;
+                        return first == second || first != null && second != null && first.SequenceEqual(second);
                 }
 
                 internal override PdfCosObject AllocateDeployment() {
