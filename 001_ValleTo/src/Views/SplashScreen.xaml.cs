@@ -175,7 +175,7 @@ namespace ValleTo.Views
                 DependencyService.Get<IFirebaseServices>().SetToken(DataApplication.TokenDeviceFB, userData.MiUsuario.id_usuario);
                 DataApplication.DataUser = userData;
                 Barrel.Current.Add<string>(key: "email", data: userData.MiUsuario.usuario.correo, expireIn: TimeSpan.FromDays(30));
-                Barrel.Current.Add<string>(key: "pass", data: userData.MiUsuario.usuario.contraseña, expireIn: TimeSpan.FromDays(30));
+                await SecureStorage.SetAsync("pass", userData.MiUsuario.usuario.contraseña);
                 await Navigation.PushAsync(new HomeV4_2());
                 App.NotificationEvent?.Invoke();
                 Navigation.RemovePage(this);

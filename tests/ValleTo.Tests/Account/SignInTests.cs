@@ -75,6 +75,8 @@ namespace ValleTo.Tests.Account
 
             Relaunch();
             Assert.Equal("HomeV4_2", MainPageName);
+            // The password is kept in SecureStorage only, never in the cache barrel.
+            Assert.False(Barrel.Current.Exists("pass"));
 
             // The password changed elsewhere: the saved one no longer opens a session.
             Store.Usuario(Driver("ana@valleto.test"))["contraseña"] = "Nueva12345";
