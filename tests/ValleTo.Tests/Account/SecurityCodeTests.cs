@@ -48,6 +48,8 @@ namespace ValleTo.Tests.Account
             TypeCode(store.Codigos["carla@valleto.test"].Valor);
             Assert.Equal("HomeV4_2", MainPageName);
             Assert.True((bool)Driver("carla@valleto.test")["celularConfirmado"]);
+            Assert.False(MonkeyCache.FileStore.Barrel.Current.Exists("pass"));
+            Assert.Equal("Carla12345", Xamarin.Essentials.SecureStorage.GetAsync("pass").Result);
         }
     }
 }

@@ -304,7 +304,7 @@ namespace ValleTo.Views.LoginAccount
                             DependencyService.Get<IFirebaseServices>().SetToken(DataApplication.TokenDeviceFB, dataUser.MiUsuario.id_usuario);
                             DataApplication.DataUser = dataUser;
                             Barrel.Current.Add("email", dataUser.MiUsuario.usuario.correo, TimeSpan.FromDays(30));
-                            Barrel.Current.Add("pass", dataUser.MiUsuario.usuario.contraseña, TimeSpan.FromDays(30));
+                            await SecureStorage.SetAsync("pass", dataUser.MiUsuario.usuario.contraseña);
                             var sesion = new DAO.SesionActive()
                             {
                                 HasSesion = true,
