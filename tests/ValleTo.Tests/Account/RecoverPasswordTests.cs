@@ -36,6 +36,8 @@ namespace ValleTo.Tests.Account
             Do("tap", "button: Sí");
             Run("wait 1");
             Assert.Equal("HomeV4_2", MainPageName);
+            Assert.False(MonkeyCache.FileStore.Barrel.Current.Exists("pass"));
+            Assert.Equal("Nueva12345", Xamarin.Essentials.SecureStorage.GetAsync("pass").Result);
             Assert.Empty(phone.Crashes);
         }
 

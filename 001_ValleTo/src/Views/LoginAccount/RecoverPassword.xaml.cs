@@ -192,7 +192,7 @@ namespace ValleTo.Views.LoginAccount
                             DependencyService.Get<IFirebaseServices>().SetToken(DataApplication.TokenDeviceFB, resultLogin.MiUsuario.id_usuario);
                             DataApplication.DataUser = resultLogin;
                             MonkeyCache.FileStore.Barrel.Current.Add("email", resultLogin.MiUsuario.usuario.correo, TimeSpan.FromDays(30));
-                            MonkeyCache.FileStore.Barrel.Current.Add("pass", resultLogin.MiUsuario.usuario.contraseña, TimeSpan.FromDays(30));
+                            await SecureStorage.SetAsync("pass", resultLogin.MiUsuario.usuario.contraseña);
                             var sesionActive = new SesionActive
                             {
                                 HasSesion = true,
