@@ -116,6 +116,25 @@ namespace ValleTo.Tests.Profile
             Assert.Equal("L-M-R-J-V-S", cuenta.diasLaborales);
             Assert.Equal(new System.TimeSpan(19, 30, 0), cuenta.finJornada);
             Assert.Equal(new System.TimeSpan(9, 0, 0), cuenta.inicioJornada);
+
+            // Saved again with the editor closed, the new password stays.
+            Do("tap", "button: Cerrar");
+            Do("tap", "button: Guardar");
+            Do("tap", "button: Sí");
+            Assert.Equal("Nueva12345", (string)Store.Usuario(Driver("ana@valleto.test"))["contraseña"]);
+        }
+
+        [Fact]
+        public void A_new_password_typed_then_cancelled_is_not_sent()
+        {
+            OpenProfile();
+            Do("tap", "label: Cambiar");
+            Run("type " + (Item("Nueva contraseña") + 1) + " Nueva12345");
+            Do("tap", "label: Cancelar");
+            Do("tap", "button: Guardar");
+            Do("tap", "button: Sí");
+            Assert.Contains("Cuenta actualizada correctamente", screen);
+            Assert.Equal("Ana12345", (string)Store.Usuario(Driver("ana@valleto.test"))["contraseña"]);
         }
 
         [Fact]

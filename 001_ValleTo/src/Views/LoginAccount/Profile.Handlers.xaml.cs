@@ -326,12 +326,12 @@ namespace ValleTo.Views.LoginAccount
                         // the same format SetHorario splits.
                         var workdays = string.Join("-", arrayDays.Where(x => !string.IsNullOrEmpty(x)).ToList());
 
-                        // When the new-password field is blank, the current password is resent, so
-                        // the stored password stays unchanged.
+                        // When the password editor is closed or the new-password field is blank, the
+                        // current password is resent, so the stored password stays unchanged.
                         var updateCuentaRepartidor = new UpdateCuentaRepartidor()
                         {
                             celular = _ViewModel.Telephone,
-                            contraseña = string.IsNullOrWhiteSpace(entryPass.Text) ? _ViewModel.Password : entryPass.Text,
+                            contraseña = !EditarContraseña.IsVisible || string.IsNullOrWhiteSpace(entryPass.Text) ? _ViewModel.Password : entryPass.Text,
                             diasLaborales = workdays,
                             inicioJornada = pickerInicioJ.Time,
                             finJornada = pickerFinJ.Time,
@@ -374,7 +374,7 @@ namespace ValleTo.Views.LoginAccount
 
                         // The local user data is updated only after the server accepts the change,
                         // so a failed save leaves the cached values as they were.
-                        DataUser.MiUsuario.usuario.contraseña = updateCuentaRepartidor.contraseña;
+                        DataUser.MiUsuario.usuario.contraseña = _ViewModel.Password = updateCuentaRepartidor.contraseña;
                         DataUser.MiUsuario.diasLaborales = updateCuentaRepartidor.diasLaborales;
                         DataUser.MiUsuario.inicioJornada = updateCuentaRepartidor.inicioJornada;
                         DataUser.MiUsuario.finJornada = updateCuentaRepartidor.finJornada;
