@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
             this.barcodeSymbolsMap['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
             this.barcodeSymbolsMap['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
             this.barcodeSymbolsMap['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
-            this.barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 2, 1, 1, 1, 2 });
+            this.barcodeSymbolsMap['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 2, 1, 1, 1, 3 });
             this.barcodeSymbolsMap['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
             this.barcodeSymbolsMap['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
             this.barcodeSymbolsMap['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
             this.barcodeSymbolsMap['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
             // The four symbols with values 43 to 46 never appear in allowedSymbols, so they enter
             // a barcode only as check characters.
-            this.barcodeSymbolsMap['û'] = new BarcodeSymbol('û', 43, new byte[] { 1, 2, 1, 2, 2, 0 });
+            this.barcodeSymbolsMap['û'] = new BarcodeSymbol('û', 43, new byte[] { 1, 2, 1, 2, 2, 1 });
             this.barcodeSymbolsMap['ü'] = new BarcodeSymbol('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
             this.barcodeSymbolsMap['ý'] = new BarcodeSymbol('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
             this.barcodeSymbolsMap['þ'] = new BarcodeSymbol('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });

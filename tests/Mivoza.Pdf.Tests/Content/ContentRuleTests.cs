@@ -502,6 +502,13 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void Code93_EverySymbolIsThreeBarsAndThreeSpacesOfNineModules()
+        {
+            // The stop symbol alone has a seventh element, its closing bar.
+            Assert.All(new PdfCode93Barcode().BarcodeSymbolsMap.Values, s => Assert.Equal(s.Character == 'ÿ' ? 10 : 9, s.Bars.Sum(b => b)));
+        }
+
+        [Fact]
         public void ZoomModeOfOneDestination_LeavesNewDestinationsAtXyz()
         {
             PdfPageDirectDestination fit = new PdfPageDirectDestination();
