@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Mivoza.Pdf.Pcl;
 
 namespace Mivoza.Pdf.Graphics
@@ -24,6 +25,11 @@ namespace Mivoza.Pdf.Graphics
         /// Indicates whether FNC1 ('ð', value 102) is drawn right after the start symbol.
         /// </summary>
         protected bool drawsFnc1;
+
+        /// <summary>
+        /// Matches the start of each run of digits of odd length, where the leading zero goes.
+        /// </summary>
+        private const string OddDigitRunStart = "(?<![0-9])(?=[0-9](?:[0-9]{2})*(?![0-9]))";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PdfCode128CBarcode"/> class.
@@ -185,18 +191,22 @@ namespace Mivoza.Pdf.Graphics
                 {
                     bitmap += barcodeSymbolsMap['ð'].CheckValue;
                 }
-                String strForChecksum = GetDataForChecksum();
-                // An odd digit count gets a leading zero so the pairing lines up with
+                // An odd run of digits gets a leading zero so the pairing lines up with
                 // GetDataToEncode, which pads the same way; for "123" both work on "01" and "23".
-                if (strForChecksum.Length % 2 == 1)
-                {
-                    strForChecksum = "0" + strForChecksum;
-                }
+                String strForChecksum = Regex.Replace(GetDataForChecksum(), OddDigitRunStart, "0");
+                int place = drawsFnc1 ? 2 : 1;
 
-                for (int i = 0; i < strForChecksum.Length; i += 2)
+                for (int i = 0; i < strForChecksum.Length; i += 2, place++)
                 {
-                    // Substring and int.Parse throw on non-digit input, so the data is expected to
-                    // be digits only by this point.
+                    // FNC1 ('ð') in the data is one symbol of its own, so the next pair starts
+                    // right after it.
+                    if (strForChecksum[i] == 'ð')
+                    {
+                        bitmap += barcodeSymbolsMap['ð'].CheckValue * place;
+                        i--;
+                        continue;
+                    }
+
                     String number = strForChecksum.Substring(i, 2);
                     int asciiCode = int.Parse(number);
                     // Each pair 00 to 99 is used as a character key, which is why the table is
@@ -209,7 +219,7 @@ namespace Mivoza.Pdf.Graphics
                         // The weight is the pair's 1-based position after start (FNC1 included),
                         // and the start symbol's value counts with weight 1. For data "1234" with
                         // start value 105: 105 + 12*1 + 34*2 = 185.
-                        bitmap += symbol.CheckValue * (i / 2 + (drawsFnc1 ? 2 : 1));
+                        bitmap += symbol.CheckValue * place;
                     }
                 }
 
@@ -244,17 +254,19 @@ namespace Mivoza.Pdf.Graphics
         protected override String GetDataToEncode(String originalData)
         {
             StringBuilder result = new StringBuilder();
-            String str = originalData;
-
             // The same leading-zero rule as the checksum; "5" encodes as the single pair "05",
             // that is (char)5.
-            if (originalData.Length % 2 == 1)
-            {
-                str = "0" + str;
-            }
+            String str = Regex.Replace(originalData, OddDigitRunStart, "0");
 
             for (int i = 0; i < str.Length; i += 2)
             {
+                // FNC1 ('ð') stays one symbol, value 102, between the runs of digit pairs.
+                if (str[i] == 'ð')
+                {
+                    result.Append(str[i--]);
+                    continue;
+                }
+
                 String number = str.Substring(i, 2);
                 int asciiCode = int.Parse(number);
                 // Each two-digit pair becomes one character whose code is the pair's value,

@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Tests.Content
         public void ShippingBarcodes_DrawStartFnc1DigitPairsAndACheckCountingFnc1()
         {
             string list = Path.GetTempFileName();
-            File.WriteAllLines(list, new[] { "FedExGround96 961234567890123456789", "UspsPic 912345678901234567890", "Scc14 1234567890123", "Sscc18 12345678901234567" });
+            File.WriteAllLines(list, new[] { "FedExGround96 961234567890123456789", "UspsPic 912345678901234567890", "Scc14 1234567890123", "Sscc18 12345678901234567", "Code128C ð12345ð678" });
             string content = ContentJobTests.Content(ContentJobTests.Save(ContentJobs.Barcodes(list)));
 
             // Code 128 patterns (modules of bar, space, bar...) to symbol values; the stop is -1.
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Tests.Content
                 return string.Concat(symbols.Skip(2).Take(count - 4).Select(v => v.ToString("00")));
             }).ToArray();
 
-            Assert.Equal(new[] { "9612345678901234567893", "9123456789012345678903", "0112345678901231", "00123456789012345675" }, read);
+            Assert.Equal(new[] { "9612345678901234567893", "9123456789012345678903", "0112345678901231", "00123456789012345675", "012345" + "102" + "0678" }, read);
         }
 
         [Fact]
