@@ -23,10 +23,11 @@ namespace Mivoza.Pdf.Graphics
 
 
 		/// <summary>
-		/// Always throws, because the base copy constructor refuses pattern pens.
+		/// Copies the pen, its pattern color and the paint color of an uncolored pattern.
 		/// </summary>
 		public PdfPatternPen(PdfPatternPen pen) : base(pen)
 		{
+			uncoloredPatternPaintColor = pen.uncoloredPatternPaintColor?.Copy();
 		}
 		#endregion // Constructors
 

@@ -44,8 +44,8 @@ namespace Mivoza.Pdf.Graphics
 				throw new ArgumentNullException("pen");
 			}
 
-			// Refused because this base type would drop the pattern color rules.
-			if (pen is PdfPatternPen)
+			// Refused for a plain pen, which would drop the pattern color rules.
+			if (pen is PdfPatternPen && !(this is PdfPatternPen))
 			{
 				throw new ArgumentException("A pen cannot created from a pattern pen.");
 			}

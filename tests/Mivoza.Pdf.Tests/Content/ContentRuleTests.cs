@@ -222,6 +222,20 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void PatternPen_IsCopiedWithItsWidthPatternAndPaintColour()
+        {
+            PdfPatternColorSpace pattern = new PdfPatternColorSpace(new PdfUncoloredTilingPattern(4, 4));
+            PdfPatternPen pen = new PdfPatternPen(new PdfPatternColor(pattern), 3);
+            pen.UncoloredPatternPaintColor = PdfRgbColor.Red;
+
+            PdfPatternPen copy = new PdfPatternPen(pen);
+            Assert.Equal(3, copy.Width);
+            Assert.Same(pattern, copy.Color.ColorSpace);
+            Assert.NotNull(copy.UncoloredPatternPaintColor);
+            Assert.Throws<ArgumentException>(() => new PdfPen(pen));
+        }
+
+        [Fact]
         public void RightAlignedParagraph_WithAFirstLineIndent_EndsAtTheRightEdge()
         {
             PdfFormattedParagraph paragraph = new PdfFormattedParagraph();
