@@ -30,12 +30,16 @@ namespace Mivoza.Pdf.LogicalStructure
 
 
         /// <summary>
-        /// Here Properties stays null; the existing P array is not wrapped.
+        /// Properties wraps the existing P array, and stays null only when there is none.
         /// </summary>
         internal PdfUserProperties(PdfCosDictionary cosDictionary)
             : base(cosDictionary)
         {
-
+            PdfCosArray properties = cosDictionary[PdfNames.P] as PdfCosArray;
+            if (properties != null)
+            {
+                this.userProperties = new PdfUserPropertyCollection(properties);
+            }
         }
 
         /// <summary>

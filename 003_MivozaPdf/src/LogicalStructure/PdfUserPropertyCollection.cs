@@ -24,12 +24,16 @@ namespace Mivoza.Pdf.LogicalStructure
 
 
         /// <summary>
-        /// The wrapper starts with no items even when the array is not empty, so the two are in
-        /// sync only if it starts empty.
+        /// The wrapper starts with a property for each item of the array, so the two are in sync.
         /// </summary>
         internal PdfUserPropertyCollection(PdfCosArray cosArray)
         {
             this.cosArray = cosArray;
+            for (int i = 0; i < cosArray.Length; i++)
+            {
+                // The base insert, so the dictionary already in the array is not added twice.
+                base.InsertItem(i, new PdfUserProperty(cosArray[i] as PdfCosDictionary));
+            }
         }
 
         /// <summary>

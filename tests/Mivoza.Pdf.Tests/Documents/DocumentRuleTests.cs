@@ -223,6 +223,20 @@ namespace Mivoza.Pdf.Tests.Documents
         }
 
         [Fact]
+        public void UserProperties_ReadFromTheirDictionary_ListTheirPropertiesAndTakeNewOnes()
+        {
+            Mivoza.Pdf.LogicalStructure.PdfUserProperties written = new Mivoza.Pdf.LogicalStructure.PdfUserProperties();
+            Mivoza.Pdf.LogicalStructure.PdfUserProperty colour = new Mivoza.Pdf.LogicalStructure.PdfUserProperty();
+            colour.Name = "Colour";
+            written.Properties.Add(colour);
+
+            Mivoza.Pdf.LogicalStructure.PdfUserProperties read = new Mivoza.Pdf.LogicalStructure.PdfUserProperties(written.CosDictionary);
+            Assert.Equal("Colour", Assert.Single(read.Properties).Name);
+            read.Properties.Add(new Mivoza.Pdf.LogicalStructure.PdfUserProperty());
+            Assert.Equal(2, ((Mivoza.Pdf.Core.Cos.PdfCosArray)read.CosDictionary[Mivoza.Pdf.Core.PdfNames.P]).Length);
+        }
+
+        [Fact]
         public void DocumentWithLayers_OpenedWithoutPages_KeepsItsLayers_AndIsSaved()
         {
             MemoryStream first = new MemoryStream();
