@@ -7,8 +7,8 @@ using System.Collections.ObjectModel;
 namespace Mivoza.Pdf.Annotations
 {
     /// <summary>
-    /// Keeps a PDF name tree "Names" array in step with the list: asset i sits at array slots 2*i
-    /// (name string) and 2*i+1 (asset dictionary).
+    /// Keeps a PDF name tree "Names" array in step with the list: each asset sits at a name string
+    /// slot followed by its asset dictionary slot, found by that dictionary.
     /// </summary>
     public class PdfRichMediaAssetCollection : Collection<PdfRichMediaAsset>
     {
@@ -43,7 +43,8 @@ namespace Mivoza.Pdf.Annotations
                 if (assetName != null)
                 {
 					// Pairs whose name is not a string or whose value is not a dictionary are
-					// skipped, so list indices can drift from pair indices in loaded files.
+					// skipped and stay in the array, so edits find each asset's pair by its
+					// dictionary.
 					PdfCosDictionary assetDictionary = Tags[2 * i + 1] as PdfCosDictionary;
 
                     if (assetDictionary != null)
@@ -73,8 +74,10 @@ namespace Mivoza.Pdf.Annotations
 			// duplicates never enter the list or the array.
 			if( Tags.IndexOf(newItem.AddToolbar.CosDictionary) == -1)
             {
-				Tags.Insert(2 * index, new PdfCosString(newItem.AssetName));
-				Tags.Insert(2 * index + 1, newItem.AddToolbar.CosDictionary);
+				// The new pair follows the pair of the asset before it.
+				int slot = index > 0 ? Tags.IndexOf(this[index - 1].AddToolbar.CosDictionary) + 1 : 0;
+				Tags.Insert(slot, new PdfCosString(newItem.AssetName));
+				Tags.Insert(slot + 1, newItem.AddToolbar.CosDictionary);
 
                 base.InsertItem(index, newItem);
             }
@@ -88,8 +91,9 @@ namespace Mivoza.Pdf.Annotations
 			// re-setting the same asset at its own index.
 			if (Tags.IndexOf(newItem.AddToolbar.CosDictionary) == -1)
             {
-				Tags[2 * index] = new PdfCosString(newItem.AssetName);
-				Tags[2 * index + 1] = newItem.AddToolbar.CosDictionary;
+				int slot = Tags.IndexOf(this[index].AddToolbar.CosDictionary);
+				Tags[slot - 1] = new PdfCosString(newItem.AssetName);
+				Tags[slot] = newItem.AddToolbar.CosDictionary;
 
                 base.SetItem(index, newItem);
             }
@@ -97,14 +101,15 @@ namespace Mivoza.Pdf.Annotations
 
         protected override void RemoveItem(int index)
         {
+			PdfCosArray Tags = cosDictionary[PdfNames.Names] as PdfCosArray;
+			int slot = Tags.IndexOf(this[index].AddToolbar.CosDictionary);
+
             base.RemoveItem(index);
 
-			PdfCosArray Tags = cosDictionary[PdfNames.Names] as PdfCosArray;
-
-			// The value slot is removed before the name slot so the name's index 2*index is still
-			// valid when it is removed.
-			Tags.RemoveAt(2 * index + 1);
-			Tags.RemoveAt(2 * index);
+			// The value slot is removed before the name slot so the name's index slot - 1 is
+			// still valid when it is removed.
+			Tags.RemoveAt(slot);
+			Tags.RemoveAt(slot - 1);
         }
 
         protected override void ClearItems()

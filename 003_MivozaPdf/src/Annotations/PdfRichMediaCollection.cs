@@ -33,6 +33,7 @@ namespace Mivoza.Pdf.Annotations
                     if (itemDictionary != null)
                     {
                         // The base insert, so the dictionary already in the array is not added twice.
+                        // Other entries are skipped and stay, so edits find each item by its dictionary.
                         base.InsertItem(Count, newItem(itemDictionary));
                     }
                 }
@@ -56,19 +57,19 @@ namespace Mivoza.Pdf.Annotations
 
         protected override void InsertItem(int index, T newItem)
         {
-            Array.Insert(index, itemDictionaryOf(newItem));
+            Array.Insert(index > 0 ? Array.IndexOf(itemDictionaryOf(this[index - 1])) + 1 : 0, itemDictionaryOf(newItem));
             base.InsertItem(index, newItem);
         }
 
         protected override void SetItem(int index, T newItem)
         {
-            Array[index] = itemDictionaryOf(newItem);
+            Array[Array.IndexOf(itemDictionaryOf(this[index]))] = itemDictionaryOf(newItem);
             base.SetItem(index, newItem);
         }
 
         protected override void RemoveItem(int index)
         {
-            Array.RemoveAt(index);
+            Array.RemoveAt(Array.IndexOf(itemDictionaryOf(this[index])));
             base.RemoveItem(index);
         }
 

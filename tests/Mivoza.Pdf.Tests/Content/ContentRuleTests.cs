@@ -545,6 +545,34 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void RichMedia_ReadAfterAnEntryItSkips_EditsTheEntriesOfItsOwnItems()
+        {
+            // An asset name tree whose first pair has no string name, then assets a and b.
+            Core.Cos.PdfCosDictionary a = new Core.Cos.PdfCosDictionary(), b = new Core.Cos.PdfCosDictionary();
+            Core.Cos.PdfCosArray names = new Core.Cos.PdfCosArray();
+            names.Add(new Core.Cos.PdfCosNumber(7)); names.Add(new Core.Cos.PdfCosDictionary());
+            names.Add(new Core.Cos.PdfCosString("a")); names.Add(a);
+            names.Add(new Core.Cos.PdfCosString("b")); names.Add(b);
+            Core.Cos.PdfCosDictionary tree = new Core.Cos.PdfCosDictionary();
+            tree["/Names"] = names;
+            Annotations.PdfRichMediaAssetCollection assets = new Annotations.PdfRichMediaAssetCollection(tree);
+
+            assets.RemoveAt(0);
+            assets[0] = new Annotations.PdfRichMediaAsset("c", new byte[] { 1 });
+            Assert.Equal(4, names.Length);
+            Assert.IsType<Core.Cos.PdfCosNumber>(names[0]);
+            Assert.Equal("c", ((Core.Cos.PdfCosString)names[2]).Value);
+
+            // A configurations array whose first entry is no dictionary.
+            Core.Cos.PdfCosArray configurations = new Core.Cos.PdfCosArray();
+            configurations.Add(new Core.Cos.PdfCosNumber(7)); configurations.Add(new Core.Cos.PdfCosDictionary());
+            Core.Cos.PdfCosDictionary content = new Core.Cos.PdfCosDictionary();
+            content["/Configurations"] = configurations;
+            new Annotations.PdfRichMediaContent(content).Configurations.RemoveAt(0);
+            Assert.IsType<Core.Cos.PdfCosNumber>(configurations[0]);
+        }
+
+        [Fact]
         public void CheckBox_ValueNotAnExportValue_UnchecksIt()
         {
             PdfFixedDocument document = new PdfFixedDocument();
