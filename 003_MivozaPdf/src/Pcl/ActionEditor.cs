@@ -45,7 +45,9 @@ namespace Mivoza.Pdf.Pcl
             this.uriToken = new DialogEditor(graphicsState);
             this.pathHeader = new List<PdfPathItem>();
             this.previousSyncObject = keywordsCount;
-            this.firstTimer = 0;
+            // An inherited MCID counts as one open sequence, so an EMC inside the form does not
+            // clear it.
+            this.firstTimer = keywordsCount != -1 ? 1 : 0;
             this.caption = contentStream;
             this.formStack = new List<PdfCosStream>();
         }
@@ -125,8 +127,7 @@ namespace Mivoza.Pdf.Pcl
                     this.firstTimer--;
                 }
 
-                // When the count falls back to zero, the tag is cleared. This also clears an MCID
-                // passed into the constructor, at the first EMC seen while the count is zero.
+                // When the count falls back to zero, the tag is cleared.
                 if (this.firstTimer == 0)
                 {
                     this.previousSyncObject = -1;

@@ -256,6 +256,24 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void ExtractVisualObjects_AFormInATaggedSequence_KeepsItsTagAfterAnUntaggedSequence()
+        {
+            string content = "/Span << /MCID 7 >> BDC /Fm0 Do EMC";
+            string form = "/Tx BMC EMC 0 0 m 10 10 l S";
+            byte[] file = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents [4 0 R] /Resources << /XObject << /Fm0 5 0 R >> >> >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 20 20] /Length " + form.Length + " >>\nstream\n" + form + "\nendstream",
+            });
+
+            PdfVisualObjectCollection objects = new PdfContentExtractor(new PdfFixedDocument(new MemoryStream(file)).Pages[0]).ExtractVisualObjects(false);
+            Assert.Equal(7, Assert.Single(objects.OfType<PdfPathVisualObject>()).MarkedContentIndex);
+        }
+
+        [Fact]
         public void ExtractImages_DecodesTheJpegOfAPage()
         {
             PdfFixedDocument document = new PdfFixedDocument();
