@@ -102,6 +102,24 @@ namespace Mivoza.Pdf.Tests
             // Times-Roman W = 944.
             Assert.Equal(9.44, new PdfStandardFont(PdfStandardFontFace.TimesRoman, 10).ExitAssembly("W"), 6);
         }
+
+        [Fact]
+        public void StandardFontOfAFile_WithItsOwnEncoding_LeavesTheAfmWidthsOfOthers()
+        {
+            // Helvetica without a font descriptor, code 65 (A) drawn as W.
+            string content = "BT /F1 12 Tf 50 50 Td (A) Tj ET";
+            byte[] file = Tests.Documents.DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents [4 0 R] /Resources << /Font << /F1 << /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding << /Differences [65 /W] >> >> >> >> >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+            });
+            new Mivoza.Pdf.Content.PdfContentExtractor(new PdfFixedDocument(new MemoryStream(file)).Pages[0]).ExtractText();
+
+            // Helvetica A = 667.
+            Assert.Equal(6.67, new PdfStandardFont(PdfStandardFontFace.Helvetica, 10).ExitAssembly("A"), 6);
+        }
     }
 
     public class JpegHeaderTests

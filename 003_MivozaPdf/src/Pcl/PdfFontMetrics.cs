@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             global::Mivoza.Pdf.Pcl.SimpleFontMetrics standardMetrics = new global::Mivoza.Pdf.Pcl.SimpleFontMetrics(baseFont, global::Mivoza.Pdf.Pcl.OutlineSettings.cancelCount[fontIndex], global::Mivoza.Pdf.Pcl.OutlineSettings.rootWrapper[fontIndex], 0, global::Mivoza.Pdf.Pcl.OutlineSettings.dataAvailable[fontIndex], global::Mivoza.Pdf.Pcl.OutlineSettings.cancelLength[fontIndex], 0, 0, global::Mivoza.Pdf.Pcl.OutlineSettings.activeLock[fontIndex], 0, global::Mivoza.Pdf.Pcl.OutlineSettings.messageLength[fontIndex]);
                             
-                            standardMetrics.Widths = global::Mivoza.Pdf.Pcl.OutlineSettings.variableMap[fontIndex];
+                            standardMetrics.Widths = (int[])global::Mivoza.Pdf.Pcl.OutlineSettings.variableMap[fontIndex].Clone();
 
                             if (fontIndex >= 0 && fontIndex < 8)
                             {
