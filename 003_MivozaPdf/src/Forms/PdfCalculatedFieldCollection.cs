@@ -7,4 +7,6 @@ newItem);PdfCosArray calculationOrder=form.ListAspect[Core.PdfNames.CO]as PdfCos
 =newItem.ToggleSelection;}protected override void RemoveItem(int index){base.RemoveItem(index);PdfCosArray calculationOrder=form.ListAspect[Core.PdfNames.CO]as PdfCosArray;
 // Removing relies on CO existing; it is created on construction and insert, but clearing sets it
 // to null, so a remove after a clear finds no array.
-calculationOrder.RemoveAt(index);}protected override void ClearItems(){form.ListAspect[Core.PdfNames.CO]=null;base.ClearItems();}}}
+calculationOrder.RemoveAt(index);}protected override void ClearItems(){form.ListAspect[Core.PdfNames.CO]=null;base.ClearItems();}
+// Takes the loaded fields that the calculation order lists, in its order, without writing /CO again.
+internal void LoadCalculationOrder(){PdfCosArray calculationOrder=form.ListAspect[Core.PdfNames.CO]as PdfCosArray;for(int i=0;i<calculationOrder.Length;i++){foreach(PdfField field in form.Fields){if(field.ToggleSelection==calculationOrder[i]){Items.Add(field);}}}}}}

@@ -335,6 +335,8 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
+            this.calculatedFields.LoadCalculationOrder();
+
             fields = this.formDictionary[PdfNames.Fields] as PdfCosArray;
             Dictionary<PdfCosDictionary, bool> serializedObjects = new Dictionary<PdfCosDictionary, bool>();
             Random generator = new Random();

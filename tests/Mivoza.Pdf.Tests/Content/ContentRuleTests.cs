@@ -624,5 +624,28 @@ namespace Mivoza.Pdf.Tests.Content
             Assert.Equal("Mdina", city.Value);
             Assert.Equal(-1, city.SelectedIndex);
         }
+
+        [Fact]
+        public void CalculatedFields_OfAnOpenedForm_AreItsCalculationOrder_AndANewOneGoesLast()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfTextBoxField total = new PdfTextBoxField("total");
+            PdfTextBoxField tax = new PdfTextBoxField("tax");
+            page.Fields.Add(total);
+            page.Fields.Add(tax);
+            document.Form.CalculatedFields.Add(total);
+            MemoryStream output = new MemoryStream();
+            document.Save(output);
+
+            PdfFixedDocument opened = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal("total", Assert.Single(opened.Form.CalculatedFields).Name);
+            opened.Form.CalculatedFields.Add(opened.Form.Fields["tax"]);
+            output = new MemoryStream();
+            opened.Save(output);
+
+            PdfFixedDocument again = new PdfFixedDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(new[] { "total", "tax" }, again.Form.CalculatedFields.Select(f => f.Name).ToArray());
+        }
     }
 }
