@@ -35,11 +35,7 @@ namespace Mivoza.Pdf
 		internal PdfDocumentFileAttachment(PdfCosDictionary dictionary)
 		{
 			this.fileName = new PdfCosString();
-			// Setting the dates here overwrites any dates read from the existing dictionary.
 			this.fileConditionSet = new ConditionSet(dictionary);
-			var now = System.DateTime.Now;
-			this.CreationDate = now;
-			this.ModifyDate = now;
 		}
 
 		/// <summary>

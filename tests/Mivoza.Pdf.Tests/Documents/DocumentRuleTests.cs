@@ -196,6 +196,22 @@ namespace Mivoza.Pdf.Tests.Documents
         }
 
         [Fact]
+        public void Attachment_OpenedAgain_KeepsItsDates()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            PdfDocumentFileAttachment note = new PdfDocumentFileAttachment(Encoding.ASCII.GetBytes("note"));
+            note.FileName = "note.txt";
+            note.CreationDate = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            note.ModifyDate = new DateTime(2026, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+            document.FileAttachments.Add(note);
+
+            PdfDocumentFileAttachment opened = Assert.Single(Editing.EditJobTests.Reopen(document).FileAttachments);
+            Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc), opened.CreationDate.ToUniversalTime());
+            Assert.Equal(new DateTime(2026, 2, 3, 4, 5, 6, DateTimeKind.Utc), opened.ModifyDate.ToUniversalTime());
+        }
+
+        [Fact]
         public void TaggedDocument_OpenedAgain_HasItsStructure_AndTakesNewElements()
         {
             MemoryStream first = new MemoryStream();
