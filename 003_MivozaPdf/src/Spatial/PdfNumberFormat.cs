@@ -172,11 +172,12 @@ namespace Mivoza.Pdf.Spatial
 		{
 			get
 			{
-				return cosNumberFormat.DisconnectEmulator("/FD", false);
+				// /FD true forbids reducing, so the property reads its opposite.
+				return !cosNumberFormat.DisconnectEmulator("/FD", false);
 			}
 			set
 			{
-				cosNumberFormat[Core.PdfNames.FD] = value ? PdfCosBoolean.True : PdfCosBoolean.False;
+				cosNumberFormat[Core.PdfNames.FD] = value ? PdfCosBoolean.False : PdfCosBoolean.True;
 			}
 		}
 

@@ -12,6 +12,7 @@ using Mivoza.Pdf.Graphics.FormattedContent;
 using Mivoza.Pdf.Graphics.Svg;
 using Mivoza.Pdf.Imaging.Png;
 using Mivoza.Pdf.Imaging.Tiff;
+using Mivoza.Pdf.Spatial;
 using Xunit;
 
 namespace Mivoza.Pdf.Tests.Content
@@ -530,6 +531,19 @@ namespace Mivoza.Pdf.Tests.Content
 
             Assert.Equal(PdfDestinationZoomMode.XYZ, new PdfPageDirectDestination().ZoomMode);
             Assert.Equal(PdfDestinationZoomMode.Fit, fit.ZoomMode);
+        }
+
+        [Fact]
+        public void NumberFormat_ReduceFraction_IsTheOppositeOfTheForceDenominatorFlag()
+        {
+            PdfNumberFormat format = new PdfNumberFormat();
+            Assert.True(format.ReduceFraction);
+            format.ReduceFraction = false;
+            Assert.True(((Core.Cos.PdfCosBoolean)format.CosDictionary["/FD"]).Value);
+
+            Core.Cos.PdfCosDictionary forced = new Core.Cos.PdfCosDictionary();
+            forced["/FD"] = new Core.Cos.PdfCosBoolean(true);
+            Assert.False(new PdfNumberFormat(forced).ReduceFraction);
         }
 
         [Fact]
