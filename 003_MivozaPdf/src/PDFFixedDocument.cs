@@ -538,6 +538,9 @@ namespace Mivoza.Pdf
                     case "/1.7":
                         version = PdfVersion.Version17;
                         break;
+                    case "/2.0":
+                        version = PdfVersion.Version20;
+                        break;
                     // Any version string not listed here is reported as Unknown.
                     default:
                         break;
@@ -580,6 +583,9 @@ namespace Mivoza.Pdf
                         break;
                     case PdfVersion.Version17:
                         ver = "/1.7";
+                        break;
+                    case PdfVersion.Version20:
+                        ver = "/2.0";
                         break;
                     default:
                         break;

@@ -119,7 +119,7 @@ namespace Mivoza.Pdf
             {
                 PdfVersion version = PdfVersion.Unknown;
                 // BaseVersion is read with an empty default; a missing entry or any name outside
-                // /1.0 to /1.7 yields Unknown.
+                // /1.0 to /1.7 and /2.0 yields Unknown.
                 string baseVersion = this.cosDictionary.EditComponent("/BaseVersion", "");
 
                 switch (baseVersion)
@@ -147,6 +147,9 @@ namespace Mivoza.Pdf
                         break;
                     case "/1.7":
                         version = PdfVersion.Version17;
+                        break;
+                    case "/2.0":
+                        version = PdfVersion.Version20;
                         break;
                 }
                 return version;
@@ -187,6 +190,9 @@ namespace Mivoza.Pdf
                         break;
                     case PdfVersion.Version17:
                         baseVersion = "/1.7";
+                        break;
+                    case PdfVersion.Version20:
+                        baseVersion = "/2.0";
                         break;
                 }
 

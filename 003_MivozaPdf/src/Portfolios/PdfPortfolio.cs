@@ -88,6 +88,9 @@ namespace Mivoza.Pdf.Portfolios
                     case "/1.7":
                         version = PdfVersion.Version17;
                         break;
+                    case "/2.0":
+                        version = PdfVersion.Version20;
+                        break;
                 }
 
                 return version;
@@ -128,6 +131,9 @@ namespace Mivoza.Pdf.Portfolios
                         break;
                     case PdfVersion.Version17:
                         versionString = "/1.7";
+                        break;
+                    case PdfVersion.Version20:
+                        versionString = "/2.0";
                         break;
                 }
 

@@ -212,6 +212,21 @@ namespace Mivoza.Pdf.Tests.Documents
         }
 
         [Fact]
+        public void Version20_IsWrittenAndReadAsPdf20()
+        {
+            PdfVersionExtension extension = new PdfVersionExtension();
+            extension.PdfVersion = PdfVersion.Version20;
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.PdfVersion = PdfVersion.Version20;
+            PdfPortfolio portfolio = new PdfPortfolio();
+            portfolio.PdfVersion = PdfVersion.Version20;
+
+            Assert.Equal(PdfVersion.Version20, extension.PdfVersion);
+            Assert.Equal(PdfVersion.Version20, document.PdfVersion);
+            Assert.Equal(PdfVersion.Version20, portfolio.PdfVersion);
+        }
+
+        [Fact]
         public void TaggedDocument_OpenedAgain_HasItsStructure_AndTakesNewElements()
         {
             MemoryStream first = new MemoryStream();
