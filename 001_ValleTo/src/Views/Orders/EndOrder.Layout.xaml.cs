@@ -195,6 +195,8 @@ namespace ValleTo.Views.Orders
             };
             ConfigurePaymentEntry(entryQuienRecibe, 3);
             entryQuienRecibe.SetBinding(Entry.TextProperty, "QuienRecibe");
+            entryQuienRecibe.Focused += entryQuienRecibe_Focused;
+            entryQuienRecibe.Unfocused += entryQuienRecibe_Unfocused;
             paymentGrid.Children.Add(entryQuienRecibe);
             formGrid.Children.Add(paymentGrid);
 
