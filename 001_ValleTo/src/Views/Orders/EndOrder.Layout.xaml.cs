@@ -160,7 +160,7 @@ namespace ValleTo.Views.Orders
                 Keyboard = Keyboard.Numeric
             };
             ConfigurePaymentEntry(entryEfectivo, 0);
-            entryEfectivo.SetBinding(Entry.TextProperty, "Cash");
+            entryEfectivo.SetBinding(Entry.TextProperty, "Cash", BindingMode.OneWayToSource);
             entryEfectivo.TextChanged += entryEfectivo_TextChanged;
             paymentGrid.Children.Add(entryEfectivo);
 
@@ -171,7 +171,7 @@ namespace ValleTo.Views.Orders
                 Keyboard = Keyboard.Numeric
             };
             ConfigurePaymentEntry(entryPropina, 1);
-            entryPropina.SetBinding(Entry.TextProperty, "Propina");
+            entryPropina.SetBinding(Entry.TextProperty, "Propina", BindingMode.OneWayToSource);
             entryPropina.TextChanged += entryPropina_TextChanged;
             paymentGrid.Children.Add(entryPropina);
 
