@@ -3,6 +3,7 @@ using System;
 using ValleTo.Clases;
 using ValleTo.Clases.Navigation;
 using ValleTo.Controllers;
+using ValleTo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,6 +14,7 @@ namespace ValleTo.Views.Orders
         public InfoOrder(int idOrder, string action)
         {
             InitializeComponent();
+            BindingContext = _ViewModel = new InfoOrderViewModel(idOrder, IdType);
 
             // An id of 0 skips loading entirely and leaves the popup with no details.
             if (idOrder != 0)
