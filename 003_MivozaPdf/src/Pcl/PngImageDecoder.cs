@@ -249,8 +249,9 @@ namespace Mivoza.Pdf.Pcl
 						switch (this.bitsPerComponent)
 						{
 							case 4:
-								// 4 bit palette
-								for (int x = 0; x < this.width * this.height; x += 2)
+								// 4 bit palette; a row of odd width ends in a padding nibble that is no pixel
+								for (int y = 0; y < this.height; y++)
+								for (int x = 0; x < this.width; x += 2)
 								{
 									int color1 = this.idatStream.ReadByte();
 
@@ -261,6 +262,9 @@ namespace Mivoza.Pdf.Pcl
 										mask.WriteByte(transparencyData[index1]);
 									else
 										mask.WriteByte(0xFF);
+
+									if (x + 1 == this.width)
+										break;
 
 									if (index2 >= 0 && index2 < transparencyData.Length)
 										mask.WriteByte(transparencyData[index2]);

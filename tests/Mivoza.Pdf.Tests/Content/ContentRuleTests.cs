@@ -285,6 +285,23 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void Png_4BitIndexedWithTransparencyAndAnOddWidth_SkipsTheRowPaddingInTheSoftMask()
+        {
+            // 3 x 2 pixels of indexes 0 1 2 and 1 0 2, each row padded by a nibble; index 0 is
+            // transparent, 1 half transparent.
+            byte[] png = Png(3, 2, 3, 4, new byte[] { 0, 0x01, 0x20, 0, 0x10, 0x20 });
+            MemoryStream chunks = new MemoryStream();
+            Chunk(chunks, "PLTE", new byte[9]);
+            Chunk(chunks, "tRNS", new byte[] { 0, 0x80, 0xFF });
+            png = png.Take(33).Concat(chunks.ToArray()).Concat(png.Skip(33)).ToArray();
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfPngImage(new MemoryStream(png)), 0, 0, 30, 20);
+
+            string mask = Assert.Single(ContentJobTests.Save(document).Find("/ColorSpace /DeviceGray"));
+            Assert.Equal(new byte[] { 0, 0x80, 0xFF, 0x80, 0, 0xFF }, ContentJobTests.Inflate(mask));
+        }
+
+        [Fact]
         public void Gif_WithACommentHoldingBlockMarkers_IsDecoded()
         {
             // The comment ",;!" goes before the image descriptor.
