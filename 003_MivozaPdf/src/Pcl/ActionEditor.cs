@@ -841,7 +841,7 @@ namespace Mivoza.Pdf.Pcl
         }
 
         /// <summary>
-        /// Emits a path that is both filled and stroked. The even-odd stroke operator picks
+        /// Emits a path that is both filled and stroked. The even-odd operators (B* and b*) pick
         /// even-odd filling, and everything else is non-zero.
         /// </summary>
         private void EnableAssistant(PdfGraphicsState state, PdfContentStreamOperatorType op)
@@ -849,7 +849,7 @@ namespace Mivoza.Pdf.Pcl
             List<PdfPathItem> pathItems = this.CloneOutline(state);
             PdfPathVisualObject pathElement = new PdfPathVisualObject(caption);
             pathElement.PathItems = new PdfPathItemCollection(pathItems);
-            pathElement.FillMode = op == PdfContentStreamOperatorType.FillEvenOddStroke ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
+            pathElement.FillMode = op == PdfContentStreamOperatorType.FillEvenOddStroke || op == PdfContentStreamOperatorType.CloseFillEvenOddStroke ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
             this.ExtractQueue(state, pathElement);
 
             if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)

@@ -274,6 +274,22 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void ExtractVisualObjects_PathsClosedFilledAndStrokedEvenOdd_KeepTheEvenOddRule()
+        {
+            string content = "0 0 m 10 0 l 10 10 l b* 20 0 m 30 0 l 30 10 l B* 40 0 m 50 0 l 50 10 l b";
+            byte[] file = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents [4 0 R] >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+            });
+
+            PdfVisualObjectCollection objects = new PdfContentExtractor(new PdfFixedDocument(new MemoryStream(file)).Pages[0]).ExtractVisualObjects(false);
+            Assert.Equal(new[] { PdfFillMode.EvenOdd, PdfFillMode.EvenOdd, PdfFillMode.NonZeroWinding }, objects.OfType<PdfPathVisualObject>().Select(p => p.FillMode));
+        }
+
+        [Fact]
         public void ExtractImages_DecodesTheJpegOfAPage()
         {
             PdfFixedDocument document = new PdfFixedDocument();
