@@ -1098,6 +1098,9 @@ using System.IO;
                             case PcitureSerializer.dataList:
                                 maxBands = 4;
                                 break;
+                            default:
+                                maxBands = 1;
+                                break;
                         }
 
                         if (urlSet != null)

@@ -430,6 +430,45 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void XLTiff_GreyLzwWithPredictor_IsReadFromTheFileWhenSaved()
+        {
+            // A little-endian 3 x 2 grey TIFF (8 bits) of rows 10 20 30 and 40 40 40, stored as
+            // their horizontal differences in 9-bit LZW codes (clear, literals, end: nine bytes).
+            MemoryStream lzw = new MemoryStream();
+            int bits = 0, count = 0;
+            foreach (int code in new[] { 256, 10, 10, 10, 40, 0, 0, 257 })
+            {
+                bits = (bits << 9) | code;
+                for (count += 9; count >= 8; count -= 8)
+                {
+                    lzw.WriteByte((byte)(bits >> (count - 8)));
+                }
+            }
+            MemoryStream tiff = new MemoryStream();
+            BinaryWriter w = new BinaryWriter(tiff);
+            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
+            int entries = 9;
+            w.Write((ushort)entries);
+            Entry(w, 256, 3, 1, 3);
+            Entry(w, 257, 3, 1, 2);
+            Entry(w, 258, 3, 1, 8);
+            Entry(w, 259, 3, 1, 5);
+            Entry(w, 262, 3, 1, 1);
+            Entry(w, 273, 4, 1, (uint)(8 + 2 + entries * 12 + 4));
+            Entry(w, 278, 3, 1, 2);
+            Entry(w, 279, 4, 1, (uint)lzw.Length);
+            Entry(w, 317, 3, 1, 2);
+            w.Write(0u);
+            w.Write(lzw.ToArray());
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(new PdfXLTiffImage(new MemoryStream(tiff.ToArray())), 0, 0, 30, 20);
+
+            string image = Assert.Single(ContentJobTests.Save(document).Find("/Subtype /Image"));
+            Assert.Equal(new byte[] { 10, 20, 30, 40, 40, 40 }, ContentJobTests.Inflate(image));
+        }
+
+        [Fact]
         public void TiledTiff_IsLoadedFromItsTileTags()
         {
             // A little-endian 32 x 2 grey TIFF (8 bits, uncompressed) in two 16 x 16 tiles; pixel
