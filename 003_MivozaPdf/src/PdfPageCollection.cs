@@ -197,7 +197,7 @@ namespace Mivoza.Pdf
             // Tree removal reads the page's /Parent, so it must run on the captured page object
             // after it has left the collection.
             this.RemovePageFromTree(page);
-            // Only top-level outline items are scanned; nested outline items are not visited.
+            // Every outline item is scanned, nested ones included.
             this.ClearOutlineDestinations(this.document.Outline, page);
         }
 
@@ -366,6 +366,8 @@ namespace Mivoza.Pdf
                 {
                     destination.Page = null;
                 }
+
+                this.ClearOutlineDestinations(outline[i].Items, page);
             }
         }
     }

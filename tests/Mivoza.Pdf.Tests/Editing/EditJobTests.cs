@@ -125,6 +125,25 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void RemovePage_ClearsTheDestinationOfANestedOutlineItemToIt()
+        {
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(Document("One", "Two")));
+            PdfOutlineItem root = new PdfOutlineItem();
+            root.Title = "Pages";
+            document.Outline.Add(root);
+            PdfOutlineItem item = new PdfOutlineItem();
+            item.Title = "Two";
+            PdfPageDirectDestination destination = new PdfPageDirectDestination();
+            destination.Page = document.Pages[1];
+            item.Destination = destination;
+            root.Items.Add(item);
+
+            document.Pages.RemoveAt(1);
+
+            Assert.Null(destination.Page);
+        }
+
+        [Fact]
         public void Compress_WritesObjectAndXrefStreams_ThatOpenAgain()
         {
             MemoryStream output = new MemoryStream();
