@@ -45,7 +45,8 @@ namespace Mivoza.Pdf.Portfolios
 
         /// <summary>
         /// Used when loading: the dictionary is wrapped as is and its Child chain is read at once
-        /// into the folder collection.
+        /// into the folder collection; its /CI and /Thumb entries are wrapped as its attributes and
+        /// thumbnail.
         /// </summary>
         internal PdfPortfolioFolder(PdfCosDictionary folderData)
         {
@@ -53,6 +54,18 @@ namespace Mivoza.Pdf.Portfolios
             // The collection constructor reads the Child entry of m_folderData, so the dictionary
             // must be assigned before this line.
             this.m_folders = new PdfPortfolioFolderCollection(this);
+
+            PdfCosDictionary attributesData = folderData[PdfNames.CI] as PdfCosDictionary;
+            if (attributesData != null)
+            {
+                this.m_attributes = new PdfPortfolioItemAttributes(attributesData);
+            }
+            PdfCosStream thumbnailData = folderData[PdfNames.Thumb] as PdfCosStream;
+            if (thumbnailData != null)
+            {
+                this.m_thumbnail = new PdfImage();
+                this.m_thumbnail.FormatClient = thumbnailData;
+            }
         }
 
         internal PdfCosDictionary ContainerElement

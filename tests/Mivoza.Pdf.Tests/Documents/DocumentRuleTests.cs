@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Forms;
@@ -193,6 +194,29 @@ namespace Mivoza.Pdf.Tests.Documents
             Assert.Equal("second", Encoding.ASCII.GetString(inFolder.Payload));
             Assert.Equal(Path.GetFileName(a), portfolio.StartupDocument.FileName);
             Assert.Null(portfolio.StartupDocument.Folder);
+        }
+
+        [Fact]
+        public void PortfolioFolder_OpenedAgain_HasItsAttributesAndThumbnail()
+        {
+            PdfPortfolio portfolio = new PdfPortfolio();
+            PdfPortfolioFolder folder = new PdfPortfolioFolder("Scans");
+            folder.PortfolioAttributes = new PdfPortfolioItemAttributes();
+            folder.PortfolioAttributes["number"] = new PdfCosNumber(7);
+            folder.Thumbnail = new PdfJpegImage(new MemoryStream(JobTests.Jpeg));
+            portfolio.Folders.Add(folder);
+            PdfPortfolioItem item = new PdfPortfolioItem();
+            item.Payload = Encoding.ASCII.GetBytes("scan");
+            item.FileName = "scan.txt";
+            item.Folder = folder;
+            portfolio.Items.Add(item);
+            MemoryStream output = new MemoryStream();
+            portfolio.Save(output);
+
+            PdfPortfolioFolder opened = new PdfPortfolio(new MemoryStream(output.ToArray())).Items["<1>scan.txt"].Folder;
+
+            Assert.Equal(7, ((PdfCosNumber)opened.PortfolioAttributes["number"]).Value);
+            Assert.Equal(folder.Thumbnail.Width, opened.Thumbnail.Width);
         }
 
         [Fact]
