@@ -31,21 +31,14 @@ namespace Mivoza.Pdf.Graphics
 				bytesRead = stream.Read(buffer, 0, buffer.Length);
 			}
 			FormatClient.InternalStream.Position = 0;
-			// If header parsing fails, the error is swallowed and the image keeps width 0, height
-			// 0 and 3 channels, which means an RGB color space.
+			// A stream whose header cannot be read is refused with the exception of the header
+			// reader, as PdfJpegImage refuses data that is no JPEG.
 			GroupScope jpgHelper = new GroupScope();
 			
 			int width = 0;
 			int height = 0;
 			int inChannels = 3;
-			try
-			{
-				jpgHelper.CheckView(FormatClient.InternalStream, out width, out height, out inChannels);
-			}
-			catch 
-			{
-
-			}
+			jpgHelper.CheckView(FormatClient.InternalStream, out width, out height, out inChannels);
 			// The position is reset because header parsing moves the stream; the data must be
 			// written from the start.
 			FormatClient.InternalStream.Position = 0;

@@ -388,6 +388,16 @@ namespace Mivoza.Pdf.Tests.Content
             Assert.Throws<TiffDecodeException>(() => new PdfTiffImage(new MemoryStream(Gif)));
         }
 
+        [Fact]
+        public void Jpeg2000_TakesTheSizeOfItsHeader_AndDataThatIsNoJpeg2000_IsRefused()
+        {
+            PdfJpeg2000Image image = new PdfJpeg2000Image(new MemoryStream(File.ReadAllBytes(Path.Combine("Data", "magick-8x4.jp2"))));
+            Assert.Equal(8, image.Width);
+            Assert.Equal(4, image.Height);
+
+            Assert.Throws<Core.Exceptions.PdfInvalidDataException>(() => new PdfJpeg2000Image(new MemoryStream(Gif)));
+        }
+
         /// <summary>A 32 x 16 fax image (a disc and a bar), group 4 and group 3 coded.</summary>
         private static readonly byte[] TiffGroup4 = Convert.FromBase64String("SUkqAB4AAAAmr/J30H0+n/p//39drtdhcYAIAIAADQAAAQMAAQAAACAAAAABAQMAAQAAABAAAAACAQMAAQAAAAEAAAADAQMAAQAAAAQAAAAGAQMAAQAAAAAAAAAKAQMAAQAAAAEAAAARAQQAAQAAAAgAAAASAQMAAQAAAAEAAAAVAQMAAQAAAAEAAAAWAQMAAQAAABAAAAAXAQQAAQAAABUAAAAcAQMAAQAAAAEAAAApAQMAAgAAAAAAAQAAAAAA");
         private static readonly byte[] TiffGroup3 = Convert.FromBase64String("SUkqAFYAAAAAATVmAAE1ZgABNWd6AAE1dBkAATVzEQABNX4U4AE1fhTgATV8CUABNXwJQAE1fAlAATV+HoABNX4U4AE1cxEAATV0GQABNWd6AAE1ZgAOAAABAwABAAAAIAAAAAEBAwABAAAAEAAAAAIBAwABAAAAAQAAAAMBAwABAAAAAwAAAAYBAwABAAAAAAAAAAoBAwABAAAAAQAAABEBBAABAAAACAAAABIBAwABAAAAAQAAABUBAwABAAAAAQAAABYBAwABAAAAEAAAABcBBAABAAAATgAAABwBAwABAAAAAQAAACQBBAABAAAABAAAACkBAwACAAAAAAABAAAAAAA=");
