@@ -1008,6 +1008,12 @@ namespace Mivoza.Pdf.LogicalStructure
         internal PdfStructureElementAttributeCollection(PdfCosArray array)
         {
             cosArray = array;
+            for (int i = 0; i < array.Length; i++)
+            {
+                // The base InsertItem is used because the attributes are already in the wrapped
+                // array; an entry that is no dictionary (a revision number) keeps its index.
+                base.InsertItem(i, new PdfStructureElementAttribute(array[i] as PdfCosDictionary));
+            }
         }
 
         PdfCosArray cosArray;

@@ -278,6 +278,29 @@ namespace Mivoza.Pdf.Tests.Documents
         }
 
         [Fact]
+        public void TaggedDocument_OpenedAgain_ListsTheAttributesOfAnElement_AndANewOneGoesAfterThem()
+        {
+            Func<PdfFixedDocument, Mivoza.Pdf.LogicalStructure.PdfStructureElementAttributeCollection> figureAttributes = opened =>
+            {
+                Func<object, Mivoza.Pdf.LogicalStructure.PdfStructureElement> find = null;
+                find = c => c is Mivoza.Pdf.LogicalStructure.PdfStructureElement e ? (e.Type == "Figure" ? e : find(e.Children))
+                    : (c as IEnumerable<Mivoza.Pdf.LogicalStructure.IPdfStructureElementContent>)?.Select(find).FirstOrDefault(f => f != null);
+                return find(opened.StructureTree.StructureElements).Attributes;
+            };
+            MemoryStream first = new MemoryStream();
+            Example.ContentJobs.Structure().Save(first);
+
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(first.ToArray()));
+            Assert.Equal("/Layout", Assert.Single(figureAttributes(document)).CosDictionary.EditComponent("/O", ""));
+            figureAttributes(document).Add(new Mivoza.Pdf.LogicalStructure.PdfStandardTableAttribute());
+            MemoryStream second = new MemoryStream();
+            document.Save(second);
+
+            PdfFixedDocument again = new PdfFixedDocument(new MemoryStream(second.ToArray()));
+            Assert.Equal(new[] { "/Layout", "/Table" }, figureAttributes(again).Select(a => a.CosDictionary.EditComponent("/O", "")).ToArray());
+        }
+
+        [Fact]
         public void UserProperties_ReadFromTheirDictionary_ListTheirPropertiesAndTakeNewOnes()
         {
             Mivoza.Pdf.LogicalStructure.PdfUserProperties written = new Mivoza.Pdf.LogicalStructure.PdfUserProperties();
