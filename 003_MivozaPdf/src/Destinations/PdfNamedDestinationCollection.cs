@@ -98,8 +98,8 @@ namespace Mivoza.Pdf.Destinations
                 rdic = new Dictionary<string, PdfNamedDestination>();
                 for (int ii = 0; ii < this.Count; ii++)
                 {
-                    // Duplicate names keep the last item; the index is built once and not updated
-                    // by later changes.
+                    // Duplicate names keep the last item; inserts, replacements and removals keep
+                    // the index in step.
                     rdic[this[ii].Name] = this[ii];
                 }
             }
@@ -183,6 +183,10 @@ namespace Mivoza.Pdf.Destinations
             if (base.IndexOf(newItem) == -1)
             {
                 base.InsertItem(index, newItem);
+                if (this.rdic != null)
+                {
+                    this.rdic[newItem.Name] = newItem;
+                }
                 if (string.IsNullOrEmpty(newItem.Name))
                 {
                     // Item i occupies slots 2i and 2i+1 of the array; an unnamed item gets a
@@ -204,7 +208,17 @@ namespace Mivoza.Pdf.Destinations
         /// <param name="newItem">The new value for the item at the specified index. The value can be null for reference types.</param>
         protected override void SetItem(int index, PdfNamedDestination newItem)
         {
+            // The replaced item's name leaves the index unless the item also sits at another
+            // index, as it does in the middle of a swap.
+            if (this.rdic != null && base.IndexOf(this[index]) == index)
+            {
+                this.rdic.Remove(this[index].Name);
+            }
             base.SetItem(index, newItem);
+            if (this.rdic != null)
+            {
+                this.rdic[newItem.Name] = newItem;
+            }
             this.currentDestinations[index * 2] = newItem.CopyMenuItem;
             this.currentDestinations[index * 2 + 1] = newItem.AllocateDrive;
         }
@@ -215,6 +229,10 @@ namespace Mivoza.Pdf.Destinations
         /// <param name="index">The zero-based index of the element to remove.</param>
         protected override void RemoveItem(int index)
         {
+            if (this.rdic != null)
+            {
+                this.rdic.Remove(this[index].Name);
+            }
             base.RemoveItem(index);
             // Removes the higher slot first so the name slot's index is still valid.
             this.currentDestinations.RemoveAt(index * 2 + 1);
@@ -227,6 +245,10 @@ namespace Mivoza.Pdf.Destinations
         protected override void ClearItems()
         {
             this.currentDestinations.Clear();
+            if (this.rdic != null)
+            {
+                this.rdic.Clear();
+            }
             base.ClearItems();
         }
 
@@ -267,7 +289,7 @@ namespace Mivoza.Pdf.Destinations
             get
             {
                 PdfNamedDestination result = null;
-                // With the index, only names present at construction are found; without it a
+                // With the index, the last item inserted under a name is found; without it a
                 // linear scan returns the first match.
                 if (this.rdic != null)
                 {

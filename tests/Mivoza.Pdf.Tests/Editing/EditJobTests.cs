@@ -208,6 +208,32 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void NamedDestinations_LookedUpByName_FindWhatWasAddedSinceAndNotWhatWasRemoved()
+        {
+            PdfFixedDocument named = new PdfFixedDocument();
+            named.Pages.Add();
+            foreach (string name in new[] { "a", "b" })
+            {
+                PdfNamedDestination destination = new PdfNamedDestination(name);
+                destination.Destination = new PdfPageDirectDestination { Page = named.Pages[0] };
+                named.NamedDestinations.Add(destination);
+            }
+            MemoryStream saved = new MemoryStream();
+            named.Save(saved);
+
+            PdfNamedDestinationCollection destinations = new Mivoza.Pdf.Core.PdfFile(new MemoryStream(saved.ToArray())).ExtractNamedDestinations(true);
+            PdfNamedDestination added = new PdfNamedDestination("c");
+            destinations.Add(added);
+            destinations.Remove(destinations["a"]);
+
+            Assert.Same(added, destinations["c"]);
+            Assert.Null(destinations["a"]);
+            Assert.NotNull(destinations["b"]);
+            destinations.Clear();
+            Assert.Null(destinations["b"]);
+        }
+
+        [Fact]
         public void Append_AddsThePagesOfTheOtherFiles()
         {
             PdfFixedDocument document = Reopen(EditJobs.Append(new Stream[] { new MemoryStream(Document("A one")), new MemoryStream(Document("B one")), new MemoryStream(Document("C one")) }));
