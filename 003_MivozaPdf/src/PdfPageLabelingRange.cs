@@ -5,14 +5,14 @@ namespace Mivoza.Pdf
 {
 	
 	/// <summary>
-	/// Page label range. The starting page index is held only in the wrapper, because it is the key
-	/// in the number tree, not a dictionary entry.
+	/// Page label range. The starting page index is not a dictionary entry but the key in the number
+	/// tree, so the wrapper holds the key's number object, which the collection puts in the tree.
 	/// </summary>
 	public class PdfPageLabelingRange
 	{
 		
 		private PdfCosDictionary cosDictionary;
-		private int documentPageNumber;
+		private PdfCosNumber documentPageNumber = new PdfCosNumber();
 		
 		public PdfPageLabelingRange()
 		{
@@ -36,6 +36,12 @@ namespace Mivoza.Pdf
 		}
 		
 		public int DocumentPageNumber
+		{
+			get { return (int)documentPageNumber.Value; }
+			set { documentPageNumber.Value = value; }
+		}
+		
+		internal PdfCosNumber PageNumberKey
 		{
 			get { return documentPageNumber; }
 			set { documentPageNumber = value; }

@@ -82,6 +82,11 @@ namespace Mivoza.Pdf
                     int pageNumber = nums.UpdateComponent(i);
                     PdfCosDictionary r = nums[i + 1] as PdfCosDictionary;
                     PdfPageLabelingRange range = new PdfPageLabelingRange(r);
+                    // The range takes the key of the array, so a new start page is saved with it.
+                    if (nums[i] is PdfCosNumber)
+                    {
+                        range.PageNumberKey = (PdfCosNumber)nums[i];
+                    }
                     range.DocumentPageNumber = pageNumber;
                     // Calls the base insert directly so loading does not write the pairs back into
                     // the Nums array it is reading.
@@ -138,7 +143,7 @@ namespace Mivoza.Pdf
                 PdfCosArray nums = new PdfCosArray();
                 for (int i = 0; i < Count; i++)
                 {
-                    nums.Insert(nums.Length, new PdfCosNumber(this[i].DocumentPageNumber));
+                    nums.Insert(nums.Length, this[i].PageNumberKey);
                     nums.Insert(nums.Length, this[i].DisconnectServer);
                 }
 
@@ -168,7 +173,7 @@ namespace Mivoza.Pdf
             PdfCosArray nums = GetNumsArray(true);
             // Inserting at 2*index keeps the pair layout: inserting at index 1 puts the page
             // number at slot 2 and the dictionary at slot 3, shifting later pairs by two.
-            nums.Insert((2 * index), new PdfCosNumber(newItem.DocumentPageNumber));
+            nums.Insert((2 * index), newItem.PageNumberKey);
             nums.Insert((2 * index) + 1, newItem.DisconnectServer);
         }
 
@@ -190,7 +195,7 @@ namespace Mivoza.Pdf
             // Assumes the array already holds a pair at this index, which holds while it is kept
             // in step with the list.
             PdfCosArray nums = GetNumsArray(true);
-            nums[(2 * index)] = new PdfCosNumber(newItem.DocumentPageNumber);
+            nums[(2 * index)] = newItem.PageNumberKey;
             nums[(2 * index) + 1] = newItem.DisconnectServer;
         }
 

@@ -301,6 +301,28 @@ namespace Mivoza.Pdf.Tests.Documents
         }
 
         [Fact]
+        public void PageLabelingRange_StartPageChangedInTheCollection_IsSaved()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add(); document.Pages.Add(); document.Pages.Add();
+            document.PageLabelingRanges.Add(new PdfPageLabelingRange());
+            PdfPageLabelingRange appendix = new PdfPageLabelingRange();
+            document.PageLabelingRanges.Add(appendix);
+            appendix.DocumentPageNumber = 1;
+            MemoryStream first = new MemoryStream();
+            document.Save(first);
+
+            PdfFixedDocument opened = new PdfFixedDocument(new MemoryStream(first.ToArray()));
+            Assert.Equal(new[] { 0, 1 }, opened.PageLabelingRanges.Select(r => r.DocumentPageNumber).ToArray());
+            opened.PageLabelingRanges[1].DocumentPageNumber = 2;
+            MemoryStream second = new MemoryStream();
+            opened.Save(second);
+
+            PdfFixedDocument again = new PdfFixedDocument(new MemoryStream(second.ToArray()));
+            Assert.Equal(new[] { 0, 2 }, again.PageLabelingRanges.Select(r => r.DocumentPageNumber).ToArray());
+        }
+
+        [Fact]
         public void UserProperties_ReadFromTheirDictionary_ListTheirPropertiesAndTakeNewOnes()
         {
             Mivoza.Pdf.LogicalStructure.PdfUserProperties written = new Mivoza.Pdf.LogicalStructure.PdfUserProperties();
