@@ -124,7 +124,8 @@ namespace Mivoza.Pdf.Graphics
                 this.barcodeSymbolsMap[codeA.StartSymbol] = codeA.BarcodeSymbolsMap[codeA.StartSymbol];
                 this.stopSymbol = codeA.StopSymbol;
                 this.barcodeSymbolsMap[codeA.StopSymbol] = codeA.BarcodeSymbolsMap[codeA.StopSymbol];
-                this.barcodeSymbolsMap['\0'] = codeA.BarcodeSymbolsMap['\0'];
+                this.barcodeSymbolsMap['\0'] = codeA.BarcodeSymbolsMap[codeA.GetSymbolByValue(0)];
+                this.windowSet = 0;
                 return "";
             }
 
@@ -147,6 +148,7 @@ namespace Mivoza.Pdf.Graphics
                     // GetCheckSumSymbols repeats the sum on its own.
                     char tempRecordA = codeA.GetSymbolByValue(checkSum);
                     this.barcodeSymbolsMap[tempRecordA] = codeA.BarcodeSymbolsMap[tempRecordA];
+                    this.windowSet = tempRecordA - checkSum;
                 }
                 else
                 {
@@ -160,6 +162,7 @@ namespace Mivoza.Pdf.Graphics
                     checkSum = (checkSum + symbolB.CheckValue) % 103;
                     char tempRecordB = codeB.GetSymbolByValue(checkSum);
                     this.barcodeSymbolsMap[tempRecordB] = codeB.BarcodeSymbolsMap[tempRecordB];
+                    this.windowSet = tempRecordB - checkSum;
                 }
 
                 return originalData;

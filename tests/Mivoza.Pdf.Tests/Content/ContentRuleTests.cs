@@ -583,6 +583,18 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void Code128_OfOneCharacterOrNone_DrawsTheCheckSymbolOfItsSum()
+        {
+            // Start A (103) + 'A' (33) leaves 33, start B (104) + 'a' (65) leaves 66, start A alone leaves 0.
+            foreach ((string data, int value) in new[] { ("A", 33), ("a", 66), ("", 0) })
+            {
+                PdfCode128Barcode barcode = new PdfCode128Barcode(data);
+                Assert.Equal(value, barcode.BarcodeSymbolsMap[barcode.GetCheckSumSymbols()[0]].CheckValue);
+                new PdfFixedDocument().Pages.Add().Graphics.DrawBarcode(barcode, 50, 40);
+            }
+        }
+
+        [Fact]
         public void Code93_EverySymbolIsThreeBarsAndThreeSpacesOfNineModules()
         {
             // The stop symbol alone has a seventh element, its closing bar.
