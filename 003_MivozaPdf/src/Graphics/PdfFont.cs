@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Graphics
 				// Spacing is in thousandths of text space, and negative in a TJ array widens the
 				// gap. Example: width 100, text 90, 2 spaces, Size 10 gives 1000*10/2/10 = 500.
 				spacing = 1000 * (width - textWidth) / spaceCount / Size;
-				string adjustment = string.Format(CultureInfo.InvariantCulture, @")-{0:0.######}( ", spacing);
+				string adjustment = string.Format(CultureInfo.InvariantCulture, @"){0:0.######}( ", -spacing);
 				// Each space closes the string, inserts the adjustment, and reopens it with a
 				// space, so the space glyph is kept.
 				text = text.Replace(@" ", adjustment);

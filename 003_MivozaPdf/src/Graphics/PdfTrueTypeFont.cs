@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Graphics
                     // 6 at size 12 over 2 spaces gives 1000 * 6 / 2 / 12 = 250, written as
                     // ">-250<".
                     double kb = 1000 * (newWidth - this.ExitAssembly(s)) / spaces / this.Size;
-                    space = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", kb);
+                    space = string.Format(CultureInfo.InvariantCulture, ">{0:0.######}<", -kb);
                 }
 
                 StringBuilder sb = new StringBuilder("<");

@@ -319,7 +319,7 @@ namespace Mivoza.Pdf.Pcl
 				double spacing = 1000 * (width - ExitAssembly(text)) / spaceCount / Size;
 				// The hex string is closed, a spacing number inserted, and reopened before each
 				// space; "<>" is left when there are no spaces and the adjustment is empty.
-				adjustment = string.Format(System.Globalization.CultureInfo.InvariantCulture, ">-{0:0.######}<", spacing);
+				adjustment = string.Format(System.Globalization.CultureInfo.InvariantCulture, ">{0:0.######}<", -spacing);
 			}
 
             var hex = new StringBuilder(@"<");

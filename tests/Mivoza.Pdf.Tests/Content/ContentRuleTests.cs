@@ -203,6 +203,26 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void JustifiedText_WhoseLineIsWiderThanTheBox_NarrowsItsSpacesWithAValidNumber()
+        {
+            // A double space carried to the next line is drawn but not measured, so that line is a
+            // little wider than the box and its spaces take a positive TJ number.
+            string text = "aa bb  cc dd  ee ff  gg hh  ii jj  kk ll  mm nn  oo";
+            using (FileStream input = File.OpenRead(ContentJobTests.FontFile))
+            {
+                foreach ((PdfFont font, double width) in new[] { ((PdfFont)new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), 76.0), (new PdfUnicodeTrueTypeFont(input, 12, true), 175.0) })
+                {
+                    PdfFixedDocument document = new PdfFixedDocument();
+                    PdfStringLayoutOptions layout = new PdfStringLayoutOptions { X = 10, Y = 10, Width = width, HorizontalAlign = PdfStringHorizontalAlign.Justified };
+                    document.Pages.Add().Graphics.DrawString(text, new PdfStringAppearanceOptions(font, null, new PdfBrush(PdfRgbColor.Black)), layout);
+                    string content = ContentJobTests.Content(ContentJobTests.Save(document));
+                    Assert.DoesNotContain("--", content);
+                    Assert.Matches(@"[)>]\d[\d.]*[(<]", content);
+                }
+            }
+        }
+
+        [Fact]
         public void UnderlinedText_DrawnWithAPenAlone_GetsItsUnderlineInThePenColour()
         {
             PdfStandardFont font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 12);
