@@ -787,15 +787,15 @@ namespace Mivoza.Pdf.Graphics
         }
 
 		/// <summary>
-		/// Reads GetGlyphWidth, not GetGlyphEmWidth, on the font program, and returns 0 when there
-		/// is none.
+		/// The advance width of a glyph in 1/1000 em, read from the font program; 0 when there is
+		/// none.
 		/// </summary>
 		public int GetGlyphEmWidth(int glyph)
         {
             int width = 0;
             if (trueTypeFont != null)
             {
-                width = trueTypeFont.GetGlyphWidth(glyph);
+                width = trueTypeFont.GetGlyphEmWidth(glyph);
             }
 
             return width;

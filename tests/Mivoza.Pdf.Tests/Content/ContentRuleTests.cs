@@ -203,6 +203,18 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void TrueTypeFont_GlyphEmWidth_IsInThousandthsOfAnEm()
+        {
+            using (FileStream input = File.OpenRead(ContentJobTests.FontFile))
+            {
+                PdfUnicodeTrueTypeFont font = new PdfUnicodeTrueTypeFont(input, 10, true);
+                // At size 10 a thousandth of an em is 0.01 point.
+                double a = Mivoza.Pdf.Graphics.Text.PdfTextEngine.MeasureString("A", font).Width;
+                Assert.Equal(a * 100, font.GetGlyphEmWidth(font.TrueTypeFontLowLevel.RemapChar('A')), 6);
+            }
+        }
+
+        [Fact]
         public void JustifiedText_WhoseLineIsWiderThanTheBox_NarrowsItsSpacesWithAValidNumber()
         {
             // A double space carried to the next line is drawn but not measured, so that line is a
