@@ -81,8 +81,8 @@ namespace Mivoza.Pdf.Graphics
         }
 
         /// <summary>
-        /// Shares the font program, resource, metrics and encoding with the source font; changes to
-        /// the shared objects show in both fonts.
+        /// Shares the font program, resource, metrics, widths and encoding with the source font and
+        /// takes its name and settings; changes to the shared objects show in both fonts.
         /// </summary>
         internal PdfTrueTypeFont(PdfTrueTypeFont font)
         {
@@ -91,6 +91,10 @@ namespace Mivoza.Pdf.Graphics
             this.ChangeResource = font.ChangeResource;
             this.fontMetrics = font.fontMetrics;
             this.encoding = font.encoding;
+            this._widths = font._widths;
+            this.trueTypeFontName = font.trueTypeFontName;
+            this.enableTextCopy = font.enableTextCopy;
+            this.allowSubsetting = font.allowSubsetting;
         }
 
         /// <summary>

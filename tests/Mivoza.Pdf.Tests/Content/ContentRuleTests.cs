@@ -203,6 +203,26 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void TrueTypeFont_Copy_KeepsTheNameWidthsAndSettingsOfItsSource()
+        {
+            using (FileStream input = File.OpenRead(ContentJobTests.FontFile))
+            {
+                PdfUnicodeTrueTypeFont copy = new PdfUnicodeTrueTypeFont(new PdfUnicodeTrueTypeFont(input, 10, true), 12);
+                Assert.Equal("DejaVuSans", copy.Name);
+                Assert.True(copy.EnableTextCopy);
+                copy.AllowSubsetting = false;
+                Assert.False(copy.TrueTypeFontLowLevel.EnableSubsetting);
+
+                // A font read from its resource, with no font program, measures with its Widths.
+                input.Position = 0;
+                PdfAnsiTrueTypeFont loaded = new PdfAnsiTrueTypeFont(new PdfAnsiTrueTypeFont(input, 12, false).ChangeResource, false);
+                PdfAnsiTrueTypeFont loadedCopy = new PdfAnsiTrueTypeFont(loaded, 12);
+                Assert.Equal("DejaVuSans", loadedCopy.Name);
+                Assert.True(Mivoza.Pdf.Graphics.Text.PdfTextEngine.MeasureString("i", loadedCopy).Width < Mivoza.Pdf.Graphics.Text.PdfTextEngine.MeasureString("W", loadedCopy).Width);
+            }
+        }
+
+        [Fact]
         public void TrueTypeFont_GlyphEmWidth_IsInThousandthsOfAnEm()
         {
             using (FileStream input = File.OpenRead(ContentJobTests.FontFile))
