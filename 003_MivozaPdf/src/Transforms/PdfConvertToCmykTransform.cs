@@ -313,13 +313,24 @@ namespace Mivoza.Pdf.Transforms
             {
                 grayStroke = input as PdfSetGrayStrokeOperator;
                 // A g or G operator becomes k or K with K equal to 1 minus the gray level. For
-                // example, gray 1, which is white, becomes 0 0 0 0.
+                // example, gray 1, which is white, becomes 0 0 0 0. Like k/K and rg/RG, it also
+                // sets its side's space, so later SC/sc operands are read in that space.
+                strokeColorSpaces[strokeColorSpaces.Count - 1] = new PdfGrayColorSpace();
                 input = new PdfSetCmykStrokeOperator(0, 0, 0, 1 - grayStroke.G);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetGrayFill)
             {
                 grayFill = input as PdfSetGrayFillOperator;
+                fillColorSpaces[fillColorSpaces.Count - 1] = new PdfGrayColorSpace();
                 input = new PdfSetCmykFillOperator(0, 0, 0, 1 - grayFill.G);
+            }
+            else if (input.Type == PdfContentStreamOperatorType.SetCmykStroke)
+            {
+                strokeColorSpaces[strokeColorSpaces.Count - 1] = new PdfCmykColorSpace();
+            }
+            else if (input.Type == PdfContentStreamOperatorType.SetCmykFill)
+            {
+                fillColorSpaces[fillColorSpaces.Count - 1] = new PdfCmykColorSpace();
             }
             else if (input.Type == PdfContentStreamOperatorType.SetRgbStroke)
             {
@@ -329,6 +340,7 @@ namespace Mivoza.Pdf.Transforms
                 // Three RGB values go into DeviceDrive's four CMYK outputs, and those are emitted
                 // as a k or K operator.
                 PdfColorUtility.ConvertRgbToCmyk(rgbStrokeValues[0], rgbStrokeValues[1], rgbStrokeValues[2], out cmykStrokeValues[0], out cmykStrokeValues[1], out cmykStrokeValues[2], out cmykStrokeValues[3]);
+                strokeColorSpaces[strokeColorSpaces.Count - 1] = new PdfRgbColorSpace();
                 input = new PdfSetCmykStrokeOperator(cmykStrokeValues[0], cmykStrokeValues[1], cmykStrokeValues[2], cmykStrokeValues[3]);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetRgbFill)
@@ -337,6 +349,7 @@ namespace Mivoza.Pdf.Transforms
                 rgbFillValues = new double[] { rgbFill.R, rgbFill.G, rgbFill.B };
                 cmykFillValues = new double[4];
                 PdfColorUtility.ConvertRgbToCmyk(rgbFillValues[0], rgbFillValues[1], rgbFillValues[2], out cmykFillValues[0], out cmykFillValues[1], out cmykFillValues[2], out cmykFillValues[3]);
+                fillColorSpaces[fillColorSpaces.Count - 1] = new PdfRgbColorSpace();
                 input = new PdfSetCmykFillOperator(cmykFillValues[0], cmykFillValues[1], cmykFillValues[2], cmykFillValues[3]);
             }
             else if (input.Type == PdfContentStreamOperatorType.BeginImageData)

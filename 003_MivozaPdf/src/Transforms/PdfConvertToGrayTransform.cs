@@ -265,6 +265,14 @@ namespace Mivoza.Pdf.Transforms
                     input = new PdfSetFillColorOperator(colorComponents);
                 }
             }
+            else if (input.Type == PdfContentStreamOperatorType.SetGrayStroke)
+            {
+                _strokeColorSpaceStack[_strokeColorSpaceStack.Count - 1] = new PdfGrayColorSpace();
+            }
+            else if (input.Type == PdfContentStreamOperatorType.SetGrayFill)
+            {
+                _fillColorSpaceStack[_fillColorSpaceStack.Count - 1] = new PdfGrayColorSpace();
+            }
             else if (input.Type == PdfContentStreamOperatorType.SetCmykStroke)
             {
                 PdfSetCmykStrokeOperator setOperator = input as PdfSetCmykStrokeOperator;
@@ -279,8 +287,9 @@ namespace Mivoza.Pdf.Transforms
 
                 double g = 0.21 * red + 0.72 * green + 0.07 * blue;
 
-                // The k/K and rg/RG operators are replaced by g/G, so these colours need no colour
-                // space tracking.
+                // The k/K and rg/RG operators are replaced by g/G. Each also sets its side's
+                // space, so later SC/sc operands are read in that space.
+                _strokeColorSpaceStack[_strokeColorSpaceStack.Count - 1] = new PdfCmykColorSpace();
                 input = new PdfSetGrayStrokeOperator(g);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetCmykFill)
@@ -295,6 +304,7 @@ namespace Mivoza.Pdf.Transforms
 
                 double g = 0.21 * red + 0.72 * green + 0.07 * blue;
 
+                _fillColorSpaceStack[_fillColorSpaceStack.Count - 1] = new PdfCmykColorSpace();
                 input = new PdfSetGrayFillOperator(g);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetRgbStroke)
@@ -303,6 +313,7 @@ namespace Mivoza.Pdf.Transforms
 
                 double g = 0.21 * setOperator.R + 0.72 * setOperator.G + 0.07 * setOperator.B;
 
+                _strokeColorSpaceStack[_strokeColorSpaceStack.Count - 1] = new PdfRgbColorSpace();
                 input = new PdfSetGrayStrokeOperator(g);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetRgbFill)
@@ -311,6 +322,7 @@ namespace Mivoza.Pdf.Transforms
 
                 double g = 0.21 * setOperator.R + 0.72 * setOperator.G + 0.07 * setOperator.B;
 
+                _fillColorSpaceStack[_fillColorSpaceStack.Count - 1] = new PdfRgbColorSpace();
                 input = new PdfSetGrayFillOperator(g);
             }
             else if (input.Type == PdfContentStreamOperatorType.BeginImageData)

@@ -243,12 +243,14 @@ namespace Mivoza.Pdf.Transforms
 			{
 				var gray = input as PdfSetGrayStrokeOperator;
 				// Gray maps to RGB exactly by repeating the level, so 0.5 gray becomes 0.5 0.5
-				// 0.5.
+				// 0.5. G also sets the stroke space to DeviceGray for later SC operands.
+				strokeColorSpaces[strokeColorSpaces.Count - 1] = new PdfGrayColorSpace();
 				input = new PdfSetRgbStrokeOperator(gray.G, gray.G, gray.G);
 			}
 			else if (input.Type == PdfContentStreamOperatorType.SetGrayFill)
 			{
 				var gray = input as PdfSetGrayFillOperator;
+				fillColorSpaces[fillColorSpaces.Count - 1] = new PdfGrayColorSpace();
 				input = new PdfSetRgbFillOperator(gray.G, gray.G, gray.G);
 			}
 			else if (input.Type == PdfContentStreamOperatorType.SetCmykStroke)
@@ -261,6 +263,7 @@ namespace Mivoza.Pdf.Transforms
 
 				var colorSpace = new PdfCmykColorSpace();
 				colorSpace.ConvertToRgb(colorComponents, 0, workBuffer, 0);
+				strokeColorSpaces[strokeColorSpaces.Count - 1] = colorSpace;
 
 				var rgb = new double[3];
 				for (int i = 0; i < 3; i++)
@@ -278,6 +281,7 @@ namespace Mivoza.Pdf.Transforms
 
 				var colorSpace = new PdfCmykColorSpace();
 				colorSpace.ConvertToRgb(colorComponents, 0, workBuffer, 0);
+				fillColorSpaces[fillColorSpaces.Count - 1] = colorSpace;
 
 				var rgb = new double[3];
 				for (int i = 0; i < 3; i++)
@@ -286,6 +290,14 @@ namespace Mivoza.Pdf.Transforms
 				}
 
 				input = new PdfSetRgbFillOperator(rgb[0], rgb[1], rgb[2]);
+			}
+			else if (input.Type == PdfContentStreamOperatorType.SetRgbStroke)
+			{
+				strokeColorSpaces[strokeColorSpaces.Count - 1] = new PdfRgbColorSpace();
+			}
+			else if (input.Type == PdfContentStreamOperatorType.SetRgbFill)
+			{
+				fillColorSpaces[fillColorSpaces.Count - 1] = new PdfRgbColorSpace();
 			}
 			else if (input.Type == PdfContentStreamOperatorType.BeginImageData)
 			{

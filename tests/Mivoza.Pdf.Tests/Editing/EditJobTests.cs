@@ -488,6 +488,33 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Transforms_AColourSetAfterAGrayShortcut_IsReadAsGray()
+        {
+            // A named CMYK fill space, then g, which sets DeviceGray, then sc with one grey operand.
+            string content = "/CS0 cs 0.5 g 0.25 sc 0 0 9 9 re f";
+            byte[] pdf = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 99 99] /Contents 4 0 R /Resources << /ColorSpace << /CS0 /DeviceCMYK >> >> >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+            });
+
+            Assert.Equal(new[] { 0.25 }, LastFillColourAfter(pdf, "gray"));
+            Assert.Equal(new[] { 0, 0, 0, 0.75 }, LastFillColourAfter(pdf, "cmyk"));
+            Assert.Equal(new[] { 0.25, 0.25, 0.25 }, LastFillColourAfter(pdf, "rgb"));
+        }
+
+        /// <summary>
+        /// The components of the page's last sc after the job, to two decimals.
+        /// </summary>
+        private static double[] LastFillColourAfter(byte[] pdf, string kind)
+        {
+            PdfFixedDocument document = Reopen(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind));
+            return new PdfContentExtractor(document.Pages[0]).ExtractContentStreamOperators().OfType<PdfSetFillColorOperator>().Last().ColorComponents.Select(c => Math.Round(c, 2)).ToArray();
+        }
+
+        [Fact]
         public void Bates_NumbersEveryPage_AndIsReadBackAndRemoved()
         {
             PdfFixedDocument document = Reopen(EditJobs.Bates(new PdfFixedDocument(new MemoryStream(Document("One", "Two"))), "ABC"));
