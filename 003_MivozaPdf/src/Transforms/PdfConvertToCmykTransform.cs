@@ -471,8 +471,8 @@ namespace Mivoza.Pdf.Transforms
         }
 
         /// <summary>
-        /// Builds an 8-bit DeviceCMYK image XObject from decoded pixels. Pixels are read one at a
-        /// time, with componentCount bytes each. Only 8-bit input is converted. For other depths
+        /// Builds an 8-bit DeviceCMYK image XObject from decoded pixels. Rows are read one at a
+        /// time, and input of 1, 2, 4, 8 or 16 bits per component is converted. For other depths
         /// the data stays empty, but Width and Height are still set.
         /// </summary>
         private PdfCosStream CreateCmykImageStream(PdfVisualImage image, bool compress)
@@ -482,16 +482,24 @@ namespace Mivoza.Pdf.Transforms
             int componentCount = image.ColorSpace.ColorComponentCount;
             double[] components, cmyk;
             int componentIndex, cmykIndex;
-            if (image.BitsPerComponent == 8)
+            int bitsPerComponent = image.BitsPerComponent;
+            if (bitsPerComponent == 1 || bitsPerComponent == 2 || bitsPerComponent == 4 || bitsPerComponent == 8 || bitsPerComponent == 16)
             {
+                double maxValue = (1 << bitsPerComponent) - 1;
                 components = new double[componentCount];
                 cmyk = new double[4];
-                // The loop stops at the first short read, so a trailing partial pixel is dropped.
-                while (image.ImageStream.Read(workBuffer, 0, componentCount) == componentCount)
+                // Rows of fewer than 8 bits per component are padded to a whole byte, so whole
+                // rows are read.
+                byte[] row = new byte[checked((image.Width * componentCount * bitsPerComponent + 7) / 8)];
+                for (int pixel = 0; pixel < image.Width * image.Height; pixel++)
                 {
+                    if (pixel % image.Width == 0)
+                    {
+                        image.ImageStream.Read(row, 0, row.Length);
+                    }
                     for (componentIndex = 0; componentIndex < componentCount; componentIndex++)
                     {
-                        components[componentIndex] = buffer[componentIndex] / 255.0d;
+                        components[componentIndex] = PdfConvertToGrayTransform.ReadSample(row, pixel % image.Width * componentCount + componentIndex, bitsPerComponent) / maxValue;
                     }
                     image.ColorSpace.ToggleSelection(components, 0, colorBuffer, 0);
                     if (image.ColorSpace.SplitMenu == PdfColorSpaceType.Rgb)
@@ -512,9 +520,6 @@ namespace Mivoza.Pdf.Transforms
                         cmyk[0] = cmyk[1] = cmyk[2] = 0;
                         cmyk[3] = 1 - colorBuffer[0];
                     }
-                    // The CMYK bytes overwrite the start of the same buffer that the pixel was
-                    // read into. The pixel has already been copied into components, so that is
-                    // harmless.
                     buffer[0] = (byte)(cmyk[0] * 255.0d + 0.5d);
                     buffer[1] = (byte)(cmyk[1] * 255.0d + 0.5d);
                     buffer[2] = (byte)(cmyk[2] * 255.0d + 0.5d);

@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Transforms
             return sourceImage;
         }
 
-        private static int ReadSample(byte[] data, int index, int bitsPerComponent)
+        internal static int ReadSample(byte[] data, int index, int bitsPerComponent)
         {
             if (bitsPerComponent == 16)
             {

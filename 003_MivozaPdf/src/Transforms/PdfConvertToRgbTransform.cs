@@ -395,8 +395,8 @@ namespace Mivoza.Pdf.Transforms
 		}
 
 		/// <summary>
-		/// Builds an 8-bit DeviceRGB image XObject; only 8-bit sources are converted, so any other
-		/// depth yields an empty stream with the original size.
+		/// Builds an 8-bit DeviceRGB image XObject from sources of 1, 2, 4, 8 or 16 bits per
+		/// component; any other depth yields an empty stream with the original size.
 		/// </summary>
 		private PdfCosStream BuildRgbImage(PdfVisualImage image, bool compress)
 		{
@@ -406,18 +406,26 @@ namespace Mivoza.Pdf.Transforms
 
 			double[] colorComponents;
 
-			if (image.BitsPerComponent == 8)
+			int bitsPerComponent = image.BitsPerComponent;
+			if (bitsPerComponent == 1 || bitsPerComponent == 2 || bitsPerComponent == 4 || bitsPerComponent == 8 || bitsPerComponent == 16)
 			{
+				double maxValue = (1 << bitsPerComponent) - 1;
 				colorComponents = new double[componentCount];
-				// A trailing partial pixel shorter than componentCount is dropped.
-				while (image.ImageStream.Read(workBuffer, 0, componentCount) == componentCount)
+				// One source row is read at a time, because rows of fewer than 8 bits per component
+				// are padded to a whole byte.
+				byte[] row = new byte[checked((image.Width * componentCount * bitsPerComponent + 7) / 8)];
+				for (int y = 0; y < image.Height; y++)
 				{
-					for (int i = 0; i < componentCount; i++)
+					image.ImageStream.Read(row, 0, row.Length);
+					for (int x = 0; x < image.Width; x++)
 					{
-						colorComponents[i] = workBuffer[i] / 255.0;
+						for (int i = 0; i < componentCount; i++)
+						{
+							colorComponents[i] = PdfConvertToGrayTransform.ReadSample(row, x * componentCount + i, bitsPerComponent) / maxValue;
+						}
+						image.ColorSpace.ConvertToRgb(colorComponents, 0, workBuffer, 0);
+						result.Write(workBuffer, 0, 3);
 					}
-					image.ColorSpace.ConvertToRgb(colorComponents, 0, workBuffer, 0);
-					result.Write(workBuffer, 0, 3);
 				}
 			}
 

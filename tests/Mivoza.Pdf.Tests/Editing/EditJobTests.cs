@@ -459,6 +459,39 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Transform_ToRgbAndCmyk_ConvertsA4BitImage()
+        {
+            // 2 x 1 at 4 bits per component. CMYK: cyan, black (as the library's CMYK blend gives
+            // them in RGB); RGB: red, white.
+            Assert.Equal(new byte[] { 0, 173, 239, 35, 31, 32 }, SamplesAfter("rgb", new byte[] { 0xF0, 0x00, 0x00, 0x0F }, 4, new PdfCmykColorSpace()));
+            Assert.Equal(new byte[] { 0, 255, 255, 0, 0, 0, 0, 0 }, SamplesAfter("cmyk", new byte[] { 0xF0, 0x0F, 0xFF }, 4, new PdfRgbColorSpace()));
+        }
+
+        /// <summary>
+        /// The samples of the single image of a page after the job, the image being 2 x 1 with the
+        /// given data.
+        /// </summary>
+        private static byte[] SamplesAfter(string kind, byte[] data, int bitsPerComponent, PdfColorSpace colorSpace)
+        {
+            PdfRawImage image = new PdfRawImage(new MemoryStream(data), false);
+            image.Width = 2;
+            image.Height = 1;
+            image.BitsPerComponent = bitsPerComponent;
+            image.ColorSpace = colorSpace;
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Graphics.DrawImage(image, 0, 0, 160, 80);
+
+            document = Reopen(EditJobs.Transform(Reopen(document), kind));
+
+            PdfVisualImage converted = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
+            Assert.Equal(8, converted.BitsPerComponent);
+            byte[] samples = new byte[2 * converted.ColorSpace.ColorComponentCount];
+            converted.ImageStream.Position = 0;
+            converted.ImageStream.Read(samples, 0, samples.Length);
+            return samples;
+        }
+
+        [Fact]
         public void Transform_ConvertsTheColoursOfThePageToGray()
         {
             Assert.Equal(new[] { "/DeviceGray" }, ColourSpacesAfter(d => EditJobs.Transform(d, "gray")));
