@@ -370,9 +370,11 @@ namespace Mivoza.Pdf.Transforms
                     convertedInlineStream = ConvertImageToCmyk(inlineStream, inlineColorSpace, false);
                     inlineImage.ImageData = (convertedInlineStream.DecodedStream as PdfBlockStream).BuildDatabase();
                     inlineImage.ImageDictionary[PdfNames.Filter] = null;
-                    // The color space is taken from the converted stream. For an indexed image,
-                    // this is the rewritten indexed space. Otherwise it is DeviceCMYK.
+                    // The color space and bit depth are taken from the converted stream. For an
+                    // indexed image, this is the rewritten indexed space. Otherwise it is 8-bit
+                    // DeviceCMYK.
                     inlineImage.ImageDictionary[PdfNames.ColorSpace] = convertedInlineStream[PdfNames.ColorSpace];
+                    inlineImage.ImageDictionary[PdfNames.BitsPerComponent] = convertedInlineStream[PdfNames.BitsPerComponent];
                 }
             }
             else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)

@@ -315,10 +315,11 @@ namespace Mivoza.Pdf.Transforms
 					// end replicate image as image will be decoded and conversion won't be reduced for every repeatation
 
 					PdfCosStream imageStream = ConvertImageToRgb(imageStreamCopy, colorSpace, false);
-					// The converted data and its new color space replace the inline image's data
-					// and /ColorSpace in place on the same operator.
+					// The converted data, its new color space and bit depth replace the inline
+					// image's data, /ColorSpace and /BitsPerComponent in place on the same operator.
 					imageOperator.ImageData = (imageStream.DecodedStream as PdfBlockStream).BuildDatabase();
 					imageOperator.ImageDictionary[PdfNames.Filter] = null;
+					imageOperator.ImageDictionary[PdfNames.BitsPerComponent] = imageStream[PdfNames.BitsPerComponent];
 
 					imageOperator.ImageDictionary[PdfNames.ColorSpace] = imageStream[PdfNames.ColorSpace];
 				}

@@ -467,6 +467,31 @@ namespace Mivoza.Pdf.Tests.Editing
             Assert.Equal(new byte[] { 0, 255, 255, 0, 0, 0, 0, 0 }, SamplesAfter("cmyk", new byte[] { 0xF0, 0x0F, 0xFF }, 4, new PdfRgbColorSpace()));
         }
 
+        [Fact]
+        public void Transform_ToRgbAndCmyk_ConvertsACompressed4BitInlineImage()
+        {
+            // The same two pixels as above, inline and hex encoded.
+            Assert.Equal(new byte[] { 0, 173, 239, 35, 31, 32 }, InlineSamplesAfter("rgb", "/DeviceCMYK", "F000000F>"));
+            Assert.Equal(new byte[] { 0, 255, 255, 0, 0, 0, 0, 0 }, InlineSamplesAfter("cmyk", "/DeviceRGB", "F00FFF>"));
+        }
+
+        private static byte[] InlineSamplesAfter(string kind, string colorSpace, string hexData)
+        {
+            string content = "q 160 0 0 80 0 0 cm BI /Width 2 /Height 1 /ColorSpace " + colorSpace + " /BitsPerComponent 4 /Filter /ASCIIHexDecode ID " + hexData + " EI Q";
+            byte[] pdf = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 160 80] /Contents 4 0 R >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+            });
+            // The data as written between ID and EI, each set off by one end of line.
+            string written = DocumentJobTests.Content(Mivoza.Pdf.Tests.Content.ContentJobTests.Save(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind)));
+            Assert.Contains("/BitsPerComponent 8 \nID\n", written);
+            int start = written.IndexOf("ID\n") + 3;
+            return Encoding.Latin1.GetBytes(written.Substring(start, written.IndexOf("\nEI", start) - start));
+        }
+
         /// <summary>
         /// The samples of the single image of a page after the job, the image being 2 x 1 with the
         /// given data.
@@ -481,8 +506,14 @@ namespace Mivoza.Pdf.Tests.Editing
             PdfFixedDocument document = new PdfFixedDocument();
             document.Pages.Add().Graphics.DrawImage(image, 0, 0, 160, 80);
 
-            document = Reopen(EditJobs.Transform(Reopen(document), kind));
+            return Samples(Reopen(EditJobs.Transform(Reopen(document), kind)));
+        }
 
+        /// <summary>
+        /// The two pixels of the single 8-bit image of the page.
+        /// </summary>
+        private static byte[] Samples(PdfFixedDocument document)
+        {
             PdfVisualImage converted = Assert.Single(new PdfContentExtractor(document.Pages[0]).ExtractImages(true));
             Assert.Equal(8, converted.BitsPerComponent);
             byte[] samples = new byte[2 * converted.ColorSpace.ColorComponentCount];
