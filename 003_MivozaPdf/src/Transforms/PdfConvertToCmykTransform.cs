@@ -539,6 +539,9 @@ namespace Mivoza.Pdf.Transforms
             cmykImage[PdfNames.Height] = new PdfCosNumber(image.Height);
             cmykImage[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
             cmykImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+            // A stencil mask still fits the new samples, as the soft mask carried over by the
+            // caller does; a colour key Mask is in the source's components.
+            cmykImage[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream;
             // Filter is set only when the data is passed through CopyMenuItem. The uncompressed
             // path stores raw bytes with no filter.
             if (compress)

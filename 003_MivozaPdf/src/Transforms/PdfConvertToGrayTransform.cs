@@ -525,6 +525,10 @@ namespace Mivoza.Pdf.Transforms
             // The output is always one 8-bit DeviceGray component per pixel, written row by row
             // with no padding.
             outImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+            // A soft mask or stencil mask still fits the new samples; a colour key Mask and Decode
+            // are in the source's components, which the decoding above has already applied.
+            outImage[PdfNames.SMask] = image.BatchBuildView[PdfNames.SMask];
+            outImage[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream;
 
             if (flateDecode)
             {

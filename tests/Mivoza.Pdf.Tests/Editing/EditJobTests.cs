@@ -459,6 +459,34 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Transforms_KeepTheSoftMaskAndStencilMaskOfAConvertedImage()
+        {
+            // Two 1 x 1 Lab images, which all three jobs convert, one with a soft mask, one with a
+            // stencil mask.
+            byte[] pdf = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 18 9] /Contents 4 0 R /Resources << /XObject << /A 5 0 R /B 6 0 R >> >> >>",
+                "<< /Length 45 >>\nstream\nq 9 0 0 9 0 0 cm /A Do 1 0 0 1 1 0 cm /B Do Q\nendstream",
+                "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ColorSpace [/Lab << /WhitePoint [0.9505 1 1.089] >>] /BitsPerComponent 8 /SMask 7 0 R /Filter /ASCIIHexDecode /Length 7 >>\nstream\n808080>\nendstream",
+                "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ColorSpace [/Lab << /WhitePoint [0.9505 1 1.089] >>] /BitsPerComponent 8 /Mask 8 0 R /Filter /ASCIIHexDecode /Length 7 >>\nstream\n808080>\nendstream",
+                "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8 /Filter /ASCIIHexDecode /Length 3 >>\nstream\n80>\nendstream",
+                "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ImageMask true /BitsPerComponent 1 /Filter /ASCIIHexDecode /Length 3 >>\nstream\n00>\nendstream",
+            });
+
+            foreach (string kind in new[] { "gray", "rgb", "cmyk" })
+            {
+                PdfFile saved = Mivoza.Pdf.Tests.Content.ContentJobTests.Save(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind));
+                // The masks keep their hex data; the converted images have new data.
+                string[] converted = saved.Find("/Subtype /Image").Where(o => !o.Contains("/ASCIIHexDecode")).ToArray();
+                Assert.Equal(2, converted.Length);
+                Assert.Single(converted, o => o.Contains("/SMask "));
+                Assert.Single(converted, o => o.Contains("/Mask "));
+            }
+        }
+
+        [Fact]
         public void Transform_ToRgbAndCmyk_ConvertsA4BitImage()
         {
             // 2 x 1 at 4 bits per component. CMYK: cyan, black (as the library's CMYK blend gives
