@@ -182,8 +182,10 @@ namespace Mivoza.Pdf.Graphics
                     }
                     else if (colorSpaceType == "/Pattern")
                     {
-                        // The array is not passed on, so a pattern's base color space is not kept.
+                        // The loaded array stays the space's object, so an underlying color space
+                        // for uncolored patterns is kept.
                         colorSpace = new PdfPatternColorSpace(null);
+                        colorSpace.DeployFile = array;
                     }
                     else
                     {

@@ -597,6 +597,23 @@ namespace Mivoza.Pdf.Tests.Editing
             Assert.Equal(new[] { 0.25, 0.25, 0.25 }, LastFillColourAfter(pdf, "rgb"));
         }
 
+        [Fact]
+        public void PatternColourSpace_OfALoadedPage_KeepsItsUnderlyingSpace()
+        {
+            byte[] pdf = DocumentJobTests.Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 99 99] /Resources << /ColorSpace << /P0 [/Pattern /DeviceCMYK] >> >> >>",
+            });
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(pdf));
+
+            PdfColorSpace pattern = PdfColorSpace.CreateFromCosColorSpace(document.Pages[0].GetColorSpaceResource(new PdfCosName("/P0")));
+
+            Assert.Equal(PdfColorSpaceType.Pattern, pattern.Type);
+            Assert.Equal("/DeviceCMYK", ((PdfCosName)((PdfCosArray)pattern.CosObject)[1]).Value);
+        }
+
         /// <summary>
         /// The components of the page's last sc after the job, to two decimals.
         /// </summary>
