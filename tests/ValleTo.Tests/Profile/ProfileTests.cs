@@ -124,6 +124,28 @@ namespace ValleTo.Tests.Profile
             Assert.Equal("Nueva12345", (string)Store.Usuario(Driver("ana@valleto.test"))["contraseña"]);
         }
 
+        /// <summary>A day turned on and left unsaved shows off again when the profile comes back, as it is not kept.</summary>
+        [Fact]
+        public void A_day_turned_on_then_left_unsaved_shows_off_on_return_and_is_saved_when_turned_on_again()
+        {
+            OpenProfile();
+            Do("tap", "label: Horario");
+            Do("tap", "button: S");
+            Do("tap", "label: Documentación");
+            Run("tap " + (Item("label: INE frontal") - 2));
+            Run("wait 1");
+            Run("back");
+            Do("tap", "label: Horario");
+            var btnS = (Xamarin.Forms.Button)((Xamarin.Forms.Page)phone.Page).FindByName("btn_S");
+            Assert.Same(Xamarin.Forms.Application.Current.Resources["DayDisabled"], btnS.Style);
+
+            Do("tap", "button: S");
+            Assert.Same(Xamarin.Forms.Application.Current.Resources["DayEnabled"], btnS.Style);
+            Do("tap", "button: Guardar");
+            Do("tap", "button: Sí");
+            Assert.Equal("L-M-R-J-V-S", (string)Driver("ana@valleto.test")["MiUsuario"]["diasLaborales"]);
+        }
+
         [Fact]
         public void A_new_password_typed_then_cancelled_is_not_sent()
         {

@@ -516,8 +516,11 @@ namespace ValleTo.Views.LoginAccount
             segment.Children = segments;
 
             // A new seven-slot array is created on every appearance so that toggles from an
-            // earlier visit are lost. Slot 0 is Monday and slot 6 is Sunday.
+            // earlier visit are lost, and the day buttons are turned off to match it. Slot 0 is
+            // Monday and slot 6 is Sunday.
             arrayDays = new string[7];
+            foreach (var btnDay in new[] { btn_L, btn_M, btn_X, btn_J, btn_V, btn_S, btn_D })
+                btnDay.Style = (Style)Application.Current.Resources["DayDisabled"];
 
             // The existing view model is reused if there is one, so values set earlier, such as a
             // new phone number, are kept.
