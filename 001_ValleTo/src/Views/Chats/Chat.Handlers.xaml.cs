@@ -197,9 +197,8 @@ namespace ValleTo.Views.Chats {
 
 
                     var placemarks = await Geocoding.GetPlacemarksAsync(location.Latitude, location.Longitude);
-                    // FirstOrDefault gives null when no address is found, and the next line reads
-                    // its fields without a check; the resulting exception reaches the catch, which
-                    // only resets the flag and removes the loader.
+                    // FirstOrDefault gives null when no address is found; the address parts are
+                    // then left empty and the coordinates are still sent.
                     var placemark = placemarks?.FirstOrDefault();
 
                     var files = new string[0];
@@ -207,8 +206,8 @@ namespace ValleTo.Views.Chats {
                     // Example: "Dirección enviada: " followed by country, street, postal code and
                     // locality, each separated by ", ". Missing parts show as empty between the
                     // commas.
-                    var bodyMessage = "Dirección enviada: " + placemark.CountryName + ", " + placemark.Thoroughfare +
-                                      ", " + placemark.PostalCode + ", " + placemark.Locality;
+                    var bodyMessage = "Dirección enviada: " + placemark?.CountryName + ", " + placemark?.Thoroughfare +
+                                      ", " + placemark?.PostalCode + ", " + placemark?.Locality;
 
                     var intengrantes = new List<IntegranteInfo>();
                     if (IdChatActive == _Chat.IDChatNegocio)

@@ -230,12 +230,12 @@ namespace ValleTo.Views.Chats
                         return;
                     }
 
-                    // The first placemark is used. If the lookup returns nothing, reading its
-                    // fields throws, and the catch clears the flag and the loader.
+                    // The first placemark is used. If the lookup returns nothing, the address
+                    // parts are left empty and the coordinates are still sent.
                     Placemark address = (await Geocoding.GetPlacemarksAsync(locatorInfo.Latitude, locatorInfo.Longitude))?.FirstOrDefault();
 
                     string[] files = { };
-                    string message = $"Dirección enviada: {address.CountryName}, {address.Thoroughfare}, {address.PostalCode}, {address.Locality}";
+                    string message = $"Dirección enviada: {address?.CountryName}, {address?.Thoroughfare}, {address?.PostalCode}, {address?.Locality}";
 
                     List<IntegranteInfo> intengrantes = new List<IntegranteInfo>();
 
