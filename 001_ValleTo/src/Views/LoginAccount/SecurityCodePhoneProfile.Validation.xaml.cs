@@ -264,7 +264,12 @@ namespace ValleTo.Views.LoginAccount
             }
             catch (Exception)
             {
-                
+                ValidateAction = false;
+                if (PopupNavigation.Instance.PopupStack.Contains(loader))
+                {
+                    await PopupNavigation.Instance.RemovePageAsync(loader);
+                }
+                await PopupNavigation.Instance.PushAsync(new PopUpAlert("Ocurrió un error al validar el código, reintenta más tarde", PopUpAlert.TypeAlert.ERROR));
             }
         }
         private async void NewCode_Tapped(object sender, EventArgs e)
