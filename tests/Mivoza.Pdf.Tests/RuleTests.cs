@@ -108,13 +108,7 @@ namespace Mivoza.Pdf.Tests
         {
             // Helvetica without a font descriptor, code 65 (A) drawn as W.
             string content = "BT /F1 12 Tf 50 50 Td (A) Tj ET";
-            byte[] file = Tests.Documents.DocumentJobTests.Pdf(new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents [4 0 R] /Resources << /Font << /F1 << /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding << /Differences [65 /W] >> >> >> >> >>",
-                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
-            });
+            byte[] file = Tests.Documents.DocumentJobTests.OnePage("/MediaBox [0 0 612 792] /Resources << /Font << /F1 << /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding << /Differences [65 /W] >> >> >> >>", content);
             new Mivoza.Pdf.Content.PdfContentExtractor(new PdfFixedDocument(new MemoryStream(file)).Pages[0]).ExtractText();
 
             // Helvetica A = 667.

@@ -62,6 +62,21 @@ namespace Mivoza.Pdf.Tests.Documents
             return Encoding.Latin1.GetBytes(pdf.ToString());
         }
 
+        /// <summary>
+        /// A file of one page (object 3) with the given entries and content (object 4); the other
+        /// objects follow from object 5 on.
+        /// </summary>
+        internal static byte[] OnePage(string pageEntries, string content, params string[] objects)
+        {
+            return Pdf(new[]
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R " + pageEntries + " /Contents 4 0 R >>",
+                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
+            }.Concat(objects).ToArray());
+        }
+
         /// <summary>The data of every Flate or unfiltered stream (content, forms, CMaps) as text.</summary>
         internal static string Content(PdfFile pdf)
         {

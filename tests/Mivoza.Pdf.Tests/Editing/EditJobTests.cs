@@ -305,14 +305,8 @@ namespace Mivoza.Pdf.Tests.Editing
         {
             string content = "/Span << /MCID 7 >> BDC /Fm0 Do EMC";
             string form = "/Tx BMC EMC 0 0 m 10 10 l S";
-            byte[] file = DocumentJobTests.Pdf(new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents [4 0 R] /Resources << /XObject << /Fm0 5 0 R >> >> >>",
-                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
-                "<< /Type /XObject /Subtype /Form /BBox [0 0 20 20] /Length " + form.Length + " >>\nstream\n" + form + "\nendstream",
-            });
+            byte[] file = DocumentJobTests.OnePage("/MediaBox [0 0 612 792] /Resources << /XObject << /Fm0 5 0 R >> >>", content,
+                "<< /Type /XObject /Subtype /Form /BBox [0 0 20 20] /Length " + form.Length + " >>\nstream\n" + form + "\nendstream");
 
             PdfVisualObjectCollection objects = new PdfContentExtractor(new PdfFixedDocument(new MemoryStream(file)).Pages[0]).ExtractVisualObjects(false);
             Assert.Equal(7, Assert.Single(objects.OfType<PdfPathVisualObject>()).MarkedContentIndex);
@@ -322,13 +316,7 @@ namespace Mivoza.Pdf.Tests.Editing
         public void ExtractVisualObjects_PathsClosedFilledAndStrokedEvenOdd_KeepTheEvenOddRule()
         {
             string content = "0 0 m 10 0 l 10 10 l b* 20 0 m 30 0 l 30 10 l B* 40 0 m 50 0 l 50 10 l b";
-            byte[] file = DocumentJobTests.Pdf(new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents [4 0 R] >>",
-                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
-            });
+            byte[] file = DocumentJobTests.OnePage("/MediaBox [0 0 612 792]", content);
 
             PdfVisualObjectCollection objects = new PdfContentExtractor(new PdfFixedDocument(new MemoryStream(file)).Pages[0]).ExtractVisualObjects(false);
             Assert.Equal(new[] { PdfFillMode.EvenOdd, PdfFillMode.EvenOdd, PdfFillMode.NonZeroWinding }, objects.OfType<PdfPathVisualObject>().Select(p => p.FillMode));
@@ -463,17 +451,11 @@ namespace Mivoza.Pdf.Tests.Editing
         {
             // Two 1 x 1 Lab images, which all three jobs convert, one with a soft mask, one with a
             // stencil mask.
-            byte[] pdf = DocumentJobTests.Pdf(new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 18 9] /Contents 4 0 R /Resources << /XObject << /A 5 0 R /B 6 0 R >> >> >>",
-                "<< /Length 45 >>\nstream\nq 9 0 0 9 0 0 cm /A Do 1 0 0 1 1 0 cm /B Do Q\nendstream",
+            byte[] pdf = DocumentJobTests.OnePage("/MediaBox [0 0 18 9] /Resources << /XObject << /A 5 0 R /B 6 0 R >> >>", "q 9 0 0 9 0 0 cm /A Do 1 0 0 1 1 0 cm /B Do Q",
                 "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ColorSpace [/Lab << /WhitePoint [0.9505 1 1.089] >>] /BitsPerComponent 8 /SMask 7 0 R /Filter /ASCIIHexDecode /Length 7 >>\nstream\n808080>\nendstream",
                 "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ColorSpace [/Lab << /WhitePoint [0.9505 1 1.089] >>] /BitsPerComponent 8 /Mask 8 0 R /Filter /ASCIIHexDecode /Length 7 >>\nstream\n808080>\nendstream",
                 "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8 /Filter /ASCIIHexDecode /Length 3 >>\nstream\n80>\nendstream",
-                "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ImageMask true /BitsPerComponent 1 /Filter /ASCIIHexDecode /Length 3 >>\nstream\n00>\nendstream",
-            });
+                "<< /Type /XObject /Subtype /Image /Width 1 /Height 1 /ImageMask true /BitsPerComponent 1 /Filter /ASCIIHexDecode /Length 3 >>\nstream\n00>\nendstream");
 
             foreach (string kind in new[] { "gray", "rgb", "cmyk" })
             {
@@ -506,13 +488,7 @@ namespace Mivoza.Pdf.Tests.Editing
         private static byte[] InlineSamplesAfter(string kind, string colorSpace, string hexData)
         {
             string content = "q 160 0 0 80 0 0 cm BI /Width 2 /Height 1 /ColorSpace " + colorSpace + " /BitsPerComponent 4 /Filter /ASCIIHexDecode ID " + hexData + " EI Q";
-            byte[] pdf = DocumentJobTests.Pdf(new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 160 80] /Contents 4 0 R >>",
-                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
-            });
+            byte[] pdf = DocumentJobTests.OnePage("/MediaBox [0 0 160 80]", content);
             // The data as written between ID and EI, each set off by one end of line.
             string written = DocumentJobTests.Content(Mivoza.Pdf.Tests.Content.ContentJobTests.Save(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind)));
             Assert.Contains("/BitsPerComponent 8 \nID\n", written);
@@ -584,13 +560,7 @@ namespace Mivoza.Pdf.Tests.Editing
         {
             // A named CMYK fill space, then g, which sets DeviceGray, then sc with one grey operand.
             string content = "/CS0 cs 0.5 g 0.25 sc 0 0 9 9 re f";
-            byte[] pdf = DocumentJobTests.Pdf(new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 99 99] /Contents 4 0 R /Resources << /ColorSpace << /CS0 /DeviceCMYK >> >> >>",
-                "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
-            });
+            byte[] pdf = DocumentJobTests.OnePage("/MediaBox [0 0 99 99] /Resources << /ColorSpace << /CS0 /DeviceCMYK >> >>", content);
 
             Assert.Equal(new[] { 0.25 }, LastFillColourAfter(pdf, "gray"));
             Assert.Equal(new[] { 0, 0, 0, 0.75 }, LastFillColourAfter(pdf, "cmyk"));
@@ -600,12 +570,7 @@ namespace Mivoza.Pdf.Tests.Editing
         [Fact]
         public void PatternColourSpace_OfALoadedPage_KeepsItsUnderlyingSpace()
         {
-            byte[] pdf = DocumentJobTests.Pdf(new[]
-            {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 99 99] /Resources << /ColorSpace << /P0 [/Pattern /DeviceCMYK] >> >> >>",
-            });
+            byte[] pdf = DocumentJobTests.OnePage("/MediaBox [0 0 99 99] /Resources << /ColorSpace << /P0 [/Pattern /DeviceCMYK] >> >>", "");
             PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(pdf));
 
             PdfColorSpace pattern = PdfColorSpace.CreateFromCosColorSpace(document.Pages[0].GetColorSpaceResource(new PdfCosName("/P0")));
