@@ -906,9 +906,19 @@ using System.IO;
                 newDestination.Write(writeBuffer, 0, writeBuffer.Length);
             }
 
-            if (!containsAlpha)
+            // The mask is dropped only once it holds every row of the image and all of them are opaque.
+            if (!containsAlpha && keywordsCount.Length >= (long)width * this.IncreaseClient)
             {
-                keywordsCount.SetLength(0);
+                keywordsCount.Position = 0;
+                int alpha;
+                while ((alpha = keywordsCount.ReadByte()) == 0xFF)
+                {
+                }
+                keywordsCount.Position = keywordsCount.Length;
+                if (alpha < 0)
+                {
+                    keywordsCount.SetLength(0);
+                }
             }
 
             return newDestination;

@@ -614,6 +614,46 @@ namespace Mivoza.Pdf.Tests.Content
         }
 
         [Fact]
+        public void RgbaTiff_InTwoStripsOneOpaque_KeepsTheAlphaOfEveryRowInItsSoftMask()
+        {
+            // A little-endian 2 x 2 RGBA TIFF (8 bits, uncompressed, unassociated alpha) of one
+            // row per strip; one row is half transparent, the other opaque, in either order.
+            foreach (byte[] alphas in new[] { new byte[] { 0x80, 0x40, 0xFF, 0xFF }, new byte[] { 0xFF, 0xFF, 0x80, 0x40 } })
+            {
+                MemoryStream tiff = new MemoryStream();
+                BinaryWriter w = new BinaryWriter(tiff);
+                w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
+                int entries = 10;
+                uint bits = (uint)(8 + 2 + entries * 12 + 4);
+                w.Write((ushort)entries);
+                Entry(w, 256, 3, 1, 2);
+                Entry(w, 257, 3, 1, 2);
+                Entry(w, 258, 3, 4, bits);
+                Entry(w, 259, 3, 1, 1);
+                Entry(w, 262, 3, 1, 2);
+                Entry(w, 273, 4, 2, bits + 8);
+                Entry(w, 277, 3, 1, 4);
+                Entry(w, 278, 3, 1, 1);
+                Entry(w, 279, 4, 2, bits + 16);
+                Entry(w, 338, 3, 1, 2);
+                w.Write(0u);
+                w.Write(new ushort[] { 8, 8, 8, 8 }.SelectMany(BitConverter.GetBytes).ToArray());
+                w.Write(bits + 24); w.Write(bits + 32);
+                w.Write(8u); w.Write(8u);
+                for (int i = 0; i < 4; i++)
+                {
+                    w.Write(new byte[] { 200, 100, (byte)(10 * i), alphas[i] });
+                }
+
+                PdfFixedDocument document = new PdfFixedDocument();
+                document.Pages.Add().Graphics.DrawImage(new PdfTiffImage(new MemoryStream(tiff.ToArray())), 0, 0, 20, 20);
+
+                string mask = Assert.Single(ContentJobTests.Save(document).Find("/ColorSpace /DeviceGray"));
+                Assert.Equal(alphas, ContentJobTests.Inflate(mask));
+            }
+        }
+
+        [Fact]
         public void Barcode_WithDataItsSymbologyCannotHold_IsRefused()
         {
             Assert.Throws<ArgumentOutOfRangeException>(() => new PdfEan13Barcode("12AB"));
