@@ -356,9 +356,9 @@ namespace Mivoza.Pdf.Transforms
             {
                 inlineImage = input as PdfBeginImageDataOperator;
                 inlineColorSpace = PdfColorSpace.CreateFromCosColorSpace(inlineImage.ImageDictionary[PdfNames.ColorSpace]);
-                // Gray inline images and inline images without data are left as they are. Unlike
-                // XObjects, inline CMYK images are not excluded here.
-                if (inlineColorSpace != null && inlineColorSpace.Type != PdfColorSpaceType.Gray && inlineImage.ImageData != null)
+                // Gray and CMYK inline images, as XObjects, and inline images without data are left
+                // as they are.
+                if (inlineColorSpace != null && inlineColorSpace.Type != PdfColorSpaceType.Gray && inlineColorSpace.Type != PdfColorSpaceType.Cmyk && inlineImage.ImageData != null)
                 {
                     // The inline image is wrapped as a temporary stream that holds its dictionary
                     // and raw bytes, so that it can go through the same routine as an XObject.

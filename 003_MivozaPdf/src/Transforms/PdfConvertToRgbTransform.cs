@@ -304,9 +304,9 @@ namespace Mivoza.Pdf.Transforms
 				var imageOperator = input as PdfBeginImageDataOperator;
 				PdfColorSpace colorSpace =
 					PdfColorSpace.CreateFromCosColorSpace(imageOperator.ImageDictionary[PdfNames.ColorSpace]);
-				// Gray inline images are left as they are; other spaces are rebuilt from a copy so
-				// that the operator's bytes are not consumed by decoding.
-				if (colorSpace != null && colorSpace.Type != PdfColorSpaceType.Gray && imageOperator.ImageData != null)
+				// Gray and RGB inline images are left as they are; other spaces are rebuilt from a copy
+				// so that the operator's bytes are not consumed by decoding.
+				if (colorSpace != null && colorSpace.Type != PdfColorSpaceType.Gray && colorSpace.Type != PdfColorSpaceType.Rgb && imageOperator.ImageData != null)
 				{
 					// replicate image as image will be decoded and conversion won't be redoced for every repeatation
 					var imageStreamCopy = new PdfCosStream(imageOperator.ImageDictionary.ReduceNode);

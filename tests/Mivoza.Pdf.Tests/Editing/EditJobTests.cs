@@ -485,15 +485,35 @@ namespace Mivoza.Pdf.Tests.Editing
             Assert.Equal(new byte[] { 0, 255, 255, 0, 0, 0, 0, 0 }, InlineSamplesAfter("cmyk", "/DeviceRGB", "F00FFF>"));
         }
 
+        [Fact]
+        public void Transform_ToRgbAndCmyk_KeepsAnInlineImageAlreadyInTheirSpace()
+        {
+            // 2 x 1 at 16 bits per component, which a rebuild cuts to 8: red, blue; cyan, black.
+            string rgb = InlineImageAfter("rgb", "/Width 2 /Height 1 /ColorSpace /DeviceRGB /BitsPerComponent 16 /Filter /ASCIIHexDecode ID FFFF0000000000000000FFFF>");
+            Assert.Contains("/BitsPerComponent 16 ", rgb);
+            Assert.Contains("FFFF0000000000000000FFFF>", rgb);
+            string cmyk = InlineImageAfter("cmyk", "/Width 2 /Height 1 /ColorSpace /DeviceCMYK /BitsPerComponent 16 /Filter /ASCIIHexDecode ID FFFF000000000000000000000000FFFF>");
+            Assert.Contains("/BitsPerComponent 16 ", cmyk);
+            Assert.Contains("FFFF000000000000000000000000FFFF>", cmyk);
+        }
+
         private static byte[] InlineSamplesAfter(string kind, string colorSpace, string hexData)
         {
-            string content = "q 160 0 0 80 0 0 cm BI /Width 2 /Height 1 /ColorSpace " + colorSpace + " /BitsPerComponent 4 /Filter /ASCIIHexDecode ID " + hexData + " EI Q";
-            byte[] pdf = DocumentJobTests.OnePage("/MediaBox [0 0 160 80]", content);
+            string written = InlineImageAfter(kind, "/Width 2 /Height 1 /ColorSpace " + colorSpace + " /BitsPerComponent 4 /Filter /ASCIIHexDecode ID " + hexData);
             // The data as written between ID and EI, each set off by one end of line.
-            string written = DocumentJobTests.Content(Mivoza.Pdf.Tests.Content.ContentJobTests.Save(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind)));
             Assert.Contains("/BitsPerComponent 8 \nID\n", written);
             int start = written.IndexOf("ID\n") + 3;
             return Encoding.Latin1.GetBytes(written.Substring(start, written.IndexOf("\nEI", start) - start));
+        }
+
+        /// <summary>
+        /// The content of a page drawing the inline image (its dictionary, ID and data) as written
+        /// after the job.
+        /// </summary>
+        private static string InlineImageAfter(string kind, string image)
+        {
+            byte[] pdf = DocumentJobTests.OnePage("/MediaBox [0 0 160 80]", "q 160 0 0 80 0 0 cm BI " + image + " EI Q");
+            return DocumentJobTests.Content(Mivoza.Pdf.Tests.Content.ContentJobTests.Save(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind)));
         }
 
         /// <summary>
