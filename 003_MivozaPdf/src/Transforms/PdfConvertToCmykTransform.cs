@@ -370,11 +370,12 @@ namespace Mivoza.Pdf.Transforms
                     convertedInlineStream = ConvertImageToCmyk(inlineStream, inlineColorSpace, false);
                     inlineImage.ImageData = (convertedInlineStream.DecodedStream as PdfBlockStream).BuildDatabase();
                     inlineImage.ImageDictionary[PdfNames.Filter] = null;
-                    // The color space and bit depth are taken from the converted stream. For an
-                    // indexed image, this is the rewritten indexed space. Otherwise it is 8-bit
-                    // DeviceCMYK.
+                    // The color space, bit depth and Decode are taken from the converted stream. For
+                    // an indexed image, this is the rewritten indexed space. Otherwise it is 8-bit
+                    // DeviceCMYK with no Decode, which the decoding has applied.
                     inlineImage.ImageDictionary[PdfNames.ColorSpace] = convertedInlineStream[PdfNames.ColorSpace];
                     inlineImage.ImageDictionary[PdfNames.BitsPerComponent] = convertedInlineStream[PdfNames.BitsPerComponent];
+                    inlineImage.ImageDictionary[PdfNames.Decode] = convertedInlineStream[PdfNames.Decode];
                 }
             }
             else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)

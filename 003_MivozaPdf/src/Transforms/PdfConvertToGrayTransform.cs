@@ -345,9 +345,11 @@ namespace Mivoza.Pdf.Transforms
 
                     beginOperation.ImageData = (resultImage.DecodedStream as PdfBlockStream).BuildDatabase();
                     // The ColorSpace entry is replaced together with the data, so the dictionary
-                    // keeps describing the new samples.
+                    // keeps describing the new samples; rebuilt data has the Decode applied already
+                    // and carries none.
                     beginOperation.ImageDictionary[PdfNames.ColorSpace] = resultImage[PdfNames.ColorSpace];
                     beginOperation.ImageDictionary[PdfNames.BitsPerComponent] = resultImage[PdfNames.BitsPerComponent];
+                    beginOperation.ImageDictionary[PdfNames.Decode] = resultImage[PdfNames.Decode];
                     beginOperation.ImageDictionary[PdfNames.Filter] = null;
                 }
             }

@@ -315,13 +315,15 @@ namespace Mivoza.Pdf.Transforms
 					// end replicate image as image will be decoded and conversion won't be reduced for every repeatation
 
 					PdfCosStream imageStream = ConvertImageToRgb(imageStreamCopy, colorSpace, false);
-					// The converted data, its new color space and bit depth replace the inline
-					// image's data, /ColorSpace and /BitsPerComponent in place on the same operator.
+					// The converted data, its new color space, bit depth and Decode replace the inline
+					// image's data, /ColorSpace, /BitsPerComponent and /Decode in place on the same
+					// operator; rebuilt data has the Decode applied already and carries none.
 					imageOperator.ImageData = (imageStream.DecodedStream as PdfBlockStream).BuildDatabase();
 					imageOperator.ImageDictionary[PdfNames.Filter] = null;
 					imageOperator.ImageDictionary[PdfNames.BitsPerComponent] = imageStream[PdfNames.BitsPerComponent];
 
 					imageOperator.ImageDictionary[PdfNames.ColorSpace] = imageStream[PdfNames.ColorSpace];
+					imageOperator.ImageDictionary[PdfNames.Decode] = imageStream[PdfNames.Decode];
 				}
 			}
 			else if (input.Type == PdfContentStreamOperatorType.DisplayXObject)

@@ -497,6 +497,17 @@ namespace Mivoza.Pdf.Tests.Editing
             Assert.Contains("FFFF000000000000000000000000FFFF>", cmyk);
         }
 
+        [Fact]
+        public void Transforms_DropTheDecodeOfAnInlineImageTheyConvert()
+        {
+            // Samples that their Decode inverts (CMYK white to full ink, RGB black to white); the
+            // converted data has it applied.
+            string cmyk = "/ColorSpace /DeviceCMYK /Decode [1 0 1 0 1 0 1 0] /Filter /ASCIIHexDecode ID 00000000>";
+            Assert.DoesNotContain("/Decode", InlineImageAfter("gray", "/Width 1 /Height 1 /BitsPerComponent 8 " + cmyk));
+            Assert.DoesNotContain("/Decode", InlineImageAfter("rgb", "/Width 1 /Height 1 /BitsPerComponent 8 " + cmyk));
+            Assert.DoesNotContain("/Decode", InlineImageAfter("cmyk", "/Width 1 /Height 1 /BitsPerComponent 8 /ColorSpace /DeviceRGB /Decode [1 0 1 0 1 0] /Filter /ASCIIHexDecode ID 000000>"));
+        }
+
         private static byte[] InlineSamplesAfter(string kind, string colorSpace, string hexData)
         {
             string written = InlineImageAfter(kind, "/Width 2 /Height 1 /ColorSpace " + colorSpace + " /BitsPerComponent 4 /Filter /ASCIIHexDecode ID " + hexData);
