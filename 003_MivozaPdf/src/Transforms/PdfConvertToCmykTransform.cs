@@ -541,8 +541,8 @@ namespace Mivoza.Pdf.Transforms
             cmykImage[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
             cmykImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
             // A stencil mask still fits the new samples, as the soft mask carried over by the
-            // caller does; a colour key Mask is in the source's components.
-            cmykImage[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream;
+            // caller does; a colour key Mask, in the source's components, becomes a stencil mask.
+            cmykImage[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream ?? PdfConvertToGrayTransform.CreateColorKeyMask(image);
             // Filter is set only when the data is passed through CopyMenuItem. The uncompressed
             // path stores raw bytes with no filter.
             if (compress)

@@ -443,6 +443,55 @@ namespace Mivoza.Pdf.Transforms
             return (data[bitOffset / 8] >> shift) & ((1 << bitsPerComponent) - 1);
         }
 
+        /// <summary>
+        /// Builds a stencil mask in place of the source's colour key Mask, whose ranges are in the
+        /// source's components and so no longer fit a rebuilt image: a bit is 1, masking the pixel
+        /// out, where every source sample lies within its range. Returns null without a colour key.
+        /// </summary>
+        internal static PdfCosStream CreateColorKeyMask(PdfVisualImage image)
+        {
+            if (image.ChromaKeyMask == null)
+            {
+                return null;
+            }
+            int componentCount = image.ColorSpace.ColorComponentCount;
+            int bitsPerComponent = image.BitsPerComponent;
+            byte[] row = new byte[checked((image.Width * componentCount * bitsPerComponent + 7) / 8)];
+            PdfBlockStream maskData = new PdfBlockStream();
+            // The builders have read the samples already, so they are read again from the start.
+            image.ImageStream.Position = 0;
+            for (int y = 0; y < image.Height; y++)
+            {
+                image.ImageStream.Read(row, 0, row.Length);
+                // Each mask row is padded to a whole byte.
+                byte[] maskRow = new byte[(image.Width + 7) / 8];
+                for (int x = 0; x < image.Width; x++)
+                {
+                    bool keyed = true;
+                    for (int i = 0; i < componentCount; i++)
+                    {
+                        int sample = ReadSample(row, x * componentCount + i, bitsPerComponent);
+                        keyed &= image.ChromaKeyMask[2 * i] <= sample && sample <= image.ChromaKeyMask[2 * i + 1];
+                    }
+                    if (keyed)
+                    {
+                        maskRow[x / 8] |= (byte)(0x80 >> (x % 8));
+                    }
+                }
+                maskData.Write(maskRow, 0, maskRow.Length);
+            }
+            maskData.Position = 0;
+
+            PdfCosStream mask = new PdfCosStream();
+            mask[PdfNames.Type] = PdfNames.XObject;
+            mask[PdfNames.Subtype] = PdfNames.Image;
+            mask[PdfNames.Width] = new PdfCosNumber(image.Width);
+            mask[PdfNames.Height] = new PdfCosNumber(image.Height);
+            mask[PdfNames.ImageMask] = new PdfCosBoolean(true);
+            mask.InternalStream = maskData;
+            return mask;
+        }
+
         private PdfCosStream CreateGrayImage(PdfVisualImage image, bool flateDecode)
         {
             PdfBlockStream imageStream = new PdfBlockStream();
@@ -527,10 +576,10 @@ namespace Mivoza.Pdf.Transforms
             // The output is always one 8-bit DeviceGray component per pixel, written row by row
             // with no padding.
             outImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-            // A soft mask or stencil mask still fits the new samples; a colour key Mask and Decode
-            // are in the source's components, which the decoding above has already applied.
+            // A soft mask or stencil mask still fits the new samples; a colour key Mask, in the
+            // source's components, becomes a stencil mask, and the Decode is applied already.
             outImage[PdfNames.SMask] = image.BatchBuildView[PdfNames.SMask];
-            outImage[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream;
+            outImage[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream ?? CreateColorKeyMask(image);
 
             if (flateDecode)
             {

@@ -441,10 +441,10 @@ namespace Mivoza.Pdf.Transforms
 			imageStream[PdfNames.Height] = new PdfCosNumber(image.Height);
 			imageStream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
 			imageStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
-			// A soft mask or stencil mask still fits the new samples; a colour key Mask and Decode
-			// are in the source's components, which the decoding has already applied.
+			// A soft mask or stencil mask still fits the new samples; a colour key Mask, in the
+			// source's components, becomes a stencil mask, and the Decode is applied already.
 			imageStream[PdfNames.SMask] = image.BatchBuildView[PdfNames.SMask];
-			imageStream[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream;
+			imageStream[PdfNames.Mask] = image.BatchBuildView[PdfNames.Mask] as PdfCosStream ?? PdfConvertToGrayTransform.CreateColorKeyMask(image);
 			if (compress)
 			{
 				imageStream[PdfNames.Filter] = PdfNames.FlateDecode;

@@ -469,6 +469,25 @@ namespace Mivoza.Pdf.Tests.Editing
         }
 
         [Fact]
+        public void Transforms_TurnTheColourKeyOfAConvertedImageIntoAStencilMask()
+        {
+            // Two 2 x 2 images, CMYK for gray and RGB, RGB for gray and CMYK, whose first and last
+            // pixels lie within their colour key.
+            byte[] pdf = DocumentJobTests.OnePage("/MediaBox [0 0 18 9] /Resources << /XObject << /A 5 0 R /B 6 0 R >> >>", "q 9 0 0 9 0 0 cm /A Do 1 0 0 1 1 0 cm /B Do Q",
+                "<< /Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceCMYK /BitsPerComponent 8 /Mask [0 0 0 0 0 0 15 15] /Filter /ASCIIHexDecode /Length 33 >>\nstream\n0000000F00000010FF00000F0000000F>\nendstream",
+                "<< /Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceRGB /BitsPerComponent 8 /Mask [250 255 0 9 0 9] /Filter /ASCIIHexDecode /Length 25 >>\nstream\nFF000000FF000000FFFA0909>\nendstream");
+
+            foreach ((string kind, int converted) in new[] { ("gray", 2), ("rgb", 1), ("cmyk", 1) })
+            {
+                PdfFile saved = Mivoza.Pdf.Tests.Content.ContentJobTests.Save(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind));
+                // Each converted image has a stencil mask marking those two pixels, each row
+                // padded to a byte.
+                Assert.Equal(converted, saved.Find("/Subtype /Image").Count(o => o.Contains("/Mask ") && o.Contains(" 0 R")));
+                Assert.Equal(Enumerable.Repeat("\x80\x40", converted), saved.Find("/ImageMask true").Select(PdfFile.StreamData));
+            }
+        }
+
+        [Fact]
         public void Transform_ToRgbAndCmyk_ConvertsA4BitImage()
         {
             // 2 x 1 at 4 bits per component. CMYK: cyan, black (as the library's CMYK blend gives
