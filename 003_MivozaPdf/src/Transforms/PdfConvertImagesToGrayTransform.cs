@@ -100,9 +100,11 @@ namespace Mivoza.Pdf.Transforms
 				return null;
 
 			// The new data is decoded already and not predicted, so the source's Decode and
-			// DecodeParms, shared through its dictionary, must not be applied to it again.
+			// DecodeParms, shared through its dictionary, must not be applied to it again; a colour
+			// key Mask, in the source's components, becomes a stencil mask.
 			image[PdfNames.Decode] = null;
 			image[PdfNames.DecodeParms] = null;
+			image[PdfNames.Mask] = image[PdfNames.Mask] as PdfCosStream ?? PdfConvertToGrayTransform.CreateColorKeyMask(currentUserData);
 
 			return image;
 		}

@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Tests.Editing
                 "<< /Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceCMYK /BitsPerComponent 8 /Mask [0 0 0 0 0 0 15 15] /Filter /ASCIIHexDecode /Length 33 >>\nstream\n0000000F00000010FF00000F0000000F>\nendstream",
                 "<< /Type /XObject /Subtype /Image /Width 2 /Height 2 /ColorSpace /DeviceRGB /BitsPerComponent 8 /Mask [250 255 0 9 0 9] /Filter /ASCIIHexDecode /Length 25 >>\nstream\nFF000000FF000000FFFA0909>\nendstream");
 
-            foreach ((string kind, int converted) in new[] { ("gray", 2), ("rgb", 1), ("cmyk", 1) })
+            foreach ((string kind, int converted) in new[] { ("gray", 2), ("images-gray", 2), ("rgb", 1), ("cmyk", 1) })
             {
                 PdfFile saved = Mivoza.Pdf.Tests.Content.ContentJobTests.Save(EditJobs.Transform(new PdfFixedDocument(new MemoryStream(pdf)), kind));
                 // Each converted image has a stencil mask marking those two pixels, each row
