@@ -155,6 +155,17 @@ namespace Mivoza.Pdf.Tests.Content
             return tiff.ToArray();
         }
 
+        /// <summary>
+        /// Starts a little-endian TIFF whose one IFD, at offset 8, holds the given number of
+        /// entries; returns the offset just after the IFD, where the test's own values and data go.
+        /// </summary>
+        private static uint TiffIfd(BinaryWriter w, int entries)
+        {
+            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
+            w.Write((ushort)entries);
+            return (uint)(8 + 2 + entries * 12 + 4);
+        }
+
         private static void Entry(BinaryWriter w, ushort tag, ushort type, uint count, uint value)
         {
             w.Write(tag);
@@ -508,15 +519,13 @@ namespace Mivoza.Pdf.Tests.Content
             }
             MemoryStream tiff = new MemoryStream();
             BinaryWriter w = new BinaryWriter(tiff);
-            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
-            int entries = 9;
-            w.Write((ushort)entries);
+            uint pixels = TiffIfd(w, 9);
             Entry(w, 256, 3, 1, 3);
             Entry(w, 257, 3, 1, 2);
             Entry(w, 258, 3, 1, 8);
             Entry(w, 259, 3, 1, 5);
             Entry(w, 262, 3, 1, 1);
-            Entry(w, 273, 4, 1, (uint)(8 + 2 + entries * 12 + 4));
+            Entry(w, 273, 4, 1, pixels);
             Entry(w, 278, 3, 1, 2);
             Entry(w, 279, 4, 1, (uint)lzw.Length);
             Entry(w, 317, 3, 1, 2);
@@ -537,10 +546,7 @@ namespace Mivoza.Pdf.Tests.Content
             // (x, y) is x + 100 y, the tile rows below the image are 255 and are cropped.
             MemoryStream tiff = new MemoryStream();
             BinaryWriter w = new BinaryWriter(tiff);
-            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
-            int entries = 9;
-            uint tables = (uint)(8 + 2 + entries * 12 + 4);
-            w.Write((ushort)entries);
+            uint tables = TiffIfd(w, 9);
             Entry(w, 256, 3, 1, 32);
             Entry(w, 257, 3, 1, 2);
             Entry(w, 258, 3, 1, 8);
@@ -578,11 +584,8 @@ namespace Mivoza.Pdf.Tests.Content
             // 0xFF00) and (0xFFFF, 0, 0x00FF) in 16-bit colour-map values.
             MemoryStream tiff = new MemoryStream();
             BinaryWriter w = new BinaryWriter(tiff);
-            w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
-            int entries = 9;
-            uint map = (uint)(8 + 2 + entries * 12 + 4);
+            uint map = TiffIfd(w, 9);
             uint pixels = map + 256 * 3 * 2;
-            w.Write((ushort)entries);
             Entry(w, 256, 3, 1, 2);
             Entry(w, 257, 3, 1, 1);
             Entry(w, 258, 3, 1, 8);
@@ -622,10 +625,7 @@ namespace Mivoza.Pdf.Tests.Content
             {
                 MemoryStream tiff = new MemoryStream();
                 BinaryWriter w = new BinaryWriter(tiff);
-                w.Write((byte)'I'); w.Write((byte)'I'); w.Write((ushort)42); w.Write(8u);
-                int entries = 10;
-                uint bits = (uint)(8 + 2 + entries * 12 + 4);
-                w.Write((ushort)entries);
+                uint bits = TiffIfd(w, 10);
                 Entry(w, 256, 3, 1, 2);
                 Entry(w, 257, 3, 1, 2);
                 Entry(w, 258, 3, 4, bits);
